@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no fields or behaviour beyond ActivityUserModel.
+/// </summary>
+public class AmazonFeaturePromotionUserModel : ActivityUserModel
+{
+
+}

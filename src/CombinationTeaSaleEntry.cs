@@ -1,0 +1,195 @@
+using QuabeRex.Resource;
+using QuabeRex.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary> 茶促销入口</summary>
+public class CombinationTeaSaleEntry : MapButtonEntry
+{
+    /// <summary>
+    /// Created lazily by UpdateIcon. Update dereferences it, so Show must always be followed by
+    /// UpdateIcon.
+    /// </summary>
+    private Text _textTime;
+
+    /// <summary>
+    /// Local countdown in seconds. A value of zero or below means re-read the remaining time from
+    /// the promotion on the next frame.
+    /// </summary>
+    private float _leftTime = -1;
+    private int _lastLeftTime = -1;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        OnStateChanged();
+        QuabeRex.EventManager.RegisterEvent("PromotionCombinationTeaSale.StateChanged", OnStateChanged);
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+
+        if (state == EntryState.HIDDEN)
+            return;
+
+        var leftTime = -1;
+        // Reset to -1 by OnStateChanged, so any state change resyncs from the promotion instead of
+        // trusting the local countdown.
+        if (_leftTime <= 0)
+        {
+            if (PromotionCombinationTeaSale.Instance.IsPreOpen)
+                leftTime = PromotionCombinationTeaSale.Instance.GetPreOpenLeftTime();
+            else
+                leftTime = PromotionCombinationTeaSale.Instance.GetCurrentGiftLeftTime();
+
+            if (leftTime <= 0)
+            {
+                // 停留时间到了，自动关闭
+                Hide();
+                return;
+            }
+            _leftTime = leftTime;
+        }
+        else
+        {
+            // Unscaled time keeps the countdown running while timeScale is 0.
+            _leftTime -= Time.unscaledDeltaTime;
+            // Rounds up so 4.2s left shows 5. Once _leftTime reaches 0 the next frame re-queries
+            // and hides the button if the time is really over.
+            leftTime = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
+        }
+
+        if (leftTime != _lastLeftTime)
+        {
+            _lastLeftTime = leftTime;
+
+            _textTime.text = UserInfo.FormatUnlimitedTime(leftTime);
+        }
+    }
+
+    /// <summary>
+    /// On resume the local countdown has missed the paused time, so state and remaining time are
+    /// rebuilt.
+    /// </summary>
+    void OnApplicationPause(bool pause)
+    {
+        if (!pause)
+        {
+            OnStateChanged();
+        }
+    }
+
+    void OnDestroy()
+    {
+        QuabeRex.EventManager.UnregisterEvent("PromotionCombinationTeaSale.StateChanged", OnStateChanged);
+    }
+
+    public override void OnClick()
+    {
+        base.OnClick();
+
+        // Re-checks state first so a click on an expired sale hides the button rather than opening
+        // the offer.
+        OnStateChanged();
+        if (state != EntryState.HIDDEN)
+        {
+            DiamondPayItem item = null;
+            // In pre-open there is no gift yet, so the click opens nothing.
+            if (!PromotionCombinationTeaSale.Instance.IsPreOpen)
+            {
+                item = PromotionCombinationTeaSale.Instance.Gift;
+                PopupPanelManager.Current.ShowCombination_Tea_SaleMainUI(item, "ClickBtn");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Hidden entries sort last and FindDucksGiftEntry always sorts after this one. In pre-open
+    /// this one sorts after every other visible entry.
+    /// </summary>
+    public override int CompareTo(MapButtonEntry comparePart)
+    {
+        if (comparePart == null)
+        {
+            return -1;
+        }
+
+        if (this == comparePart || (state == EntryState.HIDDEN && comparePart.state == EntryState.HIDDEN))
+        {
+            return 0;
+        }
+        if (state == EntryState.HIDDEN)
+        {
+            return 1;
+        }
+        if (comparePart.state == EntryState.HIDDEN)
+        {
+            return -1;
+        }
+        if (comparePart is FindDucksGiftEntry)
+        {
+            return -1;
+        }
+
+        if (PromotionCombinationTeaSale.Instance.IsPreOpen)
+        {
+            return 1;
+        }
+
+        if (comparePart is CombinationPackageSaleEntry)
+        {
+            // Sibling combination sales are ordered by start time, the earlier start first. Only
+            // the sign of the int-cast difference is meant to matter.
+            return (int)(QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Package_Sale) - QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Tea_Sale));
+        }
+        else if (comparePart is CombinationSofaSaleEntry)
+        {
+            return (int)(QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Sofa_Sale) - QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Tea_Sale));
+        }
+        else if (comparePart is CombinationClockSaleEntry)
+        {
+            return (int)(QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Clock_Sale) - QuabeRex.Singleton<ActivityManager>.Instance.GetStartTime(ActivityType.Combination_Tea_Sale));
+        }
+
+        var myOrder = QuabeRex.Singleton<PromotionManager>.Instance.GetPromotionOrder(PromotionCombinationTeaSale.Instance);
+        var otherOrder = QuabeRex.Singleton<PromotionManager>.Instance.GetPromotionOrderByMapButtonType(comparePart.GetType());
+        if (otherOrder != -1)
+        {
+            // Unknown buttons, where otherOrder is -1, and ties both leave this entry first.
+            return myOrder < otherOrder ? -1 : 1;
+        }
+
+        return -1;
+    }
+
+    private void OnStateChanged()
+    {
+        if (PromotionCombinationTeaSale.Instance != null && PromotionCombinationTeaSale.Instance.CanShow)
+        {
+            _leftTime = -1;
+            Show();
+            UpdateIcon();
+        }
+        else
+        {
+            Hide();
+        }
+    }
+
+    private void UpdateIcon()
+    {
+        if (_textTime == null)
+        {
+            var container = GetContent();
+            if (container.childCount > 0)
+            {
+                container.RemoveAllChildren();
+            }
+            // Builds the button visual once. Old children are cleared so a reused container never
+            // holds two icons.
+            var res = Object.Instantiate(QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<Transform>("Assets/Art/AbResources/Activity/ASetofNewSales_Tea/ASetofNewSales_TeaEntry.prefab")).transform;
+            res.SetParent(container, false);
+            _textTime = res.Find("Text").GetComponent<Text>();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the single column of the object name table.
+/// </summary>
+public enum KeyObjectNameConfigEnum
+{
+	active,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the single column of the toy car event team reward table.
+/// </summary>
+public enum KeyToyCarActivityTeamAwardsEnum
+{
+	awards,
+}

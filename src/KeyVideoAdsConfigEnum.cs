@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the single column of the video ads table.
+/// </summary>
+public enum KeyVideoAdsConfigEnum
+{
+	Value,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the single column of the second variant video ads table.
+/// </summary>
+public enum KeyVideoAdsConfig_bEnum
+{
+	Value,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Steps of the launcher loader, in run order.
+/// </summary>
+public enum LauncherLoaderStep
+{
+    Launch,
+	LoadLaunchScene
+}

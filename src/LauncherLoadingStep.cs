@@ -1,0 +1,11 @@
+/// <summary>
+/// Steps of launcher loading, in run order.
+/// </summary>
+public enum LauncherLoadingStep
+{
+    DownloadResouce,
+    GameManagerLaunch,
+    LoadMapScene,
+    PlayAnimation,
+    LauncherLoader
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Visual skin of the level.
+/// </summary>
+public enum LevelSkinType
+{
+	Normal,
+	Halloween
+}

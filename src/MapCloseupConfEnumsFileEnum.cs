@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the file that holds the map close-up table.
+/// </summary>
+public enum MapCloseupConfEnumsFileEnum
+{
+	Closeup,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the file that holds the map config table.
+/// </summary>
+public enum MapConfigConfEnumsFileEnum
+{
+	MapConfig,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Pointer state while playing a level.
+/// </summary>
+public enum MouseState
+{
+    Empty,
+    MouseMoving
+}

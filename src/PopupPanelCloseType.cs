@@ -1,0 +1,20 @@
+/// <summary>
+/// 弹窗层的关闭类型
+/// </summary>
+public enum PopupPanelCloseType
+{
+    /// <summary>
+    /// 正常关闭
+    /// </summary>
+    Close,
+
+    /// <summary>
+    /// OK按钮关闭
+    /// </summary>
+    OK,
+
+    /// <summary>
+    /// Goto按钮关闭
+    /// </summary>
+    Goto,
+}
