@@ -790,9 +790,9 @@ public abstract class ActivityController
         {
             if (_isDownloadingRes == true)
             {
-                EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
+                EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.EVENT_DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
             }
-            EventManager.RegisterEvent<AssetInfo>(AssetBundleManager.DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
+            EventManager.RegisterEvent<AssetInfo>(AssetBundleManager.EVENT_DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
 
             AssetBundleManager.Instance.SetMissingAssetsHighestPriority(true, _downloadResNames);
             AssetBundleManager.Instance.DownloadMissingAssets(true, _downloadResNames);
@@ -821,7 +821,7 @@ public abstract class ActivityController
                     _missingResCount -= 1;
                     if (_missingResCount == 0)
                     {
-                        EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
+                        EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.EVENT_DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
                         _isDownloadingRes = false;
                         _isDownloadResReady = true;
 
@@ -833,7 +833,7 @@ public abstract class ActivityController
         else
         {
             _isDownloadingRes = false;
-            EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
+            EventManager.UnregisterEvent<AssetInfo>(AssetBundleManager.EVENT_DOWNLOAD_MISSING_ASSET_COMPLETE, OnResDownloadComplete);
         }
     }
 

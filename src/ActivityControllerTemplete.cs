@@ -1,9 +1,4 @@
 using UnityEngine;
-using FenvoVan;
-using FenvoVan.Config.MushRoom;
-using FenvoVan.Config.MissionThrough;
-using QuabeRex.Platform;
-using QuabeRex.Logger;
 
 /// <summary>
 /// Base class where every override does nothing: hooks are empty, flags return false, and lookups

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using FenvoVan;
 using QuabeRex;
 using QuabeRex.Utils;
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using QuabeRex.Spine;
 using QuabeRex;
-using TierUpUnlock = MTConfig.TierUpUnlock;
-using VisibleEvent = MTConfig.TierUpUnlock.VisibleCondition.VisibleEvent;
 
 public class AdsButtonColdDownDoubleLevelWinCoins: AdsButton
 {

@@ -2,7 +2,6 @@ using System;
 using QuabeRex.Actions;
 using UnityEngine;
 using UnityEngine.UI;
-using QuabeRex.GameLogics;
 
 public class AdsButtonTask: AdsButton
 {

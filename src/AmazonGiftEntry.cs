@@ -39,7 +39,7 @@ public class AmazonGiftEntry : MapButtonEntry
     {
         base.Update();
 
-        if (state == State.Hidden)
+        if (state == State.Hide)
             return;
         
         int lestTime = -1;
@@ -77,7 +77,7 @@ public class AmazonGiftEntry : MapButtonEntry
         
         // State is checked again on click, since the run may have ended after the button showed.
         OnStateChanged(PromotionAmazonGift.Instance.IsOpen);
-        if (state == State.Hidden)
+        if (state == State.Hide)
             return;
 
         DiamondPayItem match = PromotionAmazonGift.Instance.CurrentGift;
@@ -97,13 +97,13 @@ public class AmazonGiftEntry : MapButtonEntry
             return -1;
 
         if (
-            this==comparePart ||(this.state==State.Hidden && comparePart.state==State.Hidden))
+            this==comparePart ||(this.state==State.Hide && comparePart.state==State.Hide))
         {
             return 0;
         }
-        if(state==State.Hidden)
+        if(state==State.Hide)
             return 1;
-        if(comparePart.state==State.Hidden)
+        if(comparePart.state==State.Hide)
             return -1;
 
         int thisOrder = QuabeRex.Singleton<PromotionManager>.Instance.GetPromotionOrder(PromotionAmazonGift.Instance);

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using QuabeRex.Analytics;
 using QuabeRex.Utils;
 
 /// <summary>

@@ -463,7 +463,7 @@ public class BeachActivityController : ActivityController
     {
 		ActivityPeriod period = base.GetPeriod();
         ActivityStatus status =  base.GetStatus();
-        ActivityUserModel userModel = base.GetUserModel();
+        ActivityUserModel userModel = GetUserModel();
         string cutscenePath = GetCloseCutscenePath(GameManager.Instance.User.CurrentMap);
 
         // The close cutscene plays only once, on a main map scene, after the event ends with
@@ -483,7 +483,7 @@ public class BeachActivityController : ActivityController
         // after the intro on the same visit.
         if (!_userModel.isBeachSceneOpenCutsceneFinished)
         {
-            BeachPartyActivityMapController.Current.PlayBarbecueEnterAnim();
+            BeachPartyActivityMapController.Current.PlayBarbecueEnterAnim(false);
 
             PlayCutscene(_CUTSCENE_START_ACTIVITY_MAP, CutsceneStartType.Event);
             _userModel.isBeachSceneOpenCutsceneTriggered = true;
@@ -979,7 +979,7 @@ public class BeachActivityController : ActivityController
     {
         if (GameManager.Instance.User.CurrentMap != MapType.BeachParty)
         {
-            LoadingTips.Instance.Show( showLoading: true, switchMapSceneAction: GotoActivityMap,  anim: LoadingAnimBase.LoadingAnimType.MapSwitchAnim);
+            LoadingTips.Instance.Show(true, GotoActivityMap, LoadingAnimBase.LoadingAnimType.MapSwitchAnim);
         }
     }
 
@@ -1025,7 +1025,7 @@ public class BeachActivityController : ActivityController
             // transition is not carried home.
             this.OnPrepareLeaveBeachMap();
 
-            LoadingTips.Instance.Show(showLoading: true, switchMapSceneAction: GotoHomeMap,  anim: LoadingAnimBase.LoadingAnimType.MapSwitchAnim);
+            LoadingTips.Instance.Show(true, GotoHomeMap, LoadingAnimBase.LoadingAnimType.MapSwitchAnim);
         }
     }
 

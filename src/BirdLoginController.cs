@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using QuabeRex;
+using Utils = QuabeRex.Utils;
 
 /// <summary>
 /// Singleton event controller for the paid seasonal event. It keeps the day count and the countdown

@@ -23,7 +23,7 @@ public class BirdLoginEntry : MapButtonEntry
     protected override void Update()
     {
         base.Update();
-        if (state == SwitchState.Hide)
+        if (state == State.Hide)
         {
             return;
         }
@@ -91,7 +91,7 @@ public class BirdLoginEntry : MapButtonEntry
     {
         base.OnClick();
         OnStateChanged();
-        if (state != SwitchState.Hide)
+        if (state != State.Hide)
         {
             if (!BirdLoginController.Instance.GetUserModel().fifthGet)
             {
@@ -114,19 +114,19 @@ public class BirdLoginEntry : MapButtonEntry
             return -1;
         }
 
-        if (this == comparePart || (state == SwitchState.Hide && comparePart.state == SwitchState.Hide))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
 
-        if (state == SwitchState.Hide)
+        if (state == State.Hide)
         {
             return 1;
         }
 
         if (comparePart is HopUIDailyBonusEntry)
         {
-            if (comparePart.state != SwitchState.Hide)
+            if (comparePart.state != State.Hide)
             {
                 return 1;
             }
@@ -154,7 +154,7 @@ public class BirdLoginEntry : MapButtonEntry
     {
         // The icon prefab needs the downloaded assets, so the entry stays hidden until they are
         // Ready; the download-complete event calls this again.
-        if (BirdLoginController.Instance.GetAssetState() != UtapEventAsset.AssetState.Ready)
+        if (BirdLoginController.Instance.GetAssetState() != 2)
         {
             Hide(false);
             return;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuabeRex;
-using Cheetah;
 using Spine.Unity;
 
 /// <summary>

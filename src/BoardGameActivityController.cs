@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Utils;
-using Cheetah;
 
 public class BoardGameActivityController : ActivityController 
 {
@@ -320,7 +319,7 @@ public class BoardGameActivityController : ActivityController
             return false;
         }
 
-        GameObject targetPaper = CheckPlayStartCutscene();
+        CinemaDirector.Cutscene targetPaper = CheckPlayStartCutscene();
         if (targetPaper)
         {
             Tracker.Instance.TrackBoardGameOpenBoard(BoardGameActivityConfig.Current.GetCutscene(0, mapType, Singleton<GameManager>.Instance.User), _userModel.Policy, UnitId());

@@ -1,5 +1,4 @@
 using QuabeRex;
-using Cheetah;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using QuabeRex;
-using QuabeRex.Localizations;
 
 public class CharacterUISpine : MonoBehaviour {
 

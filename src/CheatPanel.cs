@@ -551,7 +551,7 @@ public class CheatPanel : PopupPanel
                 diyGameServerURL = _inputField.text;
                 break;
             case DELETE_DOWNLOADED_ASSETS:
-                AssetBundleManager.Instance.StopDownloadMissingAssets();
+                AssetBundleManager.Instance.StopDownloadMissingAssets(false);
                 // Downloads are stopped before the folder is deleted, so no download writes into
                 // it meanwhile. The game then quits, because the loaded bundles no longer match
                 // the files on disk.
@@ -562,7 +562,7 @@ public class CheatPanel : PopupPanel
                 }
                 break;
             case UNLOAD_AB:
-                AssetBundleManager.Instance.UnloadBundle(_inputField.text);
+                AssetBundleManager.Instance.UnloadBundle(_inputField.text, true);
                 break;
             case SET_GROUP:
                 {
@@ -972,7 +972,7 @@ public class CheatPanel : PopupPanel
                         HopVideoAds.instance.Show((succ) =>
                         {
 
-                        });
+                        }, null);
                     }
                 }
                 break;

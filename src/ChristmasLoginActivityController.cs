@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using QuabeRex;
-using Game;
 using Spine.Unity;
 using DG.Tweening;
 using CinemaDirector;
@@ -469,7 +468,7 @@ public class ChristmasLoginActivityController : ActivityController
         if (_isCanShowTutoUI && PopupPanelManager.Current != null)
         {
             _isCanShowTutoUI = false;
-            PopupPanelManager.Current.ShowChristmasLoginActivityPreUI();
+            PopupPanelManager.Current.ShowChristmasLoginActivityPreUI(false);
             return true;
         }
 

@@ -30,7 +30,7 @@ public class ChristmasLoginActivityEntry : MapButtonEntry
     protected override void Update()
     {
         base.Update();
-        if (state == EntryState.Hide || _controller == null)
+        if (state == State.Hide || _controller == null)
         {
             return;
         }
@@ -83,7 +83,7 @@ public class ChristmasLoginActivityEntry : MapButtonEntry
     {
         base.OnClick();
         OnStateChanged();
-        if (state == EntryState.Hide || _controller == null)
+        if (state == State.Hide || _controller == null)
         {
             return;
         }
@@ -111,11 +111,11 @@ public class ChristmasLoginActivityEntry : MapButtonEntry
         }
         // Visible entries sort before hidden ones; two visible entries also return -1, so their
         // relative order is not defined here.
-        if (this == comparePart || (state == EntryState.Hide && comparePart.state == EntryState.Hide))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == EntryState.Hide)
+        if (state == State.Hide)
         {
             return 1;
         }

@@ -4,7 +4,6 @@ using UnityEngine;
 using QuabeRex;
 using DG.Tweening;
 using UnityEngine.UI;
-using QuabeRex.Utils.Extentions;
 using System.Linq;
 using Spine.Unity;
 using Spine;
@@ -245,7 +244,7 @@ public class ChristmasLoginActivityMainUI : PopupPanel
     private List<string> GetSkinByDay(int dayValue)
     {
         MapType currentMap = Singleton<GameManager>.Instance.User.CurrentMap;
-        if (currentMap == MapType.Mansion)
+        if (currentMap == MapType.House)
         {
             return _controller.GetXmasLoginConfigItemByDay(dayValue).skinMansion;
         }

@@ -184,7 +184,7 @@ public class ChristmasSaleActivityController : ActivityController
                 // different day from the last auto show. This gives at most one automatic popup
                 // per day.
                 if (!_isNeedAutoShowActivityMainUI &&
-                    GetPeriod() == ActivityManager.ActivityPeriod.Started &&
+                    GetPeriod() == ActivityPeriod.Started &&
                     TimeManager.IsCrossDay(_userModel.lastRefreshTime, _userModel.lastAutoShowMainUITime, false))
                 {
                     _isNeedAutoShowActivityMainUI = true;

@@ -39,7 +39,7 @@ public class ChristmasSaleActivityEntry : MapButtonEntry
 	{
 		base.Update();
 		
-		if (state == State.None)
+		if (state == State.Hide)
 		{
 			return;
 		}
@@ -96,7 +96,7 @@ public class ChristmasSaleActivityEntry : MapButtonEntry
 		base.OnClick();
 		OnStateChanged();
 
-		if (state != State.None)
+		if (state != State.Hide)
 		{
 			if (PromotionChristmas.Instance.IsPreStarted())
             {
@@ -139,17 +139,17 @@ public class ChristmasSaleActivityEntry : MapButtonEntry
 			return -1;
 		}
 		
-		if (this == comparePart || (state == State.None && comparePart.state == State.None))
+		if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
 		{
 			return 0;
 		}
 		
-		if (state == State.None)
+		if (state == State.Hide)
 		{
 			return 1;
 		}
 		
-		if (comparePart.state == State.None)
+		if (comparePart.state == State.Hide)
 		{
 			return -1;
 		}

@@ -1,6 +1,5 @@
 using QuabeRex;
 using UnityEngine;
-using Debug = QuabeRex.Debug;
 
 /// <summary>
 /// 圣诞大促预热首页弹窗

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Spine.Unity;
+using CinemaDirector;
 using System;
 using System.Collections.Generic;
 using System.Text;

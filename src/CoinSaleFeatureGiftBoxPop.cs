@@ -139,7 +139,7 @@ public class CoinSaleFeatureGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseLi
         {
             return;
         }
-        PopupPanelManager.Current.HideSaleFeatureGiftBoxUI(this);
+        PopupPanelManager.Current.HideSaleFeatureGiftBoxUI(this, PopupPanelCloseType.Close);
     }
 
     public void Purchase()

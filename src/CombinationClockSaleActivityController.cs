@@ -1,5 +1,4 @@
 using QuabeRex;
-using Debug = QuabeRex.Debug;
 
 /// <summary>
 /// The clock sale has no map entry, level-button decoration or cutscenes. Start and close mark

@@ -3,7 +3,6 @@ using QuabeRex.Purchase;
 using QuabeRex;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = QuabeRex.Debug;
 /// <summary>
 /// 组合促销――座钟礼包活动的主界面
 /// </summary>

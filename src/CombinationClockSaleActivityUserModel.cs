@@ -1,6 +1,5 @@
 using QuabeRex;
 using QuabeRex.Utils;
-using Debug = QuabeRex.Debug;
 /// <summary>
 /// 组合促销――座钟礼包活动用户数据
 /// </summary>

@@ -3,7 +3,6 @@ using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = QuabeRex.Debug;
 
 /// <summary>
 /// Map button for the clock sale. Its countdown covers pre-open and then the sale itself.

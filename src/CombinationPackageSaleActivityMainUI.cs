@@ -50,7 +50,7 @@ public class CombinationPackageSaleActivityMainUI : PopupPanel, MTPurchaseManage
         // live panel.
         if (!_purchasing && this != null && gameObject != null)
         {
-            PopupPanelManager.Current.HideCombination_Package_SaleMainUI(this);
+            PopupPanelManager.Current.HideCombination_Package_SaleMainUI(this, PopupPanelCloseType.Close);
         }
     }
 

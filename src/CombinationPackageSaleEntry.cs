@@ -1,4 +1,3 @@
-using QuabeRex.Resource;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,7 +31,7 @@ public class CombinationPackageSaleEntry : MapButtonEntry
     {
         base.Update();
 
-        if (state == EntryState.HIDDEN)
+        if (state == State.Hide)
             return;
 
         var leftTime = -1;
@@ -95,7 +94,7 @@ public class CombinationPackageSaleEntry : MapButtonEntry
         // Re-checks state first so a click on an expired sale hides the button rather than opening
         // the offer.
         OnStateChanged();
-        if (state != EntryState.HIDDEN)
+        if (state != State.Hide)
         {
             DiamondPayItem item = null;
             // In pre-open there is no gift yet, so the click opens nothing.
@@ -118,15 +117,15 @@ public class CombinationPackageSaleEntry : MapButtonEntry
             return -1;
         }
 
-        if (this == comparePart || (state == EntryState.HIDDEN && comparePart.state == EntryState.HIDDEN))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == EntryState.HIDDEN)
+        if (state == State.Hide)
         {
             return 1;
         }
-        if (comparePart.state == EntryState.HIDDEN)
+        if (comparePart.state == State.Hide)
         {
             return -1;
         }

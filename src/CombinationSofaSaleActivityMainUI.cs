@@ -67,7 +67,7 @@ public class CombinationSofaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.M
 		 && this.gameObject != null)
 		{
             // 隐藏自己
-			PopupPanelManager.Current.HideCombination_Sofa_SaleMainUI(this);
+			PopupPanelManager.Current.HideCombination_Sofa_SaleMainUI(this, PopupPanelCloseType.Close);
 		}
 	}
 

@@ -67,7 +67,7 @@ public class CombinationTeaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.MT
 		 && this.gameObject != null)
 		{
             // 隐藏自己
-			PopupPanelManager.Current.HideCombination_Tea_SaleMainUI(this);
+			PopupPanelManager.Current.HideCombination_Tea_SaleMainUI(this, PopupPanelCloseType.Close);
 		}
 	}
 

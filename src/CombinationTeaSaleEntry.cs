@@ -1,4 +1,3 @@
-using QuabeRex.Resource;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,7 +28,7 @@ public class CombinationTeaSaleEntry : MapButtonEntry
     {
         base.Update();
 
-        if (state == EntryState.HIDDEN)
+        if (state == State.Hide)
             return;
 
         var leftTime = -1;
@@ -91,7 +90,7 @@ public class CombinationTeaSaleEntry : MapButtonEntry
         // Re-checks state first so a click on an expired sale hides the button rather than opening
         // the offer.
         OnStateChanged();
-        if (state != EntryState.HIDDEN)
+        if (state != State.Hide)
         {
             DiamondPayItem item = null;
             // In pre-open there is no gift yet, so the click opens nothing.
@@ -114,15 +113,15 @@ public class CombinationTeaSaleEntry : MapButtonEntry
             return -1;
         }
 
-        if (this == comparePart || (state == EntryState.HIDDEN && comparePart.state == EntryState.HIDDEN))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == EntryState.HIDDEN)
+        if (state == State.Hide)
         {
             return 1;
         }
-        if (comparePart.state == EntryState.HIDDEN)
+        if (comparePart.state == State.Hide)
         {
             return -1;
         }

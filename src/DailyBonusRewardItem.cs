@@ -1,7 +1,6 @@
 using Google2u;
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Actions.Effects;
 using Spine;
 using Spine.Unity;
 using System.Collections.Generic;

@@ -111,7 +111,7 @@ public class DayOfTheDeadGiftBox : PopupPanel, MTPurchaseManagerPurchaseListener
         {
             return;
         }
-        PopupPanelManager.Current.HideDayOfTheDeadGiftBox(this);
+        PopupPanelManager.Current.HideDayOfTheDeadGiftBox(this, PopupPanelCloseType.Close);
     }
 
     public void Purchase()

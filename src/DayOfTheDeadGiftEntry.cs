@@ -41,7 +41,7 @@ public class DayOfTheDeadGiftEntry : MapButtonEntry
     {
         base.Update();
 
-        if (state == State.Hidden)
+        if (state == State.Hide)
         {
             return;
         }
@@ -92,7 +92,7 @@ public class DayOfTheDeadGiftEntry : MapButtonEntry
         // Rechecks state first, so a click on an offer that just ended hides the button instead of
         // opening a popup.
         OnStateChanged();
-        if (state != State.Hidden)
+        if (state != State.Hide)
         {
             DiamondPayItem payItem = null;
             if (PromotionDayOfTheDead.Instance.IsPreOpen)
@@ -115,15 +115,15 @@ public class DayOfTheDeadGiftEntry : MapButtonEntry
             return -1;
         }
         // Hidden buttons rank after visible ones; two hidden buttons are equal.
-        if (this == comparePart || (state == State.Hidden && comparePart.state == State.Hidden))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == State.Hidden)
+        if (state == State.Hide)
         {
             return 1;
         }
-        if (comparePart.state == State.Hidden)
+        if (comparePart.state == State.Hide)
         {
             return -1;
         }

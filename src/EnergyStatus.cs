@@ -1,5 +1,4 @@
 using System;
-using MTConfig;
 using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;

@@ -42,7 +42,7 @@ public class FeatureGiftEntry : MapButtonEntry
     {
         base.Update();
 
-        if (state == State.Hidden)
+        if (state == State.Hide)
         {
             return;
         }
@@ -82,7 +82,7 @@ public class FeatureGiftEntry : MapButtonEntry
         // Rechecks state first, so a click on an ended offer hides the button instead of opening a
         // popup.
         OnStateChanged(PromotionFeature.Instance.IsOpen);
-        if (state != State.Hidden)
+        if (state != State.Hide)
         {
             DiamondPayItem payItem = PromotionFeature.Instance.CurrentGift;
             PopupPanelManager.Current.ShowSaleFeatureGiftBoxUI(payItem, "ClickBtn");
@@ -95,15 +95,15 @@ public class FeatureGiftEntry : MapButtonEntry
         {
             return -1;
         }
-        if (this == comparePart || (state == State.Hidden && comparePart.state == State.Hidden))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == State.Hidden)
+        if (state == State.Hide)
         {
             return 1;
         }
-        if (comparePart.state == State.Hidden)
+        if (comparePart.state == State.Hide)
         {
             return -1;
         }

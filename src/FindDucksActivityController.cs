@@ -154,7 +154,7 @@ public class FindDucksActivityController : ActivityController
     protected override void UpdateMapItemsStatus(HopEnvStatus status)
     {
         // Ducks are hidden off the main map and while visiting.
-        if (!GameManager.Singleton.IsMainMapScene() || status == HopEnvStatus.Visit)
+        if (!GameManager.Instance.IsMainMapScene() || status == HopEnvStatus.Visit)
         {
             if (FindDucksActivityMapDucksManager.instance != null)
             {
@@ -169,10 +169,10 @@ public class FindDucksActivityController : ActivityController
             {
                 // The map item prefab path and name are formatted with the current map, so each
                 // map loads its own duck layout.
-                if (!GameManager.Singleton.IsActivityMap())
+                if (!GameManager.Instance.IsActivityMap())
                 {
-                    string prefabPath = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemPath(ActivityType.DailyEvent_Ducks), GameManager.Singleton.User.CurrentMap.ToString());
-                    string prefabName = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemName(ActivityType.DailyEvent_Ducks), GameManager.Singleton.User.CurrentMap.ToString());
+                    string prefabPath = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemPath(ActivityType.DailyEvent_Ducks), GameManager.Instance.User.CurrentMap.ToString());
+                    string prefabName = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemName(ActivityType.DailyEvent_Ducks), GameManager.Instance.User.CurrentMap.ToString());
                     GameObject assetObj = AssetBundleManager.Instance.LoadAsset<GameObject>(prefabPath);
                     if (assetObj != null)
                     {
@@ -241,7 +241,7 @@ public class FindDucksActivityController : ActivityController
                 // The energy view delay lasts float.MaxValue, so it stays until ClearDelayInfos
                 // removes it.
                 _delayInfoEnergys.Add(UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, ENEGY_TIME), true));  
-                GameManager.Singleton.User.GetAward(ENEGY_AWARD_ITEM, TrackGotSource.FindDucksActivity);
+                GameManager.Instance.User.GetAward(ENEGY_AWARD_ITEM, TrackGotSource.FindDucksActivity);
                 Tracker.Instance.TrackGetDuckRewards(GetConfig().Id.ToString());
                 _userModel.awardReceivedCount++;
             }
@@ -250,7 +250,7 @@ public class FindDucksActivityController : ActivityController
 
     protected override string GetStartCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.Main)
+        if (mapType == MapType.House)
         {
             return FindDucksConfig.Instance.staticItem.beginCutscene_House;
         }
@@ -268,7 +268,7 @@ public class FindDucksActivityController : ActivityController
 
     protected override string GetCloseCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.Main)
+        if (mapType == MapType.House)
         {
             return FindDucksConfig.Instance.staticItem.endCutscene_House;
         }
@@ -288,12 +288,12 @@ public class FindDucksActivityController : ActivityController
     {
         // Matched by path against the current map's cutscene; the main UI opens only while the
         // period is Started.
-        if (cutscenePath == GetStartCutscenePath(GameManager.Singleton.User.CurrentMap))
+        if (cutscenePath == GetStartCutscenePath(GameManager.Instance.User.CurrentMap))
         {
             if (GetPeriod() == ActivityPeriod.Started)
                 PopupPanelManager.Current.ShowFindDucksActivityMainUI(true);
         }
-        else if (cutscenePath == GetCloseCutscenePath(GameManager.Singleton.User.CurrentMap))
+        else if (cutscenePath == GetCloseCutscenePath(GameManager.Instance.User.CurrentMap))
         {
             
         }
@@ -337,7 +337,7 @@ public class FindDucksActivityController : ActivityController
     {
         // Cached ducks are counted in only when no fly animation is in progress, so ducks from map
         // taps are added when their flight lands instead.
-        if (GameManager.Singleton.IsActiveMainMapScene() && _userModel.ducksCache > 0 && FindDucksActivityMapDuckFly.instanceCount == 0)
+        if (GameManager.Instance.IsActiveMainMapScene() && _userModel.ducksCache > 0 && FindDucksActivityMapDuckFly.instanceCount == 0)
         {
             if (GetIsCanShowMapEntry())
                 FindDucksActivityEntry.Instance.AddOneDuck(true);
@@ -348,11 +348,11 @@ public class FindDucksActivityController : ActivityController
 
     public override bool CheckBlockMapSceneAutoShow(MapType mapType)
     {
-        if (GameManager.Singleton.IsActiveMainMapScene())
+        if (GameManager.Instance.IsActiveMainMapScene())
         {
             // Blocking popups run in priority order: start cutscene, daily cap alert, energy
             // reward, close cutscene. The first one that shows returns true.
-            FindDucksActivityStartCutscene startCutscene = CheckPlayStartCutscene();
+            CinemaDirector.Cutscene startCutscene = CheckPlayStartCutscene();
             if (startCutscene != null)
             {
                 Tracker.Instance.TrackOpenDuck(GetConfig().Id.ToString());
@@ -375,7 +375,7 @@ public class FindDucksActivityController : ActivityController
                 return true;
             }
 
-            FindDucksActivityEndCutscene endCutscene = CheckPlayCloseCutscene();
+            CinemaDirector.Cutscene endCutscene = CheckPlayCloseCutscene();
             if (endCutscene != null)
             {
                 return true;
@@ -388,7 +388,7 @@ public class FindDucksActivityController : ActivityController
     public override bool IsLevelTypeAvailable(LevelStatus levelStatus)
     {
 		// Cheat builds also count other level types.
-		if (GameManager.Singleton.IsCheat)
+		if (GameManager.Instance.IsCheat)
 			return levelStatus != null && (levelStatus.IsMainOrBonusLevel() || levelStatus.IsOtherLevel());
 		else
 			return levelStatus != null && levelStatus.IsMainOrBonusLevel();

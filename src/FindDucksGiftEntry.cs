@@ -2,7 +2,6 @@ using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = QuabeRex.Debug;
 
 /// <summary>
 /// Map button for the duck gift; its icon follows the current gift.

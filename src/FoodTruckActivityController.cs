@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex;
 using QuabeRex.Utils;
-using FenvoVan;
-using FenvoVan.Config.MapActivity;
 
 
 public class FoodTruckActivityController : ActivityController

@@ -5,14 +5,8 @@ using System.IO;
 using UnityEngine;
 using System.Linq;
 
-using MTPartFuncs;
 using QuabeRex.Utils;
 using CinemaDirector;
-using MTDataAgent;
-using MTSRInterfaces;
-using SRTracker;
-using SRUI;
-using ActivityUtils;
 
 public class GameConfig : QuabeRex.Singleton<GameConfig>
 {

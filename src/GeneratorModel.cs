@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using QuabeRex.Utils;
 using QuabeRex;
-using QuabeRex.deprecated;
 using System;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenvoVan;
-using FenvoVan.Purchase;
 using FullSerializer;
 using QuabeRex;
 using UnityEngine;

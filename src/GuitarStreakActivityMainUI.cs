@@ -1,4 +1,5 @@
 using Spine.Unity;
+using QuabeRex;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -97,7 +97,7 @@ public class HalloweenActivityBuyEnergyUI : PopupPanel
             if (price > user.Cash)
             {
                 // 钱不够弹出充值框
-                PopupPanelManager.Current.ShowDiamondShopBox(new DiamondShopBoxInfo(PaySourceVia.HalloweenActivityBuyEnergyBox), false);
+                PopupPanelManager.Current.ShowDiamondShopBox(new DiamondShopBoxInfo(PaySourceVia.HalloweenActivityBuyEnergyBox, null, null), false);
             }
             else
             {

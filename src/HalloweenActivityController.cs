@@ -264,7 +264,7 @@ public class HalloweenActivityController : ActivityController
 
     protected override string GetCloseCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.Home)
+        if (mapType == MapType.House)
         {
             return _CUTSCENE_CLOSE_HOUSE;
         }

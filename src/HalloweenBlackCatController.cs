@@ -1,5 +1,3 @@
-using FenvoVan;
-using FenvoVan.Purchase;
 using FullSerializer;
 using QuabeRex;
 using UnityEngine;

@@ -39,7 +39,7 @@ public class HalloweenGiftEntry : MapButtonEntry
 		base.Update();
 
 		// Nothing is done while the button is hidden.
-		if (state == AnimatorInitState.AnimatorParamNone) { return; }
+		if (state == State.Hide) { return; }
 
 		int leftTime = -1;
 		if (_leftTime <= 0)
@@ -85,7 +85,7 @@ public class HalloweenGiftEntry : MapButtonEntry
 		// State is refreshed first, so a click on an expired button hides it instead of opening a
 		// popup.
 		OnStateChanged();
-		if (state != AnimatorInitState.AnimatorParamNone)
+		if (state != State.Hide)
 		{
 			DiamondPayItem payItem = null;
 			if (PromotionHalloween.Instance.IsPreOpen)
@@ -105,9 +105,9 @@ public class HalloweenGiftEntry : MapButtonEntry
 	{
 		if (comparePart == null) { return -1; }
 
-		if (this == comparePart || (state == AnimatorInitState.AnimatorParamNone && comparePart.state == AnimatorInitState.AnimatorParamNone)) { return 0; }
-		if (state == AnimatorInitState.AnimatorParamNone) { return 1; }
-		if (comparePart.state == AnimatorInitState.AnimatorParamNone) { return -1; }
+		if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide)) { return 0; }
+		if (state == State.Hide) { return 1; }
+		if (comparePart.state == State.Hide) { return -1; }
 
 		// While the offer is pre-open, this button sorts after every other visible button.
 		if (PromotionHalloween.Instance.IsPreOpen) { return 1; }

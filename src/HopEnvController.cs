@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
-using MTMessages;
 using QuabeRex;
 using QuabeRex.Utils;
 using Facebook.Unity;
@@ -22,6 +21,8 @@ public enum HopEnvStatus : int
     BeachPartyMap = 5,
     HalloweenMap = 6,
     TimeLimitedDecorMap = 7,
+    Task = 8,
+    destroyed = 9,
 }
 
 public partial class HopEnvController : MonoBehaviour {

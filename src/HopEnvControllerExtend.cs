@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
-using MTMessages;
 
 using QuabeRex.Utils;
-using MTMessageSystem;
 using QuabeRex;
 
 public partial class HopEnvController : MonoBehaviour

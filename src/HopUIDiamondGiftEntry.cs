@@ -75,7 +75,7 @@ public class HopUIDiamondGiftEntry : MapButtonEntry
 		if (state != State.Hide)
 		{
 			DiamondPayItem currentGift = PromotionDaily.Instance.CurrentGift;
-			PopupPanelManager.Current.ShowSaleGiftBoxUI(currentGift, "ClickBtn", autoSetDataToLanguageKey: false);
+			PopupPanelManager.Current.ShowSaleGiftBoxUI(currentGift, "ClickBtn", false);
 		}
 	}
 

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using QuabeRex;
+using QuabeRex.Utils;
 
 /// <summary>
 /// Keeps one AppLovin rewarded video loaded, retries after load failures, plays rewarded and

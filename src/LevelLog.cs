@@ -217,12 +217,12 @@ public class LevelLog {
     }
 
     /// <summary>
-    /// EMPTY is ignored and leaves numProps alone. numProps rises by one per call whatever num is.
+    /// None is ignored and leaves numProps alone. numProps rises by one per call whatever num is.
     /// AddStartPropUsed(x, 3) adds 3 to the key's count but 1 to numProps.
     /// </summary>
     public void AddStartPropUsed(StartPropType type, int num = 1) {
 
-        if (type == StartPropType.EMPTY) {
+        if (type == StartPropType.None) {
             return;
         }
 

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using UnityEngine.UI;
 using Spine.Unity;
 using PathologicalGames;
-using com.m3.consecration;
 using Newtonsoft.Json;
 using QuabeRex;
 using QuabeRex.Actions;

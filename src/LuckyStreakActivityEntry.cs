@@ -3,8 +3,6 @@ using Spine.Unity;
 using Facebook.Unity;
 using QuabeRex;
 using QuabeRex.Purchase;
-using QuabeRex.Connection;
-using QuabeRex.JSON;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Utils;
-using QuabeRex.JSON;
 
 [Serializable]
 public struct LuckyStreakStaticItem

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using QuabeRex.Zodiac.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -378,7 +377,7 @@ public class MailBoxUI : PopupPanel
     {
         if (tabTip == null)
         {
-            BelraNo.LogError("The tabTip's obj is null!");
+            MTDebug.LogError("The tabTip's obj is null!");
             return;
         }
         

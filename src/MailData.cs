@@ -1,8 +1,6 @@
 using UnityEngine;
 using QuabeRex;
 using System;
-using FastDev;
-using QuabeRex.Info;
 using QuabeRex.Utils;
 
 /// <summary>

@@ -3,7 +3,6 @@ using I2.Loc;
 using QuabeRex;
 using System;
 using System.Collections.Generic;
-using FenvoVan;
 using UnityEngine;
 using UnityEngine.UI;
 

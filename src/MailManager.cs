@@ -208,7 +208,7 @@ public class MailManager
                     }
                     break;
                 case MailBoxUI.TabType.Other:
-                    if (MailDatas[i].mailType == MailData.EMailType.None || MailDatas[i].mailType == MailData.EMailType.LocalMail)
+                    if (MailDatas[i].mailType == MailData.EMailType.MtMail || MailDatas[i].mailType == MailData.EMailType.LocalMail)
                     {
                         dataList.Add(MailDatas[i]);
                     }
@@ -512,7 +512,7 @@ public class MailManager
                 return;
             }
             
-            if (md.mailType == MailData.EMailType.None || 
+            if (md.mailType == MailData.EMailType.MtMail || 
                 md.mailType == MailData.EMailType.LocalMail 
                 || md.mailType == MailData.EMailType.ImportantMesage
                 )

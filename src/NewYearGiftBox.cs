@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using QuabeRex;
 using System.Collections.Generic;
 using QuabeRex.Purchase;
-using QuabeRex.Audio;
-using QuabeRex.JSON;
 
 /// <summary>
 /// Discounted New Year bundle popup; listens for purchase callbacks and blocks closing while a

@@ -43,7 +43,7 @@ public class NewYearGiftEntry : MapButtonEntry
 	{
 		base.Update();
 
-		if (state == MapButtonState.Hide)
+		if (state == State.Hide)
 		{
 			return;
 		}
@@ -93,7 +93,7 @@ public class NewYearGiftEntry : MapButtonEntry
 
 		OnStateChanged();
 
-		if (state != MapButtonState.Hide)
+		if (state != State.Hide)
 		{
 			DiamondPayItem payItem = null;
 			// Check for IsPreOpen first, CanShow/IsOpen included
@@ -119,17 +119,17 @@ public class NewYearGiftEntry : MapButtonEntry
 			return -1;
 		}
 		// Self or both are hide
-		if ((this == comparePart) || (state == MapButtonState.Hide && comparePart.state == MapButtonState.Hide))
+		if ((this == comparePart) || (state == State.Hide && comparePart.state == State.Hide))
 		{
 			return 0;
 		}
 		// self is invisible while the comparePart is visible, then plus 1
-		if (state == MapButtonState.Hide)
+		if (state == State.Hide)
 		{
 			return 1;
 		}
 		// self is visible while the comparePart is invisible, then minus 1
-		if (comparePart.state == MapButtonState.Hide)
+		if (comparePart.state == State.Hide)
 		{
 			return -1;
 		}

@@ -33,8 +33,8 @@ public class OrderActionChristmasOverCutscene : IOrderAction {
         if (data.OverTime <= 0 || data.HasPlayed)
             return false;
 
-        ActivityManager.ActivityPeriod period = ActivityManager.Instance.GetActivityPeriod(ActivityType.ChristmasLogin);
-        if (period == ActivityManager.ActivityPeriod.Started)
+        ActivityPeriod period = ActivityManager.Instance.GetActivityPeriod(ActivityType.ChristmasLogin);
+        if (period == ActivityPeriod.Started)
             return false;
         
         // OverTime is compared against the current UTC timestamp. Until that time passes, the else

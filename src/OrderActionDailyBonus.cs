@@ -1,5 +1,4 @@
 using QuabeRex;
-using QuabeRex.ResourceManager;
 using UnityEngine;
 
 public class OrderActionDailyBonus : IOrderAction {

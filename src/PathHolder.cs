@@ -1,5 +1,4 @@
 using QuabeRex;
-using MTFramework;
 using UnityEngine;
 
 public class PathHolder : Singleton<PathHolder> {

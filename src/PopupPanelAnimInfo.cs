@@ -14,7 +14,7 @@ public class PopupPanelAnimInfo
     public PopupPanelWayType wayType = PopupPanelWayType.Normal;
     public object data = null;
 
-    public PopupPanelType trackV1 = PopupPanelType.None;
+    public PopupPanelType trackV1 = PopupPanelType.Default;
     public int trackV3 = 0;
     public string trackV4 = "";
 

@@ -17,4 +17,14 @@ public enum PopupPanelCloseType
     /// Goto按钮关闭
     /// </summary>
     Goto,
+
+    /// <summary>
+    /// 返回键关闭
+    /// </summary>
+    BackButton,
+
+    /// <summary>
+    /// 确认按钮关闭
+    /// </summary>
+    Confirm,
 }

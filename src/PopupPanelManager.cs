@@ -937,7 +937,7 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
     /// Alerts share one panel type, and the prefab path is built from the alert type's enum name,
     /// so each AlertType value needs a matching Resources prefab.
     /// </summary>
-    public void ShowAlert(PopupPanelType type, AlertInfo data, AlertType alertType)
+    public void ShowAlert(PopupPanelType type, AlertInfo data, AlertType alertType = AlertType.Close)
     {
         PopupPanelAnimInfo info = new PopupPanelAnimInfo();
         info.popupPanelType = typeof(Alert);
@@ -1008,24 +1008,24 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
     /// </summary>
     public void ShowPurchasePromptBox(PurchasePromptBoxInfo data)
     {
-        if(data.type == Purchase.MTPurchaseResult.Cancel)
+        if(data.type == QuabeRex.Purchase.MTPurchaseResult.Cancel)
         {
             return;
         }
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<PurchasePromptBox>();
-        if (data.type == Purchase.MTPurchaseResult.Success)
+        if (data.type == QuabeRex.Purchase.MTPurchaseResult.Success)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Succ;
         }
-        else if (data.type == Purchase.MTPurchaseResult.Failed)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.Failed)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Failed;
         }
-        else if (data.type == Purchase.MTPurchaseResult.ServerError)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.ServerError)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_ServerError;
         }
-        else if (data.type == Purchase.MTPurchaseResult.Invalid)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.Invalid)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Invalid;
         }
@@ -1047,19 +1047,19 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
     public void HidePurchasePromptBox(PopupPanel popup, PurchasePromptBoxInfo data)
     {
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<PurchasePromptBox>();
-        if (data.type == Purchase.MTPurchaseResult.Success)
+        if (data.type == QuabeRex.Purchase.MTPurchaseResult.Success)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Succ;
         }
-        else if (data.type == Purchase.MTPurchaseResult.Failed)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.Failed)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Failed;
         }
-        else if (data.type == Purchase.MTPurchaseResult.ServerError)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.ServerError)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_ServerError;
         }
-        else if (data.type == Purchase.MTPurchaseResult.Invalid)
+        else if (data.type == QuabeRex.Purchase.MTPurchaseResult.Invalid)
         {
             info.trackV1 = PopupPanelType.PurchasePromptBox_Invalid;
         }
@@ -1205,7 +1205,7 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
     /// Opens the level start box for a level, or a locked alert, a bonus box or a return to the map
     /// in its place. onLoadDone is passed along with the request.
     /// </summary>
-    public void ShowStartBox(int level, PopupPanelWayType wayType, ShowStartBoxReason reason, Action<PopupPanel> onLoadDone = null)
+    public void ShowStartBox(int level, PopupPanelWayType wayType, ShowStartBoxReason reason = ShowStartBoxReason.keepSameReason, Action<PopupPanel> onLoadDone = null)
     {
         // In editor test mode with no start box open, the call returns to the map scene instead of
         // showing a start box.

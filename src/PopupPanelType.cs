@@ -43,6 +43,7 @@ public enum PopupPanelType
     QuitConfirm,
     GameQuitComfirmBox,
     StartBox,
+    RetryStartBox,
     PropBuyBox,
     PropClaimBox,
     PropBuyPromptBox,

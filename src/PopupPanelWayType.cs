@@ -12,4 +12,5 @@ public enum PopupPanelWayType
     SLIDE_DOWN,
     SLIDE_LEFT,
     SLIDE_RIGHT,
+    SCALE_EFFECT,
 }

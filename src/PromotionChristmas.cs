@@ -159,13 +159,13 @@ public class PromotionChristmas : IPromotion, MTPurchaseManagerPurchaseListener
         {
             return -1;
         }
-        if (_controller.GetPeriod() == ActivityManager.ActivityPeriod.Started && _firstGift == null && 
+        if (_controller.GetPeriod() == ActivityPeriod.Started && _firstGift == null && 
             _secondGift == null && _thirdGift == null && _fourthGift == null)
         {
             return -1;
         }
-        if (_controller.GetPeriod() == ActivityManager.ActivityPeriod.Started ||
-            _controller.GetPeriod() == ActivityManager.ActivityPeriod.PreStarted)
+        if (_controller.GetPeriod() == ActivityPeriod.Started ||
+            _controller.GetPeriod() == ActivityPeriod.PreStarted)
         {
             return (int)ActivityManager.Instance.GetTimeLeftForDisplay(ActivityType.Feature_Christmas_Sale);
         }
@@ -179,7 +179,7 @@ public class PromotionChristmas : IPromotion, MTPurchaseManagerPurchaseListener
             return false;
         }
 
-        return _controller.GetPeriod() == ActivityManager.ActivityPeriod.PreStarted;
+        return _controller.GetPeriod() == ActivityPeriod.PreStarted;
     }
 
     #endregion IPromotion Methods
@@ -246,8 +246,8 @@ public class PromotionChristmas : IPromotion, MTPurchaseManagerPurchaseListener
         // Must run before the tiers are filled, because only tiers whose state is 0 are loaded.
         UpdateHasGotState();
 
-        ActivityManager.ActivityPeriod period = _controller.GetPeriod();
-        if (period == ActivityManager.ActivityPeriod.Started)
+        ActivityPeriod period = _controller.GetPeriod();
+        if (period == ActivityPeriod.Started)
         {
             if (_userModel.firstGiftPurchaseState == 0)
             {
@@ -272,7 +272,7 @@ public class PromotionChristmas : IPromotion, MTPurchaseManagerPurchaseListener
     {
         if (CanShow && checkPoint == PromotionCheckPoint.StartGame
             && GameManager.Instance.IsActiveMainMapScene()
-            && _controller.GetPeriod() == ActivityManager.ActivityPeriod.Started 
+            && _controller.GetPeriod() == ActivityPeriod.Started 
             && _controller._isNeedAutoShowActivityMainUI)
         {
             // The list is rebuilt on each popup. Bought tiers among the first three are skipped,

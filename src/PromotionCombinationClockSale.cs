@@ -264,7 +264,7 @@ public class PromotionCombinationClockSale : IPromotion
         if (Gift == null) {
             return;
         }
-        if (result.code != PurchaseCode.SUCCESS) {
+        if (result.code != (int)PurchaseResultCode.SUCCESS) {
             return;
         }
         string iapKey = result.iapKey;

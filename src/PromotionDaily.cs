@@ -99,7 +99,7 @@ public class PromotionDaily : IPromotion
 		}
 	}
 
-	private bool AssetsReady => !Singleton<AssetBundleManager>.Instance.HasMissingAssets(includeChecking: true, "CoinSaleGiftBox.ab".ToLower());
+	private bool AssetsReady => !Singleton<AssetBundleManager>.Instance.HasMissingAssets(true, "CoinSaleGiftBox.ab".ToLower());
 
 	private PromotionDaily()
 	{
@@ -116,15 +116,15 @@ public class PromotionDaily : IPromotion
 		// Only the map scene (value 0) and the diamond shop may start a gift.
 		if (checkPoint != 0 && checkPoint != PromotionCheckPoint.DiamondShop)
 		{
-			return new PromotionCheckResult(isOpen: false, isAutoPopup: false);
+			return new PromotionCheckResult(false, false);
 		}
 		// The first check without assets starts the download and declines this round; later checks
 		// fall through even while the download runs.
 		if (!AssetsReady && !_isDownloadingAssets)
 		{
-			Singleton<AssetBundleManager>.Instance.DownloadMissingAssets(includeChecking: true, "CoinSaleGiftBox.ab".ToLower());
+			Singleton<AssetBundleManager>.Instance.DownloadMissingAssets(true, "CoinSaleGiftBox.ab".ToLower());
 			_isDownloadingAssets = true;
-			return new PromotionCheckResult(isOpen: false, isAutoPopup: false);
+			return new PromotionCheckResult(false, false);
 		}
 		if (CurrentGift != null)
 		{
@@ -208,17 +208,17 @@ public class PromotionDaily : IPromotion
 				{
 					if (purchasedGrade == 0)
 					{
-						result = DiamondPayConfig.Current.GetPayGiftItemByGrace(0, upgrade: false);
+						result = DiamondPayConfig.Current.GetPayGiftItemByGrace(0, false);
 					}
 					else
 					{
-						result = DiamondPayConfig.Current.GetPayGiftItemNextGrace(purchasedGrade, onlyGrace: true);
+						result = DiamondPayConfig.Current.GetPayGiftItemNextGrace(purchasedGrade, true);
 					}
 				}
 			}
 			else if (num2 >= CommonConfig.FirstPromotionComeOutDay && user.CashBase < CommonConfig.FirstPromotionComeOutCoins && purchasedGrade == 0)
 			{
-				result = DiamondPayConfig.Current.GetPayGiftItemByGrace(0, upgrade: false);
+				result = DiamondPayConfig.Current.GetPayGiftItemByGrace(0, false);
 			}
 		}
 		return result;
@@ -234,7 +234,7 @@ public class PromotionDaily : IPromotion
 			int num = (_lastIap == null) ? 0 : _lastIap.Grade;
 			if (PurchasedGrade >= 0)
 			{
-				diamondPayItem = DiamondPayConfig.Current.GetPayGiftItemNextGrace(num, onlyGrace: true);
+				diamondPayItem = DiamondPayConfig.Current.GetPayGiftItemNextGrace(num, true);
 			}
 			else if (_costCoins > 0)
 			{
@@ -243,7 +243,7 @@ public class PromotionDaily : IPromotion
 				{
 					num = 2;
 				}
-				diamondPayItem = DiamondPayConfig.Current.GetPayGiftItemByGrace(num, upgrade: false);
+				diamondPayItem = DiamondPayConfig.Current.GetPayGiftItemByGrace(num, false);
 			}
 			else
 			{

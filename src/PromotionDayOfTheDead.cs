@@ -102,7 +102,7 @@ public class PromotionDayOfTheDead : IPromotion
 	{
 		if (checkPoint != 0)
 		{
-			return new PromotionCheckResult(isOpen: false, isAutoPopup: false);
+			return new PromotionCheckResult(false, false);
 		}
 		if (CurrentGift == null)
 		{

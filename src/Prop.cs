@@ -81,7 +81,7 @@ public class Prop : MonoBehaviour
     void OnTutorialBegin()
     {
         _isInTutorial = true;
-        if (model.type != StartPropType.NONE)
+        if (model.type != StartPropType.None)
         {
             SetModel(model);
         }
@@ -99,7 +99,7 @@ public class Prop : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if(model.type == StartPropType.NONE)
+        if(model.type == StartPropType.None)
         {
             return;
         }

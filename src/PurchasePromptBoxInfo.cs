@@ -8,7 +8,7 @@ public class PurchasePromptBoxInfo
 	public OnExitEvent exitEvent;
     public MTPurchaseResult type;
     public IAPItem item;
-    public PurchasePromptBoxInfo(MTPurchaseResult type_, string iapId, OnExitEvent eEvent, object parameter_)
+    public PurchasePromptBoxInfo(MTPurchaseResult type_, string iapId, OnExitEvent eEvent = null, object parameter_ = null)
         : this(type_, IAPConfig.Current.GetIAPItemByID(iapId), eEvent, parameter_)
     {
     }
@@ -17,7 +17,7 @@ public class PurchasePromptBoxInfo
     /// Builds the info for the purchase result prompt; the exit callback and its parameter may be
     /// null.
     /// </summary>
-    public PurchasePromptBoxInfo(MTPurchaseResult type_, IAPItem item_, OnExitEvent eEvent, object parameter_)
+    public PurchasePromptBoxInfo(MTPurchaseResult type_, IAPItem item_, OnExitEvent eEvent = null, object parameter_ = null)
     {
         type = type_;
         item = item_;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QuabeRex;
 using System.Collections;
-using QuabeRex.Analysis;
 
 /// <summary>
 /// Runs reward panels one after another from a queue, then an interstitial ad on main or bonus

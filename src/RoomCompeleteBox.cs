@@ -1,5 +1,4 @@
 using QuabeRex;
-using QuabeRex.FacebookInfo;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

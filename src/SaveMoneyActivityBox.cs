@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
-using DataModel;
 using QuabeRex;
 using QuabeRex.Purchase;
 

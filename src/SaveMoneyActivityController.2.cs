@@ -1,5 +1,4 @@
 using UnityEngine;
-using DataModel;
 using QuabeRex.Purchase;
 using QuabeRex.Utils;
 

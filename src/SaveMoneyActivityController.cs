@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using QuabeRex;
 using UnityEngine;
 using QuabeRex.Utils;
-using QuabeRex.Analytics;
 using QuabeRex.Purchase;
 
 public class SaveMoneyActivityController : ActivityController

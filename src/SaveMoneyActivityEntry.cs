@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DataModel;
 using QuabeRex;
 
 /// <summary>

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using DataResource;
 using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using TrackData;
 using QuabeRex.Actions;
-using QuabeRex.Localization;
 using QuabeRex.Sounds;
 
 /// <summary>
@@ -170,8 +167,8 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
 
         if (play)
         {
-            var tmpCount = buttonUIElementEffects.Length;
-            for (int i = 0; i < tmpCount; i++)
+            var tmpEffectCount = buttonUIElementEffects.Length;
+            for (int i = 0; i < tmpEffectCount; i++)
             {
                 buttonUIElementEffects[i].ShowAnim();
             }

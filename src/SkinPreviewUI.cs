@@ -1,6 +1,5 @@
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Analysis;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuabeRex;
-using QuabeRex.Managers;
 using QuabeRex.Utils;
 using UnityEngine.UI;
 using System;

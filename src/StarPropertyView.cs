@@ -1,4 +1,3 @@
-using QuabeRex.DataModel;
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;

@@ -8,11 +8,11 @@ public class TimeText : MonoBehaviour {
 
     private int _lastUpdateTime;
 
-    public void SetTime(float time)
+    public void SetTime(double time)
     {
         // Rounds up so that 0.2 seconds left still shows 1, and the text only hits 0 when time is
         // up.
-        int displayTime = Mathf.CeilToInt(time);
+        int displayTime = Mathf.CeilToInt((float)time);
         // The text is rebuilt only when the whole-second value changes, not on every frame.
         if (_lastUpdateTime != displayTime)
         {

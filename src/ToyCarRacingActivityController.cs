@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using QuabeRex;
-using DataResource;
 using DG.Tweening;
-using Util;
 using Spine.Unity;
 
 

@@ -1,5 +1,4 @@
 using QuabeRex;
-using QuabeRex.Task;
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;

@@ -14,6 +14,6 @@ public class UILoadingOverlay : MonoBehaviour
         // Own canvas on the "UILoading" layer, sorted apart from its parent.
         _canvas.overrideSorting = true;
         _canvas.sortingLayerName = "UILoading";
-        this.gameObject.AddComponent<GalmeVo>();
+        this.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
     }
 }

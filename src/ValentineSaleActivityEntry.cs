@@ -22,7 +22,7 @@ public class ValentineSaleActivityEntry : MapButtonEntry
     protected override void Update()
     {
         base.Update();
-        if (state == EntryState.Hide) return;
+        if (state == State.Hide) return;
         
         int leftTime = -1;
 
@@ -83,7 +83,7 @@ public class ValentineSaleActivityEntry : MapButtonEntry
         base.OnClick();
         // State is refreshed first so an expired offer does not open a panel.
         OnStateChanged();
-        if (state != EntryState.Hide)
+        if (state != State.Hide)
         {
             DiamondPayItem definedPayItem = null;
             if (PromotionValentine.Instance.IsPreOpen)
@@ -111,15 +111,15 @@ public class ValentineSaleActivityEntry : MapButtonEntry
             return -1;
         }
 
-        if (this == comparePart || (state == EntryState.Hide && comparePart.state == EntryState.Hide))
+        if (this == comparePart || (state == State.Hide && comparePart.state == State.Hide))
         {
             return 0;
         }
-        if (state == EntryState.Hide)
+        if (state == State.Hide)
         {
             return 1;
         }
-        if (comparePart.state == EntryState.Hide)
+        if (comparePart.state == State.Hide)
         {
             return -1;
         }

@@ -29,7 +29,7 @@ public class ValentineSaleMapBirdController : ActivityMapBaseController {
     private string currentCutSceneName = null;
     private int currentDay = -1;
     private string endCutsceneName = null;
-    private ValentineBirdLoginRewardItem _awardItem = null;
+    private ValentineBirdLoginRewardItem _awardItem;
 
     protected override void Awake() {
         base.Awake();
@@ -141,7 +141,7 @@ public class ValentineSaleMapBirdController : ActivityMapBaseController {
     /// null, which PlayCutscene logs before it stops.
     /// </summary>
     private string GetStartCutscenePath(int day,MapType mapType) {
-        if (mapType == MapType.Normal) {
+        if (mapType == MapType.House) {
             if(day==1) {
                 return ValentineSaleConfig.Instance.staticItem.beginCutscene_House;
             } else {
@@ -175,7 +175,7 @@ public class ValentineSaleMapBirdController : ActivityMapBaseController {
         }
         MapType mapType = GameManager.Instance.User.CurrentMap;
         string fileName = string.Empty;
-        if (mapType == MapType.Normal) {
+        if (mapType == MapType.House) {
             if(currentDay == 5) {
                 fileName = ValentineSaleConfig.Instance.staticItem.endCutscene_House;
             } else {

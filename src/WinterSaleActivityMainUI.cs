@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex;
-using Def;
 using DG.Tweening;
 using QuabeRex.Purchase;
 

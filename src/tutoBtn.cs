@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using QuabeRex.Actions;
-using QuabeRex.Sound;
 using QuabeRex;
-using QuabeRex.Sound.Enums;
 public class tutoBtn : MonoBehaviour
 {
     public UITextLanguage TitleObject;

@@ -1,7 +1,6 @@
 using System;
 using QuabeRex.Utils;
 using UnityEngine;
-using SRUI;
 
 namespace CinemaDirector
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using CinemaDirector;
-using DataResource;
 using QuabeRex;
 using QuabeRex.Utils;
 using CinemaDirector.Helpers;

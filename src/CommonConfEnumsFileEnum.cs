@@ -1,0 +1,7 @@
+/// <summary>
+/// Names the file that holds the common settings table.
+/// </summary>
+public enum CommonConfEnumsFileEnum
+{
+	CommonConf,
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+using UnityEngine.UI;
+using QuabeRex;
+
+/// <summary>
+/// Lives counter of the info bar: the player's lives and the time to the next one, or the time of
+/// unlimited lives left. Event maps put their own counter in its place by deriving from it.
+/// Tapping it opens the energy box.
+/// </summary>
+public class EnergyPropertyBaseView : CommonPropertyView<EnergyStruct>
+{
+    public Text energyCountText;
+    public Text energyTimeText;
+
+    private float _refreshTimeLeft;
+
+    protected override void Awake()
+    {
+        onDelayInfoChanged += UpdateView;
+        base.Awake();
+        ModelBinder.BindProp(ModelPropKey.UserUnlimitedEnergy.ToString(), OnInfoChanged);
+    }
+
+    protected override void OnDestroy()
+    {
+        onDelayInfoChanged -= UpdateView;
+        ModelBinder.UnbindProp(ModelPropKey.UserUnlimitedEnergy.ToString(), OnInfoChanged);
+        base.OnDestroy();
+    }
+
+    public override string GetPropertyKey()
+    {
+        return ModelPropKey.UserEnergy.ToString();
+    }
+
+    public override CommonPropertyViewType GetPropertyViewType()
+    {
+        return CommonPropertyViewType.Energy;
+    }
+
+    /// <summary>
+    /// Lives and unlimited seconds still in flight are left out of the numbers shown.
+    /// </summary>
+    public override void UpdateView()
+    {
+        UserModel user = Singleton<GameManager>.Instance.User;
+        if (user == null || energyCountText == null)
+        {
+            return;
+        }
+        EnergyStatus status = user.EnergyStatus;
+        int energy = status.RealEnegy;
+        int unlimitedTime = status.UnLimitEnergyRemainTime;
+        for (int i = 0; i < DelayInfo.Count; i++)
+        {
+            if (!DelayInfo[i].Check())
+            {
+                energy -= DelayInfo[i].Value.num;
+                unlimitedTime -= DelayInfo[i].Value.unlimitedTime;
+            }
+        }
+        energy = Mathf.Clamp(energy, 0, status.MaxEnergy);
+
+        if (unlimitedTime > 1)
+        {
+            energyCountText.text = status.MaxEnergy.ToString();
+            SetTimeText(UserInfo.FormatUnlimitedTime(unlimitedTime));
+        }
+        else
+        {
+            energyCountText.text = energy.ToString();
+            SetTimeText(energy >= status.MaxEnergy ? string.Empty : UserInfo.FormatUnlimitedTime(status.lastEnergyCount));
+        }
+    }
+
+    private void SetTimeText(string text)
+    {
+        if (energyTimeText != null)
+        {
+            energyTimeText.text = text;
+        }
+    }
+
+    /// <summary>
+    /// The countdowns move every second, so the counter redraws once a second.
+    /// </summary>
+    protected override void Update()
+    {
+        base.Update();
+        _refreshTimeLeft -= Time.unscaledDeltaTime;
+        if (_refreshTimeLeft <= 0f)
+        {
+            _refreshTimeLeft = 1f;
+            UpdateView();
+        }
+    }
+
+    public virtual void OnClick()
+    {
+        PopupPanelManager.Current.ShowEnergyBox(new EnergyBoxInfo(typeof(UserInfo)), PopupPanelWayType.Normal);
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Names the columns of the fun fact table.
+/// </summary>
+public enum KeyFunFactsEnum
+{
+	FunFactID,
+	CharacterID,
+	Text,
+	TaskID,
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Spine runtime (spine-csharp): ExposedList, a list whose backing array (Items)
+// is open to the reader; the first Count entries are the list's items.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Spine {
+	public class ExposedList<T> : IEnumerable<T> {
+		public T[] Items = new T[4];
+		public int Count;
+
+		public void Add (T item) {
+			if (Count == Items.Length) Array.Resize(ref Items, Items.Length * 2);
+			Items[Count++] = item;
+		}
+
+		public IEnumerator<T> GetEnumerator () {
+			for (int i = 0; i < Count; i++)
+				yield return Items[i];
+		}
+
+		IEnumerator IEnumerable.GetEnumerator () {
+			return GetEnumerator();
+		}
+	}
+}

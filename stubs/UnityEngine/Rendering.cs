@@ -1,0 +1,566 @@
+// Stand-in for Unity's engine: cameras, canvases, renderers, colliders and ray casts, particles,
+// animators and audio. Nothing is drawn, simulated or heard: these keep their state, the camera
+// and canvas do the placement maths, an Animator's state runs on the game clock.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2,
+    }
+
+    [Flags]
+    public enum DepthTextureMode
+    {
+        None = 0,
+        Depth = 1,
+        DepthNormals = 2,
+        MotionVectors = 4,
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        private static readonly List<Camera> s_Cameras = new List<Camera>();
+
+        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic { get; set; } = true;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+        public float aspect { get { return (float)pixelWidth / Math.Max(1, pixelHeight); } }
+
+        // The first enabled camera tagged "MainCamera".
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in s_Cameras)
+                {
+                    if (!c.m_Destroyed && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                }
+                return null;
+            }
+        }
+
+        public static Camera current { get { return main; } }
+
+        internal override void OnAddedToGameObject()
+        {
+            s_Cameras.Add(this);
+            // A scene's "Main Camera" is tagged MainCamera, as Unity makes it.
+            if (m_GameObject.name == "Main Camera" && m_GameObject.tag == "Untagged") m_GameObject.tag = "MainCamera";
+        }
+
+        internal override void OnRemoved() { s_Cameras.Remove(this); }
+
+        public void Render() { }
+
+        // Camera space: x right, y up, z forward (depth).
+        private float HalfHeight(float depthZ)
+        {
+            return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f) * depthZ;
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 p = transform.InverseTransformPoint(position);
+            float h = HalfHeight(p.z);
+            if (h == 0f) h = 1e-6f;
+            return new Vector3(p.x / (2f * h * aspect) + 0.5f, p.y / (2f * h) + 0.5f, p.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            float h = HalfHeight(position.z);
+            var p = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
+            return transform.TransformPoint(p);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            if (orthographic)
+            {
+                Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+                return new Ray(origin, transform.forward);
+            }
+            Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, 1f));
+            return new Ray(transform.position, far - transform.position);
+        }
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        private static readonly List<Canvas> s_Canvases = new List<Canvas>();
+
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100f;
+        public bool pixelPerfect { get; set; }
+        internal float m_ScaleFactor = 1f;
+
+        public float scaleFactor
+        {
+            get { return m_ScaleFactor; }
+            set { m_ScaleFactor = value; }
+        }
+
+        public bool isRootCanvas
+        {
+            get
+            {
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                {
+                    if (t.GetComponent<Canvas>() != null) return false;
+                }
+                return true;
+            }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                {
+                    Canvas c = t.GetComponent<Canvas>();
+                    if (c != null) root = c;
+                }
+                return root;
+            }
+        }
+
+        internal override void OnAddedToGameObject()
+        {
+            if (!(m_GameObject.m_Transform is RectTransform)) m_GameObject.AddComponent(typeof(RectTransform));
+            s_Canvases.Add(this);
+            Place();
+        }
+
+        internal override void OnRemoved() { s_Canvases.Remove(this); }
+
+        public static void ForceUpdateCanvases() { UpdateRootCanvases(); }
+
+        // A screen-space root canvas covers the screen: sized to it (divided by the scale factor) and centred on it.
+        internal static void UpdateRootCanvases()
+        {
+            foreach (Canvas c in s_Canvases.ToArray())
+            {
+                if (!c.m_Destroyed && !c.m_GameObject.m_IsAsset) c.Place();
+            }
+        }
+
+        private void Place()
+        {
+            if (renderMode == RenderMode.WorldSpace || !isRootCanvas || m_GameObject.m_IsAsset) return;
+            RectTransform rt = transform as RectTransform;
+            if (rt == null) return;
+            UI.CanvasScaler scaler = GetComponent<UI.CanvasScaler>();
+            if (scaler != null) m_ScaleFactor = scaler.ComputeScaleFactor();
+            float s = m_ScaleFactor <= 0f ? 1f : m_ScaleFactor;
+            rt.anchorMin = Vector2.zero;
+            rt.anchorMax = Vector2.zero;
+            rt.pivot = new Vector2(0.5f, 0.5f);
+            rt.sizeDelta = new Vector2(Screen.width / s, Screen.height / s);
+            rt.localScale = new Vector3(s, s, s);
+            if (rt.parent == null) rt.anchoredPosition = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float m_Alpha = 1f;
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private bool m_BlocksRaycasts = true;
+        [SerializeField] private bool m_IgnoreParentGroups;
+
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+        private float m_Alpha = 1f;
+
+        public float GetAlpha() { return m_Alpha; }
+        public void SetAlpha(float alpha) { m_Alpha = alpha; }
+        public bool cull { get; set; }
+    }
+
+    public class Renderer : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private Material m_Material;
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool isVisible { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public Material material { get { return m_Material; } set { m_Material = value; } }
+        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private bool m_FlipX;
+        [SerializeField] private bool m_FlipY;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+        public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
+        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 size = m_Sprite != null ? m_Sprite.bounds.size : Vector3.zero;
+                return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
+            }
+        }
+    }
+
+    public sealed class TrailRenderer : Renderer
+    {
+        public void Clear() { }
+    }
+
+    public sealed class TextMesh : Component
+    {
+        [SerializeField] private string m_Text = string.Empty;
+
+        public string text { get { return m_Text; } set { m_Text = value; } }
+    }
+
+    public sealed class MeshRenderer : Renderer
+    {
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool m_IsTrigger;
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+
+        internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
+
+        // The world box around the local bounds.
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds local = LocalBounds;
+                Vector3 min = local.min, max = local.max;
+                Bounds world = new Bounds(transform.TransformPoint(min), Vector3.zero);
+                for (int i = 1; i < 8; i++)
+                {
+                    world.Encapsulate(transform.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
+                }
+                return world;
+            }
+        }
+
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            float distance;
+            if (!m_Enabled || !m_GameObject.activeInHierarchy || !Physics.Intersect(bounds, ray, out distance) || distance > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = this };
+            return true;
+        }
+    }
+
+    public sealed class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
+    }
+
+    public sealed class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+
+        internal override Bounds LocalBounds
+        {
+            get
+            {
+                if (sharedMesh == null || sharedMesh.vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
+                var b = new Bounds(sharedMesh.vertices[0], Vector3.zero);
+                foreach (Vector3 v in sharedMesh.vertices) b.Encapsulate(v);
+                return b;
+            }
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 offset { get; set; }
+    }
+
+    public static class Physics
+    {
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Object o in PlayerLoop.LiveObjects(typeof(Collider), false))
+            {
+                RaycastHit hit;
+                if (((Collider)o).Raycast(ray, out hit, maxDistance)) hits.Add(hit);
+            }
+            return hits.ToArray();
+        }
+
+        // Slab test of a ray against a box; distance to the entry point (0 if it starts inside).
+        internal static bool Intersect(Bounds b, Ray ray, out float distance)
+        {
+            float tmin = 0f, tmax = float.MaxValue;
+            Vector3 o = ray.origin, d = ray.direction, min = b.min, max = b.max;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-8f)
+                {
+                    if (o[i] < min[i] || o[i] > max[i]) { distance = 0f; return false; }
+                    continue;
+                }
+                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                tmin = Math.Max(tmin, t1);
+                tmax = Math.Min(tmax, t2);
+                if (tmin > tmax) { distance = 0f; return false; }
+            }
+            distance = tmin;
+            return true;
+        }
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        private bool m_Playing = true;
+
+        public bool isPlaying { get { return m_Playing && m_GameObject.activeInHierarchy; } }
+        public bool isStopped { get { return !m_Playing; } }
+
+        public void Play() { Play(true); }
+        public void Play(bool withChildren) { SetPlaying(true, withChildren); }
+        public void Stop() { Stop(true); }
+        public void Stop(bool withChildren) { SetPlaying(false, withChildren); }
+        public void Pause() { m_Playing = false; }
+        public void Clear() { }
+        public void Clear(bool withChildren) { }
+
+        private void SetPlaying(bool playing, bool withChildren)
+        {
+            m_Playing = playing;
+            if (!withChildren) return;
+            foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = playing;
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_Hash;
+        internal float m_Time;
+        internal float m_Length;
+        internal float m_Speed;
+
+        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
+        public int shortNameHash { get { return m_Hash; } }
+        public int fullPathHash { get { return m_Hash; } }
+        public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
+        public float length { get { return m_Length; } }
+        public float speed { get { return m_Speed; } }
+    }
+
+    // Plays named states on the game clock (each state is taken to last one second, as clips are not here) and keeps its parameters.
+    public sealed class Animator : Behaviour
+    {
+        private const float StateLength = 1f;
+        private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
+        private int m_State;
+        private float m_StateTime;
+        private bool m_Ticking;
+
+        public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public bool applyRootMotion { get; set; }
+
+        internal override void OnAddedToGameObject()
+        {
+            if (m_Ticking || m_GameObject.m_IsAsset) return;
+            m_Ticking = true;
+            PlayerLoop.s_FrameTicks.Add(Tick);
+        }
+
+        internal override void OnRemoved()
+        {
+            PlayerLoop.s_FrameTicks.Remove(Tick);
+            m_Ticking = false;
+        }
+
+        private void Tick()
+        {
+            if (isActiveAndEnabled) Update(Time.deltaTime);
+        }
+
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? string.Empty))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+            }
+            return (int)(crc ^ 0xFFFFFFFFu);
+        }
+
+        public void Update(float deltaTime) { m_StateTime += deltaTime * speed; }
+
+        public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
+        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+        public void Play(int stateNameHash) { Play(stateNameHash, -1, 0f); }
+        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, 0f); }
+
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            m_State = stateNameHash;
+            m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
+        }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { m_Hash = m_State, m_Time = m_StateTime, m_Length = StateLength, m_Speed = speed };
+        }
+
+        // States change at once (no transitions without an animator controller).
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+
+        public void Rebind()
+        {
+            m_Parameters.Clear();
+            m_State = 0;
+            m_StateTime = 0f;
+        }
+
+        public void SetTrigger(string name) { m_Parameters[StringToHash(name)] = true; }
+        public void SetTrigger(int id) { m_Parameters[id] = true; }
+        public void ResetTrigger(string name) { m_Parameters.Remove(StringToHash(name)); }
+        public void ResetTrigger(int id) { m_Parameters.Remove(id); }
+        public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { m_Parameters[id] = value; }
+        public bool GetBool(string name) { return Get(StringToHash(name), false); }
+        public bool GetBool(int id) { return Get(id, false); }
+        public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { m_Parameters[id] = value; }
+        public int GetInteger(string name) { return Get(StringToHash(name), 0); }
+        public int GetInteger(int id) { return Get(id, 0); }
+        public void SetFloat(string name, float value) { m_Parameters[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { m_Parameters[id] = value; }
+        public float GetFloat(string name) { return Get(StringToHash(name), 0f); }
+        public float GetFloat(int id) { return Get(id, 0f); }
+
+        private T Get<T>(int id, T fallback)
+        {
+            object v;
+            return m_Parameters.TryGetValue(id, out v) && v is T ? (T)v : fallback;
+        }
+    }
+
+    public sealed class GUITexture : Behaviour
+    {
+        public Texture texture { get; set; }
+        public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+        public Rect pixelInset { get; set; }
+    }
+
+    // Sounds are not heard: a clip "plays" for its length on the game clock.
+    public sealed class AudioSource : Behaviour
+    {
+        private float m_PlayEnd = -1f;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float time { get; set; }
+
+        public bool isPlaying { get { return m_PlayEnd >= 0f && (loop || Time.time < m_PlayEnd); } }
+
+        public void Play() { m_PlayEnd = Time.time + (clip != null ? clip.length : 0f); }
+        public void Play(ulong delay) { Play(); }
+        public void PlayDelayed(float delay) { m_PlayEnd = Time.time + delay + (clip != null ? clip.length : 0f); }
+        public void PlayOneShot(AudioClip oneShot) { }
+        public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
+        public void Stop() { m_PlayEnd = -1f; }
+        public void Pause() { m_PlayEnd = -1f; }
+        public void UnPause() { Play(); }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's engine: UnityEngine.SocialPlatforms (the local user of Unity's local platform, see Social.cs).
+using System;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+        string id { get; }
+        string userName { get; }
+        void Authenticate(Action<bool> callback);
+    }
+}
