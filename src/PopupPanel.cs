@@ -4,8 +4,9 @@ using UnityEngine;
 using QuabeRex;
 
 /// <summary>
-/// Base of every popup box. A panel is loaded once by PopupPanelManager, cached by type in
-/// UIManager and shown again from the cache; between showings it is inactive. Showing and hiding
+/// Base of every popup box. PopupPanelManager loads a panel for each showing and UIManager caches
+/// it by type while it lives; a show asked for while it is still up reuses it. When its hide ends
+/// it is destroyed, so the next showing is a fresh copy of the prefab. Showing and hiding
 /// each run an effect on mainContent chosen from the way type, with hooks at start and end. While
 /// shown, the panel sits on top of the box holder with the shared dimmer behind it and asks the HUD
 /// to show userInfoParams.
@@ -112,7 +113,8 @@ public class PopupPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes the panel with the request's way type; it turns inactive when the hide effect ends.
+    /// Closes the panel with the request's way type; it turns inactive and is destroyed when the
+    /// hide effect ends.
     /// </summary>
     public void HidePopupPanel(PopupPanelAnimInfo info)
     {
@@ -247,6 +249,7 @@ public class PopupPanel : MonoBehaviour
         {
             OnHideDone();
         }
+        Destroy(gameObject);
     }
 
     /// <summary>

@@ -14,21 +14,6 @@ namespace UnityEngine
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2,
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
     }
 
     public sealed class Texture2D : Texture
@@ -61,10 +46,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-
-        public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)]; }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color; }
 
         public bool LoadImage(byte[] data)
         {
@@ -234,46 +215,29 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public void Release() { }
     }
 
     public sealed class Sprite : Object
     {
         private Texture2D m_Texture;
         private Rect m_Rect;
-        private Vector2 m_Pivot;
 
         private Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot);
+            return new Sprite { m_Texture = texture, m_Rect = rect };
         }
 
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
-        public Rect textureRect { get { return m_Rect; } }
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return 100f; } }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(m_Rect.width / 100f, m_Rect.height / 100f, 0f)); } }
     }
 
     public class TextAsset : Object
     {
         private readonly byte[] m_Bytes;
 
-        public TextAsset() : this(new byte[0]) { }
-
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? string.Empty)) { }
-
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-
-        public byte[] bytes { get { return m_Bytes; } }
 
         public string text
         {
@@ -304,14 +268,12 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
     }
 
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
-        public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout) { vertices = new Vector3[0]; triangles = new int[0]; }
     }
 
@@ -326,19 +288,12 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        [SerializeField] private Keyframe[] m_Keys;
-
-        public AnimationCurve() { m_Keys = new Keyframe[0]; }
-
-        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
+        [SerializeField] private Keyframe[] m_Keys = new Keyframe[0];
 
         public Keyframe[] keys
         {
@@ -347,17 +302,6 @@ namespace UnityEngine
         }
 
         public int length { get { return m_Keys.Length; } }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
 
         // Hermite interpolation between the keys around the time; clamped outside them.
         public float Evaluate(float time)

@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine: coroutines and the yield instructions (null, WaitForSeconds(Realtime),
-// WaitForEndOfFrame, WaitUntil/While, nested IEnumerators and Coroutines, async operations).
+// WaitForEndOfFrame, custom yield instructions, nested IEnumerators and Coroutines, async operations).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,24 +71,6 @@ namespace UnityEngine
         public override void Reset() { m_WaitUntil = -1f; }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
@@ -102,11 +84,8 @@ namespace UnityEngine
             if (register) PlayerLoop.AddOperation(this);
         }
 
-        public AsyncOperation() : this(false) { }
-
         public bool isDone { get { return m_IsDone; } }
         public float progress { get { return m_IsDone ? 1f : m_Progress; } }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; }
 
         public event Action<AsyncOperation> completed

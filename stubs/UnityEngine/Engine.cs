@@ -541,7 +541,7 @@ namespace UnityEngine
         }
     }
 
-    // MonoBehaviour.Invoke / InvokeRepeating on the scaled game clock.
+    // MonoBehaviour.Invoke on the scaled game clock.
     internal static class Invoker
     {
         private class Entry
@@ -549,22 +549,21 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due;
-            public float repeat;
             public bool cancelled;
         }
 
         private static readonly List<Entry> s_Entries = new List<Entry>();
 
-        public static void Add(MonoBehaviour owner, string method, float time, float repeat)
+        public static void Add(MonoBehaviour owner, string method, float time)
         {
-            s_Entries.Add(new Entry { owner = owner, method = method, due = Time.time + Math.Max(0f, time), repeat = repeat });
+            s_Entries.Add(new Entry { owner = owner, method = method, due = Time.time + Math.Max(0f, time) });
         }
 
         public static void Cancel(MonoBehaviour owner, string method)
         {
             foreach (Entry e in s_Entries)
             {
-                if (e.owner == owner && (method == null || e.method == method)) e.cancelled = true;
+                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.cancelled = true;
             }
             s_Entries.RemoveAll(e => e.cancelled);
         }
@@ -585,13 +584,8 @@ namespace UnityEngine
             foreach (Entry e in s_Entries.ToArray())
             {
                 if (e.cancelled || e.due > Time.time) continue;
-                if (e.owner.m_Destroyed)
-                {
-                    e.cancelled = true;
-                    continue;
-                }
-                if (e.repeat > 0f) e.due += e.repeat;
-                else e.cancelled = true;
+                e.cancelled = true;
+                if (e.owner.m_Destroyed) continue;
                 MethodInfo m = Messages.Find(e.owner.GetType(), e.method);
                 if (m == null)
                 {
@@ -606,7 +600,6 @@ namespace UnityEngine
 
     public class UnityException : SystemException
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }

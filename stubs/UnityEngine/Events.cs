@@ -81,8 +81,6 @@ namespace UnityEngine.Events
 
         internal void AddPersistentCall(PersistentCall call) { m_PersistentCalls.Add(call); }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
         protected void AddDelegate(Delegate d) { if (d != null) m_Listeners.Add(d); }
 
         protected void RemoveDelegate(Delegate d)
@@ -90,8 +88,6 @@ namespace UnityEngine.Events
             int i = m_Listeners.LastIndexOf(d);
             if (i >= 0) m_Listeners.RemoveAt(i);
         }
-
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
 
         // Persistent calls first, then the listeners added in code, each as it was when the event was raised.
         protected void Raise(object[] args, Action<Delegate> call)

@@ -54,15 +54,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return m_Tag == tag; }
 
-        public Scene scene
-        {
-            get
-            {
-                if (m_IsAsset) return default(Scene);
-                return SceneManager.SceneFromHandle(transform.root.gameObject.m_SceneHandle);
-            }
-        }
-
         // ---- activity ----
 
         public bool activeSelf { get { return m_ActiveSelf; } }
@@ -145,35 +136,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-            {
-                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.m_Destroyed) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             CollectComponents(list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            CollectComponents(results);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-            {
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add(c);
-            }
             return list.ToArray();
         }
 
@@ -191,8 +157,6 @@ namespace UnityEngine
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -226,12 +190,6 @@ namespace UnityEngine
             }
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            results.Clear();
-            GetComponentsInChildren(false, results);
-        }
-
         public T GetComponentInParent<T>()
         {
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -241,16 +199,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (includeInactive || t.m_GameObject.activeInHierarchy) t.m_GameObject.CollectComponents(list);
-            }
-            return list.ToArray();
         }
 
         // ---- finding ----
@@ -279,17 +227,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in PlayerLoop.LiveGameObjects(false))
-            {
-                if (go.m_Tag == tag) return go;
-            }
-            return null;
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();
@@ -299,12 +236,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-
-        // ---- messages ----
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -319,10 +250,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {

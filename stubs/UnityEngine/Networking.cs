@@ -147,18 +147,6 @@ namespace UnityEngine
             m_Transfer = new WebTransfer(url, "GET", null, null, 0);
         }
 
-        public WWW(string url, WWWForm form)
-        {
-            this.url = url;
-            m_Transfer = new WebTransfer(url, "POST", form.data, form.headers, 0);
-        }
-
-        public WWW(string url, byte[] postData)
-        {
-            this.url = url;
-            m_Transfer = new WebTransfer(url, postData != null ? "POST" : "GET", postData, null, 0);
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -167,7 +155,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return m_Transfer.isDone; } }
-        public float progress { get { return m_Transfer.progress; } }
         public override bool keepWaiting { get { return !isDone; } }
 
         private WebTransfer.Result Result
@@ -192,9 +179,7 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get { return Result.data; } }
-        public int bytesDownloaded { get { return isDone ? m_Transfer.result.data.Length : 0; } }
         public string text { get { return Decode(Result.data); } }
-        public Dictionary<string, string> responseHeaders { get { return isDone ? m_Transfer.result.headers : new Dictionary<string, string>(); } }
 
         public Texture2D texture
         {
@@ -235,76 +220,19 @@ namespace UnityEngine
         }
     }
 
-    // A form: url-encoded, or multipart/form-data once binary data is added (as Unity sends it).
+    // The fields of a form, kept for whatever takes the form.
     public sealed class WWWForm
     {
-        private class Field
-        {
-            public string name;
-            public byte[] data;
-            public string fileName;
-            public string mimeType;
-        }
-
-        private readonly List<Field> m_Fields = new List<Field>();
-        private readonly string m_Boundary = "----UnityForm" + Guid.NewGuid().ToString("N");
-        private bool m_Multipart;
+        private readonly List<KeyValuePair<string, byte[]>> m_Fields = new List<KeyValuePair<string, byte[]>>();
 
         public void AddField(string fieldName, string value)
         {
-            m_Fields.Add(new Field { name = fieldName, data = Encoding.UTF8.GetBytes(value ?? string.Empty), mimeType = "text/plain; charset=\"utf-8\"" });
+            m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
-            m_Multipart = true;
-            m_Fields.Add(new Field { name = fieldName, data = contents ?? new byte[0], fileName = fileName ?? fieldName + ".dat", mimeType = mimeType ?? "application/octet-stream" });
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get
-            {
-                return new Dictionary<string, string> { { "Content-Type", m_Multipart ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded" } };
-            }
-        }
-
-        public byte[] data
-        {
-            get
-            {
-                var output = new MemoryStream();
-                if (!m_Multipart)
-                {
-                    var sb = new StringBuilder();
-                    foreach (Field f in m_Fields)
-                    {
-                        if (sb.Length > 0) sb.Append('&');
-                        sb.Append(WWW.EscapeURL(f.name)).Append('=').Append(WWW.EscapeURL(Encoding.UTF8.GetString(f.data)));
-                    }
-                    return Encoding.UTF8.GetBytes(sb.ToString());
-                }
-                foreach (Field f in m_Fields)
-                {
-                    var head = new StringBuilder();
-                    head.Append("--").Append(m_Boundary).Append("\r\n");
-                    head.Append("Content-Disposition: form-data; name=\"").Append(f.name).Append('"');
-                    if (f.fileName != null) head.Append("; filename=\"").Append(f.fileName).Append('"');
-                    head.Append("\r\nContent-Type: ").Append(f.mimeType).Append("\r\n\r\n");
-                    byte[] h = Encoding.UTF8.GetBytes(head.ToString());
-                    output.Write(h, 0, h.Length);
-                    output.Write(f.data, 0, f.data.Length);
-                    output.Write(new byte[] { 13, 10 }, 0, 2);
-                }
-                byte[] end = Encoding.UTF8.GetBytes("--" + m_Boundary + "--\r\n");
-                output.Write(end, 0, end.Length);
-                return output.ToArray();
-            }
+            m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents ?? new byte[0]));
         }
     }
 }
@@ -317,7 +245,6 @@ namespace UnityEngine.Networking
 
         public byte[] data { get { return m_Data; } }
         public string text { get { return WWW.Decode(m_Data); } }
-        public bool isDone { get; internal set; }
         public void Dispose() { }
     }
 
@@ -325,119 +252,44 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UploadHandler : IDisposable
-    {
-        internal byte[] m_Data;
-
-        public byte[] data { get { return m_Data; } }
-        public string contentType { get; set; }
-        public void Dispose() { }
-    }
-
-    public sealed class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { m_Data = data; }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) : base(false) { webRequest = request; }
-
-        public UnityWebRequest webRequest { get; private set; }
-
-        internal void Complete()
-        {
-            Finish();
-            RaiseCompleted();
-        }
-    }
-
+    // A GET request; it finishes in the first frame after it was sent (see WebTransfer).
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
-
         private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly string m_Url;
         private WebTransfer m_Transfer;
-        private UnityWebRequestAsyncOperation m_Operation;
 
-        public UnityWebRequest() { }
-
-        public UnityWebRequest(string url, string method)
+        private UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
-            this.url = url;
-            this.method = method;
-        }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-        {
-            this.url = url;
-            this.method = method;
+            m_Url = url;
             this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
         }
 
-        public string url { get; set; }
-        public string method { get; set; } = kHttpVerbGET;
-        public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
 
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        }
-
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? string.Empty)));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
-        }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
-        }
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, new DownloadHandlerBuffer()); }
 
         public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
 
-        public string GetResponseHeader(string name)
+        [Obsolete("Use SendWebRequest.")]
+        public AsyncOperation Send()
         {
-            string v;
-            return m_Transfer != null && m_Transfer.isDone && m_Transfer.result.headers.TryGetValue(name, out v) ? v : null;
-        }
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
-        {
-            if (m_Operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
-            m_Operation = new UnityWebRequestAsyncOperation(this);
-            m_Transfer = new WebTransfer(url, method, uploadHandler != null ? uploadHandler.data : null, m_Headers, timeout);
+            if (m_Transfer != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
+            m_Transfer = new WebTransfer(m_Url, "GET", null, m_Headers, 0);
             m_Transfer.completed += t =>
             {
-                if (downloadHandler != null)
-                {
-                    downloadHandler.m_Data = m_Transfer.result.data;
-                    downloadHandler.isDone = true;
-                }
-                m_Operation.Complete();
+                if (downloadHandler != null) downloadHandler.m_Data = m_Transfer.result.data;
             };
-            return m_Operation;
+            return m_Transfer;
         }
 
-        [Obsolete("Use SendWebRequest.")]
-        public AsyncOperation Send() { return SendWebRequest(); }
-
         public bool isDone { get { return m_Transfer != null && m_Transfer.isDone; } }
-        public bool isNetworkError { get { return isDone && m_Transfer.result.error != null; } }
-        public bool isError { get { return isNetworkError; } }
-        public bool isHttpError { get { return isDone && m_Transfer.result.code >= 400; } }
+
+        // A network failure (not an HTTP status).
+        public bool isError { get { return isDone && m_Transfer.result.error != null; } }
         public long responseCode { get { return isDone && m_Transfer.result.error == null ? m_Transfer.result.code : -1; } }
         public string error { get { return isDone ? m_Transfer.result.error ?? (m_Transfer.result.code >= 400 ? "HTTP/1.1 " + m_Transfer.result.code + " " + (System.Net.HttpStatusCode)m_Transfer.result.code : null) : null; } }
         public ulong downloadedBytes { get { return isDone ? (ulong)m_Transfer.result.data.Length : 0UL; } }
-        public float downloadProgress { get { return isDone ? 1f : m_Transfer != null ? 0f : -1f; } }
 
         public void Abort()
         {

@@ -4,13 +4,14 @@
 //     "components": [ { "type": "StartBox", "enabled": true, "fields": { "maxCount": 3, "closeButton": "@Content/Close" } } ],
 //     "children": [ { "name": "Content", "components": [ { "type": "UnityEngine.RectTransform" } ], "children": [] } ] }
 // "type" is a full type name looked up in every loaded assembly. Every object has a Transform;
-// a UnityEngine.RectTransform component replaces it. "fields" sets fields or properties by name.
+// a UnityEngine.RectTransform component replaces it. "fields" sets fields or properties by name
+// (an engine component's "fontSize" is its serialized m_FontSize, as in Unity's own prefabs).
 // Values: numbers, strings, booleans; enums by name ("A, B" for flags) or number; vectors,
 // quaternions (3 numbers = Euler angles), colours and rects as arrays or objects ({"x":..}); a
 // colour also as "#RRGGBB[AA]"; arrays and lists as arrays; serializable classes as objects.
 // A reference is "@path" (the object at that path inside the prefab, "@" the root; the
 // component of the field's type on it, added if missing) or an asset path: "Assets/..." (a file)
-// or a Resources path. A ScriptableObject asset is a .asset file { "type": ..., "fields": { ... } }
+// or a Resources path; null leaves a reference empty (it is not filled). A ScriptableObject asset is a .asset file { "type": ..., "fields": { ... } }
 // read the same way. A UnityEvent (e.g. a Button's onClick) is a list of "@path:Method" or
 // "@path:Method:argument" calls. Empty serialized references are then filled with blank children.
 using System;
@@ -63,7 +64,7 @@ namespace UnityEngine
                     var so = (ScriptableObject)Activator.CreateInstance(type, true);
                     so.name = Path.GetFileNameWithoutExtension(file);
                     Serializer.FillDefaults(so);
-                    if (root.TryGetProperty("fields", out v)) SetMembers(so, v, null, file);
+                    if (root.TryGetProperty("fields", out v)) SetMembers(so, v, null, file, null);
                     Messages.Call(so, "Awake");
                     Messages.Call(so, "OnEnable");
                     return so;
@@ -85,15 +86,16 @@ namespace UnityEngine
         private static GameObject Build(JsonElement root, string defaultName, string file)
         {
             var pending = new List<Pending>();
+            var leftEmpty = new Dictionary<object, HashSet<string>>(ReferenceEqualityComparer.Instance);
             GameObject go;
             PlayerLoop.BeginBuild();
             try
             {
                 go = BuildObject(root, null, defaultName, pending, file);
-                foreach (Pending p in pending) SetMembers(p.component, p.fields, go, file);
+                foreach (Pending p in pending) SetMembers(p.component, p.fields, go, file, leftEmpty);
                 foreach (Component c in go.GetComponentsInChildren<Component>(true))
                 {
-                    if (!(c is Transform)) Serializer.FillEmptyReferences(c);
+                    if (!(c is Transform)) Serializer.FillEmptyReferences(c, leftEmpty);
                 }
             }
             finally
@@ -167,7 +169,8 @@ namespace UnityEngine
             return found;
         }
 
-        private static void SetMembers(object target, JsonElement fields, GameObject root, string file)
+        // leftEmpty (if given) collects the fields set to null, which the empty-reference fill skips.
+        private static void SetMembers(object target, JsonElement fields, GameObject root, string file, Dictionary<object, HashSet<string>> leftEmpty)
         {
             if (fields.ValueKind != JsonValueKind.Object) return;
             foreach (JsonProperty p in fields.EnumerateObject())
@@ -181,6 +184,12 @@ namespace UnityEngine
                 FieldInfo f = member as FieldInfo;
                 PropertyInfo prop = member as PropertyInfo;
                 Type type = f != null ? f.FieldType : prop.PropertyType;
+                if (f != null && leftEmpty != null && p.Value.ValueKind == JsonValueKind.Null)
+                {
+                    HashSet<string> names;
+                    if (!leftEmpty.TryGetValue(target, out names)) leftEmpty[target] = names = new HashSet<string>();
+                    names.Add(f.Name);
+                }
                 try
                 {
                     if (typeof(UnityEventBase).IsAssignableFrom(type))
@@ -194,7 +203,7 @@ namespace UnityEngine
                         AddCalls((UnityEventBase)ev, p.Value, root, file);
                         continue;
                     }
-                    object value = Convert(p.Value, type, root, file);
+                    object value = Convert(p.Value, type, root, file, leftEmpty);
                     if (f != null) f.SetValue(target, value);
                     else prop.SetValue(target, value);
                 }
@@ -205,7 +214,13 @@ namespace UnityEngine
             }
         }
 
+        // A field or settable property by name; for engine components also their serialized m_Name field.
         private static MemberInfo FindMember(Type type, string name)
+        {
+            return FindMemberNamed(type, name) ?? (name.Length > 0 ? FindMemberNamed(type, "m_" + char.ToUpperInvariant(name[0]) + name.Substring(1)) : null);
+        }
+
+        private static MemberInfo FindMemberNamed(Type type, string name)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
@@ -225,7 +240,7 @@ namespace UnityEngine
             return e.TryGetProperty(name, out v) ? v.GetSingle() : 0f;
         }
 
-        internal static object Convert(JsonElement v, Type type, GameObject root, string file)
+        internal static object Convert(JsonElement v, Type type, GameObject root, string file, Dictionary<object, HashSet<string>> leftEmpty)
         {
             if (v.ValueKind == JsonValueKind.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
@@ -262,19 +277,19 @@ namespace UnityEngine
                 Type element = type.GetElementType();
                 Array a = Array.CreateInstance(element, v.GetArrayLength());
                 int i = 0;
-                foreach (JsonElement item in v.EnumerateArray()) a.SetValue(Convert(item, element, root, file), i++);
+                foreach (JsonElement item in v.EnumerateArray()) a.SetValue(Convert(item, element, root, file, leftEmpty), i++);
                 return a;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type element = type.GetGenericArguments()[0];
                 IList list = (IList)Activator.CreateInstance(type);
-                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, element, root, file));
+                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, element, root, file, leftEmpty));
                 return list;
             }
             object instance = Activator.CreateInstance(type, true);
             Serializer.FillDefaults(instance);
-            SetMembers(instance, v, root, file);
+            SetMembers(instance, v, root, file, leftEmpty);
             return instance;
         }
 

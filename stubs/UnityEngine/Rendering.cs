@@ -8,18 +8,13 @@ namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
         WorldSpace = 2,
     }
 
     [Flags]
     public enum DepthTextureMode
     {
-        None = 0,
         Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4,
     }
 
     public sealed class Camera : Behaviour
@@ -30,13 +25,8 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         public float aspect { get { return (float)pixelWidth / Math.Max(1, pixelHeight); } }
@@ -54,8 +44,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current { get { return main; } }
-
         internal override void OnAddedToGameObject()
         {
             s_Cameras.Add(this);
@@ -64,8 +52,6 @@ namespace UnityEngine
         }
 
         internal override void OnRemoved() { s_Cameras.Remove(this); }
-
-        public void Render() { }
 
         // Camera space: x right, y up, z forward (depth).
         private float HalfHeight(float depthZ)
@@ -99,11 +85,6 @@ namespace UnityEngine
             return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-        }
-
         public Ray ScreenPointToRay(Vector3 position)
         {
             if (orthographic)
@@ -127,14 +108,7 @@ namespace UnityEngine
         public int sortingLayerID { get; set; }
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
         internal float m_ScaleFactor = 1f;
-
-        public float scaleFactor
-        {
-            get { return m_ScaleFactor; }
-            set { m_ScaleFactor = value; }
-        }
 
         public bool isRootCanvas
         {
@@ -171,8 +145,6 @@ namespace UnityEngine
 
         internal override void OnRemoved() { s_Canvases.Remove(this); }
 
-        public static void ForceUpdateCanvases() { UpdateRootCanvases(); }
-
         // A screen-space root canvas covers the screen: sized to it (divided by the scale factor) and centred on it.
         internal static void UpdateRootCanvases()
         {
@@ -203,37 +175,17 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
         [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
-    }
-
-    public sealed class CanvasRenderer : Component
-    {
-        private float m_Alpha = 1f;
-
-        public float GetAlpha() { return m_Alpha; }
-        public void SetAlpha(float alpha) { m_Alpha = alpha; }
-        public bool cull { get; set; }
     }
 
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
-        [SerializeField] private Material m_Material;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public Material material { get { return m_Material; } set { m_Material = value; } }
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -241,21 +193,10 @@ namespace UnityEngine
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_FlipX;
-        [SerializeField] private bool m_FlipY;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
         public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 size = m_Sprite != null ? m_Sprite.bounds.size : Vector3.zero;
-                return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
-            }
-        }
     }
 
     public sealed class TrailRenderer : Renderer
@@ -270,23 +211,9 @@ namespace UnityEngine
         public string text { get { return m_Text; } set { m_Text = value; } }
     }
 
-    public sealed class MeshRenderer : Renderer
-    {
-    }
-
-    public sealed class MeshFilter : Component
-    {
-        public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
-    }
-
     public class Collider : Component
     {
         [SerializeField] private bool m_Enabled = true;
-        [SerializeField] private bool m_IsTrigger;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
 
@@ -341,7 +268,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -390,16 +316,9 @@ namespace UnityEngine
     {
         private bool m_Playing = true;
 
-        public bool isPlaying { get { return m_Playing && m_GameObject.activeInHierarchy; } }
-        public bool isStopped { get { return !m_Playing; } }
-
         public void Play() { Play(true); }
         public void Play(bool withChildren) { SetPlaying(true, withChildren); }
-        public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { SetPlaying(false, withChildren); }
-        public void Pause() { m_Playing = false; }
-        public void Clear() { }
-        public void Clear(bool withChildren) { }
 
         private void SetPlaying(bool playing, bool withChildren)
         {
@@ -415,7 +334,6 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
-        public float length { get; set; } = 1f;
     }
 
     public struct AnimatorStateInfo
@@ -426,11 +344,6 @@ namespace UnityEngine
         internal float m_Speed;
 
         public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-        public int shortNameHash { get { return m_Hash; } }
-        public int fullPathHash { get { return m_Hash; } }
-        public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
-        public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
     }
 
     // Plays named states on the game clock (each state is taken to last one second, as clips are not here) and keeps its parameters.
@@ -443,8 +356,6 @@ namespace UnityEngine
         private bool m_Ticking;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
 
         internal override void OnAddedToGameObject()
         {
@@ -478,18 +389,12 @@ namespace UnityEngine
         public void Update(float deltaTime) { m_StateTime += deltaTime * speed; }
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, 0f); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, 0f); }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             m_State = stateNameHash;
             m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
         }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -501,29 +406,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
-        public void Rebind()
-        {
-            m_Parameters.Clear();
-            m_State = 0;
-            m_StateTime = 0f;
-        }
-
         public void SetTrigger(string name) { m_Parameters[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { m_Parameters[id] = true; }
-        public void ResetTrigger(string name) { m_Parameters.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Parameters.Remove(id); }
-        public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { m_Parameters[id] = value; }
-        public bool GetBool(string name) { return Get(StringToHash(name), false); }
-        public bool GetBool(int id) { return Get(id, false); }
         public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { m_Parameters[id] = value; }
-        public int GetInteger(string name) { return Get(StringToHash(name), 0); }
-        public int GetInteger(int id) { return Get(id, 0); }
-        public void SetFloat(string name, float value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { m_Parameters[id] = value; }
-        public float GetFloat(string name) { return Get(StringToHash(name), 0f); }
-        public float GetFloat(int id) { return Get(id, 0f); }
 
         private T Get<T>(int id, T fallback)
         {
@@ -546,18 +430,11 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float time { get; set; }
 
         public bool isPlaying { get { return m_PlayEnd >= 0f && (loop || Time.time < m_PlayEnd); } }
 
         public void Play() { m_PlayEnd = Time.time + (clip != null ? clip.length : 0f); }
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { m_PlayEnd = Time.time + delay + (clip != null ? clip.length : 0f); }
-        public void PlayOneShot(AudioClip oneShot) { }
         public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
         public void Stop() { m_PlayEnd = -1f; }
         public void Pause() { m_PlayEnd = -1f; }

@@ -160,8 +160,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -177,45 +175,11 @@ namespace UnityEngine
             return AssetStore.LoadFile(file, systemTypeInstance);
         }
 
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in LoadAll(path, typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var list = new List<Object>();
-            string dir = Path.Combine(Application.dataPath, "Resources", path ?? string.Empty);
-            if (!Directory.Exists(dir)) return list.ToArray();
-            foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-            {
-                if (f.EndsWith(".meta", StringComparison.Ordinal)) continue;
-                Object o = AssetStore.LoadFile(f, systemTypeInstance);
-                if (!ReferenceEquals(o, null) && systemTypeInstance.IsInstanceOfType(o)) list.Add(o);
-            }
-            return list.ToArray();
-        }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(true); }
-
-        public static void UnloadAsset(Object assetToUnload) { AssetStore.Forget(assetToUnload); }
-
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in FindObjectsOfTypeAll(typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
@@ -309,30 +273,12 @@ namespace UnityEngine
             return new AssetBundleCreateRequest(LoadFromFile(path));
         }
 
-        public bool isStreamedSceneAssetBundle
-        {
-            get
-            {
-                foreach (string a in m_Assets) if (a.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) return true;
-                return false;
-            }
-        }
-
         public string[] GetAllAssetNames()
         {
             var list = new List<string>();
             foreach (string a in m_Assets) if (!a.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) list.Add(a.ToLowerInvariant());
             return list.ToArray();
         }
-
-        public string[] GetAllScenePaths()
-        {
-            var list = new List<string>();
-            foreach (string a in m_Assets) if (a.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) list.Add(a);
-            return list.ToArray();
-        }
-
-        public bool Contains(string name) { return Match(name) != null; }
 
         // The listed path that a name stands for: the full path, the file name, or the file name without extension (any case).
         private string Match(string name)
@@ -344,8 +290,6 @@ namespace UnityEngine
             foreach (string a in m_Assets) if (Path.GetFileNameWithoutExtension(a).Equals(n, StringComparison.OrdinalIgnoreCase)) return a;
             return null;
         }
-
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 
@@ -359,11 +303,7 @@ namespace UnityEngine
             return asset;
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(LoadAsset(name, typeof(Object))); }
-
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
 
         // With unloadAllLoadedObjects the assets loaded from it are destroyed as well.
         public void Unload(bool unloadAllLoadedObjects)

@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public static float time { get { return (float)s_Time; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
@@ -53,13 +52,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
     }
 
     public enum NetworkReachability
@@ -71,18 +64,25 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-        Greek = 16, Hebrew = 17, Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22,
-        Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29,
-        Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36,
-        Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42,
+        Arabic = 1,
+        Chinese = 6,
+        English = 10,
+        French = 14,
+        German = 15,
+        Italian = 21,
+        Japanese = 22,
+        Korean = 23,
+        Portuguese = 28,
+        Russian = 30,
+        Spanish = 34,
+        Turkish = 37,
+        ChineseSimplified = 40,
+        ChineseTraditional = 41,
     }
 
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4,
@@ -98,17 +98,13 @@ namespace UnityEngine
         public static string dataPath { get { return s_AssetsRoot; } }
         public static string streamingAssetsPath { get { return Path.Combine(s_AssetsRoot, "StreamingAssets"); } }
         public static string persistentDataPath { get { return s_PersistentDataPath; } }
-        public static string temporaryCachePath { get { return Path.Combine(s_PersistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static string version { get { return EngineHost.Version; } }
         public static string identifier { get { return EngineHost.Identifier; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static event LogCallback logMessageReceived;
 
@@ -139,10 +135,8 @@ namespace UnityEngine
 
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
-        public static float dpi { get { return 420f; } }
         public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
 
         internal static void Reset()
         {
@@ -161,17 +155,13 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+        A = 97,
+        B = 98,
+        H = 104,
+        S = 115,
+        Mouse0 = 323,
     }
 
     // Keys pressed by the host (the device's back key is Escape) are down for one frame, then up the next.
@@ -206,22 +196,16 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return s_Up.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButton(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
     }
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
-        ETC_RGB4 = 34,
-        ETC2_RGBA8 = 47,
         ASTC_RGBA_4x4 = 54,
     }
 
@@ -249,7 +233,6 @@ namespace UnityEngine
         }
 
         public static string deviceModel { get { return "Host"; } }
-        public static string deviceName { get { return "Host"; } }
         public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
         public static int systemMemorySize { get { return 4096; } }
         public static int graphicsMemorySize { get { return 1024; } }
@@ -273,8 +256,6 @@ namespace UnityEngine
         private static readonly Logger s_Logger = new Logger();
 
         public static ILogger logger { get { return s_Logger; } }
-        public static ILogger unityLogger { get { return s_Logger; } }
-        public static bool isDebugBuild { get { return true; } }
 
         private static void Write(LogType type, string message, string stackTrace)
         {
@@ -287,13 +268,8 @@ namespace UnityEngine
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 
         public static void Log(object message) { Write(LogType.Log, Text(message), null); }
-        public static void Log(object message, Object context) { Write(LogType.Log, Text(message), null); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
         public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), null); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
         public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), null); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 
         public static void LogException(Exception exception)
@@ -301,23 +277,9 @@ namespace UnityEngine
             Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
             if (s_Logger.logEnabled) Console.Error.WriteLine(exception.StackTrace);
         }
-
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition) Write(LogType.Assert, "Assertion failed", null);
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) Write(LogType.Assert, Text(message), null);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
-    // Kept as one JSON file in persistentDataPath, written on every change.
+    // Kept as one JSON file in persistentDataPath ({"key": 1, "other": "text"}), written on every change.
     public static class PlayerPrefs
     {
         private const string FileName = "PlayerPrefs.json";
@@ -344,12 +306,7 @@ namespace UnityEngine
             {
                 foreach (JsonProperty p in doc.RootElement.EnumerateObject())
                 {
-                    // Stored as {"t": "i"|"f"|"s", "v": value}.
-                    string t = p.Value.GetProperty("t").GetString();
-                    JsonElement v = p.Value.GetProperty("v");
-                    if (t == "i") s_Values[p.Name] = v.GetInt32();
-                    else if (t == "f") s_Values[p.Name] = v.GetSingle();
-                    else s_Values[p.Name] = v.GetString();
+                    s_Values[p.Name] = p.Value.ValueKind == JsonValueKind.Number ? (object)p.Value.GetInt32() : p.Value.GetString();
                 }
             }
         }
@@ -365,23 +322,8 @@ namespace UnityEngine
                     w.WriteStartObject();
                     foreach (KeyValuePair<string, object> kv in s_Values)
                     {
-                        w.WriteStartObject(kv.Key);
-                        if (kv.Value is int)
-                        {
-                            w.WriteString("t", "i");
-                            w.WriteNumber("v", (int)kv.Value);
-                        }
-                        else if (kv.Value is float)
-                        {
-                            w.WriteString("t", "f");
-                            w.WriteNumber("v", (float)kv.Value);
-                        }
-                        else
-                        {
-                            w.WriteString("t", "s");
-                            w.WriteString("v", (string)kv.Value);
-                        }
-                        w.WriteEndObject();
+                        if (kv.Value is int) w.WriteNumber(kv.Key, (int)kv.Value);
+                        else w.WriteString(kv.Key, (string)kv.Value);
                     }
                     w.WriteEndObject();
                 }
@@ -396,24 +338,14 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue)
         {
             object v;
@@ -425,12 +357,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
     }
 }

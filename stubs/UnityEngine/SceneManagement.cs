@@ -19,24 +19,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { m_Handle = handle; }
 
         private SceneManager.Record Data { get { return SceneManager.Find(m_Handle); } }
-
-        public int handle { get { return m_Handle; } }
         public string name { get { SceneManager.Record r = Data; return r != null ? r.name : null; } }
-        public string path { get { SceneManager.Record r = Data; return r != null ? r.path : null; } }
-        public int buildIndex { get { SceneManager.Record r = Data; return r != null ? r.buildIndex : -1; } }
-        public bool isLoaded { get { SceneManager.Record r = Data; return r != null && r.loaded; } }
-        public bool IsValid() { return Data != null; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in PlayerLoop.Roots())
-            {
-                if (go.m_SceneHandle == m_Handle && !go.m_Destroyed) list.Add(go);
-            }
-            return list.ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
@@ -104,8 +87,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static int sceneCountInBuildSettings { get { return EngineHost.Scenes != null ? EngineHost.Scenes.Length : 0; } }
-
         public static Scene GetActiveScene() { return new Scene(ActiveSceneHandle); }
 
         public static bool SetActiveScene(Scene scene)
@@ -129,26 +110,6 @@ namespace UnityEngine.SceneManagement
                 if (r.loaded && (r.name == name || r.path == name)) return new Scene(r.handle);
             }
             return new Scene(0);
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (Record r in s_Scenes)
-            {
-                if (r.loaded && r.buildIndex == buildIndex) return new Scene(r.handle);
-            }
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            int i = 0;
-            foreach (Record r in s_Scenes)
-            {
-                if (!r.loaded) continue;
-                if (i++ == index) return new Scene(r.handle);
-            }
-            throw new ArgumentException("The scene index is out of range");
         }
 
         // A scene of the build settings (by index, name or path) or of a loaded scene bundle; null if there is none.
@@ -207,8 +168,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {

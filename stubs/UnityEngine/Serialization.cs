@@ -148,22 +148,28 @@ namespace UnityEngine
 
         // ---- empty references ----
 
-        public static void FillEmptyReferences(Component c) { FillEmptyReferences(c, c, 0); }
+        public static void FillEmptyReferences(Component c) { FillEmptyReferences(c, c, 0, null); }
+
+        // leftEmpty: fields that the prefab set to null on purpose (by object), which stay empty.
+        public static void FillEmptyReferences(Component c, Dictionary<object, HashSet<string>> leftEmpty) { FillEmptyReferences(c, c, 0, leftEmpty); }
 
         // Gives every empty GameObject / Transform / component reference among the serialized fields a
         // blank child of the owner's object, named after the field and holding that component; a
         // component that a parent of the owner holds is taken from there, and a field of the owner's
-        // own type stays empty.
-        private static void FillEmptyReferences(Component owner, object target, int depth)
+        // own type, or one the prefab left empty on purpose, stays empty.
+        private static void FillEmptyReferences(Component owner, object target, int depth, Dictionary<object, HashSet<string>> leftEmpty)
         {
             if (depth > 3 || ReferenceEquals(owner, null) || owner.m_GameObject == null) return;
+            HashSet<string> keepEmpty = null;
+            if (leftEmpty != null) leftEmpty.TryGetValue(target, out keepEmpty);
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
+                if (keepEmpty != null && keepEmpty.Contains(f.Name)) continue;
                 Type t = f.FieldType;
                 object value = f.GetValue(target);
                 if (IsPlainClass(t))
                 {
-                    if (value != null && t.IsSerializable && !typeof(Events.UnityEventBase).IsAssignableFrom(t)) FillEmptyReferences(owner, value, depth + 1);
+                    if (value != null && t.IsSerializable && !typeof(Events.UnityEventBase).IsAssignableFrom(t)) FillEmptyReferences(owner, value, depth + 1, leftEmpty);
                     continue;
                 }
                 if (!typeof(GameObject).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t)) continue;
@@ -183,7 +189,7 @@ namespace UnityEngine
                 Component added = blank as Component;
                 if (added != null && !(added is Transform))
                 {
-                    FillEmptyReferences(added, added, depth + 1);
+                    FillEmptyReferences(added, added, depth + 1, leftEmpty);
                 }
             }
         }

@@ -5,9 +5,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ILocalUser
     {
-        bool authenticated { get; }
-        string id { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
     }
 }

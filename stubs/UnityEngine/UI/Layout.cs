@@ -21,11 +21,8 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
 
         // The active children that take part in the layout.
         protected List<RectTransform> rectChildren
@@ -36,23 +33,16 @@ namespace UnityEngine.UI
                 foreach (Transform t in transform)
                 {
                     RectTransform rt = t as RectTransform;
-                    if (rt == null || !rt.gameObject.activeInHierarchy) continue;
-                    LayoutElement le = rt.GetComponent<LayoutElement>();
-                    if (le != null && le.ignoreLayout && le.enabled) continue;
-                    list.Add(rt);
+                    if (rt != null && rt.gameObject.activeInHierarchy) list.Add(rt);
                 }
                 return list;
             }
         }
 
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public virtual float minWidth { get { return Size(0, false); } }
         public virtual float preferredWidth { get { return Size(0, true); } }
-        public virtual float flexibleWidth { get { return -1f; } }
         public virtual float minHeight { get { return Size(1, false); } }
         public virtual float preferredHeight { get { return Size(1, true); } }
-        public virtual float flexibleHeight { get { return -1f; } }
         public virtual int layoutPriority { get { return 0; } }
 
         protected abstract float Size(int axis, bool preferred);
@@ -64,16 +54,8 @@ namespace UnityEngine.UI
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true;
-        [SerializeField] protected bool m_ChildForceExpandHeight = true;
         [SerializeField] protected bool m_ChildControlWidth = true;
         [SerializeField] protected bool m_ChildControlHeight = true;
-
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 
         protected abstract bool IsVertical { get; }
 
@@ -94,6 +76,7 @@ namespace UnityEngine.UI
         }
     }
 
+    // The concrete groups a prefab holds (the scripts ask for a LayoutGroup).
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
         protected override bool IsVertical { get { return false; } }
@@ -102,73 +85,6 @@ namespace UnityEngine.UI
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
         protected override bool IsVertical { get { return true; } }
-    }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint
-        {
-            Flexible = 0,
-            FixedColumnCount = 1,
-            FixedRowCount = 2,
-        }
-
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Constraint m_Constraint;
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); } }
-
-        protected override float Size(int axis, bool preferred)
-        {
-            int n = rectChildren.Count;
-            int columns, rows;
-            if (m_Constraint == Constraint.FixedColumnCount)
-            {
-                columns = m_ConstraintCount;
-                rows = (n + columns - 1) / columns;
-            }
-            else if (m_Constraint == Constraint.FixedRowCount)
-            {
-                rows = m_ConstraintCount;
-                columns = (n + rows - 1) / rows;
-            }
-            else
-            {
-                columns = preferred ? (int)Math.Ceiling(Math.Sqrt(n)) : 1;
-                rows = columns == 0 ? 0 : (n + columns - 1) / columns;
-            }
-            int count = axis == 0 ? columns : rows;
-            float cells = count * m_CellSize[axis] + Math.Max(0, count - 1) * m_Spacing[axis];
-            return cells + (axis == 0 ? m_Padding.horizontal : m_Padding.vertical);
-        }
-    }
-
-    [RequireComponent(typeof(RectTransform))]
-    public class LayoutElement : UIBehaviour, ILayoutElement
-    {
-        [SerializeField] private bool m_IgnoreLayout;
-        [SerializeField] private float m_MinWidth = -1f;
-        [SerializeField] private float m_MinHeight = -1f;
-        [SerializeField] private float m_PreferredWidth = -1f;
-        [SerializeField] private float m_PreferredHeight = -1f;
-        [SerializeField] private float m_FlexibleWidth = -1f;
-        [SerializeField] private float m_FlexibleHeight = -1f;
-
-        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-        public void CalculateLayoutInputHorizontal() { }
-        public void CalculateLayoutInputVertical() { }
-        public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
-        public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
-        public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-        public float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-        public float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
-        public int layoutPriority { get { return 1; } }
     }
 
     public static class LayoutUtility
@@ -185,9 +101,6 @@ namespace UnityEngine.UI
             float preferred = axis == 0 ? GetLayoutProperty(rect, e => e.preferredWidth, 0f) : GetLayoutProperty(rect, e => e.preferredHeight, 0f);
             return Math.Max(min, preferred);
         }
-
-        public static float GetPreferredWidth(RectTransform rect) { return GetPreferredSize(rect, 0); }
-        public static float GetPreferredHeight(RectTransform rect) { return GetPreferredSize(rect, 1); }
 
         // Among the enabled layout elements on the object, the highest priority's largest value that is not negative.
         public static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue)
@@ -217,18 +130,16 @@ namespace UnityEngine.UI
 
     public static class LayoutRebuilder
     {
-        // Runs the layout controllers under the rect, horizontal pass then vertical pass.
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        // Unity rebuilds a marked layout before the frame is drawn; nothing is drawn here, so it is
+        // rebuilt at once: the layout controllers under the rect, horizontal pass then vertical pass.
+        public static void MarkLayoutForRebuild(RectTransform rect)
         {
-            if (layoutRoot == null) return;
+            if (rect == null) return;
             var controllers = new List<ILayoutController>();
-            layoutRoot.GetComponentsInChildren(false, controllers);
+            rect.GetComponentsInChildren(false, controllers);
             foreach (ILayoutController c in controllers) c.SetLayoutHorizontal();
             foreach (ILayoutController c in controllers) c.SetLayoutVertical();
         }
-
-        // Unity rebuilds marked layouts before the frame is drawn; nothing is drawn here, so it rebuilds now.
-        public static void MarkLayoutForRebuild(RectTransform rect) { ForceRebuildLayoutImmediate(rect); }
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -236,14 +147,11 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode
         {
-            ConstantPixelSize = 0,
             ScaleWithScreenSize = 1,
-            ConstantPhysicalSize = 2,
         }
 
         public enum ScreenMatchMode
         {
-            MatchWidthOrHeight = 0,
             Expand = 1,
             Shrink = 2,
         }
@@ -253,12 +161,7 @@ namespace UnityEngine.UI
         [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
         [SerializeField] private ScreenMatchMode m_ScreenMatchMode;
         [SerializeField] private float m_MatchWidthOrHeight;
-
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Math.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
 
         internal float ComputeScaleFactor()
         {
@@ -280,7 +183,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : UIBehaviour
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
     }
 }
 
@@ -315,17 +217,6 @@ namespace UnityEngine
             Vector3 local = rect.InverseTransformPoint(world);
             localPoint = new Vector2(local.x, local.y);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
-        }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
         }
     }
 }
