@@ -48,6 +48,8 @@ namespace Host
             ConfigPacker.Pack(Path.Combine(assets, "ConfCreator", "Config"), Path.Combine(assets, "StreamingAssets", "config0.dat"));
             Servers.GameServerStandIn servers = ServerSetup.Start(root, save);
             EngineHost.Init(assets, save);
+            // The player settings' bundle version is the game's version.
+            EngineHost.Version = GameConfig.APP_VERSION;
             EngineHost.Scenes = Scenes.Names;
             EngineHost.SceneBuilder = Scenes.Build;
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);

@@ -47,8 +47,6 @@ namespace UnityEngine
         internal override void OnAddedToGameObject()
         {
             s_Cameras.Add(this);
-            // A scene's "Main Camera" is tagged MainCamera, as Unity makes it.
-            if (m_GameObject.name == "Main Camera" && m_GameObject.tag == "Untagged") m_GameObject.tag = "MainCamera";
         }
 
         internal override void OnRemoved() { s_Cameras.Remove(this); }
