@@ -124,6 +124,11 @@ namespace Host
             {
                 line += " \"" + text.text.Replace("\n", "\\n") + "\"";
             }
+            Image image = t.GetComponent<Image>();
+            if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name))
+            {
+                line += " [image " + image.sprite.name + "]";
+            }
             InputField input = t.GetComponent<InputField>();
             if (input != null)
             {
@@ -146,9 +151,34 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// The names from the root down; a name that several siblings share gets "#N", its place
+        /// among them, so that each object has a path of its own.
+        /// </summary>
         private static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            string name = t.name;
+            if (t.parent != null)
+            {
+                int same = 0, index = 0;
+                for (int i = 0; i < t.parent.childCount; i++)
+                {
+                    Transform sibling = t.parent.GetChild(i);
+                    if (sibling == t)
+                    {
+                        index = same;
+                    }
+                    if (sibling.name == t.name)
+                    {
+                        same++;
+                    }
+                }
+                if (same > 1)
+                {
+                    name += "#" + index;
+                }
+            }
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
 
         /// <summary>

@@ -39,17 +39,19 @@ namespace Host
         }
 
         /// <summary>
-        /// Packs the configs, starts the servers' stand-in, sets the engine up and loads scene 0, as
-        /// the player does at its start.
+        /// Packs the configs, starts the servers' stand-in, sets the engine and the store up and loads
+        /// scene 0, as the player does at its start.
         /// </summary>
         public static Servers.GameServerStandIn Start(string root, string save)
         {
             string assets = Path.Combine(root, "Assets");
-            ConfigPacker.Pack(Path.Combine(assets, "ConfCreator", "Config"), Path.Combine(assets, "StreamingAssets", "config0.dat"));
+            string configs = Path.Combine(assets, "ConfCreator", "Config");
+            ConfigPacker.Pack(configs, Path.Combine(assets, "StreamingAssets", "config0.dat"));
             Servers.GameServerStandIn servers = ServerSetup.Start(root, save);
             EngineHost.Init(assets, save);
             // The player settings' bundle version is the game's version.
             EngineHost.Version = GameConfig.APP_VERSION;
+            StoreSetup.Start(configs);
             EngineHost.Scenes = Scenes.Names;
             EngineHost.SceneBuilder = Scenes.Build;
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);

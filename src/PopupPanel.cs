@@ -114,10 +114,15 @@ public class PopupPanel : MonoBehaviour
 
     /// <summary>
     /// Closes the panel with the request's way type; it turns inactive and is destroyed when the
-    /// hide effect ends.
+    /// hide effect ends. A hide asked for again while one runs (panels close themselves from
+    /// Update) lets that one end.
     /// </summary>
     public void HidePopupPanel(PopupPanelAnimInfo info)
     {
+        if (_isHiding)
+        {
+            return;
+        }
         StopAnim();
         _popupPanelAnimInfo = info;
         _isShowing = false;

@@ -6,6 +6,7 @@ using QuabeRex.Utils;
 /// skin key for skins, 0 otherwise), an amount and where it came from. Sub kinds go through
 /// UserModel.GetSystemItemSubtype, so equal sub kinds are the same object.
 /// </summary>
+[Serializable]
 public class SystemAwardItem
 {
     public SysteItemType type;

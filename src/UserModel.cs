@@ -1228,7 +1228,7 @@ public class UserModel
         _installTime = (int)TimeUtil.GetUTCTimestamp();
         _fbId = string.Empty;
         _fbName = string.Empty;
-        _avataId = 0;
+        _avataId = 1;
         _lastLogoutTime = 0;
 
         _cash = CommonConfig.initCash;
@@ -1474,7 +1474,7 @@ public class UserModel
         _installTime = json.GetInt("installTime", _installTime);
         _fbId = json.GetString("fbId", string.Empty);
         _fbName = json.GetString("fbName", string.Empty);
-        _avataId = json.GetInt("avataId", 0);
+        _avataId = json.GetInt("avataId", 1);
 
         _cash = json.GetInt("cash", _cash);
         MTJSONObject part;

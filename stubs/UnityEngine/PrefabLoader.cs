@@ -287,7 +287,7 @@ namespace UnityEngine
                 foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, element, root, file, leftEmpty));
                 return list;
             }
-            object instance = Activator.CreateInstance(type, true);
+            object instance = Serializer.NewInstance(type);
             Serializer.FillDefaults(instance);
             SetMembers(instance, v, root, file, leftEmpty);
             return instance;

@@ -47,12 +47,12 @@ namespace UnityEngine
         private static bool IsSerializableElement(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
+            if (t == typeof(object)) return false;
             if (typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray || t.IsInterface || t.IsAbstract || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return false;
             if (t.Namespace == "UnityEngine" && t.IsValueType) return true;
-            return t.IsSerializable && (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                && !(t.IsGenericType && t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal));
+            return t.IsSerializable && !(t.IsGenericType && t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal));
         }
 
         private static bool IsPlainClass(Type t)
@@ -61,9 +61,14 @@ namespace UnityEngine
                 && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
         }
 
+        // Unity makes a serializable class without running a constructor when it has no parameterless one.
         public static object NewInstance(Type t)
         {
-            return Activator.CreateInstance(t, true);
+            if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                return Activator.CreateInstance(t, true);
+            }
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
         }
 
         // Serialized strings, arrays, lists and serializable class instances are never null, as after Unity's deserialization.
