@@ -5,7 +5,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The launch scene's controller: launches the game, gets the bundles the map needs, loads the
-/// map scene beside this one and then goes to the map. While it is up, notice boxes may show here.
+/// map scene beside this one and then, once no box waits for the player, goes to the map. While it
+/// is up, notice boxes may show here.
 /// </summary>
 public class Launcher : MonoBehaviour
 {
@@ -31,6 +32,8 @@ public class Launcher : MonoBehaviour
 
     IEnumerator Start()
     {
+        // Boxes shown during the launch are drawn by the launch scene's canvas.
+        Singleton<UIManager>.Instance.SetCanvas(GetComponentInParent<Canvas>());
         SetStep(LauncherLoadingStep.LauncherLoader);
         GameManager gameManager = Singleton<GameManager>.Instance;
         gameManager.LaunchComplete += OnLaunchComplete;
@@ -72,7 +75,9 @@ public class Launcher : MonoBehaviour
         SetStep(LauncherLoadingStep.PlayAnimation);
         bool filled = false;
         progressBar.SetValueTween(progressBar.MaxValue, () => { filled = true; });
-        while (!filled)
+        // A box shown during the launch (e.g. a save that could not be read) waits for the player:
+        // going to the map clears the boxes.
+        while (!filled || UIBoxOverlay.HasBox())
         {
             yield return null;
         }

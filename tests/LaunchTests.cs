@@ -62,4 +62,24 @@ public class LaunchTests
             Assert.Equal(cash.ToString(), UserInfo.Current.goldPropertyView.text.text);
         }
     }
+
+    [Fact]
+    public void AnUnreadableSaveIsToldInAnAlertBeforeTheMapWithAFreshUser()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(save);
+        File.WriteAllText(Path.Combine(save, "user.db"), "not a save");
+        using (var game = new TestGame(save))
+        {
+            EngineHost.Run(6f);
+            Assert.Equal("Your game data could not be read. Please restart the game.", TestGame.Text("Alert_OK(Clone)/Content/Message"));
+            Assert.False(Singleton<GameManager>.Instance.isMapScene());
+
+            game.Do("tap OKButton");
+            EngineHost.Run(3f);
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.Equal(0, Singleton<GameManager>.Instance.User.CurrMaxLevel);
+        }
+    }
 }

@@ -22,6 +22,41 @@ public sealed class TestGame : IDisposable
         Player = new Player(new StringWriter());
     }
 
+    /// <summary>
+    /// Runs one host command, as a line of the start's input.
+    /// </summary>
+    public void Do(string command)
+    {
+        Player.Execute(command);
+    }
+
+    /// <summary>
+    /// The text of the active object at the path, or null when there is none.
+    /// </summary>
+    public static string Text(string path)
+    {
+        try
+        {
+            return Player.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+        }
+        catch (ArgumentException)
+        {
+            return null;
+        }
+    }
+
+    public static bool Shows(string path)
+    {
+        try
+        {
+            return Player.Find(path) != null;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
     public void Dispose()
     {
         EngineHost.Quit();
