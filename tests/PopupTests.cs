@@ -48,12 +48,18 @@ public class PopupTests
     }
 
     [Fact]
-    public void ChoosingAnotherLanguageChangesTheMapTexts()
+    public void BackClosesTheTopBoxAndChoosingAnotherLanguageChangesTheMapTexts()
     {
         using (var game = OnTheMap())
         {
             game.Do("tap SettingButton");
             game.Do("wait 1");
+            game.Do("tap LanguageButton");
+            game.Do("wait 1");
+            game.Do("back");
+            game.Do("wait 1");
+            Assert.False(TestGame.Shows("LanguageSettingBox(Clone)"));
+            Assert.True(TestGame.Shows("SettingBox(Clone)"));
             game.Do("tap LanguageButton");
             game.Do("wait 1");
             Assert.True(TestGame.Shows("Item(Clone)#12"));
