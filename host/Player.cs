@@ -85,7 +85,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Prints the active objects under the UI roots (the outermost canvases), one path a line.
+        /// Prints the active objects under the UI roots (the outermost canvases) and the level's
+        /// board, one path a line.
         /// </summary>
         public void Show()
         {
@@ -101,7 +102,7 @@ namespace Host
             {
                 return;
             }
-            if (t.GetComponent<Canvas>() != null)
+            if (t.GetComponent<Canvas>() != null || t.GetComponent<global::Grid>() != null)
             {
                 ShowTree(t);
                 return;
@@ -133,6 +134,20 @@ namespace Host
             if (input != null)
             {
                 line += " [input \"" + input.text + "\"]";
+            }
+            Spine.Unity.SkeletonAnimation skeleton = t.GetComponent<Spine.Unity.SkeletonAnimation>();
+            if (skeleton != null && skeleton.Skeleton != null && skeleton.Skeleton.Skin != null)
+            {
+                line += " [skin " + skeleton.Skeleton.Skin.Name + "]";
+            }
+            Spine.Unity.SkeletonGraphic graphic = t.GetComponent<Spine.Unity.SkeletonGraphic>();
+            if (graphic != null && graphic.AnimationState != null)
+            {
+                Spine.TrackEntry entry = graphic.AnimationState.GetCurrent(0);
+                if (entry != null && entry.Animation != null)
+                {
+                    line += " [anim " + entry.Animation.Name + "]";
+                }
             }
             Button button = t.GetComponent<Button>();
             if (button != null)

@@ -515,6 +515,7 @@ public class Engine
             }
             round.Start();
             level.moves--;
+            EventManager.ExecuteEvent<int>(LevelTopBar.LEVEL_MOVES_VIEW_UPDATE_INSTANT, level.moves);
             round.jammingTimeAutoBombTimes++;
             CellModel target = candidates[UnityEngine.Random.Range(0, candidates.Count)];
             BombType bombType = UnityEngine.Random.Range(0, 2) == 0 ? BombType.Horizontal : BombType.Vertical;
@@ -574,6 +575,7 @@ public class Engine
         if (costMove)
         {
             level.moves = Mathf.Max(0, level.moves - 1);
+            EventManager.ExecuteEvent<int>(LevelTopBar.LEVEL_MOVES_VIEW_UPDATE_INSTANT, level.moves);
         }
     }
 

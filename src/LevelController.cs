@@ -39,6 +39,7 @@ public class LevelController : MonoBehaviour
     public GridCamera gridCamera;
     public GridMask gridMask;
     public GridMaskForUseProp gridMaskForUseProp;
+    public Canvas uiRoot;
 
     public LevelConfig conf;
     public LevelModel level;
@@ -116,6 +117,7 @@ public class LevelController : MonoBehaviour
 
     private void Start()
     {
+        Singleton<UIManager>.Instance.SetCanvas(uiRoot);
         InitViews();
         RewardPanelCtrl = new RewardPanelController(this);
         _startTime = Time.realtimeSinceStartup;
@@ -233,6 +235,7 @@ public class LevelController : MonoBehaviour
         }
         if (LevelBottomBar.Current != null)
         {
+            LevelBottomBar.Current.Init();
             for (int i = (int)PropsType.None + 1; i < (int)PropsType.Count; i++)
             {
                 GameObject item = LevelBottomBar.Current.GetItem((PropsType)i);
@@ -270,6 +273,11 @@ public class LevelController : MonoBehaviour
         EventManager.ExecuteEvent(LEVEL_DOSTART_EVENT);
         Singleton<TutorManager>.Instance.CheckActive(TUTOR_SCENE, TUTOR_DELAY, level.id, -1, false);
         _idleTime = 0f;
+        // A board that starts with no swap is shuffled, as after a round.
+        if (_engine.GetAllSwapablePairs(level.currentGrid.activeRange).Count == 0)
+        {
+            DoShuffle();
+        }
     }
 
     private void ApplyStartProps()
@@ -321,9 +329,12 @@ public class LevelController : MonoBehaviour
         return IsOperableBasically() && !UIBoxOverlay.HasBox();
     }
 
+    /// <summary>
+    /// The level can be left until its bonus time after a win starts.
+    /// </summary>
     public bool CanQuitLevel()
     {
-        return _playStep == LevelPlayStep.Playing && !_ended;
+        return _playStep < LevelPlayStep.JammingTime && !_ended;
     }
 
     /// <summary>

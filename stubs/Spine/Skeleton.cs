@@ -6,6 +6,7 @@ namespace Spine {
 	public class Skeleton {
 		internal readonly SkeletonData data;
 		internal Skin skin;
+		public Skin Skin { get { return skin; } }
 		// The pose: an animation at a time, or the setup pose when poseAnimation is null.
 		internal Animation poseAnimation;
 		internal float poseTime;

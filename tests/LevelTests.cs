@@ -1,0 +1,64 @@
+using QuabeRex;
+using Xunit;
+
+public class LevelTests
+{
+    /// <summary>
+    /// From the home map of a new user into level 1 through the start box.
+    /// </summary>
+    private static TestGame InLevelOne()
+    {
+        var game = new TestGame();
+        game.Do("wait 6");
+        game.Do("tap ClaimButton");
+        game.Do("wait 2");
+        game.Do("tap PlayButton");
+        game.Do("wait 1");
+        game.Do("tap Startbox(Clone)/Content/PlayButton");
+        game.Do("wait 8");
+        Assert.True(Singleton<GameManager>.Instance.isLevelScene());
+        return game;
+    }
+
+    [Fact]
+    public void WinningLevelOneRewardsAndOpensTheNextLevelOnTheMap()
+    {
+        using (var game = InLevelOne())
+        {
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            Assert.Equal("1", TestGame.Text("Targets/Require1/Content/Num"));
+
+            game.Do("swipe Element_2_0 right");
+            game.Do("wait 60");
+            Assert.True(TestGame.Shows("StarAwards(Clone)"));
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+            game.Do("wait 8");
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.Equal("2", TestGame.Text("MapUINormal/levelLabel"));
+            Assert.True(Singleton<GameManager>.Instance.User.Cash > cash);
+        }
+    }
+
+    [Fact]
+    public void QuittingAfterAMoveCostsALife()
+    {
+        using (var game = InLevelOne())
+        {
+            game.Do("swipe Element_7_5 down");
+            game.Do("wait 3");
+            game.Do("tap BtSetting");
+            game.Do("wait 1");
+            game.Do("tap BtExit");
+            game.Do("wait 1");
+            Assert.Equal("You will lose a life if you quit now.", TestGame.Text("QuitConfirm(Clone)/Content/Message"));
+
+            game.Do("tap QuitButton");
+            game.Do("wait 8");
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.Equal("1", TestGame.Text("MapUINormal/levelLabel"));
+            Assert.Equal("4", UserInfo.Current.energyPropertyView.energyCountText.text);
+        }
+    }
+}
