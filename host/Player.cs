@@ -70,10 +70,15 @@ namespace Host
                         return true;
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is CommandException || e is FormatException || e is IndexOutOfRangeException)
             {
                 _out.WriteLine(e.Message);
                 return true;
+            }
+            catch (Exception e)
+            {
+                // As the event system does, a handler's exception is logged and the game goes on.
+                Debug.LogException(e);
             }
             EngineHost.Run(ActionSettleSeconds);
             return !EngineHost.QuitRequested;
@@ -208,7 +213,7 @@ namespace Host
             }
             if (found.Count == 0)
             {
-                throw new ArgumentException("no active object at " + path);
+                throw new CommandException("no active object at " + path);
             }
             return found[0];
         }
@@ -269,7 +274,7 @@ namespace Host
             }
             if (!handled)
             {
-                throw new ArgumentException(PathOf(go.transform) + " takes no tap");
+                throw new CommandException(PathOf(go.transform) + " takes no tap");
             }
         }
 
@@ -285,7 +290,7 @@ namespace Host
                 case "down": step = Vector2.down; break;
                 case "left": step = Vector2.left; break;
                 case "right": step = Vector2.right; break;
-                default: throw new ArgumentException("swipe takes up, down, left or right");
+                default: throw new CommandException("swipe takes up, down, left or right");
             }
             Vector2 start = go.transform.position;
             var data = new PointerEventData(EventSystem.current) { position = start, pressPosition = start };
@@ -318,10 +323,20 @@ namespace Host
             InputField input = go.GetComponent<InputField>();
             if (input == null)
             {
-                throw new ArgumentException(PathOf(go.transform) + " is no input field");
+                throw new CommandException(PathOf(go.transform) + " is no input field");
             }
             input.text = text;
             input.onEndEdit.Invoke(text);
+        }
+    }
+
+    /// <summary>
+    /// A command that cannot be carried out: no such object, or one that takes no such input.
+    /// </summary>
+    public class CommandException : ArgumentException
+    {
+        public CommandException(string message) : base(message)
+        {
         }
     }
 }

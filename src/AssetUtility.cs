@@ -103,7 +103,13 @@ public static class AssetUtility
         }
         string path = cutsceneName.Contains("/") ? cutsceneName : CUTSCENE_FOLDER + cutsceneName;
         GameObject go = InstantiatePrefab(path, false);
-        return go != null ? go.GetComponent<Cutscene>() : null;
+        Cutscene cutscene = go != null ? go.GetComponent<Cutscene>() : null;
+        if (cutscene != null)
+        {
+            // The players of a cutscene know it by the name they played it with.
+            cutscene.path = cutsceneName;
+        }
+        return cutscene;
     }
 
     public static SkeletonGraphic CreateCharacterSkeletonGraphic(string characterId)

@@ -83,6 +83,12 @@ public class Launcher : MonoBehaviour
         }
 
         gameManager.GotoMapScene(TrackChangeMapActionType.Login);
+        if (gameManager.isMapScene())
+        {
+            // The map is entered, as at the end of a loading scene.
+            HopEnvController.Current.OnLoadingFinishedBeforeAnim(true);
+            HopEnvController.Current.OnLoadingFinished(true);
+        }
     }
 
     private void OnLaunchComplete()
