@@ -88,9 +88,9 @@ public class CollectAwardsView : PopupPanel
         base.OnShowEffectStart();
         _data = _popupPanelAnimInfo.data as CollectAwardsViewData;
         _collected = false;
-        SetText(titleText, _data.titleKey);
-        SetText(introduceText, _data.introduceKey);
-        SetText(buttonText, _data.buttonKey);
+        OpenGiftView.SetText(titleText, _data.titleKey);
+        OpenGiftView.SetText(introduceText, _data.introduceKey);
+        OpenGiftView.SetText(buttonText, _data.buttonKey);
         if (closeButton != null)
         {
             closeButton.SetActive(_data.showCloseButton);
@@ -99,21 +99,9 @@ public class CollectAwardsView : PopupPanel
         {
             GetAwards();
         }
-        ShowAwards();
+        OpenGiftView.ClearAwardViews(_awardViews);
+        OpenGiftView.AddAwardViews(awardItemTemplate, awardsHolder, _data.awards, _awardViews);
         CreateActor();
-    }
-
-    private static void SetText(Text text, string key)
-    {
-        if (text == null)
-        {
-            return;
-        }
-        text.gameObject.SetActive(!string.IsNullOrEmpty(key));
-        if (!string.IsNullOrEmpty(key))
-        {
-            text.text = LangConfig.Current.GetLangByKey(key);
-        }
     }
 
     /// <summary>
@@ -181,24 +169,6 @@ public class CollectAwardsView : PopupPanel
         }
     }
 
-    private void ShowAwards()
-    {
-        ClearAwardViews();
-        if (awardItemTemplate == null)
-        {
-            return;
-        }
-        Transform holder = awardsHolder != null ? awardsHolder : awardItemTemplate.transform.parent;
-        foreach (SystemAwardItem award in _data.awards)
-        {
-            SystemAwardItemView view = Instantiate(awardItemTemplate.gameObject).GetComponent<SystemAwardItemView>();
-            view.transform.SetParent(holder, false);
-            view.gameObject.SetActive(true);
-            view.UpdateView(award);
-            _awardViews.Add(view);
-        }
-    }
-
     private void CreateActor()
     {
         if (string.IsNullOrEmpty(_data.actorPath))
@@ -224,18 +194,7 @@ public class CollectAwardsView : PopupPanel
             return;
         }
         _collected = true;
-        if (_data.goldDelayInfo != null)
-        {
-            _data.goldDelayInfo.SetDelayTime(0f);
-        }
-        if (_data.energyDelayInfo != null)
-        {
-            _data.energyDelayInfo.SetDelayTime(0f);
-        }
-        if (_data.starDelayInfo != null)
-        {
-            _data.starDelayInfo.SetDelayTime(0f);
-        }
+        OpenGiftView.ReleaseDelayInfos(_data.goldDelayInfo, _data.energyDelayInfo, _data.starDelayInfo);
         SoundManager.Instance.PopupWindowUp();
         PopupPanelManager.Current.HideCollectAwardsView(this);
     }
@@ -253,7 +212,7 @@ public class CollectAwardsView : PopupPanel
     protected override void OnHideEffectDone()
     {
         base.OnHideEffectDone();
-        ClearAwardViews();
+        OpenGiftView.ClearAwardViews(_awardViews);
         if (_actor != null)
         {
             Destroy(_actor);
@@ -269,17 +228,5 @@ public class CollectAwardsView : PopupPanel
                 data.closeCallback();
             }
         }
-    }
-
-    private void ClearAwardViews()
-    {
-        foreach (SystemAwardItemView view in _awardViews)
-        {
-            if (view != null)
-            {
-                Destroy(view.gameObject);
-            }
-        }
-        _awardViews.Clear();
     }
 }

@@ -1,55 +1,11 @@
-using UnityEngine;
-
 /// <summary>
-/// Asks whether to leave a level of the Halloween event, which costs one of the event's attempts.
-/// Keep playing goes back to the level (after a failed level, to the add-moves box); leaving
-/// quits the level.
+/// Asks whether to leave a level of the Halloween event, which costs one of the event's attempts:
+/// the same panel as SummerPromptQuitLevel (and its quitLevelFail flag), with the Halloween prefab.
 /// </summary>
-public class HalloweenPromptQuitLevel : PopupPanel
+public class HalloweenPromptQuitLevel : SummerPromptQuitLevel
 {
-    /// <summary>
-    /// Set before the panel is shown: true when the level was lost, false when the player quits
-    /// with moves left.
-    /// </summary>
-    public static bool quitLevelFail = false;
-
-    public void KeepPlaying()
+    protected override void HidePanel()
     {
-        if (IsShowingOrHiding())
-        {
-            return;
-        }
         PopupPanelManager.Current.HideHalloweenPromptQuitLevel(this);
-        if (quitLevelFail)
-        {
-            PopupPanelManager.Current.ShowAdd5Box(false);
-        }
-    }
-
-    public void OnClose()
-    {
-        if (IsShowingOrHiding())
-        {
-            return;
-        }
-        if (quitLevelFail)
-        {
-            LevelController.Current.OnAddFiveLevelHide(null);
-        }
-        else
-        {
-            LevelController.Current.ComfirmQuitGame();
-        }
-        PopupPanelManager.Current.HideHalloweenPromptQuitLevel(this);
-    }
-
-    public override bool CanEscape()
-    {
-        if (!base.CanEscape())
-        {
-            return false;
-        }
-        OnClose();
-        return true;
     }
 }

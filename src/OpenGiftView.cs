@@ -172,7 +172,7 @@ public class OpenGiftView : PopupPanel
         {
             closeButton.SetActive(false);
         }
-        ClearAwardViews();
+        ClearAwardViews(_awardViews);
         CreateGiftBox();
         CreateActor();
 
@@ -184,7 +184,10 @@ public class OpenGiftView : PopupPanel
         }
     }
 
-    private static void SetText(Text text, string key)
+    /// <summary>
+    /// Shows the text of the language key, or hides the text where there is no key.
+    /// </summary>
+    public static void SetText(Text text, string key)
     {
         if (text == null)
         {
@@ -274,18 +277,7 @@ public class OpenGiftView : PopupPanel
         {
             _giftBoxSpine.AnimationState.SetAnimation(0, ANIM_OPEN, false);
         }
-        if (awardItemTemplate != null)
-        {
-            Transform holder = awardsHolder != null ? awardsHolder : awardItemTemplate.transform.parent;
-            foreach (SystemAwardItem award in _data.awards)
-            {
-                SystemAwardItemView view = Instantiate(awardItemTemplate.gameObject).GetComponent<SystemAwardItemView>();
-                view.transform.SetParent(holder, false);
-                view.gameObject.SetActive(true);
-                view.UpdateView(award);
-                _awardViews.Add(view);
-            }
-        }
+        AddAwardViews(awardItemTemplate, awardsHolder, _data.awards, _awardViews);
         if (closeButton != null)
         {
             closeButton.SetActive(_data.showCloseButton);
@@ -294,30 +286,56 @@ public class OpenGiftView : PopupPanel
     }
 
     /// <summary>
-    /// The counters held back for these rewards count up now.
+    /// A view of the template for each reward, under awardsHolder (else beside the template), added
+    /// to views; none without a template.
     /// </summary>
+    public static void AddAwardViews(SystemAwardItemView awardItemTemplate, Transform awardsHolder, List<SystemAwardItem> awards, List<SystemAwardItemView> views)
+    {
+        if (awardItemTemplate == null)
+        {
+            return;
+        }
+        Transform holder = awardsHolder != null ? awardsHolder : awardItemTemplate.transform.parent;
+        foreach (SystemAwardItem award in awards)
+        {
+            SystemAwardItemView view = Instantiate(awardItemTemplate.gameObject).GetComponent<SystemAwardItemView>();
+            view.transform.SetParent(holder, false);
+            view.gameObject.SetActive(true);
+            view.UpdateView(award);
+            views.Add(view);
+        }
+    }
+
     private void Collect()
     {
         _state = State.Collected;
-        if (_data.goldDelayInfo != null)
-        {
-            _data.goldDelayInfo.SetDelayTime(0f);
-        }
-        if (_data.energyDelayInfo != null)
-        {
-            _data.energyDelayInfo.SetDelayTime(0f);
-        }
-        if (_data.starDelayInfo != null)
-        {
-            _data.starDelayInfo.SetDelayTime(0f);
-        }
+        ReleaseDelayInfos(_data.goldDelayInfo, _data.energyDelayInfo, _data.starDelayInfo);
         PopupPanelManager.Current.HideOpenGiftView(this);
+    }
+
+    /// <summary>
+    /// The counters held back for these rewards count up now.
+    /// </summary>
+    public static void ReleaseDelayInfos(PropertyViewDelayInfo<int> goldDelayInfo, PropertyViewDelayInfo<EnergyStruct> energyDelayInfo, PropertyViewDelayInfo<int> starDelayInfo)
+    {
+        if (goldDelayInfo != null)
+        {
+            goldDelayInfo.SetDelayTime(0f);
+        }
+        if (energyDelayInfo != null)
+        {
+            energyDelayInfo.SetDelayTime(0f);
+        }
+        if (starDelayInfo != null)
+        {
+            starDelayInfo.SetDelayTime(0f);
+        }
     }
 
     protected override void OnHideEffectDone()
     {
         base.OnHideEffectDone();
-        ClearAwardViews();
+        ClearAwardViews(_awardViews);
         if (_giftBox != null)
         {
             Destroy(_giftBox);
@@ -343,15 +361,15 @@ public class OpenGiftView : PopupPanel
         }
     }
 
-    private void ClearAwardViews()
+    public static void ClearAwardViews(List<SystemAwardItemView> views)
     {
-        foreach (SystemAwardItemView view in _awardViews)
+        foreach (SystemAwardItemView view in views)
         {
             if (view != null)
             {
                 Destroy(view.gameObject);
             }
         }
-        _awardViews.Clear();
+        views.Clear();
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Asks whether to leave a level of the beach party event, which costs one of the event's attempts.
 /// Keep playing goes back to the level (after a failed level, to the add-moves box); leaving
-/// quits the level.
+/// quits the level. HalloweenPromptQuitLevel is the same panel for the Halloween event.
 /// </summary>
 public class SummerPromptQuitLevel : PopupPanel
 {
@@ -19,7 +19,7 @@ public class SummerPromptQuitLevel : PopupPanel
         {
             return;
         }
-        PopupPanelManager.Current.HideSummerPromptQuitLevel(this);
+        HidePanel();
         if (quitLevelFail)
         {
             PopupPanelManager.Current.ShowAdd5Box(false);
@@ -40,7 +40,7 @@ public class SummerPromptQuitLevel : PopupPanel
         {
             LevelController.Current.ComfirmQuitGame();
         }
-        PopupPanelManager.Current.HideSummerPromptQuitLevel(this);
+        HidePanel();
     }
 
     public override bool CanEscape()
@@ -51,5 +51,13 @@ public class SummerPromptQuitLevel : PopupPanel
         }
         OnClose();
         return true;
+    }
+
+    /// <summary>
+    /// Closes the panel through its own PopupPanelManager entry.
+    /// </summary>
+    protected virtual void HidePanel()
+    {
+        PopupPanelManager.Current.HideSummerPromptQuitLevel(this);
     }
 }
