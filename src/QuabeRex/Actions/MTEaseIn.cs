@@ -8,12 +8,20 @@ namespace QuabeRex.Actions
     public class MTEaseIn : MTFiniteTimeAction
     {
         private readonly MTFiniteTimeAction _action;
-        private readonly float _rate;
+        protected readonly float _rate;
 
         public MTEaseIn(MTFiniteTimeAction action, float rate) : base(action.Duration)
         {
             _action = action;
             _rate = rate;
+        }
+
+        /// <summary>
+        /// The inner action's progress at the given share of the time.
+        /// </summary>
+        protected virtual float Ease(float time)
+        {
+            return Mathf.Pow(time, _rate);
         }
 
         protected internal override MTActionState StartAction(GameObject target)
@@ -23,18 +31,18 @@ namespace QuabeRex.Actions
 
         private class State : MTFiniteTimeActionState
         {
-            private readonly float _rate;
+            private readonly MTEaseIn _ease;
             private readonly MTActionState _inner;
 
             public State(MTEaseIn action, GameObject target) : base(action, target)
             {
-                _rate = action._rate;
+                _ease = action;
                 _inner = action._action.StartAction(target);
             }
 
             public override void Update(float time)
             {
-                _inner.Update(Mathf.Pow(time, _rate));
+                _inner.Update(_ease.Ease(time));
             }
 
             public override void Stop()
