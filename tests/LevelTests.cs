@@ -4,9 +4,10 @@ using Xunit;
 public class LevelTests
 {
     /// <summary>
-    /// From the home map of a new user into level 1 through the start box.
+    /// From the home map of a new user into level 1 through the start box, as the tutorial's
+    /// hints on the map and in the start box point.
     /// </summary>
-    private static TestGame InLevelOne()
+    internal static TestGame InLevelOne()
     {
         var game = new TestGame();
         game.Do("wait 6");
@@ -28,6 +29,9 @@ public class LevelTests
             int cash = Singleton<GameManager>.Instance.User.Cash;
             Assert.Equal("1", TestGame.Text("Targets/Require1/Content/Num"));
 
+            game.Do("swipe Element_6_7 up");
+            game.Do("wait 3");
+            game.Do("tap TutorLayer(Clone)");
             game.Do("swipe Element_2_0 right");
             game.Do("wait 60");
             Assert.True(TestGame.Shows("StarAwards(Clone)"));
@@ -45,7 +49,7 @@ public class LevelTests
     {
         using (var game = InLevelOne())
         {
-            game.Do("swipe Element_7_5 down");
+            game.Do("swipe Element_6_7 up");
             game.Do("wait 3");
             game.Do("tap BtSetting");
             game.Do("wait 1");
