@@ -32,7 +32,7 @@ public abstract class LevelStartBase : PopupPanel {
 
 	private bool _updateProps;
 
-	private const string TUTOR_START_NAME = "start";
+	public const string TUTOR_START_NAME = "start";
 
 	public static bool IsRetry = false;
 

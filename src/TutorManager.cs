@@ -59,6 +59,11 @@ public class TutorManager : Singleton<TutorManager>
     /// </summary>
     public bool active = true;
 
+    /// <summary>
+    /// The names under which the screens of scene 0, 1 and 2 offer their objects.
+    /// </summary>
+    private static readonly string[] SCENE_TUTOR_NAMES = { MapManager.TUTOR_NAME, LevelStartBase.TUTOR_START_NAME, LevelController.TUTOR_NAME };
+
     private static Dictionary<string, TutorObj> _tutorObjs = new Dictionary<string, TutorObj>();
 
     private List<TutoStep> _steps = new List<TutoStep>();
@@ -82,7 +87,7 @@ public class TutorManager : Singleton<TutorManager>
     public static void UnRegist(string name)
     {
         _tutorObjs.Remove(name);
-        // A step that shows objects of the screen being left goes with it.
+        // A step of the screen being left, or that shows objects of it, goes with it.
         if (Instance != null && Instance._current != null)
         {
             Instance.CloseIfUsing(name);
@@ -295,6 +300,11 @@ public class TutorManager : Singleton<TutorManager>
 
     private void CloseIfUsing(string tutorObjName)
     {
+        if (_current.actScene < SCENE_TUTOR_NAMES.Length && SCENE_TUTOR_NAMES[_current.actScene] == tutorObjName)
+        {
+            CloseCurrent();
+            return;
+        }
         for (int i = 0; i < _current.gameObjNames.Count; i++)
         {
             if (FindObject(_current.gameObjNames[i]) == null)

@@ -1,3 +1,4 @@
+using QuabeRex;
 using Xunit;
 
 public class TutorTests
@@ -40,6 +41,24 @@ public class TutorTests
 
             game.Do("tap TutorLayer(Clone)");
             Assert.False(TestGame.Shows("TutorLayer(Clone)"));
+        }
+    }
+
+    /// <summary>
+    /// A step of the level left before its swap ends with the level, so the map's step shows again.
+    /// </summary>
+    [Fact]
+    public void LeavingLevelOneDuringItsStepShowsTheMapsHintAgain()
+    {
+        using (var game = LevelTests.InLevelOne())
+        {
+            game.Do("tap BtSetting");
+            game.Do("wait 1");
+            game.Do("tap BtExit");
+            game.Do("wait 8");
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.Equal("Tap Play to start your first level!", TestGame.Text(Hint));
         }
     }
 }
