@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Map object with several looks (skins): the children of its "Skins" child, or its own children
-/// when it has none. At most one skin is shown; index -1 shows none, as for an object not built
-/// yet. The saved skin comes from the map user's skin status of the object's skinId.
+/// when it has none. Skins count from 1, the first child being skin 1; at most one is shown, and
+/// index -1 shows none, as for an object not built yet. The saved skin comes from the map user's
+/// skin status of the object's skinId.
 /// </summary>
 public class MapEnviromentObject : MapObject
 {
@@ -47,11 +48,11 @@ public class MapEnviromentObject : MapObject
 
     public GameObject GetSkin(int index)
     {
-        if (index < 0 || index >= SkinsRoot.childCount)
+        if (index < 1 || index > SkinsRoot.childCount)
         {
             return null;
         }
-        return SkinsRoot.GetChild(index).gameObject;
+        return SkinsRoot.GetChild(index - 1).gameObject;
     }
 
     public virtual void SetSkin(int index)
@@ -59,9 +60,9 @@ public class MapEnviromentObject : MapObject
         int count = SkinsRoot.childCount;
         for (int i = 0; i < count; i++)
         {
-            SkinsRoot.GetChild(i).gameObject.SetActive(i == index);
+            SkinsRoot.GetChild(i).gameObject.SetActive(i == index - 1);
         }
-        _currentSkinIndex = index >= 0 && index < count ? index : -1;
+        _currentSkinIndex = index >= 1 && index <= count ? index : -1;
     }
 
     /// <summary>
