@@ -44,6 +44,9 @@ namespace Host
                     case "tap":
                         Tap(Find(Rest(words, 1)));
                         break;
+                    case "hold":
+                        Tap(Find(words[1]), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        break;
                     case "swipe":
                         Swipe(Find(words[1]), words.Length > 2 ? words[2] : string.Empty);
                         break;
@@ -235,7 +238,11 @@ namespace Host
             }
         }
 
-        private static void Tap(GameObject go)
+        /// <summary>
+        /// Clicks the object's button or toggle; on any other object, presses it, holds it for the
+        /// given game time (a long press) and lets go.
+        /// </summary>
+        private static void Tap(GameObject go, float holdSeconds = 0f)
         {
             Button button = go.GetComponent<Button>();
             if (button != null)
@@ -261,6 +268,10 @@ namespace Host
             {
                 h.OnPointerDown(data);
                 handled = true;
+            }
+            if (holdSeconds > 0f)
+            {
+                EngineHost.Run(holdSeconds);
             }
             foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>())
             {

@@ -22,6 +22,37 @@ public class SkinTests
     }
 
     [Fact]
+    public void ASkinChosenInThePanelIsKeptAfterARestartAndCancellingKeepsTheOldOne()
+    {
+        string save;
+        using (var game = PopupTests.OnTheMap())
+        {
+            Assert.Equal("Sofa1", SofaShown());
+            game.Do("hold Entrance_Sofa 1.2");
+            Assert.True(SkinCustomizePanel.Current.IsShow);
+            game.Do("tap Items/2");
+            game.Do("tap ConfirmButton");
+            game.Do("wait 1");
+            Assert.False(TestGame.Shows("SkinCustomizePanel/Content"));
+            Assert.Equal("Sofa2", SofaShown());
+            save = game.SaveFolder;
+        }
+        using (var game = PopupTests.OnTheMap(save))
+        {
+            Assert.Equal("Sofa2", SofaShown());
+            game.Do("hold Entrance_Sofa 1.2");
+            game.Do("tap Items/1");
+            Assert.Equal("Sofa1", SofaShown());
+            game.Do("tap CancelButton");
+            game.Do("wait 1");
+
+            Assert.False(TestGame.Shows("SkinCustomizePanel/Content"));
+            Assert.Equal("Sofa2", SofaShown());
+            Assert.Equal(2, Singleton<GameManager>.Instance.User.GetSkinStatus("EntranceSofa", false).CurrSkin);
+        }
+    }
+
+    [Fact]
     public void TheSkinPreviewShowsThePreviewedSkinAndBackShowsTheSavedOneAgain()
     {
         using (var game = PopupTests.OnTheMap())
@@ -32,6 +63,48 @@ public class SkinTests
             game.Do("tap SkinPreviewUI(Clone)/BackButton");
             game.Do("wait 1");
             Assert.Equal("Sofa1", SofaShown());
+        }
+    }
+
+    [Fact]
+    public void InEditModeATapEditsAnObjectsSkinAndTheCameraWaitsForThePanel()
+    {
+        using (var game = PopupTests.OnTheMap())
+        {
+            game.Do("tap Entrance_Sofa");
+            Assert.False(SkinCustomizePanel.Current.IsShow);
+
+            // As the edit button of the time-limited house's map does.
+            HopEnvController.Current.Status = HopEnvStatus.Editer;
+            Assert.True(HopEnvController.Current.mapCamera.Operable);
+            game.Do("tap Entrance_Sofa");
+            Assert.True(SkinCustomizePanel.Current.IsShow);
+            Assert.False(HopEnvController.Current.mapCamera.Operable);
+            game.Do("tap CancelButton");
+            game.Do("wait 1");
+
+            Assert.True(HopEnvController.Current.mapCamera.Operable);
+        }
+    }
+
+    [Fact]
+    public void ANewStyleIsOfferedInThePanelAndWithTooFewCoinsConfirmOpensTheShop()
+    {
+        using (var game = PopupTests.OnTheMap())
+        {
+            // As a visit to a friend using it does.
+            Singleton<GameManager>.Instance.User.GetSkinStatus("EntranceSofa", true).UnlockSkin(3, true);
+            game.Do("wait 1");
+            Assert.True(SkinCustomizePanel.Current.IsShow);
+            Assert.True(TestGame.Shows("Items/3/Selected"));
+            Assert.Equal("Sofa3", SofaShown());
+            Assert.Equal("150", TestGame.Text("Unowned/CoinNum"));
+
+            game.Do("tap ConfirmButton");
+            game.Do("wait 1");
+            Assert.True(TestGame.Shows("DiamondShop(Clone)"));
+            Assert.True(SkinCustomizePanel.Current.IsShow);
+            Assert.Equal(100, Singleton<GameManager>.Instance.User.Cash);
         }
     }
 }
