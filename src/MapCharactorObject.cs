@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Character walking on the home map. Its looks are the children of its "Skins" child; it walks
 /// to points it is sent to while the map is not paused, and shows its water effect (child
-/// "WaterEffect") while it wades.
+/// "WaterEffect") while it wades. A tap on a character the player has met opens its info box.
 /// </summary>
 public class MapCharactorObject : MapObject
 {
@@ -75,6 +75,21 @@ public class MapCharactorObject : MapObject
             skins.GetChild(i).gameObject.SetActive(i == index);
         }
         _currentSkinIndex = index >= 0 && index < count ? index : -1;
+    }
+
+    /// <summary>
+    /// The box is told whether the character has news the player has not seen; from then on it
+    /// counts as seen.
+    /// </summary>
+    public override void OnClick()
+    {
+        base.OnClick();
+        CharacterInfoUserModel.CharacterItemModel character = Singleton<GameManager>.Instance.User.GetDataModel<CharacterInfoUserModel>().GetCharacterById(id);
+        if (character != null)
+        {
+            PopupPanelManager.Current.ShowCharacterInfoBox(new CharacterInfoBoxData(id, character.NewInfoToCheck));
+            character.NewInfoToCheck = false;
+        }
     }
 
     public bool IsPuase()

@@ -67,6 +67,28 @@ public class SkinTests
     }
 
     [Fact]
+    public void TappingACharacterOnceMetShowsItsInfoAndFunFactsFromItsTables()
+    {
+        using (var game = PopupTests.OnTheMap())
+        {
+            game.Do("tap C3");
+            game.Do("wait 1");
+            Assert.False(TestGame.Shows("CharacterInfoBox(Clone)"));
+
+            UserModel user = Singleton<GameManager>.Instance.User;
+            user.GetTaskInfo("T_EntranceGreetVisitor").SetStatus(TaskStatus.Finish, false);
+            user.GetTaskInfo("T_EntranceMeettheNeighbors").SetStatus(TaskStatus.Finish, false);
+            game.Do("tap C3");
+            game.Do("wait 1");
+
+            Assert.Equal("Sam Parker", TestGame.Text("CharacterInfoBox(Clone)/Content/FullName"));
+            Assert.Equal("The neighbor", TestGame.Text("CharacterInfoBox(Clone)/Content/Relation"));
+            Assert.Equal("Sam grows tomatoes on the roof.", TestGame.Text("CharacterInfoBox(Clone)/Content/FunFacts/FunFact/Text"));
+            Assert.False(user.GetDataModel<CharacterInfoUserModel>().GetCharacterById("C3").NewInfoToCheck);
+        }
+    }
+
+    [Fact]
     public void InEditModeATapEditsAnObjectsSkinAndTheCameraWaitsForThePanel()
     {
         using (var game = PopupTests.OnTheMap())
