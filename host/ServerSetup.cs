@@ -20,14 +20,14 @@ namespace Host
         // URL base -> the stand-in's address for it, longest base first.
         private static List<KeyValuePair<string, string>> s_Map = new List<KeyValuePair<string, string>>();
 
-        public static GameServerStandIn Start(string root, string saveDir)
+        public static GameServerStandIn Start(string root, string saveDir, string dataDir = null)
         {
             JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "host", "settings.json")))["servers"] as JsonObject;
             if (settings == null)
             {
                 throw new InvalidDataException("host/settings.json has no \"servers\" part");
             }
-            string data = Path.Combine(root, (string)settings["data"] ?? Path.Combine("stubs", "Servers", "Data"));
+            string data = dataDir ?? Path.Combine(root, (string)settings["data"] ?? Path.Combine("stubs", "Servers", "Data"));
             string state = (string)settings["state"];
             if (!string.IsNullOrEmpty(state))
             {

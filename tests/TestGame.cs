@@ -15,10 +15,13 @@ public sealed class TestGame : IDisposable
     public readonly Player Player;
     private readonly Servers.GameServerStandIn _servers;
 
-    public TestGame(string saveFolder = null)
+    /// <summary>
+    /// dataFolder, when given, is the servers' data folder in place of stubs/Servers/Data.
+    /// </summary>
+    public TestGame(string saveFolder = null, string dataFolder = null)
     {
         SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder);
+        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder, dataFolder);
         Player = new Player(new StringWriter());
     }
 
