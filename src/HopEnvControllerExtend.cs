@@ -206,13 +206,13 @@ public partial class HopEnvController : MonoBehaviour
 	
 	/// <summary>
 	/// _visitId, the Facebook id and the name are kept after the reset; only the step, model, flags
-	/// and back status are cleared.
+	/// and back status are cleared (the back status to Normal: back to the status before the visit).
 	/// </summary>
 	private void ResetVisitInfo()
 	{
 		_visitStep = -1;
         _fakeSkinKey = string.Empty;
-		_visitBackStatus = HopEnvStatus.None;
+		_visitBackStatus = HopEnvStatus.Normal;
 		_visitUserModel = null;
 		_visitHightDataVersion = false;
 		QuabeRex.Singleton<GameManager>.Instance.SaveData();

@@ -66,4 +66,31 @@ public class MapTests
             Assert.True(TestGame.Shows("MapUIWorldMap(Clone)"));
         }
     }
+
+    [Fact]
+    public void VisitingAFriendShowsTheirHouseAndHomeRestoresTheMapTwiceInARow()
+    {
+        using (var game = OnTheMap())
+        {
+            UserModel player = Singleton<GameManager>.Instance.User;
+            Assert.Equal("2", TestGame.Text("MapUISocial/FriendsCount"));
+            for (int visit = 0; visit < 2; visit++)
+            {
+                game.Do("tap VisitButton");
+                game.Do("wait 6");
+                Assert.Equal(HopEnvStatus.Visit, HopEnvController.Current.Status);
+                Assert.Contains(MapManager.Current.User.FbName, new[] { "Mia", "Leo" });
+                Assert.True(TestGame.Shows("HopEnv/Bedroom/Content"));
+                Assert.False(TestGame.Shows("MapUINormal/PlayButton"));
+
+                game.Do("tap HomeButton");
+                game.Do("wait 6");
+                Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+                Assert.Same(player, MapManager.Current.User);
+                Assert.False(TestGame.Shows("HopEnv/Bedroom/Content"));
+                Assert.True(TestGame.Shows("MapUINormal/PlayButton"));
+                Assert.True(TestGame.Shows("MapUISocial/VisitButton"));
+            }
+        }
+    }
 }

@@ -209,7 +209,9 @@ namespace Servers
             {
                 foreach (JsonNode row in rows)
                 {
-                    friends.Add(row.DeepClone());
+                    JsonObject friend = (JsonObject)row.DeepClone();
+                    friend.Remove("save");
+                    friends.Add(friend);
                 }
             }
             var others = new List<KeyValuePair<long, string>>();
@@ -230,8 +232,24 @@ namespace Servers
         }
 
         /// <summary>
-        /// The save of the player to visit (any other player with a save when vid is empty), with
-        /// vid, dataVersion, vfbId and vfbName; an empty object when there is none.
+        /// The game's own friend of that uid in friends.json, whose house is its "save"; null if none.
+        /// </summary>
+        private JsonObject GameFriend(string uid)
+        {
+            foreach (JsonObject row in Rows("friends.json", "friends"))
+            {
+                if (GameServerStandIn.Str(row, "uid") == uid)
+                {
+                    return row;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The save of the player to visit (any other player with a save when vid is empty; a game's
+        /// own friend's from friends.json), with vid, dataVersion, vfbId and vfbName; an empty object
+        /// when there is none.
         /// </summary>
         private Reply Visit(string uid, string vid)
         {
@@ -247,7 +265,7 @@ namespace Servers
                 }
                 vid = candidates.Count > 0 ? candidates[_random.Next(candidates.Count)] : null;
             }
-            JsonObject target = vid != null ? Users[vid] as JsonObject : null;
+            JsonObject target = vid != null ? Users[vid] as JsonObject ?? GameFriend(vid) : null;
             JsonObject save = target?["save"] as JsonObject;
             if (save == null)
             {
