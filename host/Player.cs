@@ -155,7 +155,7 @@ namespace Host
                 }
             }
             Button button = t.GetComponent<Button>();
-            if (button != null)
+            if (button != null && Hits(t.gameObject))
             {
                 line += button.interactable ? " [button]" : " [button off]";
             }
@@ -235,12 +235,21 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// Whether a tap reaches the object: as Unity's raycast, only through a graphic on it or on
+        /// an active child.
+        /// </summary>
+        private static bool Hits(GameObject go)
+        {
+            return go.GetComponentInChildren<Graphic>() != null;
+        }
+
         private static void Tap(GameObject go)
         {
             Button button = go.GetComponent<Button>();
             if (button != null)
             {
-                if (button.interactable)
+                if (button.interactable && Hits(go))
                 {
                     button.onClick.Invoke();
                 }

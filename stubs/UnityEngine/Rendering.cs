@@ -326,12 +326,64 @@ namespace UnityEngine
         }
     }
 
+    // An animator controller: its states (the first is the one entered), each playing a clip, and the
+    // transitions from any state, taken when all their conditions hold (the triggers among them are
+    // used up).
     public class RuntimeAnimatorController : Object
     {
+        public AnimatorControllerState[] states = new AnimatorControllerState[0];
+        public AnimatorControllerTransition[] transitions = new AnimatorControllerTransition[0];
     }
 
+    [Serializable]
+    public class AnimatorControllerState
+    {
+        public string name;
+        public AnimationClip motion;
+    }
+
+    [Serializable]
+    public class AnimatorControllerTransition
+    {
+        public string destination;
+        public AnimatorCondition[] conditions = new AnimatorCondition[0];
+    }
+
+    [Serializable]
+    public class AnimatorCondition
+    {
+        public string parameter;
+        public AnimatorConditionMode mode;
+        public float threshold;
+    }
+
+    public enum AnimatorConditionMode
+    {
+        If,
+        IfNot,
+        Greater,
+        Less,
+        Equals,
+        NotEqual,
+    }
+
+    // A clip's length and the events it calls on the animated object as its time passes them.
     public sealed class AnimationClip : Object
     {
+        public float length;
+        public bool isLooping;
+        public AnimationEvent[] events = new AnimationEvent[0];
+    }
+
+    // A call to the method functionName of the animated object's scripts, with the parameter of the
+    // method's type.
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+        public float floatParameter;
+        public string stringParameter;
     }
 
     public struct AnimatorStateInfo
@@ -344,7 +396,9 @@ namespace UnityEngine
         public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
     }
 
-    // Plays named states on the game clock (each state is taken to last one second, as clips are not here) and keeps its parameters.
+    // Plays named states on the game clock and keeps its parameters. Without a controller each state
+    // is taken to last one second; with one, the controller's transitions are taken and the clips'
+    // events called.
     public sealed class Animator : Behaviour
     {
         private const float StateLength = 1f;
@@ -352,8 +406,11 @@ namespace UnityEngine
         private int m_State;
         private float m_StateTime;
         private bool m_Ticking;
+        private AnimationClip m_Clip;
 
         public float speed { get; set; } = 1f;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         internal override void OnAddedToGameObject()
         {
@@ -384,19 +441,105 @@ namespace UnityEngine
             return (int)(crc ^ 0xFFFFFFFFu);
         }
 
-        public void Update(float deltaTime) { m_StateTime += deltaTime * speed; }
+        public void Update(float deltaTime)
+        {
+            if (runtimeAnimatorController != null)
+            {
+                if (m_Clip == null && runtimeAnimatorController.states.Length > 0) Play(runtimeAnimatorController.states[0].name);
+                TakeTransition();
+            }
+            float from = m_StateTime;
+            m_StateTime += deltaTime * speed;
+            if (m_Clip != null) FireEvents(m_Clip, from, m_StateTime);
+        }
+
+        private void TakeTransition()
+        {
+            foreach (AnimatorControllerTransition t in runtimeAnimatorController.transitions)
+            {
+                if (!Array.TrueForAll(t.conditions, Holds)) continue;
+                foreach (AnimatorCondition c in t.conditions)
+                {
+                    if (Get(StringToHash(c.parameter), (object)null) is bool) m_Parameters[StringToHash(c.parameter)] = false;
+                }
+                Play(t.destination);
+                return;
+            }
+        }
+
+        private bool Holds(AnimatorCondition c)
+        {
+            object v = Get(StringToHash(c.parameter), (object)null);
+            float n = v is int ? (int)v : v is float ? (float)v : 0f;
+            switch (c.mode)
+            {
+                case AnimatorConditionMode.If: return v is bool && (bool)v;
+                case AnimatorConditionMode.IfNot: return !(v is bool && (bool)v);
+                case AnimatorConditionMode.Greater: return n > c.threshold;
+                case AnimatorConditionMode.Less: return n < c.threshold;
+                case AnimatorConditionMode.Equals: return n == c.threshold;
+                default: return n != c.threshold;
+            }
+        }
+
+        // Calls the events of the clip whose time lies in [from, to), going round a looping clip.
+        private void FireEvents(AnimationClip clip, float from, float to)
+        {
+            float offset = 0f;
+            if (clip.isLooping && clip.length > 0f)
+            {
+                offset = (float)Math.Floor(from / clip.length) * clip.length;
+            }
+            while (true)
+            {
+                foreach (AnimationEvent e in clip.events)
+                {
+                    float t = e.time + offset;
+                    if (t >= from && t < to && clip == m_Clip) Fire(e);
+                }
+                offset += clip.length;
+                if (!clip.isLooping || clip.length <= 0f || offset >= to) return;
+            }
+        }
+
+        private void Fire(AnimationEvent e)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (Component c in m_GameObject.m_Components.ToArray())
+            {
+                if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                foreach (System.Reflection.MethodInfo m in c.GetType().GetMethods(flags))
+                {
+                    System.Reflection.ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != e.functionName || ps.Length > 1) continue;
+                    Type p = ps.Length == 0 ? null : ps[0].ParameterType;
+                    object arg = p == null ? null : p.IsEnum ? Enum.ToObject(p, e.intParameter) : p == typeof(int) ? e.intParameter
+                        : p == typeof(float) ? e.floatParameter : p == typeof(string) ? e.stringParameter : p == typeof(AnimationEvent) ? (object)e : null;
+                    Messages.Invoke(c, m, p == null ? null : new[] { arg });
+                    break;
+                }
+            }
+        }
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             m_State = stateNameHash;
-            m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
+            m_Clip = null;
+            if (runtimeAnimatorController != null)
+            {
+                AnimatorControllerState state = Array.Find(runtimeAnimatorController.states, st => StringToHash(st.name) == stateNameHash);
+                if (state != null) m_Clip = state.motion;
+            }
+            m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * Length;
         }
+
+        private float Length { get { return m_Clip != null ? m_Clip.length : StateLength; } }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_Hash = m_State, m_Time = m_StateTime, m_Length = StateLength, m_Speed = speed };
+            return new AnimatorStateInfo { m_Hash = m_State, m_Time = m_StateTime, m_Length = Length, m_Speed = speed };
         }
 
         // States change at once (no transitions without an animator controller).
