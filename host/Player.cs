@@ -158,7 +158,7 @@ namespace Host
                 }
             }
             Button button = t.GetComponent<Button>();
-            if (button != null)
+            if (button != null && Hits(t.gameObject))
             {
                 line += button.interactable ? " [button]" : " [button off]";
             }
@@ -239,6 +239,15 @@ namespace Host
         }
 
         /// <summary>
+        /// Whether a tap reaches the object: as Unity's raycast, only through a graphic on it or on
+        /// an active child.
+        /// </summary>
+        private static bool Hits(GameObject go)
+        {
+            return go.GetComponentInChildren<Graphic>() != null;
+        }
+
+        /// <summary>
         /// Clicks the object's button or toggle; on any other object, presses it, holds it for the
         /// given game time (a long press) and lets go.
         /// </summary>
@@ -247,7 +256,7 @@ namespace Host
             Button button = go.GetComponent<Button>();
             if (button != null)
             {
-                if (button.interactable)
+                if (button.interactable && Hits(go))
                 {
                     button.onClick.Invoke();
                 }
