@@ -320,6 +320,23 @@ public class GameServerHelper : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// A friend mail of the type (a life sent, or asked for) to each of the friends; the server puts
+    /// it in their mail lists.
+    /// </summary>
+    public void SendMail(MailData.EMailType type, List<string> uids)
+    {
+        MTJSONObject param = MTJSONObject.CreateDict();
+        param.Add("type", (int)type);
+        MTJSONObject uidList = MTJSONObject.CreateList();
+        foreach (string uid in uids)
+        {
+            uidList.Add(uid);
+        }
+        param.Add("uids", uidList);
+        Request(GameServerRequestCmd.sendMail, param, null);
+    }
+
     public void ReplyMail(bool accept, params string[] ids)
     {
         MTJSONObject param = MTJSONObject.CreateDict();

@@ -10,6 +10,7 @@ public enum GameServerRequestCmd
     visit,
     getAdsInfo,
     getMailList,
+    sendMail,
     replyMail,
     getImportantMsgList,
     claimImportantMsg,

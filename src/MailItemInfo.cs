@@ -75,7 +75,7 @@ public class MailItemInfo : MonoBehaviour
         }
         if (refuseButton != null)
         {
-            refuseButton.gameObject.SetActive(data.mailType == MailData.EMailType.FriendRequest);
+            refuseButton.gameObject.SetActive(data.mailType == MailData.EMailType.FriendRequest || data.mailType == MailData.EMailType.AskForLive);
         }
     }
 

@@ -5,9 +5,10 @@ using QuabeRex;
 using QuabeRex.Utils;
 
 /// <summary>
-/// Sends lives to friends or asks them for lives, as the data says. It lists how many friends the
-/// action can go to today and goes to all of them at once; each friend can then be sent to (or
-/// asked) again the next day. Without Facebook it offers to connect first.
+/// Sends lives to friends or asks them for lives, as the data says, as friend mails through the game
+/// server. It lists how many friends the action can go to today and goes to all of them at once;
+/// each friend can then be sent to (or asked) again the next day. Without Facebook it offers to
+/// connect first.
 /// </summary>
 public class SendMessageBox : PopupPanel
 {
@@ -45,8 +46,8 @@ public class SendMessageBox : PopupPanel
     }
 
     /// <summary>
-    /// Marks every listed friend as sent to (or asked) now; the times go to the server with the
-    /// player's data.
+    /// Mails every listed friend a life (or an ask for one) and marks them as sent to (or asked)
+    /// now; the times go to the server with the player's data.
     /// </summary>
     public void OnSend()
     {
@@ -55,8 +56,10 @@ public class SendMessageBox : PopupPanel
             return;
         }
         long now = TimeUtil.GetUTCTimestamp();
+        List<string> uids = new List<string>();
         foreach (FriendModel friend in _friends)
         {
+            uids.Add(friend.uid);
             if (_info.actionType == FriendActionType.Send)
             {
                 friend.lastSendTime = now;
@@ -65,6 +68,10 @@ public class SendMessageBox : PopupPanel
             {
                 friend.lastAskTime = now;
             }
+        }
+        if (uids.Count > 0)
+        {
+            GameServerHelper.Instance.SendMail(_info.actionType == FriendActionType.Send ? MailData.EMailType.ReceiveLive : MailData.EMailType.AskForLive, uids);
         }
         Singleton<GameManager>.Instance.MarkUserDataSyncIsDirty();
         Singleton<GameManager>.Instance.SaveData();

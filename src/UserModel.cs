@@ -940,12 +940,20 @@ public class UserModel
     }
 
     /// <summary>
-    /// Takes friend records from the server: with replaceAll the full list, which replaces the old
-    /// one, else records to add or update. Send and ask times of known friends are kept.
+    /// Takes friend records from the server: with replaceFacebookFriends the full list of Facebook
+    /// friends, which replaces the old ones, else records to add or update. The game's own friends
+    /// and the send and ask times of known friends are kept.
     /// </summary>
-    public void UpdateFriendModels(List<MTJSONObject> friends, bool replaceAll)
+    public void UpdateFriendModels(List<MTJSONObject> friends, bool replaceFacebookFriends)
     {
-        Dictionary<string, FriendModel> result = replaceAll ? new Dictionary<string, FriendModel>() : new Dictionary<string, FriendModel>(_friends);
+        Dictionary<string, FriendModel> result = new Dictionary<string, FriendModel>();
+        foreach (FriendModel old in _friends.Values)
+        {
+            if (!replaceFacebookFriends || !old.isFriendType(FriendType.Facebook))
+            {
+                result[old.uid] = old;
+            }
+        }
         if (friends != null)
         {
             for (int i = 0; i < friends.Count; i++)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -18,8 +19,31 @@ public sealed class TestGame : IDisposable
     public TestGame(string saveFolder = null)
     {
         SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        DropSingletons();
         _servers = Program.Start(Program.FindProjectRoot(), SaveFolder);
         Player = new Player(new StringWriter());
+    }
+
+    /// <summary>
+    /// Each game starts as in a new process: the game's lazily made singletons (a static field of
+    /// the class's own type) are dropped.
+    /// </summary>
+    private static void DropSingletons()
+    {
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type) || type.ContainsGenericParameters)
+            {
+                continue;
+            }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
     }
 
     /// <summary>

@@ -1,8 +1,9 @@
 // Stand-in for the game's servers: the game server. Every command is a signed JSON post to
 // <prefix>/<cmd> ({cmd, uid, fbId, version, appVersion, time, data}); the answer is JSON with
-// "code" (0: done). It keeps each player's synced save, Facebook friend ids, replied mails,
-// claimed messages and deep-link awards, and serves mails, messages, the activity schedule,
-// robots, ads and emergency stops from its data files.
+// "code" (0: done). It keeps each player's synced save, Facebook friend ids, the friend mails
+// (lives sent and asked for) waiting for them, replied mails, claimed messages and deep-link
+// awards, and serves mails, messages, the activity schedule, robots, ads and emergency stops from
+// its data files.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -15,6 +16,10 @@ namespace Servers
         private const int CODE_BAD_REQUEST = 1;
         private const int CODE_REFUSED = 2;
         private const int CODE_BAD_SIGN = 3;
+
+        // Friend mail types: a life sent, a life asked for.
+        private const long MAIL_RECEIVE_LIFE = 2;
+        private const long MAIL_ASK_FOR_LIFE = 3;
 
         // Deep-link award status: 0 given; the others name the error text the client shows.
         private const int LINK_GIVEN = 0;
@@ -71,7 +76,8 @@ namespace Servers
                 case "visit": return Visit(uid, GameServerStandIn.Str(data, "vid"));
                 case "getAdsInfo": return Answer(CODE_OK, "ads", (settings["ads"] ?? new JsonObject()).DeepClone());
                 case "getMailList": return GetMailList(user, GameServerStandIn.Long(data, "lastTime", -1), now);
-                case "replyMail": return ReplyMail(user, data);
+                case "sendMail": return SendMail(uid, user, data, now);
+                case "replyMail": return ReplyMail(uid, user, data, now);
                 case "getImportantMsgList": return GetImportantMsgList(user, now);
                 case "claimImportantMsg": return Keep(GameServerStandIn.Arr(user, "claimedMessages"), GameServerStandIn.Str(data, "id"));
                 case "getActivityIds": return GetActivities(null, now);
@@ -264,14 +270,19 @@ namespace Servers
 
         #region Mails
         /// <summary>
-        /// The mails of mails.json already sent (sendTime reached), newer than lastTime (-1: all),
-        /// that the user has not replied to.
+        /// The mails of mails.json already sent (sendTime reached) and the friend mails waiting for
+        /// the user, newer than lastTime (-1: all), that the user has not replied to.
         /// </summary>
         private Reply GetMailList(JsonObject user, long lastTime, long now)
         {
             JsonArray replied = GameServerStandIn.Arr(user, "repliedMails");
+            var mails = new List<JsonObject>(Rows("mails.json", "mails"));
+            foreach (JsonNode mail in GameServerStandIn.Arr(user, "friendMails"))
+            {
+                mails.Add((JsonObject)mail);
+            }
             var list = new JsonArray();
-            foreach (JsonObject mail in Rows("mails.json", "mails"))
+            foreach (JsonObject mail in mails)
             {
                 long sendTime = GameServerStandIn.Long(mail, "sendTime");
                 if (sendTime <= now && sendTime > lastTime && !GameServerStandIn.Contains(replied, GameServerStandIn.Str(mail, "id")))
@@ -288,17 +299,70 @@ namespace Servers
         }
 
         /// <summary>
-        /// A reply (accepted or refused) takes the mails out of the user's list.
+        /// A friend mail of data's type from the user to each of data's uids, waiting in their mail
+        /// lists until they reply.
         /// </summary>
-        private Reply ReplyMail(JsonObject user, JsonObject data)
+        private Reply SendMail(string uid, JsonObject user, JsonObject data, long now)
+        {
+            if (!(data["uids"] is JsonArray uids))
+            {
+                return Answer(CODE_BAD_REQUEST);
+            }
+            foreach (JsonNode to in uids)
+            {
+                if (to != null && to.ToString().Length > 0)
+                {
+                    Deliver(to.ToString(), uid, user, GameServerStandIn.Long(data, "type"), now);
+                }
+            }
+            _host.SaveState(_name, _state);
+            return Answer(CODE_OK);
+        }
+
+        /// <summary>
+        /// Puts a friend mail from one player (named as in the save it synced) in another's list.
+        /// </summary>
+        private void Deliver(string to, string fromUid, JsonObject from, long type, long now)
+        {
+            JsonObject save = from["save"] as JsonObject;
+            GameServerStandIn.Arr(GameServerStandIn.Obj(Users, to), "friendMails").Add(new JsonObject
+            {
+                ["id"] = "friend_" + Guid.NewGuid().ToString("N"),
+                ["type"] = type,
+                ["fromUid"] = fromUid,
+                ["fromfbId"] = GameServerStandIn.Str(save, "fbId"),
+                ["name"] = GameServerStandIn.Str(save, "fbName"),
+                ["avatarId"] = GameServerStandIn.Long(save, "avataId"),
+                ["sendTime"] = now,
+                ["newContent"] = string.Empty,
+                ["attachment"] = string.Empty,
+                ["urlList"] = new JsonArray()
+            });
+        }
+
+        /// <summary>
+        /// A reply (accepted or refused) takes the mails out of the user's list. An accepted ask for
+        /// a life sends the asker a life.
+        /// </summary>
+        private Reply ReplyMail(string uid, JsonObject user, JsonObject data, long now)
         {
             JsonArray replied = GameServerStandIn.Arr(user, "repliedMails");
+            JsonArray friendMails = GameServerStandIn.Arr(user, "friendMails");
             if (data["ids"] is JsonArray ids)
             {
                 foreach (JsonNode id in ids)
                 {
                     string s = id != null ? id.ToString() : string.Empty;
-                    if (s.Length > 0 && !GameServerStandIn.Contains(replied, s))
+                    JsonObject mail = Find(friendMails, s) ?? Find(Rows("mails.json", "mails"), s);
+                    if (mail != null && GameServerStandIn.Long(data, "accept") == 1 && GameServerStandIn.Long(mail, "type") == MAIL_ASK_FOR_LIFE)
+                    {
+                        Deliver(GameServerStandIn.Str(mail, "fromUid"), uid, user, MAIL_RECEIVE_LIFE, now);
+                    }
+                    if (mail != null && friendMails.Contains(mail))
+                    {
+                        friendMails.Remove(mail);
+                    }
+                    else if (s.Length > 0 && !GameServerStandIn.Contains(replied, s))
                     {
                         replied.Add(s);
                     }
@@ -306,6 +370,18 @@ namespace Servers
             }
             _host.SaveState(_name, _state);
             return Answer(CODE_OK);
+        }
+
+        private static JsonObject Find(IEnumerable<JsonNode> mails, string id)
+        {
+            foreach (JsonNode mail in mails)
+            {
+                if (mail is JsonObject o && GameServerStandIn.Str(o, "id") == id)
+                {
+                    return o;
+                }
+            }
+            return null;
         }
 
         /// <summary>

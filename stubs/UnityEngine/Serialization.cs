@@ -160,8 +160,7 @@ namespace UnityEngine
 
         // Gives every empty GameObject / Transform / component reference among the serialized fields a
         // blank child of the owner's object, named after the field and holding that component; a
-        // component that a parent of the owner holds is taken from there, and a field of the owner's
-        // own type, or one the prefab left empty on purpose, stays empty.
+        // field of the owner's own type, or one the prefab left empty on purpose, stays empty.
         private static void FillEmptyReferences(Component owner, object target, int depth, Dictionary<object, HashSet<string>> leftEmpty)
         {
             if (depth > 3 || ReferenceEquals(owner, null) || owner.m_GameObject == null) return;
@@ -181,13 +180,6 @@ namespace UnityEngine
                 if (value != null && !(value is Object && ((Object)value).m_Destroyed)) continue;
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
                 if (t == owner.GetType()) continue;
-                // A component that one of the owner's parents holds is that one, as prefabs point at their parents.
-                Component held = typeof(Component).IsAssignableFrom(t) && !typeof(Transform).IsAssignableFrom(t) ? FromAncestor(owner, t) : null;
-                if (held != null)
-                {
-                    f.SetValue(target, held);
-                    continue;
-                }
                 Object blank = BlankChild(owner.m_GameObject, f.Name, t);
                 if (ReferenceEquals(blank, null)) continue;
                 f.SetValue(target, blank);
@@ -197,16 +189,6 @@ namespace UnityEngine
                     FillEmptyReferences(added, added, depth + 1, leftEmpty);
                 }
             }
-        }
-
-        private static Component FromAncestor(Component owner, Type type)
-        {
-            for (Transform p = owner.m_GameObject.m_Transform.m_Parent; p != null; p = p.m_Parent)
-            {
-                Component c = p.m_GameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
         }
 
         private static Object BlankChild(GameObject parent, string name, Type type)
