@@ -56,6 +56,15 @@ namespace Host
                     case "back":
                         EngineHost.PressKey(KeyCode.Escape);
                         break;
+                    case "link":
+                        // The device's part of an opened link: its plug-in hands the address to
+                        // the game object named DeepLink.
+                        GameObject deepLink = GameObject.Find("DeepLink");
+                        if (deepLink != null)
+                        {
+                            deepLink.SendMessage("OpenURL", Rest(words, 1), SendMessageOptions.DontRequireReceiver);
+                        }
+                        break;
                     case "pause":
                         EngineHost.Pause(true);
                         break;

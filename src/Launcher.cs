@@ -66,6 +66,8 @@ public class Launcher : MonoBehaviour
         gameManager.HasDownloadNecessaryAssetBundle = true;
 
         SetStep(LauncherLoadingStep.LoadMapScene);
+        // The map tracks its entry as it loads: this one comes from the login.
+        gameManager.MapChangeActionType = TrackChangeMapActionType.Login;
         AsyncOperation loading = SceneManager.LoadSceneAsync(SceneType.MapScene.ToString(), LoadSceneMode.Additive);
         while (!loading.isDone)
         {

@@ -1,7 +1,8 @@
 // Stand-in for the Google Play OBB downloader plug-in (GooglePlayObbDownloadManager and
 // IGooglePlayObbDownloader). The expansion file of a split build holds the streaming assets; here
-// they are installed with the game, so the main OBB path is that folder when it is present, and a
-// fetch has nothing to download.
+// they are installed with the game, so the main OBB path is that folder when it is present. Only a
+// test's own call takes the expansion file off the device (ExpansionFileAbsent); a fetch brings it
+// back from the installed folder.
 using System.IO;
 using UnityEngine;
 
@@ -22,9 +23,16 @@ public static class GooglePlayObbDownloadManager
 {
     private static IGooglePlayObbDownloader s_Downloader;
 
+    /// <summary>True while the expansion file is not on the device; only a test's own call sets it.</summary>
+    public static bool ExpansionFileAbsent;
+
     static GooglePlayObbDownloadManager()
     {
-        EngineHost.Initializing += () => s_Downloader = null;
+        EngineHost.Initializing += () =>
+        {
+            s_Downloader = null;
+            ExpansionFileAbsent = false;
+        };
     }
 
     public static IGooglePlayObbDownloader GetGooglePlayObbDownloader()
@@ -43,11 +51,12 @@ public static class GooglePlayObbDownloadManager
         public string GetMainOBBPath()
         {
             string path = Application.streamingAssetsPath;
-            return Directory.Exists(path) ? path : null;
+            return !ExpansionFileAbsent && Directory.Exists(path) ? path : null;
         }
 
         public void FetchOBB()
         {
+            ExpansionFileAbsent = false;
             if (GetMainOBBPath() == null)
             {
                 Debug.LogError("[GooglePlayObbDownloader] The expansion files are missing: " + Application.streamingAssetsPath + " does not exist, and there is no store to fetch them from.");

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: the player's runtime services — Time (the frame clock the host
-// steps), Application, Screen, Input, SystemInfo, Debug (to standard error) and PlayerPrefs.
+// steps), Application, Screen, Input, SystemInfo, Debug (to standard error, and to the log
+// listeners with the calls that led to it) and PlayerPrefs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -262,7 +263,23 @@ namespace UnityEngine
             if (!s_Logger.logEnabled) return;
             string prefix = type == LogType.Log ? string.Empty : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
             Console.Error.WriteLine(prefix + message);
-            Application.RaiseLog(message, stackTrace ?? string.Empty, type);
+            Application.RaiseLog(message, stackTrace ?? CallerStackTrace(), type);
+        }
+
+        // The calls that led to a log line, as Unity writes them: "Class:Method (arg types)" a line,
+        // from the Debug call down.
+        private static string CallerStackTrace()
+        {
+            var trace = new System.Text.StringBuilder();
+            foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace(2, false).GetFrames())
+            {
+                System.Reflection.MethodBase method = frame.GetMethod();
+                if (method == null || method.DeclaringType == null) continue;
+                var args = new List<string>();
+                foreach (System.Reflection.ParameterInfo p in method.GetParameters()) args.Add(p.ParameterType.Name);
+                trace.Append(method.DeclaringType.FullName).Append(':').Append(method.Name).Append(" (").Append(string.Join(",", args)).Append(")\n");
+            }
+            return trace.ToString();
         }
 
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using QuabeRex;
+using Xunit;
+
+/// <summary>
+/// What the launch sets up beside the map: the loading screen's tips, the tracking of the map's
+/// entry and of the errors logged.
+/// </summary>
+public class LauncherTests
+{
+    /// <summary>
+    /// A new user on the home map, with the launch's letter claimed.
+    /// </summary>
+    internal static TestGame OnTheMap(string save = null)
+    {
+        var game = new TestGame(save);
+        game.Do("wait 6");
+        if (TestGame.Shows("ClaimButton"))
+        {
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+        }
+        return game;
+    }
+
+    /// <summary>
+    /// The events the tracking server has received, each as its name and values.
+    /// </summary>
+    private static List<JsonObject> TrackedEvents(TestGame game, string name)
+    {
+        var events = new List<JsonObject>();
+        string log = Path.Combine(game.SaveFolder, "servers", "track.log");
+        foreach (string line in File.Exists(log) ? File.ReadAllLines(log) : new string[0])
+        {
+            JsonObject e = JsonNode.Parse(line) as JsonObject;
+            if (e != null && (string)e["event"] == name)
+            {
+                events.Add(e);
+            }
+        }
+        return events;
+    }
+
+    [Fact]
+    public void TheLoadingScreenShowsATip()
+    {
+        using (var game = OnTheMap())
+        {
+            game.Do("tap PlayButton");
+            game.Do("wait 1");
+            game.Do("tap Startbox(Clone)/Content/PlayButton");
+            game.Do("wait 0.5");
+
+            Assert.Contains(TestGame.Text("LoadingTips/LoadingAnim/Tips").TrimEnd('.'), RandomLoadingTips.randomLangKeys["en"]);
+        }
+    }
+
+    [Fact]
+    public void TheLaunchsEntryToTheMapIsTrackedAsTheLogins()
+    {
+        using (var game = OnTheMap())
+        {
+            game.Do("wait 12");
+
+            JsonObject enter = Assert.Single(TrackedEvents(game, "enterMap"));
+            Assert.Equal("0", (string)enter["values"][0]);
+            Assert.Equal("House", (string)enter["values"][1]);
+        }
+    }
+
+    [Fact]
+    public void AnErrorLoggedAtTheStartSendsACrashEvent()
+    {
+        using (var game = OnTheMap())
+        {
+            game.Do("wait 12");
+
+            JsonObject crash = TrackedEvents(game, "crash").Find(e => ((string)e["values"][3]).StartsWith("[GameConfig.GetConfig] Config tutoConf not exist!"));
+            Assert.NotNull(crash);
+            Assert.Equal("Error", (string)crash["values"][0]);
+            Assert.Equal("MTDebug", (string)crash["values"][1]);
+        }
+    }
+}
