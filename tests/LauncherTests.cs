@@ -71,13 +71,14 @@ public class LauncherTests
     }
 
     [Fact]
-    public void AnErrorLoggedAtTheStartSendsACrashEvent()
+    public void AnErrorLoggedAfterTheStartSendsACrashEvent()
     {
         using (var game = OnTheMap())
         {
+            Singleton<GameConfig>.Instance.GetConfig("noSuchTable");
             game.Do("wait 12");
 
-            JsonObject crash = TrackedEvents(game, "crash").Find(e => ((string)e["values"][3]).StartsWith("[GameConfig.GetConfig] Config tutoConf not exist!"));
+            JsonObject crash = TrackedEvents(game, "crash").Find(e => ((string)e["values"][3]).StartsWith("[GameConfig.GetConfig] Config noSuchTable not exist!"));
             Assert.NotNull(crash);
             Assert.Equal("Error", (string)crash["values"][0]);
             Assert.Equal("MTDebug", (string)crash["values"][1]);

@@ -8,14 +8,10 @@ public class TaskTests
     /// </summary>
     private static TestGame WithAStar()
     {
-        var game = new TestGame();
-        game.Do("wait 6");
-        game.Do("tap ClaimButton");
-        game.Do("wait 2");
-        game.Do("tap PlayButton");
-        game.Do("wait 1");
-        game.Do("tap Startbox(Clone)/Content/PlayButton");
-        game.Do("wait 8");
+        TestGame game = LevelTests.InLevelOne();
+        game.Do("swipe Element_6_7 up");
+        game.Do("wait 3");
+        game.Do("tap TutorLayer(Clone)");
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
