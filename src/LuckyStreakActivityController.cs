@@ -259,6 +259,7 @@ public class LuckyStreakActivityController : ActivityController
 				_userModel.roundCount ++;
 			}
 
+			GameManager.Instance.User.GetAward(GetAwards(false));
             Tracker.Instance.TrackGotLSRewards(Math.Min(_userModel.streakCount, 6).ToString(), GetConfig().Id.ToString(), _userModel.roundCount.ToString(), _userModel.streakCount.ToString());
         }
 	}

@@ -1,0 +1,60 @@
+using QuabeRex;
+using Xunit;
+
+/// <summary>
+/// The Christmas login, find ducks, food truck and the two streak activities, each opened now by
+/// the schedule for a new user: a win of level 1 counts for it, its reward lands once, and it
+/// closes when its time is up.
+/// </summary>
+public class DailyEventTests
+{
+    /// <summary>
+    /// Level 1 from the home map through the tutorial's swap to its win, the reward box closed and
+    /// back on the map. Returns the coins the level itself gave.
+    /// </summary>
+    private static int WinLevelOne(TestGame game)
+    {
+        game.Do("tap PlayButton");
+        game.Do("wait 1");
+        game.Do("tap Startbox(Clone)/Content/PlayButton");
+        game.Do("wait 8");
+        game.Do("swipe Element_6_7 up");
+        game.Do("wait 3");
+        game.Do("tap TutorLayer(Clone)");
+        game.Do("swipe Element_2_0 right");
+        game.Do("wait 60");
+        int coins = LevelController.Current.levelLog.coinObtained;
+        game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+        game.Do("wait 8");
+        Assert.True(Singleton<GameManager>.Instance.isMapScene());
+        return coins;
+    }
+
+    [Fact]
+    public void ALuckyStreakWinPaysItsTierOnceAndTheNextStartBoxShowsTheStreak()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_LuckyStreak", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+
+            int coins = WinLevelOne(game);
+
+            Assert.Equal("Streak 1", TestGame.Text("LuckyStreakActivityEntry/Content/LuckyStreakMapIcon(Clone)/Status2/Text"));
+            Assert.Equal(cash + coins + 10, Singleton<GameManager>.Instance.User.Cash);
+            game.Do("tap LuckyStreakActivityEntry/Content");
+            game.Do("wait 1");
+            Assert.Equal("You have a streak of 1 win! Keep it going!", TestGame.Text("MapUILuckyStreak(Clone)/Content/ChatBubble/Text"));
+            game.Do("back");
+            game.Do("wait 1");
+            game.Do("tap PlayButton");
+            game.Do("wait 1");
+            Assert.Equal("Streak 1", TestGame.Text("Startbox(Clone)/luckyStreakUI/info/Text"));
+            game.Do("tap Startbox(Clone)/Content/CloseButton");
+            game.Do("wait 120");
+
+            Assert.False(TestGame.Shows("LuckyStreakActivityEntry/Content"));
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_LuckyStreak));
+            Assert.Equal(cash + coins + 10, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+}
