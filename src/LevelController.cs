@@ -270,6 +270,7 @@ public class LevelController : MonoBehaviour
         }
         _playStep = LevelPlayStep.Playing;
         ApplyStartProps();
+        ApplyGuitarStreakProps();
         EventManager.ExecuteEvent(LEVEL_DOSTART_EVENT);
         Singleton<TutorManager>.Instance.CheckActive(TUTOR_SCENE, TUTOR_DELAY, level.id, -1, false);
         _idleTime = 0f;
@@ -298,6 +299,39 @@ public class LevelController : MonoBehaviour
             levelLog.AddStartPropUsed(props[i]);
         }
         user.ClearSelectedStartProp();
+    }
+
+    /// <summary>
+    /// The boosters of the guitar streak carried into the level fly from the guitar onto cells of
+    /// the board and become bombs there.
+    /// </summary>
+    private void ApplyGuitarStreakProps()
+    {
+        GuitarStreakActivityController guitar = Singleton<ActivityManager>.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak, false);
+        if (guitar == null || !guitar.IsCanGetAwardsInLevel(Singleton<GameManager>.Instance.CurrLevelStatus))
+        {
+            return;
+        }
+        List<AutoStartPropType> props = new List<AutoStartPropType>();
+        foreach (SystemAwardItem award in guitar.GetAwardsByStreakCount(true) ?? new List<SystemAwardItem>())
+        {
+            for (int i = 0; i < award.num; i++)
+            {
+                props.Add((AutoStartPropType)award.subType);
+            }
+        }
+        List<CellModel> free = new List<CellModel>(_engine.GetActiveCells(level.currentGrid, cell => cell.HasElement() && cell.element.isMatchable && !cell.isLocked));
+        List<CellModel> cells = new List<CellModel>();
+        while (cells.Count < props.Count && free.Count > 0)
+        {
+            CellModel cell = free[Random.Range(0, free.Count)];
+            free.Remove(cell);
+            cells.Add(cell);
+        }
+        if (cells.Count > 0)
+        {
+            new UseGuitarStartPropCmd(cells.ToArray(), props).Start();
+        }
     }
 
     private static BombType GetStartPropBomb(StartPropType type)

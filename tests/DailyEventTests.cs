@@ -57,4 +57,46 @@ public class DailyEventTests
             Assert.Equal(cash + coins + 10, Singleton<GameManager>.Instance.User.Cash);
         }
     }
+
+    [Fact]
+    public void AGuitarStreakWinPutsItsBoosterOnTheNextBoardAndQuittingWarnsOfTheStreak()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_GuitarStreak", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            game.Do("tap GuitarNPC/NPC/Collider");
+            game.Do("wait 0.5");
+            Assert.Contains(TestGame.Text("SpeechBubble(Clone)/Content/BackgroundImage/Text"),
+                new[] { "Want to hear a song?", "Keep winning, and I'll keep playing!", "This one is for you!" });
+
+            WinLevelOne(game);
+
+            Assert.Equal("1 win in a row!", TestGame.Text("GuitarStreakMain(Clone)/Content/Streak/Text"));
+            game.Do("tap GuitarStreakMain(Clone)/Content/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap Startbox(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            CellModel[] bombs = Engine.Instance.GetActiveCells(Engine.Instance.grid, cell => cell.HasElement() && cell.element.isBomb);
+            Assert.Single(bombs);
+            Assert.Equal(BombType.Cross, (BombType)bombs[0].element.subType);
+
+            SwapablePair pair = Engine.Instance.GetAllSwapablePairs(Engine.Instance.grid.activeRange)[0];
+            int up = pair.passiveCell.row - pair.activeCell.row, right = pair.passiveCell.col - pair.activeCell.col;
+            game.Do(string.Format("swipe Element_{0}_{1} {2}", pair.activeCell.row, pair.activeCell.col, up > 0 ? "up" : up < 0 ? "down" : right > 0 ? "right" : "left"));
+            game.Do("wait 3");
+            game.Do("tap BtSetting");
+            game.Do("wait 1");
+            game.Do("tap BtExit");
+            game.Do("wait 1");
+            game.Do("tap QuitButton");
+            game.Do("wait 1");
+            Assert.Equal("If you quit now, you will lose your streak and its boosters!", TestGame.Text("GuitarStreakGiveUp(Clone)/Content/Text"));
+            game.Do("tap GuitarStreakGiveUp(Clone)/Content/CloseButton");
+            game.Do("wait 8");
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            game.Do("wait 120");
+
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_GuitarStreak));
+            Assert.False(TestGame.Shows("GuitarStreakActivityEntry/Content"));
+        }
+    }
 }
