@@ -280,7 +280,10 @@ namespace Host
                 }
                 return;
             }
-            var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
+            // A finger on an object of the world touches the screen where the main camera shows it.
+            Camera camera = Camera.main;
+            Vector2 position = go.GetComponent<RectTransform>() == null && camera != null ? (Vector2)camera.WorldToScreenPoint(go.transform.position) : Vector2.zero;
+            var data = new PointerEventData(EventSystem.current) { position = position };
             bool handled = false;
             foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())
             {

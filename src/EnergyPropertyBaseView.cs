@@ -91,7 +91,22 @@ public class EnergyPropertyBaseView : CommonPropertyView<EnergyStruct>
         if (_refreshTimeLeft <= 0f)
         {
             _refreshTimeLeft = 1f;
+            ShowNewUnlimitedTime();
             UpdateView();
+        }
+    }
+
+    /// <summary>
+    /// Unlimited lives won are kept back until they are shown: the counter shows them, and so
+    /// starts their time, once none of its gains is still on its way to it.
+    /// </summary>
+    private void ShowNewUnlimitedTime()
+    {
+        UserModel user = Singleton<GameManager>.Instance.User;
+        if (user != null && user.EnergyStatus.NeedShowUnLimitEnergyTips && DelayInfo.TrueForAll(info => info.Check()))
+        {
+            user.EnergyStatus.NeedShowUnLimitEnergyTips = false;
+            user.EnergyStatus.UpdateUnlimitedEnergyTime(TrackGotSource.none);
         }
     }
 

@@ -1,10 +1,11 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A place on the map where a duck of the find-ducks activity can hide; the duck is its child
-/// object, shown only while a duck waits there.
+/// object, shown only while a duck waits there. A tap on the duck is handed to the ducks' manager.
 /// </summary>
-public class FindDucksMapItem : MonoBehaviour
+public class FindDucksMapItem : MonoBehaviour, IPointerClickHandler
 {
     public GameObject duck;
 
@@ -26,6 +27,14 @@ public class FindDucksMapItem : MonoBehaviour
         if (duck != null)
         {
             duck.SetActive(visiable);
+        }
+    }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (FindDucksActivityMapDucksManager.instance != null)
+        {
+            FindDucksActivityMapDucksManager.instance.HitDuck(eventData.position);
         }
     }
 }

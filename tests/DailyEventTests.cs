@@ -25,6 +25,12 @@ public class DailyEventTests
         game.Do("wait 60");
         int coins = LevelController.Current.levelLog.coinObtained;
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+        game.Do("wait 5");
+        if (TestGame.Shows("StarAwards(Clone)"))
+        {
+            // An activity's part of the win box closes with a second tap.
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+        }
         game.Do("wait 8");
         Assert.True(Singleton<GameManager>.Instance.isMapScene());
         return coins;
@@ -97,6 +103,42 @@ public class DailyEventTests
 
             Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_GuitarStreak));
             Assert.False(TestGame.Shows("GuitarStreakActivityEntry/Content"));
+        }
+    }
+
+    [Fact]
+    public void DucksFoundOnTheMapAndByAWinCountAndEveryFifthPaysUnlimitedLivesOnce()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_Ducks", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            int found = 0;
+            foreach (string point in new[] { "Duck_e_1", "Duck_e_2", "Duck_e_3", "Duck_e_4", "Duck_e_5", "Duck_h_1", "Duck_h_2", "Duck_h_3", "Duck_h_4" })
+            {
+                if (TestGame.Shows(point + "/Duck"))
+                {
+                    game.Do("tap " + point);
+                    Assert.False(TestGame.Shows(point + "/Duck"));
+                    found++;
+                }
+            }
+            game.Do("wait 5");
+            EnergyStatus lives = Singleton<GameManager>.Instance.User.EnergyStatus;
+
+            Assert.Equal(7, found);
+            Assert.Equal("2/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
+            game.Do("tap FindingDucksMapEnergyUI(Clone)/Content/CollectButton");
+            game.Do("wait 2");
+            Assert.InRange(lives.UnLimitEnergyRemainTime, 3500, 3600);
+            WinLevelOne(game);
+            game.Do("back");
+            game.Do("wait 4");
+            Assert.Equal("3/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
+            game.Do("wait 120");
+
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_Ducks));
+            Assert.False(TestGame.Shows("FindDucksActivityEntry/Content"));
+            Assert.False(TestGame.Shows("Duck_e_1/Duck"));
+            Assert.InRange(lives.UnLimitEnergyRemainTime, 3300, 3600);
         }
     }
 }
