@@ -141,4 +141,34 @@ public class DailyEventTests
             Assert.InRange(lives.UnLimitEnergyRemainTime, 3300, 3600);
         }
     }
+
+    [Fact]
+    public void AFoodTruckWinServesOneMoreAndItsCountPaysItsAwardOnce()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_FoodTruck_B", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            game.Do("tap MapFoodTruck_House");
+            game.Do("wait 1");
+            Assert.Equal("0/30", TestGame.Text("MapUIFoodTruckBox(Clone)/Content/Count"));
+            Assert.Equal("20", TestGame.Text("MapUIFoodTruckBox(Clone)/Content/NextAward/Award1/_awardBottomText"));
+            game.Do("back");
+            game.Do("wait 1");
+            // One served before: this win reaches the first award, at 2.
+            Singleton<ActivityManager>.Instance.GetUserModel<FoodTruckActivityUserModel>(ActivityType.DailyEvent_FoodTruck_B).foodCount = 1;
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+
+            int coins = WinLevelOne(game);
+
+            Assert.Equal(cash + coins + 20, Singleton<GameManager>.Instance.User.Cash);
+            game.Do("tap FoodTruckActivityEntry/Content");
+            game.Do("wait 1");
+            Assert.Equal("2/30", TestGame.Text("MapUIFoodTruckBox(Clone)/Content/Count"));
+            game.Do("back");
+            game.Do("wait 120");
+
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_FoodTruck_B));
+            Assert.False(TestGame.Shows("FoodTruckActivityEntry/Content"));
+            Assert.Equal(cash + coins + 20, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
 }
