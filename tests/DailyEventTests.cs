@@ -171,4 +171,35 @@ public class DailyEventTests
             Assert.Equal(cash + coins + 20, Singleton<GameManager>.Instance.User.Cash);
         }
     }
+
+    [Fact]
+    public void AChristmasLoginWinMarksItsDayAndItsClosingAwardsLandOnce()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("ChristmasLogin", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            UserModel user = Singleton<GameManager>.Instance.User;
+            Assert.Matches(@"^0?2:\d\d$", TestGame.Text("ChristmasLoginActivityEntry/Content/ChristmasLoginEntry(Clone)/Text"));
+            game.Do("tap ChristmasLoginActivityEntry/Content");
+            game.Do("wait 1");
+            Assert.True(TestGame.Shows("ChristmasLoginCalendar(Clone)/Content/Days/Day1/Arriving"));
+            game.Do("back");
+            game.Do("wait 1");
+            int squares = user.GetStartProp(StartPropType.Square, false);
+
+            WinLevelOne(game);
+
+            Assert.True(TestGame.Shows("ChristmasLoginCalendar(Clone)/Content/Days/Day1/Arrived"));
+            game.Do("tap ChristmasLoginCalendar(Clone)/Reward");
+            game.Do("wait 120");
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.ChristmasLogin));
+            Assert.False(TestGame.Shows("ChristmasLoginActivityEntry/Content"));
+            Assert.Equal(squares + 1, user.GetStartProp(StartPropType.Square, false));
+            game.Do("tap CollectAwardsView(Clone)/Content/CollectButton");
+            game.Do("wait 30");
+
+            Assert.False(TestGame.Shows("CollectAwardsView(Clone)"));
+            Assert.Equal(squares + 1, user.GetStartProp(StartPropType.Square, false));
+            Assert.InRange(user.EnergyStatus.UnLimitEnergyRemainTime, 7000, 7200);
+        }
+    }
 }
