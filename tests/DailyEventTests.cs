@@ -14,10 +14,7 @@ public class DailyEventTests
     /// </summary>
     private static int WinLevelOne(TestGame game)
     {
-        game.Do("tap PlayButton");
-        game.Do("wait 1");
-        game.Do("tap Startbox(Clone)/Content/PlayButton");
-        game.Do("wait 8");
+        LevelTests.EnterLevelOne(game);
         game.Do("swipe Element_6_7 up");
         game.Do("wait 3");
         game.Do("tap TutorLayer(Clone)");

@@ -13,12 +13,20 @@ public class LevelTests
         game.Do("wait 6");
         game.Do("tap ClaimButton");
         game.Do("wait 2");
+        EnterLevelOne(game);
+        return game;
+    }
+
+    /// <summary>
+    /// From the home map into level 1 through the start box.
+    /// </summary>
+    internal static void EnterLevelOne(TestGame game)
+    {
         game.Do("tap PlayButton");
         game.Do("wait 1");
         game.Do("tap Startbox(Clone)/Content/PlayButton");
         game.Do("wait 8");
         Assert.True(Singleton<GameManager>.Instance.isLevelScene());
-        return game;
     }
 
     [Fact]
