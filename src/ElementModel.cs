@@ -26,6 +26,10 @@ public class ElementModel : ItemModel
     /// </summary>
     public ElementColor targetColor;
     public Direction direction;
+    /// <summary>
+    /// Carries a piece of inspiration of the time-limited decor event, collected when it is cleared.
+    /// </summary>
+    public bool inspiration;
 
     public ElementModel(ElementConfig conf)
         : this(conf.type, conf.subType, conf.color, conf.hp, 1, 1, ElementColor.None, 0, 0, Direction.None)

@@ -563,6 +563,25 @@ public class Engine
         while (Collapse())
         {
         }
+        List<CellModel> pieces = new List<CellModel>(GetActiveCells(grid, cell => cell.HasElement() && cell.element.isMatchable));
+        for (int i = TimeLimitedDecorActivityCommonConf.Instance.initialInspirationElemCount; i > 0 && pieces.Count > 0; i--)
+        {
+            CellModel cell = pieces[UnityEngine.Random.Range(0, pieces.Count)];
+            pieces.Remove(cell);
+            MarkInspiration(cell, 1f);
+        }
+    }
+
+    /// <summary>
+    /// While the time-limited decor event counts the level, the piece in the cell carries
+    /// inspiration with the given chance.
+    /// </summary>
+    private void MarkInspiration(CellModel cell, float chance)
+    {
+        if (UnityEngine.Random.Range(0f, 1f) < chance && ActivityManager.Instance.IsCanGetAwardsInLevel(ActivityType.TimeLimitedDecor, Singleton<GameManager>.Instance.CurrLevelStatus))
+        {
+            cell.element.inspiration = true;
+        }
     }
 
     #endregion
@@ -897,6 +916,10 @@ public class Engine
             {
                 _log.AddRedElementElimCount();
             }
+            if (element.inspiration)
+            {
+                _log.GotOneInInspiration();
+            }
             CountTarget(ItemType.Element, (int)element.type, cell);
         }
     }
@@ -939,8 +962,9 @@ public class Engine
                 }
             }
         }
-        if (level.ItemGeneratorManager.Generate().Count > 0)
+        foreach (CellModel dropped in level.ItemGeneratorManager.Generate())
         {
+            MarkInspiration(dropped, TimeLimitedDecorActivityCommonConf.Instance.inspirationDropProbability);
             changed = true;
         }
         return changed;

@@ -347,7 +347,7 @@ public class SaveMoneyActivityController : ActivityController
 
     public override bool IsLevelTypeAvailable(LevelStatus levelStatus)
     {
-        return false;
+        return levelStatus != null && levelStatus.IsMainOrBonusLevel();
     }
 
     public override void OnEnteredLevelScene(LevelStatus levelStatus)

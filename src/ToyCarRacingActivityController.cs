@@ -473,16 +473,16 @@ public class ToyCarRacingActivityController : ActivityController
         {
             if (_userModel.awardsGotLog[3] == 1)
             {
-                SendAwards(index + 1, ToyCarActivityConfig.Current.GetTeamAwards(), giftBoxStartContainer);
                 _userModel.awardsGotLog[3] = 2;
+                SendAwards(index + 1, ToyCarActivityConfig.Current.GetTeamAwards(), giftBoxStartContainer);
                 Tracker.Instance.TrackToyCarGotTeamRewards(GetConfig().Id.ToString(), _userModel.playerGroupId);
                 return true;
             }
         }
         else if (_userModel.awardsGotLog[index] == 1 && _userModel.score >= _userModel.personalAwardConfs[index].score)
         {
-            SendAwards(index + 1, _userModel.personalAwardConfs[index].awards, giftBoxStartContainer);
             _userModel.awardsGotLog[index] = 2;
+            SendAwards(index + 1, _userModel.personalAwardConfs[index].awards, giftBoxStartContainer);
             Tracker.Instance.TrackToyCarGotAwarding((index + 1).ToString(), "0", GetConfig().Id.ToString(), _userModel.playerGroupId);
             return true;
         }
