@@ -21,12 +21,11 @@ public class ActivityTests
     }
 
     /// <summary>
-    /// Level 1 from the play button on screen, won through the tutorial's swaps, up to the win box
-    /// left with its continue tap.
+    /// Level 1 from its start box, won through the tutorial's swaps, up to the win box left with
+    /// its continue tap; the coins the player has once the level is won.
     /// </summary>
-    private static void WinLevelOne(TestGame game)
+    private static int WinLevelOne(TestGame game)
     {
-        game.Do("tap PlayButton");
         game.Do("wait 1");
         game.Do("tap Startbox(Clone)/Content/PlayButton");
         game.Do("wait 8");
@@ -35,8 +34,24 @@ public class ActivityTests
         game.Do("tap TutorLayer(Clone)");
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
+        int cash = User.Cash;
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
         game.Do("wait 6");
+        return cash;
+    }
+
+    /// <summary>
+    /// Opens the gift boxes shown one after the other and takes their awards.
+    /// </summary>
+    private static void TakeGifts(TestGame game)
+    {
+        while (TestGame.Shows("OpenGiftView(Clone)"))
+        {
+            game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
+            game.Do("wait 3");
+            game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
+            game.Do("wait 3");
+        }
     }
 
     [Fact]
@@ -60,15 +75,131 @@ public class ActivityTests
             int cash = User.Cash;
             game.Do("tap CollectButton");
             game.Do("wait 3");
-            game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
-            game.Do("wait 3");
-            game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
-            game.Do("wait 5");
+            TakeGifts(game);
 
             Assert.Equal(cash + 100, User.Cash);
             Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.SnowballEvent));
             Assert.False(TestGame.Shows("SnowBallActivityEntry/Content"));
             Assert.False(TestGame.Shows("MapUISnowBallBox(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void TheToyCarRaceCountsAWinsPillowsPaysEachReachedAwardOnceAndEndsWithTheRace()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("ToyCarEvent", SideColumnTests.Now() - ENDING))
+        {
+            Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("ToyCarRacingActivityEntry/Content/0/Icon/Text"));
+            game.Do("tap MapToyCar_House");
+            game.Do("wait 1");
+            game.Do("tap ToyCarRacing_Start(Clone)/Content/JoinButton");
+            game.Do("wait 1");
+            game.Do("tap Car1");
+            game.Do("tap ToyCarRacing_Choose(Clone)/Content/JoinButton");
+            game.Do("wait 2");
+            Assert.Equal("Red Rocket", TestGame.Text("ToyCarRacing_Joined(Clone)/Content/Names/Name1/Text"));
+            game.Do("tap StartButton");
+            int cash = WinLevelOne(game);
+            game.Do("wait 4");
+
+            ToyCarRacingActivityUserModel race = Model<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent);
+            Assert.True(race.score > 0);
+            Assert.Equal(race.score.ToString(), TestGame.Text("ToyCarRacing_Main(Clone)/Content/Score"));
+            TakeGifts(game);
+            int awarded = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                ToyCarActivityConfig.PersonalAwardsConf award = race.personalAwardConfs[i];
+                Assert.Equal(race.score >= award.score ? 2 : 0, race.awardsGotLog[i]);
+                awarded += race.score >= award.score ? award.awards.Find(a => a.type == SysteItemType.Diamond).num : 0;
+            }
+            Assert.Equal(cash + awarded, User.Cash);
+
+            game.Do("tap ToyCarRacing_Main(Clone)/Content/CloseButton");
+            game.Do("wait 1");
+            game.Do("tap MapToyCar_House");
+            game.Do("wait 3");
+            Assert.True(TestGame.Shows("ToyCarRacing_Main(Clone)"));
+            Assert.False(TestGame.Shows("OpenGiftView(Clone)"));
+            Assert.Equal(cash + awarded, User.Cash);
+
+            game.Do("tap ToyCarRacing_Main(Clone)/Content/CloseButton");
+            game.Do("wait 130");
+            TakeGifts(game);
+            Assert.NotEqual(1, race.awardsGotLog[3]);
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.ToyCarEvent));
+            Assert.False(TestGame.Shows("ToyCarRacingActivityEntry/Content"));
+            Assert.False(TestGame.Shows("MapToyCar_House"));
+        }
+    }
+
+    [Fact]
+    public void QuittingWithTheToyCarsOnTheMapLogsNoException()
+    {
+        var game = SideColumnTests.OnTheMapWith("ToyCarEvent", SideColumnTests.Now() - 60);
+        game.Do("tap MapUINormal/PlayButton");
+        WinLevelOne(game);
+        game.Do("wait 4");
+        Assert.True(TestGame.Shows("MapToyCar_House"));
+        string exception = null;
+        UnityEngine.Application.LogCallback log = (condition, stackTrace, type) =>
+        {
+            if (type == UnityEngine.LogType.Exception)
+            {
+                exception = exception ?? condition + stackTrace;
+            }
+        };
+        UnityEngine.Application.logMessageReceived += log;
+        try
+        {
+            game.Dispose();
+        }
+        finally
+        {
+            UnityEngine.Application.logMessageReceived -= log;
+        }
+        Assert.Null(exception);
+    }
+
+    [Fact]
+    public void ThePiggyBankSavesTenTimesAWinsCoinsAndItsBreakingStaysUnpaid()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_SaveMoney", SideColumnTests.Now() - ENDING))
+        {
+            Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("SaveMoneyActivityEntry/Content/Time"));
+            game.Do("tap goldPropertyView");
+            game.Do("wait 1");
+            Assert.True(TestGame.Shows("savingPotItem/PigSpineParent/SaveMoneyPigSpine(Clone)"));
+            Assert.Equal("$2.00", TestGame.Text("Item1/BuyButton/Price"));
+            game.Do("tap DiamondShop(Clone)/Content/CloseButton");
+            game.Do("wait 1");
+            int before = User.Cash;
+            game.Do("tap MapUINormal/PlayButton");
+            int coins = WinLevelOne(game) - before;
+            game.Do("wait 4");
+            SaveMoneyActivityUserModel pot = Model<SaveMoneyActivityUserModel>(ActivityType.DailyEvent_SaveMoney);
+            Assert.Equal(coins * 10, pot.money);
+
+            game.Do("tap SaveMoneyActivityEntry/Content");
+            game.Do("wait 1");
+            Assert.Equal(pot.money.ToString(), TestGame.Text("MapUISaveMoney(Clone)/Content/Progress/MoneyTip/Num"));
+            Assert.Equal("Fill the piggy bank with the coins you win, then break it to keep them all!", TestGame.Text("MapUISaveMoney(Clone)/Content/Desc"));
+            int cash = User.Cash;
+            game.Do("tap BuyBlue");
+            game.Do("wait 1");
+            game.Do("tap ConfirmBox(Clone)/Content/YesButton");
+            game.Do("wait 3");
+            Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
+            Assert.Equal(cash, User.Cash);
+            Assert.Equal(coins * 10, pot.money);
+            Assert.False(pot.isCompleted);
+
+            game.Do("tap PurchasePromptBox(Clone)/Content/OKButton");
+            game.Do("wait 1");
+            game.Do("tap MapUISaveMoney(Clone)/Content/CloseButton");
+            game.Do("wait 120");
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.DailyEvent_SaveMoney));
+            Assert.False(TestGame.Shows("SaveMoneyActivityEntry/Content"));
         }
     }
 }

@@ -451,10 +451,15 @@ namespace UnityEngine
             Social.Reset();
         }
 
-        // OnApplicationQuit to every live behaviour, then, as the player shuts down, every object is destroyed.
+        // OnApplicationQuit to every live behaviour, then, as the player shuts down, every object is destroyed:
+        // the scenes' objects first, the DontDestroyOnLoad ones last.
         public static void Quit()
         {
             SendToAll("OnApplicationQuit", null);
+            foreach (GameObject root in Roots())
+            {
+                if (root.m_SceneHandle != SceneManager.DontDestroyOnLoadHandle) DestroyNow(root);
+            }
             foreach (GameObject root in Roots()) DestroyNow(root);
         }
     }
