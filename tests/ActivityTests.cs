@@ -1,4 +1,5 @@
 using QuabeRex;
+using UnityEngine.Purchasing;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,6 +10,11 @@ public class ActivityTests
     /// left: time for a level and then for its end.
     /// </summary>
     private const long ENDING = 72 * 3600 - 200;
+
+    /// <summary>
+    /// The log of the level WinLevelOne won last.
+    /// </summary>
+    private static LevelLog _levelLog;
 
     private static UserModel User
     {
@@ -34,6 +40,7 @@ public class ActivityTests
         game.Do("tap TutorLayer(Clone)");
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
+        _levelLog = LevelController.Current.levelLog;
         int cash = User.Cash;
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
         game.Do("wait 6");
@@ -200,6 +207,110 @@ public class ActivityTests
             game.Do("wait 120");
             Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.DailyEvent_SaveMoney));
             Assert.False(TestGame.Shows("SaveMoneyActivityEntry/Content"));
+        }
+    }
+
+    [Fact]
+    public void TheDecorHouseOpensWithItsKeyGainsAWinsInspirationAndEndsWithItsTime()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("TimeLimitedDecor", SideColumnTests.Now() - ENDING))
+        {
+            if (TestGame.Shows("TimeLimitedStartLetter(Clone)"))
+            {
+                Assert.Equal("A letter from the cottage", TestGame.Text("TimeLimitedStartLetter(Clone)/Content/Title"));
+                game.Do("tap GetKeyButton");
+                game.Do("wait 3");
+            }
+            Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("TimeLimitedDecorActivityEntry/Content/TimeLimitedEntry(Clone)/Text"));
+            game.Do("tap TimeLimitedDecorActivityEntry/Content");
+            game.Do("wait 1");
+            Assert.Equal("The cottage", TestGame.Text("TimeLimitedRoomIntro(Clone)/Content/HouseName"));
+            game.Do("tap TimeLimitedRoomIntro(Clone)/Content/GoButton");
+            game.Do("wait 10");
+            Assert.Equal(MapType.house1, User.CurrentMap);
+            Assert.Equal("0", TestGame.Text("TimeLimitedInspirationInfo(Clone)/Count"));
+
+            game.Do("tap TimeLimitedUINormal/PlayButton");
+            WinLevelOne(game);
+            game.Do("wait 4");
+            TimeLimitedDecorHouseUserDataModel house = User.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
+            Assert.True(_levelLog.inspiration > 0);
+            Assert.Equal(_levelLog.inspiration, house.inspiration);
+            Assert.Equal(MapType.house1, User.CurrentMap);
+            Assert.Equal(house.inspiration.ToString(), TestGame.Text("TimeLimitedInspirationInfo(Clone)/Count"));
+
+            game.Do("wait 120");
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.TimeLimitedDecor));
+            Assert.Equal(0, house.inspiration);
+            game.Do("tap TimeLimitedEndPromptPanel(Clone)/Content/ConfirmButton");
+            game.Do("wait 10");
+            Assert.Equal(MapType.House, User.CurrentMap);
+            Assert.False(TestGame.Shows("TimeLimitedDecorActivityEntry/Content"));
+        }
+    }
+
+    [Fact]
+    public void TheValentineGiftStaysUnpaidUntilATestPaysItThenTheBirdBringsItsFirstDayOnce()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("ValentineSale", SideColumnTests.Now() - ENDING))
+        {
+            const string gift = "com.matchington.mansion.valentinesday999";
+            Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("ValentineSaleActivityEntry/Content/ValentineSale_Icon1(Clone)/Text"));
+            game.Do("tap ValentineSaleActivityEntry/Content");
+            game.Do("wait 1");
+            int cash = User.Cash;
+            game.Do("tap ValentineSale_BuyPopup(Clone)/Content/PurchaseButton");
+            game.Do("wait 3");
+            Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
+            game.Do("tap PurchasePromptBox(Clone)/Content/OKButton");
+            game.Do("wait 1");
+            Assert.Equal(cash, User.Cash);
+            Assert.False(BirdLoginController.Instance.GetUserModel().purchaseGift);
+            Assert.False(TestGame.Shows("MapValentineBird_House"));
+
+            StandardPurchasingModule.Instance().SetNextPurchasePaid(gift);
+            game.ServerStandIn.SetNextCheckPaid(gift);
+            game.Do("tap ValentineSaleActivityEntry/Content");
+            game.Do("wait 1");
+            game.Do("tap ValentineSale_BuyPopup(Clone)/Content/PurchaseButton");
+            game.Do("wait 3");
+            game.Do("tap PurchasePromptBox(Clone)/Content/OKButton");
+            game.Do("wait 3");
+            Assert.True(TestGame.Shows("MapValentineBird_House"));
+            Assert.Equal("Love gift", TestGame.Text("OpenGiftView(Clone)/Content/Title"));
+            TakeGifts(game);
+            game.Do("wait 3");
+
+            BirdLoginUserModel bird = BirdLoginController.Instance.GetUserModel();
+            Assert.True(bird.purchaseGift);
+            Assert.Equal(1, bird.HasGotNum());
+            Assert.Equal(cash + 1600 + 20, User.Cash);
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.ValentineSale));
+            Assert.False(TestGame.Shows("ValentineSaleActivityEntry/Content"));
+            Assert.True(TestGame.Shows("BirdLoginEntry/Content"));
+        }
+    }
+
+    [Fact]
+    public void TheNewYearSaleShowsItsGiftWhoseBuyingStaysUnpaidAndEndsWithItsTime()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("Feature_NewYear_Sale", SideColumnTests.Now() - ENDING))
+        {
+            Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("NewYearGiftEntry/Content/NewYearSaleEntry(Clone)/Text"));
+            game.Do("tap NewYearGiftEntry/Content");
+            game.Do("wait 1");
+            Assert.Equal("$5.00", TestGame.Text("NewYearSale_BuyPopup(Clone)/Content/PurchaseButton/Price"));
+            int cash = User.Cash;
+            game.Do("tap NewYearSale_BuyPopup(Clone)/Content/PurchaseButton");
+            game.Do("wait 3");
+            Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
+            game.Do("tap PurchasePromptBox(Clone)/Content/OKButton");
+            game.Do("wait 1");
+            Assert.Equal(cash, User.Cash);
+
+            game.Do("wait 200");
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.Feature_NewYear_Sale));
+            Assert.False(TestGame.Shows("NewYearGiftEntry/Content"));
         }
     }
 }

@@ -17,6 +17,14 @@ public sealed class TestGame : IDisposable
     private readonly Servers.GameServerStandIn _servers;
 
     /// <summary>
+    /// The servers' stand-in the game talks to.
+    /// </summary>
+    public Servers.GameServerStandIn ServerStandIn
+    {
+        get { return _servers; }
+    }
+
+    /// <summary>
     /// dataFolder, when given, is the servers' data folder in place of stubs/Servers/Data.
     /// </summary>
     public TestGame(string saveFolder = null, string dataFolder = null)

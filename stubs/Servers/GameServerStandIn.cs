@@ -20,7 +20,7 @@ namespace Servers
     /// <summary>
     /// The stand-in. Path prefixes: /game-api/ and /game-test/ (game server and its test server,
     /// each with its own saves), /general/ (time), /version/ and /version-beta/ (version service),
-    /// /assets/ (asset download), /billing/ (billing check: always unpaid), /cheat/ (cheat
+    /// /assets/ (asset download), /billing/ (billing check: unpaid unless a test set it paid), /cheat/ (cheat
     /// authorisation: always refused), /track/ (analytics and ban country), /facebook/ (pictures).
     /// </summary>
     public sealed class GameServerStandIn : IDisposable
@@ -29,6 +29,7 @@ namespace Servers
         private readonly Dictionary<string, Func<Request, Reply>> _routes = new Dictionary<string, Func<Request, Reply>>(StringComparer.OrdinalIgnoreCase);
         private HttpListener _listener;
         private Thread _thread;
+        private readonly HashSet<string> _paidChecks = new HashSet<string>();
 
         internal readonly string DataFolder;
         internal readonly string StateFolder;
@@ -93,6 +94,25 @@ namespace Servers
             }
             _thread = new Thread(Serve) { IsBackground = true, Name = "GameServerStandIn" };
             _thread.Start();
+        }
+
+        /// <summary>
+        /// Test hook: the next billing check of the product answers paid. Only tests call it.
+        /// </summary>
+        public void SetNextCheckPaid(string iapId)
+        {
+            lock (_paidChecks)
+            {
+                _paidChecks.Add(iapId);
+            }
+        }
+
+        internal bool TakePaidCheck(string iapId)
+        {
+            lock (_paidChecks)
+            {
+                return _paidChecks.Remove(iapId);
+            }
         }
 
         public void Stop()

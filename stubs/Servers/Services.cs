@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the small ones. Time (the general server), the version service,
-// asset download, the billing check (always unpaid), the cheat authorisation (always refused),
+// asset download, the billing check (unpaid unless a test set it paid), the cheat authorisation (always refused),
 // tracking with the ban-country lookup, and Facebook profile pictures.
 using System;
 using System.Collections.Generic;
@@ -184,12 +184,13 @@ namespace Servers
     }
 
     /// <summary>
-    /// POST check {appId, iapId, transactionId, receipt}: no purchase is ever paid here, so every
-    /// check answers code 1 (unpaid); a bad sign or a check without a transaction answers 2
-    /// (invalid). The checks are kept.
+    /// POST check {appId, iapId, transactionId, receipt}: a check answers code 1 (unpaid), or 0
+    /// (paid) where a test's own call set it paid; a bad sign or a check without a transaction
+    /// answers 2 (invalid). The checks are kept.
     /// </summary>
     internal sealed class BillingService
     {
+        private const int CODE_PAID = 0;
         private const int CODE_UNPAID = 1;
         private const int CODE_INVALID = 2;
 
@@ -210,7 +211,7 @@ namespace Servers
                 return Reply.NotFound();
             }
             JsonObject data = _host.ReadData("billing.json") ?? new JsonObject();
-            int code = CODE_UNPAID;
+            int code = _host.TakePaidCheck(GameServerStandIn.Str(body, "iapId")) ? CODE_PAID : CODE_UNPAID;
             if (!GameServerStandIn.SignOk(request, GameServerStandIn.Str(data, "signKey", null)) || GameServerStandIn.Str(body, "transactionId").Length == 0)
             {
                 code = CODE_INVALID;
