@@ -155,6 +155,19 @@ public class GameServerHelper : MonoBehaviour
             {
                 UserSyncChooseBox.UpdateCacheServerJS(serverUser);
             }
+            // The taps other players' visits gave the player's wishing trees.
+            MTJSONObject taps = res.Get("wishingTree");
+            if (taps != null && taps.isDict && User != null)
+            {
+                foreach (KeyValuePair<string, MTJSONObject> tree in taps.dict)
+                {
+                    WishingTreeModel.WishTreeType type;
+                    if (Enum.TryParse(tree.Key, out type))
+                    {
+                        User.GetDataModel<WishingTreeModel>().SetVisitsNum(type, tree.Value.i);
+                    }
+                }
+            }
             QuabeRex.Singleton<GameManager>.Instance.MarkSyncUserData();
         });
     }
@@ -274,12 +287,14 @@ public class GameServerHelper : MonoBehaviour
 
     /// <summary>
     /// Fetches the house to visit (a random player's when visitId is empty); VisitFinishedEvent
-    /// carries its data, empty when the server had none, null when the request failed.
+    /// carries its data, empty when the server had none, null when the request failed. The visit
+    /// taps the visited player's wishing tree of the map the visitor is on.
     /// </summary>
     public void CurrUserVisit(string visitId)
     {
         MTJSONObject param = MTJSONObject.CreateDict();
         param.Add("vid", visitId ?? string.Empty);
+        param.Add("tree", WishingTreeModel.GetTreeType(User.CurrentMap).ToString());
         Request(GameServerRequestCmd.visit, param, (int ret, GameServerRequestItem request, MTJSONObject res) =>
         {
             MTJSONObject visit = null;

@@ -207,6 +207,8 @@ public class MapManager : MonoBehaviour
                 pair.Value.RecoverSkin();
             }
         }
+        // The wishing trees show the taps of the map's user.
+        EventManager.ExecuteEvent(MapWishingTree.WISHTREE_REFRUSH_EVENT);
     }
 
     public bool IsSelfMap()

@@ -48,7 +48,8 @@ public class WishingTreeModel : IDataModel
             visitInfoAddDic.TryGetValue(type, out added);
             visitInfoAddDic[type] = added + visits - old;
         }
-        if (_user.CurrUser)
+        // The tree shown is the one of the player's map.
+        if (_user.CurrUser && type == GetTreeType(_user.CurrentMap))
         {
             EventManager.ExecuteEvent<int>(WISHING_TREE_TAPS_COUNT_CHANGE_EVENT, visits);
         }
@@ -63,6 +64,14 @@ public class WishingTreeModel : IDataModel
     public void ResetWishingTreeLastVisibleCount(WishTreeType type)
     {
         visitInfoAddDic[type] = 0;
+    }
+
+    /// <summary>
+    /// The tree of a map: the island's on the island, else the house's.
+    /// </summary>
+    public static WishTreeType GetTreeType(MapType map)
+    {
+        return map == MapType.Island ? WishTreeType.Island : WishTreeType.House;
     }
 
     public static WishingTreeConfig GetWishingTreeConfig(WishTreeType type)

@@ -1,3 +1,4 @@
+using System.IO;
 using QuabeRex;
 using Xunit;
 
@@ -6,12 +7,15 @@ public class MapTests
     /// <summary>
     /// A new user on the home map, with the launch's letter claimed.
     /// </summary>
-    private static TestGame OnTheMap()
+    private static TestGame OnTheMap(string save = null)
     {
-        var game = new TestGame();
+        var game = new TestGame(save);
         game.Do("wait 6");
-        game.Do("tap ClaimButton");
-        game.Do("wait 2");
+        if (TestGame.Shows("ClaimButton"))
+        {
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+        }
         return game;
     }
 
@@ -36,6 +40,9 @@ public class MapTests
             game.Do("wait 8");
             Assert.Equal(MapType.Island, Singleton<GameManager>.Instance.User.CurrentMap);
             Assert.NotNull(MapManager.Current.GetMapCharactorObject("C1"));
+            Assert.True(TestGame.Shows("IMEntranceSandCastle/Skins/Castle1/Ribbons/Ribbon1"));
+            Assert.False(TestGame.Shows("IMEntranceSandCastle/Skins/Castle1/Ribbons/Ribbon2"));
+            Assert.False(TestGame.Shows("IMEntranceSandCastle/Skins/Castle2"));
             Assert.True(TestGame.Shows("MapUINormal/PlayButton"));
 
             game.Do("tap WorldMapButton");
@@ -91,6 +98,40 @@ public class MapTests
                 Assert.True(TestGame.Shows("MapUINormal/PlayButton"));
                 Assert.True(TestGame.Shows("MapUISocial/VisitButton"));
             }
+        }
+    }
+
+    [Fact]
+    public void AVisitTapsTheFriendsWishingTreeWhoseNewRibbonFliesInAtTheirNextStart()
+    {
+        string save, owner;
+        const string tree = "HopEnv/Bedroom/Content/Bedroom_WishingTree/Skins/Tree1/Ribbons/";
+        using (var game = OnTheMap())
+        {
+            Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree");
+            game.Do("wait 3");
+            save = game.SaveFolder;
+            owner = Singleton<GameManager>.Instance.User.devId;
+        }
+        File.Move(Path.Combine(save, "user.db"), Path.Combine(save, "owner.db"));
+        using (var game = OnTheMap(save))
+        {
+            HopEnvController.Current.StartVisit(owner);
+            game.Do("wait 6");
+            Assert.Equal(owner, MapManager.Current.User.devId);
+            Assert.True(TestGame.Shows(tree + "Ribbon1"));
+            Assert.False(TestGame.Shows(tree + "Ribbon2"));
+            game.Do("tap HomeButton");
+            game.Do("wait 6");
+        }
+        File.Copy(Path.Combine(save, "owner.db"), Path.Combine(save, "user.db"), true);
+        using (var game = OnTheMap(save))
+        {
+            WishingTreeModel taps = Singleton<GameManager>.Instance.User.GetDataModel<WishingTreeModel>();
+            Assert.Equal(1, taps.GetVisitsNum(WishingTreeModel.WishTreeType.House));
+            Assert.True(TestGame.Shows(tree + "Ribbon2"));
+            Assert.False(TestGame.Shows(tree + "Ribbon3"));
+            Assert.False(taps.HasNewVisitorWishingTree(WishingTreeModel.WishTreeType.House));
         }
     }
 }

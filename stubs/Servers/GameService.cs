@@ -1,8 +1,9 @@
 // Stand-in for the game's servers: the game server. Every command is a signed JSON post to
 // <prefix>/<cmd> ({cmd, uid, fbId, version, appVersion, time, data}); the answer is JSON with
-// "code" (0: done). It keeps each player's synced save, Facebook friend ids, replied mails,
-// claimed messages and deep-link awards, and serves mails, messages, the activity schedule,
-// robots, ads and emergency stops from its data files.
+// "code" (0: done). It keeps each player's synced save, the taps other players' visits gave the
+// player's wishing trees, Facebook friend ids, replied mails, claimed messages and deep-link
+// awards, and serves mails, messages, the activity schedule, robots, ads and emergency stops from
+// its data files.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -68,7 +69,7 @@ namespace Servers
                 case "syncUser": return SyncUser(uid, user, body, data, settings);
                 case "getFriendList": return GetFriendList(uid, user, data);
                 case "getFavoriteFriend": return GetFavoriteFriend(uid);
-                case "visit": return Visit(uid, GameServerStandIn.Str(data, "vid"));
+                case "visit": return Visit(uid, GameServerStandIn.Str(data, "vid"), GameServerStandIn.Str(data, "tree"));
                 case "getAdsInfo": return Answer(CODE_OK, "ads", (settings["ads"] ?? new JsonObject()).DeepClone());
                 case "getMailList": return GetMailList(user, GameServerStandIn.Long(data, "lastTime", -1), now);
                 case "replyMail": return ReplyMail(user, data);
@@ -124,7 +125,13 @@ namespace Servers
                     }
                 }
             }
-            return Answer(CODE_OK, "user", save != null ? save.DeepClone() : new JsonObject());
+            var json = new JsonObject
+            {
+                ["code"] = CODE_OK,
+                ["user"] = save != null ? save.DeepClone() : new JsonObject(),
+                ["wishingTree"] = (Users[uid]?["wishingTree"] ?? new JsonObject()).DeepClone()
+            };
+            return Reply.Json(json);
         }
 
         /// <summary>
@@ -249,9 +256,9 @@ namespace Servers
         /// <summary>
         /// The save of the player to visit (any other player with a save when vid is empty; a game's
         /// own friend's from friends.json), with vid, dataVersion, vfbId and vfbName; an empty object
-        /// when there is none.
+        /// when there is none. The visit taps the visited player's wishing tree of that name.
         /// </summary>
-        private Reply Visit(string uid, string vid)
+        private Reply Visit(string uid, string vid, string tree)
         {
             if (string.IsNullOrEmpty(vid))
             {
@@ -270,6 +277,12 @@ namespace Servers
             if (save == null)
             {
                 return Answer(CODE_OK, "visit", new JsonObject());
+            }
+            if (Users[vid] == target && !string.IsNullOrEmpty(tree))
+            {
+                JsonObject taps = GameServerStandIn.Obj(target, "wishingTree");
+                taps[tree] = GameServerStandIn.Long(taps, tree) + 1;
+                _host.SaveState(_name, _state);
             }
             JsonObject visit = (JsonObject)save.DeepClone();
             visit["vid"] = vid;
