@@ -1,5 +1,6 @@
 using System.IO;
 using QuabeRex;
+using UnityEngine;
 using Xunit;
 
 public class MapTests
@@ -132,6 +133,43 @@ public class MapTests
             Assert.True(TestGame.Shows(tree + "Ribbon2"));
             Assert.False(TestGame.Shows(tree + "Ribbon3"));
             Assert.False(taps.HasNewVisitorWishingTree(WishingTreeModel.WishTreeType.House));
+        }
+    }
+
+    [Fact]
+    public void ADoorOpensWhileTheCharacterWalksThroughAndClosesBehindIt()
+    {
+        using (var game = OnTheMap())
+        {
+            Animator door = Host.Player.Find("Doorway_Door").GetComponent<Animator>();
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Close"));
+
+            game.Do("tap Doorway_Mailbox");
+            game.Do("wait 1.9");
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Opening"));
+            game.Do("wait 3");
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Closeing"));
+            Assert.Equal(6f, MapManager.Current.GetMapCharactorObject("C1").transform.position.x, 2);
+        }
+    }
+
+    [Fact]
+    public void PedestriansWalkTheStreetsOfDowntown()
+    {
+        using (var game = OnTheMap())
+        {
+            Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree", "T_BedroomGiveRexOldPhoto", "T_IMEntranceEnterGate");
+            game.Do("tap WorldMapButton");
+            game.Do("wait 1");
+            game.Do("tap Maps/Downtown");
+            game.Do("wait 8");
+            Assert.Equal(MapType.Downtown, Singleton<GameManager>.Instance.User.CurrentMap);
+
+            Transform walker = Host.Player.Find("Pedestrians/Walker1").transform;
+            float x = walker.position.x;
+            game.Do("wait 1");
+            Assert.Equal(2f, System.Math.Abs(walker.position.x - x), 0);
+            Assert.NotEqual(Vector3.zero, walker.parent.Find("Walker2").localPosition);
         }
     }
 }

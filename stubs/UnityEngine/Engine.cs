@@ -352,6 +352,7 @@ namespace UnityEngine
             {
                 s_FixedAccumulator -= Time.fixedDeltaTime;
                 CallLive("FixedUpdate");
+                Physics.RunTriggers();
             }
             CallLive("Update");
             Invoker.Run();

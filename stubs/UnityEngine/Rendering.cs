@@ -1,6 +1,6 @@
-// Stand-in for Unity's engine: cameras, canvases, renderers, colliders and ray casts, particles,
-// animators and audio. Nothing is drawn, simulated or heard: these keep their state, the camera
-// and canvas do the placement maths, an Animator's state runs on the game clock.
+// Stand-in for Unity's engine: cameras, canvases, renderers, colliders, ray casts and trigger
+// contacts, particles, animators and audio. Nothing is drawn, simulated or heard: these keep their
+// state, the camera and canvas do the placement maths, an Animator's state runs on the game clock.
 using System;
 using System.Collections.Generic;
 
@@ -211,7 +211,11 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] internal bool m_Enabled = true;
+
+        [SerializeField] private bool m_IsTrigger;
+
+        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
 
@@ -243,8 +247,11 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
         internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
     }
 
@@ -276,6 +283,66 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // The overlapping pairs (at least one a trigger) of the last physics step, keyed by the two
+        // instance ids, lower first.
+        private static Dictionary<long, Collider[]> s_Contacts = new Dictionary<long, Collider[]>();
+
+        // After each physics step, as Unity does for trigger colliders: OnTriggerEnter to both sides
+        // of a new overlap, OnTriggerStay while it lasts and OnTriggerExit when they part. A collider
+        // destroyed or made inactive leaves without an exit. (Unity also asks a rigidbody of one side;
+        // bodies are not modelled.)
+        internal static void RunTriggers()
+        {
+            var live = new List<Collider>();
+            foreach (Object o in PlayerLoop.LiveObjects(typeof(Collider), false))
+            {
+                if (((Collider)o).m_Enabled) live.Add((Collider)o);
+            }
+            var now = new Dictionary<long, Collider[]>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider a = live[i], b = live[j];
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(a.bounds, b.bounds))
+                    {
+                        if (a.GetInstanceID() > b.GetInstanceID()) { Collider t = a; a = b; b = t; }
+                        now[((long)a.GetInstanceID() << 32) ^ (uint)b.GetInstanceID()] = new[] { a, b };
+                    }
+                }
+            }
+            foreach (KeyValuePair<long, Collider[]> pair in now)
+            {
+                string message = s_Contacts.ContainsKey(pair.Key) ? "OnTriggerStay" : "OnTriggerEnter";
+                SendTrigger(pair.Value[0], message, pair.Value[1]);
+                SendTrigger(pair.Value[1], message, pair.Value[0]);
+            }
+            foreach (KeyValuePair<long, Collider[]> pair in s_Contacts)
+            {
+                if (!now.ContainsKey(pair.Key) && live.Contains(pair.Value[0]) && live.Contains(pair.Value[1]))
+                {
+                    SendTrigger(pair.Value[0], "OnTriggerExit", pair.Value[1]);
+                    SendTrigger(pair.Value[1], "OnTriggerExit", pair.Value[0]);
+                }
+            }
+            s_Contacts = now;
+        }
+
+        private static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+            return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
+        }
+
+        private static void SendTrigger(Collider to, string message, Collider other)
+        {
+            foreach (Component c in to.gameObject.m_Components.ToArray())
+            {
+                MonoBehaviour b = c as MonoBehaviour;
+                if (b != null && b.m_Awoken && !b.m_Destroyed) Messages.Send(b, message, other);
+            }
+        }
+
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
         {
             var hits = new List<RaycastHit>();
@@ -349,6 +416,8 @@ namespace UnityEngine
     {
         private const float StateLength = 1f;
         private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
+        // The state its controller starts in (controllers are not here).
+        [SerializeField] private string m_DefaultState;
         private int m_State;
         private float m_StateTime;
         private bool m_Ticking;
@@ -396,7 +465,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_Hash = m_State, m_Time = m_StateTime, m_Length = StateLength, m_Speed = speed };
+            int state = m_State == 0 && !string.IsNullOrEmpty(m_DefaultState) ? StringToHash(m_DefaultState) : m_State;
+            return new AnimatorStateInfo { m_Hash = state, m_Time = m_StateTime, m_Length = StateLength, m_Speed = speed };
         }
 
         // States change at once (no transitions without an animator controller).
