@@ -44,6 +44,9 @@ namespace Host
                     case "tap":
                         Tap(Find(Rest(words, 1)));
                         break;
+                    case "hold":
+                        Tap(Find(words[1]), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        break;
                     case "swipe":
                         Swipe(Find(words[1]), words.Length > 2 ? words[2] : string.Empty);
                         break;
@@ -55,6 +58,15 @@ namespace Host
                         return !EngineHost.QuitRequested;
                     case "back":
                         EngineHost.PressKey(KeyCode.Escape);
+                        break;
+                    case "link":
+                        // The device's part of an opened link: its plug-in hands the address to
+                        // the game object named DeepLink.
+                        GameObject deepLink = GameObject.Find("DeepLink");
+                        if (deepLink != null)
+                        {
+                            deepLink.SendMessage("OpenURL", Rest(words, 1), SendMessageOptions.DontRequireReceiver);
+                        }
                         break;
                     case "pause":
                         EngineHost.Pause(true);
@@ -155,7 +167,7 @@ namespace Host
                 }
             }
             Button button = t.GetComponent<Button>();
-            if (button != null)
+            if (button != null && Hits(t.gameObject))
             {
                 line += button.interactable ? " [button]" : " [button off]";
             }
@@ -235,12 +247,25 @@ namespace Host
             }
         }
 
-        private static void Tap(GameObject go)
+        /// <summary>
+        /// Whether a tap reaches the object: as Unity's raycast, only through a graphic on it or on
+        /// an active child.
+        /// </summary>
+        private static bool Hits(GameObject go)
+        {
+            return go.GetComponentInChildren<Graphic>() != null;
+        }
+
+        /// <summary>
+        /// Clicks the object's button or toggle; on any other object, presses it, holds it for the
+        /// given game time (a long press) and lets go.
+        /// </summary>
+        private static void Tap(GameObject go, float holdSeconds = 0f)
         {
             Button button = go.GetComponent<Button>();
             if (button != null)
             {
-                if (button.interactable)
+                if (button.interactable && Hits(go))
                 {
                     button.onClick.Invoke();
                 }
@@ -261,6 +286,10 @@ namespace Host
             {
                 h.OnPointerDown(data);
                 handled = true;
+            }
+            if (holdSeconds > 0f)
+            {
+                EngineHost.Run(holdSeconds);
             }
             foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>())
             {
