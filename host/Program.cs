@@ -39,15 +39,15 @@ namespace Host
         }
 
         /// <summary>
-        /// Packs the configs, starts the servers' stand-in, sets the engine and the store up and loads
-        /// scene 0, as the player does at its start.
+        /// Packs the configs, starts the servers' stand-in (on serverData, else the settings' data
+        /// folder), sets the engine and the store up and loads scene 0, as the player does at its start.
         /// </summary>
-        public static Servers.GameServerStandIn Start(string root, string save)
+        public static Servers.GameServerStandIn Start(string root, string save, string serverData = null)
         {
             string assets = Path.Combine(root, "Assets");
             string configs = Path.Combine(assets, "ConfCreator", "Config");
             ConfigPacker.Pack(configs, Path.Combine(assets, "StreamingAssets", "config0.dat"));
-            Servers.GameServerStandIn servers = ServerSetup.Start(root, save);
+            Servers.GameServerStandIn servers = ServerSetup.Start(root, save, serverData);
             EngineHost.Init(assets, save);
             // The player settings' bundle version is the game's version.
             EngineHost.Version = GameConfig.APP_VERSION;

@@ -13,21 +13,22 @@ namespace Host
     /// the game's code names at it, as the "servers" part of host/settings.json maps them: "urls"
     /// maps a URL base to the stand-in's path prefix; "data" is the stand-in's data folder (from
     /// the project root), "state" the folder (in the save folder) keeping what the servers were
-    /// sent, "port" its port (0: a free one). Addresses no base matches stay as they are.
+    /// sent, "port" its port (0: a free one). Addresses no base matches stay as they are. A data
+    /// folder given to Start takes the place of the settings' one.
     /// </summary>
     public static class ServerSetup
     {
         // URL base -> the stand-in's address for it, longest base first.
         private static List<KeyValuePair<string, string>> s_Map = new List<KeyValuePair<string, string>>();
 
-        public static GameServerStandIn Start(string root, string saveDir)
+        public static GameServerStandIn Start(string root, string saveDir, string dataFolder = null)
         {
             JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "host", "settings.json")))["servers"] as JsonObject;
             if (settings == null)
             {
                 throw new InvalidDataException("host/settings.json has no \"servers\" part");
             }
-            string data = Path.Combine(root, (string)settings["data"] ?? Path.Combine("stubs", "Servers", "Data"));
+            string data = dataFolder ?? Path.Combine(root, (string)settings["data"] ?? Path.Combine("stubs", "Servers", "Data"));
             string state = (string)settings["state"];
             if (!string.IsNullOrEmpty(state))
             {

@@ -151,17 +151,28 @@ public class GameServerHelper : MonoBehaviour
             }
             _userPulled = true;
             MTJSONObject serverUser = res.Get("user");
-            if (serverUser != null && serverUser.count > 0)
+            bool differs = serverUser != null && serverUser.count > 0 && !SameProgress(UserModel.Create(false, serverUser, UserDataDeserializeType.Full), User);
+            // A copy that differs waits for the player's choice; nothing is pushed before it.
+            UserSyncChooseBox.UpdateCacheServerJS(differs ? serverUser : null);
+            if (!differs)
             {
-                UserSyncChooseBox.UpdateCacheServerJS(serverUser);
+                QuabeRex.Singleton<GameManager>.Instance.MarkSyncUserData();
             }
-            QuabeRex.Singleton<GameManager>.Instance.MarkSyncUserData();
         });
     }
 
     /// <summary>
-    /// Pushes the save to the server. False while it cannot be sent yet (not pulled yet, or a push
-    /// still running); the caller tries again later.
+    /// The same level, stars and gold: a server copy that leaves nothing to choose.
+    /// </summary>
+    private static bool SameProgress(UserModel serverUser, UserModel localUser)
+    {
+        return serverUser.CurrMaxLevel == localUser.CurrMaxLevel && serverUser.StarInfo.Star == localUser.StarInfo.Star && serverUser.Cash == localUser.Cash;
+    }
+
+    /// <summary>
+    /// Pushes the save to the server. False while it cannot be sent yet (not pulled yet, the
+    /// server's copy waiting for the player's choice, or a push still running); the caller tries
+    /// again later.
     /// </summary>
     public bool SyncCurrUserData()
     {
@@ -170,7 +181,7 @@ public class GameServerHelper : MonoBehaviour
             return true;
         }
         UserModel user = User;
-        if (user == null || !_userPulled || _userPushing)
+        if (user == null || !_userPulled || UserSyncChooseBox.HasCacheServerJS || _userPushing)
         {
             return false;
         }
@@ -189,7 +200,7 @@ public class GameServerHelper : MonoBehaviour
             {
                 // The server no longer takes saves from this client version.
                 _syncDisabled = true;
-                QuabeRex.Singleton<GameManager>.Instance.ShowVersionLow();
+                StartCoroutine(ShowVersionLow());
             }
             else
             {
@@ -199,6 +210,17 @@ public class GameServerHelper : MonoBehaviour
         return true;
     }
     #endregion
+
+    /// <summary>
+    /// The alert to update waits until a box may show (not while the launch is on screen).
+    /// </summary>
+    private IEnumerator ShowVersionLow()
+    {
+        while (!QuabeRex.Singleton<GameManager>.Instance.ShowVersionLow())
+        {
+            yield return null;
+        }
+    }
 
     #region Friends and visits
     /// <summary>

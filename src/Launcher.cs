@@ -35,6 +35,8 @@ public class Launcher : MonoBehaviour
         // Boxes shown during the launch are drawn by the launch scene's canvas.
         Singleton<UIManager>.Instance.SetCanvas(GetComponentInParent<Canvas>());
         SetStep(LauncherLoadingStep.LauncherLoader);
+        // A maintenance stop kept from the last start shows before the server answers.
+        Singleton<MaintenanceWatcher>.Instance.Init();
         GameManager gameManager = Singleton<GameManager>.Instance;
         gameManager.LaunchComplete += OnLaunchComplete;
 

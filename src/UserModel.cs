@@ -1465,6 +1465,8 @@ public class UserModel
             return;
         }
         bool serverOverride = type == UserDataDeserializeType.ServerOverride;
+        int oldCash = _cash;
+        int oldStar = _starInfo.Star;
 
         _dataVersion = json.GetInt("dataVersion", CURRENT_DATA_VERSION);
         if (!serverOverride || _currUser == false)
@@ -1669,6 +1671,11 @@ public class UserModel
 
         if (serverOverride && _currUser)
         {
+            // The counters and the level show the loaded copy at once.
+            OnPropChanged(ModelPropKey.UserCash, _cash - oldCash);
+            OnPropChanged(ModelPropKey.UserStar, _starInfo.Star - oldStar);
+            OnPropChanged(ModelPropKey.UserEnergy, null);
+            OnPropChanged(ModelPropKey.UserLevel, null);
             EventManager.ExecuteEvent(ServerOverriderEvent);
         }
     }

@@ -32,6 +32,14 @@ public class UserSyncChooseBox : PopupPanel
     }
 
     /// <summary>
+    /// True while a server copy waits for the player's choice.
+    /// </summary>
+    public static bool HasCacheServerJS
+    {
+        get { return _cacheServerJS != null; }
+    }
+
+    /// <summary>
     /// Keeps the server's copy of the progress (as the server sends it) for the next chance to ask.
     /// </summary>
     public static void UpdateCacheServerJS(MTJSONObject serverJS)
@@ -40,8 +48,7 @@ public class UserSyncChooseBox : PopupPanel
     }
 
     /// <summary>
-    /// Shows the box when a server copy waits that differs from this device's in level, stars or
-    /// gold; returns false, and calls nothing, otherwise. A copy equal to the local one is dropped.
+    /// Shows the box when a server copy waits; returns false, and calls nothing, otherwise.
     /// </summary>
     public static bool CanShowUserSyncChooseBox(Action<bool> chooseFinish)
     {
@@ -51,11 +58,6 @@ public class UserSyncChooseBox : PopupPanel
             return false;
         }
         UserModel serverUser = UserModel.Create(false, _cacheServerJS, UserDataDeserializeType.Full);
-        if (serverUser.CurrMaxLevel == localUser.CurrMaxLevel && serverUser.StarInfo.Star == localUser.StarInfo.Star && serverUser.Cash == localUser.Cash)
-        {
-            _cacheServerJS = null;
-            return false;
-        }
         PopupPanelManager.Current.ShowUserSyncChooseBox(new UserSyncChooseBoxData(localUser, serverUser, chooseFinish));
         return true;
     }
@@ -111,6 +113,8 @@ public class UserSyncChooseBox : PopupPanel
             Singleton<GameManager>.Instance.User.DeserializeFromJson(serverJS, UserDataDeserializeType.ServerOverride);
             Singleton<GameManager>.Instance.SaveData();
         }
+        // The choice goes to the server too, so the next start does not ask again.
+        Singleton<GameManager>.Instance.MarkSyncUserData();
         PopupPanelManager.Current.HideUserSyncChooseBox(this);
         Finish(true);
     }

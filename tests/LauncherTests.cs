@@ -13,9 +13,9 @@ public class LauncherTests
     /// <summary>
     /// A new user on the home map, with the launch's letter claimed.
     /// </summary>
-    internal static TestGame OnTheMap(string save = null)
+    internal static TestGame OnTheMap(string save = null, string serverData = null)
     {
-        var game = new TestGame(save);
+        var game = new TestGame(save, serverData);
         game.Do("wait 6");
         if (TestGame.Shows("ClaimButton"))
         {
@@ -41,6 +41,30 @@ public class LauncherTests
             }
         }
         return events;
+    }
+
+    /// <summary>
+    /// A maintenance stop the server sends shows its box at once, and at the next start before
+    /// the server answers, with the stop's own text.
+    /// </summary>
+    [Fact]
+    public void AMaintenanceStopShowsItsBoxAlsoAtTheNextStart()
+    {
+        string data = SyncTests.ServerDataWith(settings => settings["emergencyStops"][0]["to"] = long.MaxValue);
+        string save;
+        using (var game = OnTheMap(null, data))
+        {
+            Assert.Equal("The game is being looked after. Please come back a little later.", TestGame.Text("MaintenanceBox(Clone)/Content/Message"));
+            save = game.SaveFolder;
+        }
+        using (var game = new TestGame(save, data))
+        {
+            game.Do("wait 1");
+
+            Assert.Equal("We are upgrading the servers. Please come back in a few hours.", TestGame.Text("MaintenanceBox(Clone)/Content/Message"));
+            game.Do("tap MaintenanceBox(Clone)/Content/QuitButton");
+            Assert.True(UnityEngine.EngineHost.QuitRequested);
+        }
     }
 
     [Fact]

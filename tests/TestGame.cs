@@ -7,7 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// A game started as the host starts it, in a save folder of its own; disposing quits it.
+/// A game started as the host starts it, in a save folder of its own (and with the servers' data
+/// of a folder of its own when given); disposing quits it.
 /// </summary>
 public sealed class TestGame : IDisposable
 {
@@ -15,10 +16,10 @@ public sealed class TestGame : IDisposable
     public readonly Player Player;
     private readonly Servers.GameServerStandIn _servers;
 
-    public TestGame(string saveFolder = null)
+    public TestGame(string saveFolder = null, string serverData = null)
     {
         SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder);
+        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder, serverData);
         Player = new Player(new StringWriter());
     }
 
