@@ -42,14 +42,7 @@ public class SyncTests
     /// </summary>
     internal static string ServerDataWith(System.Action<JsonObject> change)
     {
-        string from = Path.Combine(Program.FindProjectRoot(), "stubs", "Servers", "Data");
-        string to = Path.Combine(Path.GetTempPath(), "game-test-data-" + System.Guid.NewGuid().ToString("N"));
-        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(to, Path.GetRelativePath(from, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string to = TestGame.CopyOfServerData();
         JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(to, "game.json"))) as JsonObject;
         change(settings);
         File.WriteAllText(Path.Combine(to, "game.json"), settings.ToJsonString());

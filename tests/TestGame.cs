@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -7,8 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// A game started as the host starts it, in a save folder of its own (and with the servers' data
-/// of a folder of its own when given); disposing quits it.
+/// A game started as the host starts it, in a save folder of its own; disposing quits it.
 /// </summary>
 public sealed class TestGame : IDisposable
 {
@@ -16,11 +16,54 @@ public sealed class TestGame : IDisposable
     public readonly Player Player;
     private readonly Servers.GameServerStandIn _servers;
 
-    public TestGame(string saveFolder = null, string serverData = null)
+    /// <summary>
+    /// dataFolder, when given, is the servers' data folder in place of stubs/Servers/Data.
+    /// </summary>
+    public TestGame(string saveFolder = null, string dataFolder = null)
     {
         SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder, serverData);
+        DropSingletons();
+        _servers = Program.Start(Program.FindProjectRoot(), SaveFolder, dataFolder);
         Player = new Player(new StringWriter());
+    }
+
+    /// <summary>
+    /// A copy of the servers' data folder (stubs/Servers/Data) in a folder of its own, for a test to
+    /// change and start a game with.
+    /// </summary>
+    public static string CopyOfServerData()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
+        string source = Path.Combine(Program.FindProjectRoot(), "stubs", "Servers", "Data");
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(data, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        return data;
+    }
+
+    /// <summary>
+    /// Each game starts as in a new process: the game's lazily made singletons (a static field of
+    /// the class's own type) are dropped.
+    /// </summary>
+    private static void DropSingletons()
+    {
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type) || type.ContainsGenericParameters)
+            {
+                continue;
+            }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
     }
 
     /// <summary>
