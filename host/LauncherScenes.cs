@@ -44,6 +44,25 @@ namespace Host
             return tips;
         }
 
+        /// <summary>
+        /// The tester entry over the game, live only for a tester the cheat server authorises: its
+        /// button to the tester panel, its info line and the speech bubble tester.
+        /// </summary>
+        private static GameObject CheatEntry()
+        {
+            GameObject button = UI("CheatButton", typeof(Image), typeof(Button)).With(UI("Text", typeof(Text)));
+            button.transform.Find("Text").GetComponent<Text>().text = "Cheat";
+            GameObject bubble = UI("TestSpeechBubble", typeof(Image), typeof(Button), GameType("TestSpeechBubble")).With(UI("Text", typeof(Text)));
+            bubble.GetComponent<Button>().onClick.AddListener(() => Call(bubble, "TestBubbles"));
+            Link(bubble, "text", bubble.transform.Find("Text").gameObject);
+            GameObject view = UI("View").With(button, UI("Info", typeof(Text)), bubble);
+            GameObject cheat = UI("Cheat", typeof(Canvas), GameType("Cheat")).With(view);
+            Link(cheat, "_view", view);
+            Link(cheat, "_cheatButton", button);
+            Link(cheat, "_info", view.transform.Find("Info").gameObject);
+            return cheat;
+        }
+
         private static GameObject LoaderButton(GameObject loader, string name, string method, GameObject text)
         {
             GameObject go = UI(name, typeof(Image), typeof(Button)).With(text);

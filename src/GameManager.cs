@@ -1349,6 +1349,7 @@ public class GameManager : QuabeRex.Singleton<GameManager>, QuabeRex.MTCheatList
     // 处理cheat模块中是否获取了认证
     void MTCheatListener.OnAuthorChanged(bool beforeAuthorized, bool newAuthorized)
     {
+        Cheat.Current.UpdateActive();
         if (newAuthorized != beforeAuthorized)
         {
             // 一旦认证发生改变将弹出警告，然后玩家就会退出游戏

@@ -4,7 +4,8 @@ using Unity.Notifications.Android;
 
 /// <summary>
 /// Local notifications through the Android notification center: the game's channel is registered
-/// once the player agrees, and messages are scheduled to show after a delay.
+/// once the player agrees, and messages are scheduled to show after a delay. While notifications
+/// are not allowed, a message to schedule first asks the player to allow them.
 /// </summary>
 public class NotificationManager : QuabeRex.Singleton<NotificationManager>
 {
@@ -40,6 +41,11 @@ public class NotificationManager : QuabeRex.Singleton<NotificationManager>
     {
         if (!IsRegistered)
         {
+            if (PopupPanelManager.Current != null)
+            {
+                Action schedule = () => ScheduleLocalNotification(id, message, delaySeconds);
+                PopupPanelManager.Current.ShowNotiPromptBox(new NoticeBoxInfo(OnNotiPromptExit, schedule));
+            }
             return;
         }
         TryRegisterLocalNotification();
@@ -52,6 +58,18 @@ public class NotificationManager : QuabeRex.Singleton<NotificationManager>
         {
             AndroidNotificationCenter.SendNotificationWithExplicitID(notification, CHANNEL_ID, id);
         }
+    }
+
+    /// <summary>
+    /// The prompt is closed: the waiting message is scheduled if the player allowed notifications.
+    /// </summary>
+    private bool OnNotiPromptExit(object schedule)
+    {
+        if (IsRegistered)
+        {
+            ((Action)schedule)();
+        }
+        return false;
     }
 
     public void TestNotification(int delaySeconds)

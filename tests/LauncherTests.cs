@@ -28,7 +28,7 @@ public class LauncherTests
     /// <summary>
     /// The events the tracking server has received, each as its name and values.
     /// </summary>
-    private static List<JsonObject> TrackedEvents(TestGame game, string name)
+    internal static List<JsonObject> TrackedEvents(TestGame game, string name)
     {
         var events = new List<JsonObject>();
         string log = Path.Combine(game.SaveFolder, "servers", "track.log");

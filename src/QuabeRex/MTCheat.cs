@@ -77,6 +77,9 @@ namespace QuabeRex
                 if (localData != null && localData.GetString("userId", string.Empty) == UserId)
                 {
                     token = localData.GetString("token", string.Empty);
+                    // The authorisation the server granted holds from the start until it answers
+                    // otherwise, so that only a change is heard.
+                    _authorized = true;
                 }
             }
             StartCoroutine(RequestAuth(token));

@@ -10,21 +10,24 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // A call set in the prefab: the target object, the method name and an optional argument.
+    // A call set in the prefab: the target object, the method name and an optional argument (a
+    // value, or an object, which Instantiate points at the copy as it does the target).
     [Serializable]
     internal class PersistentCall
     {
         [SerializeField] internal Object m_Target;
         [SerializeField] internal string m_MethodName;
         [SerializeField] internal string m_Argument;
+        [SerializeField] internal Object m_ObjectArgument;
 
         public PersistentCall() { }
 
-        public PersistentCall(Object target, string methodName, string argument)
+        public PersistentCall(Object target, string methodName, string argument, Object objectArgument = null)
         {
             m_Target = target;
             m_MethodName = methodName;
             m_Argument = argument;
+            m_ObjectArgument = objectArgument;
         }
 
         internal static MethodInfo FindMethod(Type type, string name, bool withArgument)
@@ -42,14 +45,18 @@ namespace UnityEngine.Events
         public void Invoke(object[] eventArgs)
         {
             if (m_Target == null) return;
-            MethodInfo m = FindMethod(m_Target.GetType(), m_MethodName, m_Argument != null);
+            MethodInfo m = FindMethod(m_Target.GetType(), m_MethodName, m_Argument != null || m_ObjectArgument != null);
             if (m == null) return;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = null;
             if (ps.Length == 1)
             {
                 Type pt = ps[0].ParameterType;
-                if (m_Argument != null)
+                if (m_ObjectArgument != null)
+                {
+                    args = new object[] { m_ObjectArgument };
+                }
+                else if (m_Argument != null)
                 {
                     args = new[] { pt.IsEnum ? Enum.Parse(pt, m_Argument) : pt == typeof(string) ? m_Argument : Convert.ChangeType(m_Argument, pt, CultureInfo.InvariantCulture) };
                 }

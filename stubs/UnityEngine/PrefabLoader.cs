@@ -13,7 +13,7 @@
 // component of the field's type on it, added if missing) or an asset path: "Assets/..." (a file)
 // or a Resources path; null leaves a reference empty (it is not filled). A ScriptableObject asset is a .asset file { "type": ..., "fields": { ... } }
 // read the same way. A UnityEvent (e.g. a Button's onClick) is a list of "@path:Method" or
-// "@path:Method:argument" calls. Empty serialized references are then filled with blank children.
+// "@path:Method:argument" calls; an argument "@path" is the object at that path. Empty serialized references are then filled with blank children.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -356,7 +356,7 @@ namespace UnityEngine
             return t.gameObject;
         }
 
-        // "@path:Method" or "@path:Method:argument": a persistent call to the first component on that object with the method.
+        // "@path:Method" or "@path:Method:argument" (a value, or "@path" for an object): a persistent call to the first component on that object with the method.
         private static void AddCalls(UnityEventBase ev, JsonElement calls, GameObject root, string file)
         {
             IEnumerable<JsonElement> items = calls.ValueKind == JsonValueKind.Array ? (IEnumerable<JsonElement>)calls.EnumerateArray() : new[] { calls };
@@ -392,7 +392,9 @@ namespace UnityEngine
                     Debug.LogWarning("[PrefabLoader] " + file + ": no method " + parts[1] + " on @" + parts[0].Substring(1));
                     continue;
                 }
-                ev.AddPersistentCall(new PersistentCall(owner, parts[1], parts.Length > 2 ? parts[2] : null));
+                bool objectArgument = parts.Length > 2 && parts[2].StartsWith("@", StringComparison.Ordinal);
+                ev.AddPersistentCall(new PersistentCall(owner, parts[1], parts.Length > 2 && !objectArgument ? parts[2] : null,
+                    objectArgument ? Target(parts[2].Substring(1), root, file) : null));
             }
         }
     }
