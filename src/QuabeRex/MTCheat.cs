@@ -9,7 +9,8 @@ namespace QuabeRex
     /// <summary>
     /// Cheat authorisation of this user. The authorisation server alone decides it: a token the server
     /// once granted is kept in a local file and handed back to the server, which answers whether the
-    /// user is (still) authorised. Listeners hear of every change.
+    /// user is (still) authorised; the kept grant holds from the start until that answer. Listeners
+    /// hear of every change.
     /// </summary>
     public class MTCheat : MonoBehaviour
     {
