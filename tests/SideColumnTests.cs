@@ -11,16 +11,9 @@ public class SideColumnTests
     /// given time for a new user (level 0), and the game started with it, on the home map with the
     /// launch's letter claimed and the box the activity shows by itself closed.
     /// </summary>
-    private static TestGame OnTheMapWith(string type, long startAt)
+    internal static TestGame OnTheMapWith(string type, long startAt)
     {
-        string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
-        string source = Path.Combine(Host.Program.FindProjectRoot(), "stubs", "Servers", "Data");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string data = TestGame.CopyOfServerData();
         string schedule = Path.Combine(data, "activities.json");
         JsonNode json = JsonNode.Parse(File.ReadAllText(schedule));
         foreach (JsonNode row in json["activities"].AsArray())
@@ -48,7 +41,7 @@ public class SideColumnTests
         return game;
     }
 
-    private static long Now()
+    internal static long Now()
     {
         return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
