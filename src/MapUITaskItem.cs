@@ -193,6 +193,8 @@ public class MapUITaskItem : MonoBehaviour
     private void StartTask(TaskInfo taskInfo)
     {
         taskInfo.SetStatus(taskItem.buildTime > 0 ? TaskStatus.Build : TaskStatus.Finish, true);
+        // The card of a task that builds stays in the row and takes taps again.
+        _clicked = taskInfo.Status != TaskStatus.Build;
         Singleton<GameManager>.Instance.SaveData();
         CutsceneManager.Current.Play(taskItem.sBuildCSID, CutsceneStartType.Task, true);
     }

@@ -92,6 +92,12 @@ public class TaskInfo
                 // Set after the next tasks are open, since it collects them as the newly unlocked.
                 _user.taskLastAndNewState.LastCompleteTask = _id;
                 _user.taskLastAndNewState.LastCompleteTaskUiIndex = rowIndex;
+                // The first finished task asks the player, once, to rate the game.
+                if (!_user.RateStatus.TriggerOnAnyTaskFinished)
+                {
+                    _user.RateStatus.TriggerOnAnyTaskFinished = true;
+                    _user.RateStatus.NeedPopUpBox = true;
+                }
             }
         }
 

@@ -1,8 +1,18 @@
+using System.IO;
 using QuabeRex;
 using Xunit;
 
-public class TaskTests
+public class TaskTests : System.IDisposable
 {
+    /// <summary>
+    /// The mail manager outlives a game in this process, where a new game finds none: each test
+    /// leaves it empty, as the letters the tasks send would reach the next test's save.
+    /// </summary>
+    public void Dispose()
+    {
+        MailManager.current.Clear();
+    }
+
     /// <summary>
     /// A new user back on the home map after winning level 1, with the star it gave.
     /// </summary>
@@ -21,6 +31,53 @@ public class TaskTests
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
         game.Do("wait 8");
         Assert.Equal(1, Singleton<GameManager>.Instance.User.StarInfo.Star);
+        return game;
+    }
+
+    /// <summary>
+    /// A user on the home map (a new one without a save) who holds the stars.
+    /// </summary>
+    private static TestGame WithStars(int stars, string save = null)
+    {
+        var game = new TestGame(save);
+        game.Do("wait 6");
+        if (TestGame.Shows("ClaimButton"))
+        {
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+        }
+        Singleton<GameManager>.Instance.User.StarInfo.AddStar(stars, TrackGotSource.LevelWin);
+        return game;
+    }
+
+    /// <summary>
+    /// Starts the task of the row's first card and skips its cutscene; the row has settled after.
+    /// </summary>
+    private static void SkipThroughFirstCard(TestGame game)
+    {
+        game.Do("tap TaskItem/Content");
+        game.Do("wait 3");
+        game.Do("tap SkipButton");
+        game.Do("wait 3");
+    }
+
+    private static TaskStatus StatusOf(string task)
+    {
+        return Singleton<GameManager>.Instance.User.GetTaskInfo(task).Status;
+    }
+
+    /// <summary>
+    /// The first two tasks finished (and the rating box they bring closed), the third, a timed
+    /// build, to start.
+    /// </summary>
+    private static TestGame BeforeTheFirstBuild(string save = null)
+    {
+        var game = WithStars(4, save);
+        SkipThroughFirstCard(game);
+        game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
+        game.Do("wait 1");
+        SkipThroughFirstCard(game);
+        Assert.Equal(TaskStatus.Active, StatusOf("T_BedroomUnpackShoes"));
         return game;
     }
 
@@ -46,9 +103,99 @@ public class TaskTests
 
             Assert.False(TestGame.Shows("Closeup/Content"));
             Assert.False(TestGame.Shows("BlackBar/Content"));
+            // The notice waits for the rating box that the first task brings.
+            game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
+            game.Do("wait 1.5");
             Assert.Equal("task_meet_neighbors", Host.Player.Find("NewTaskPopup/item1/Root/Icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
             game.Do("wait 1.5");
             Assert.Equal("Meet the neighbors", TestGame.Text("MapUITask/Items/TaskItem/Content/Name"));
+        }
+    }
+
+    [Fact]
+    public void ATimedBuildOpensItsSpeedUpBoxAndIsFinishedWithCoins()
+    {
+        using (var game = BeforeTheFirstBuild())
+        {
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 6");
+            game.Do("tap Closeup/Content");
+            game.Do("wait 2");
+            // The build's cutscene shows the box and goes on once it is closed.
+            Assert.Equal(TaskStatus.Build, StatusOf("T_BedroomUnpackShoes"));
+            game.Do("tap TimeSpeedUpBox(Clone)/Content/CloseButton");
+            game.Do("wait 2");
+            Assert.False(TestGame.Shows("BlackBar/Content"));
+            Assert.True(TestGame.Shows("T_BedroomUnpackShoes/Building/Time"));
+
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 1");
+            int cost = int.Parse(TestGame.Text("SpeedUpButton/Cost"));
+            game.Do("tap SpeedUpButton");
+            game.Do("wait 5");
+
+            Assert.Equal(TaskStatus.Finish, StatusOf("T_BedroomUnpackShoes"));
+            Assert.Equal(cash - cost, Singleton<GameManager>.Instance.User.Cash);
+            Assert.False(TestGame.Shows("T_BedroomUnpackShoes"));
+            Assert.Contains("place", TestGame.Text("Closeup/Content/Dialog0/Text"));
+        }
+    }
+
+    [Fact]
+    public void AfterARestartTheBuildMarkerOpensTheSpeedUpBoxWithItsCharacter()
+    {
+        string save;
+        using (var game = BeforeTheFirstBuild())
+        {
+            SkipThroughFirstCard(game);
+            save = game.SaveFolder;
+        }
+        Dispose();
+        using (var game = WithStars(0, save))
+        {
+            Assert.Equal(TaskStatus.Build, StatusOf("T_BedroomUnpackShoes"));
+            game.Do("tap T_BedroomUnpackShoes");
+            game.Do("wait 1");
+            Assert.True(TestGame.Shows("TimeSpeedUpBox(Clone)/Content/Character/C1"));
+        }
+    }
+
+    [Fact]
+    public void TheRatingBoxShowsOnceAfterATaskAndItsAnswerIsTracked()
+    {
+        using (var game = WithStars(2))
+        {
+            SkipThroughFirstCard(game);
+            game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
+            game.Do("wait 1");
+            SkipThroughFirstCard(game);
+            Assert.Equal(TaskStatus.Finish, StatusOf("T_EntranceMeettheNeighbors"));
+            Assert.False(TestGame.Shows("MapUIRatingGame(Clone)/Content"));
+
+            game.Do("wait 11");
+            string track = File.ReadAllText(Path.Combine(game.SaveFolder, "servers", "track.log"));
+            Assert.Contains("\"event\":\"evaluation\",\"values\":[\"0\"]", track);
+            Assert.Contains("\"event\":\"evaluation\",\"values\":[\"2\"]", track);
+        }
+    }
+
+    [Fact]
+    public void SkipEndsTheCutsceneAndTheSkipButtonIsHiddenWithNonePlaying()
+    {
+        using (var game = WithStars(1))
+        {
+            Assert.False(TestGame.Shows("SkipButton/Content"));
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 3");
+            Assert.True(TestGame.Shows("Closeup/Content"));
+            game.Do("tap SkipButton");
+            game.Do("wait 1");
+
+            Assert.False(TestGame.Shows("Closeup/Content"));
+            Assert.False(TestGame.Shows("SkipButton/Content"));
+            Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+            Assert.Equal(TaskStatus.Finish, StatusOf("T_EntranceGreetVisitor"));
         }
     }
 }
