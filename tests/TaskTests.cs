@@ -70,9 +70,9 @@ public class TaskTests : System.IDisposable
     /// The first two tasks finished (and the rating box they bring closed), the third, a timed
     /// build, to start.
     /// </summary>
-    private static TestGame BeforeTheFirstBuild(string save = null)
+    private static TestGame BeforeTheFirstBuild(int stars = 4)
     {
-        var game = WithStars(4, save);
+        var game = WithStars(stars);
         SkipThroughFirstCard(game);
         game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
         game.Do("wait 1");
@@ -113,6 +113,32 @@ public class TaskTests : System.IDisposable
     }
 
     [Fact]
+    public void TheSecondTaskShowsTheRoomCompleteBoxFromItsCutsceneWhichGoesOnWhenItCloses()
+    {
+        using (var game = WithStars(2))
+        {
+            SkipThroughFirstCard(game);
+            game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
+            game.Do("wait 1");
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 7");
+            game.Do("tap Closeup/Content");
+            game.Do("wait 6");
+            game.Do("tap Closeup/Content");
+            game.Do("wait 3");
+
+            Assert.True(TestGame.Shows("RoomCompeleteBox(Clone)/Content"));
+            Assert.True(TestGame.Shows("BlackBar/Content"));
+            // The letter the task sent is shown by the cutscene.
+            Assert.True(TestGame.Shows("HopUIMailBoxEntry/Content"));
+            game.Do("tap RoomCompeleteBox(Clone)/Content/CloseButton");
+            game.Do("wait 3");
+            Assert.False(TestGame.Shows("BlackBar/Content"));
+            Assert.Equal("Unpack the shoes", TestGame.Text("MapUITask/Items/TaskItem/Content/Name"));
+        }
+    }
+
+    [Fact]
     public void ATimedBuildOpensItsSpeedUpBoxAndIsFinishedWithCoins()
     {
         using (var game = BeforeTheFirstBuild())
@@ -139,6 +165,27 @@ public class TaskTests : System.IDisposable
             Assert.Equal(cash - cost, Singleton<GameManager>.Instance.User.Cash);
             Assert.False(TestGame.Shows("T_BedroomUnpackShoes"));
             Assert.Contains("place", TestGame.Text("Closeup/Content/Dialog0/Text"));
+        }
+    }
+
+    [Fact]
+    public void CleaningTheWishingTreeGivesItsCoinsAlsoWhenItsCutsceneIsSkipped()
+    {
+        using (var game = BeforeTheFirstBuild(6))
+        {
+            SkipThroughFirstCard(game);
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 1");
+            game.Do("tap SpeedUpButton");
+            game.Do("wait 3");
+            game.Do("tap SkipButton");
+            game.Do("wait 3");
+            Assert.Equal("Clean the wishing tree", TestGame.Text("MapUITask/Items/TaskItem/Content/Name"));
+
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            SkipThroughFirstCard(game);
+            Assert.Equal(TaskStatus.Finish, StatusOf("T_BedroomCleanWishtree"));
+            Assert.Equal(cash + 20, Singleton<GameManager>.Instance.User.Cash);
         }
     }
 
