@@ -6,7 +6,7 @@ public class LevelTests
     /// <summary>
     /// From the home map of a new user into level 1 through the start box.
     /// </summary>
-    private static TestGame InLevelOne()
+    internal static TestGame InLevelOne()
     {
         var game = new TestGame();
         game.Do("wait 6");

@@ -8,7 +8,7 @@ public class PopupTests
     /// <summary>
     /// A new user on the home map, with the launch's letter claimed.
     /// </summary>
-    private static TestGame OnTheMap(string save = null)
+    internal static TestGame OnTheMap(string save = null)
     {
         var game = new TestGame(save);
         game.Do("wait 6");

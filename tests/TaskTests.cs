@@ -18,14 +18,7 @@ public class TaskTests : System.IDisposable
     /// </summary>
     private static TestGame WithAStar()
     {
-        var game = new TestGame();
-        game.Do("wait 6");
-        game.Do("tap ClaimButton");
-        game.Do("wait 2");
-        game.Do("tap PlayButton");
-        game.Do("wait 1");
-        game.Do("tap Startbox(Clone)/Content/PlayButton");
-        game.Do("wait 8");
+        TestGame game = LevelTests.InLevelOne();
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
@@ -39,13 +32,7 @@ public class TaskTests : System.IDisposable
     /// </summary>
     private static TestGame WithStars(int stars, string save = null)
     {
-        var game = new TestGame(save);
-        game.Do("wait 6");
-        if (TestGame.Shows("ClaimButton"))
-        {
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-        }
+        TestGame game = PopupTests.OnTheMap(save);
         Singleton<GameManager>.Instance.User.StarInfo.AddStar(stars, TrackGotSource.LevelWin);
         return game;
     }
