@@ -19,6 +19,9 @@ public class TaskTests : System.IDisposable
     private static TestGame WithAStar()
     {
         TestGame game = LevelTests.InLevelOne();
+        game.Do("swipe Element_6_7 up");
+        game.Do("wait 3");
+        game.Do("tap TutorLayer(Clone)");
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
