@@ -59,6 +59,7 @@ namespace Host
             Link(item, "_rootObject", root);
             Link(item, "iconImage", root.transform.Find("Icon").gameObject);
             Link(item, "_animator", item);
+            Empty(item, "container");
             item.GetComponent<Animator>().runtimeAnimatorController = NewTaskItemAnimations();
             GameObject popup = UI("NewTaskPopup", GameType("NewTaskPopup")).With(item);
             Link(popup, "_itemPrefab", item);
