@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using QuabeRex;
+using UnityEngine;
+using Xunit;
+
+public class LevelGateTests
+{
+    /// <summary>
+    /// In the given level through the map's play button and the start box, the save set as a player
+    /// who has passed the levels before it would have it.
+    /// </summary>
+    private static TestGame InLevel(int level)
+    {
+        var game = new TestGame();
+        game.Do("wait 6");
+        game.Do("tap ClaimButton");
+        game.Do("wait 2");
+        Singleton<GameManager>.Instance.User.LevelStatus.Reset(level);
+        game.Do("tap PlayButton");
+        game.Do("wait 1");
+        game.Do("tap Startbox(Clone)/Content/PlayButton");
+        game.Do("wait 8");
+        return game;
+    }
+
+    /// <summary>
+    /// Swipes the first of the board's possible swaps that the filter takes, once the board takes a
+    /// swap; false when none is taken.
+    /// </summary>
+    private static bool SwipeOne(TestGame game, System.Predicate<SwapablePair> take)
+    {
+        for (int i = 0; i < 100 && !LevelController.Current.IsOperatable(); i++)
+        {
+            game.Do("wait 0.3");
+        }
+        List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(LevelController.Current.level.currentGrid.activeRange);
+        SwapablePair pair = pairs.Find(take);
+        if (pair == null)
+        {
+            return false;
+        }
+        CellModel a = pair.activeCell;
+        CellModel b = pair.passiveCell;
+        string way = b.row > a.row ? "up" : b.row < a.row ? "down" : b.col > a.col ? "right" : "left";
+        game.Do("swipe Element_" + a.row + "_" + a.col + " " + way);
+        game.Do("wait 0.3");
+        return true;
+    }
+
+    [Fact]
+    public void WinningLevelSixUnlocksTheStripesWithItsPrompt()
+    {
+        using (var game = InLevel(6))
+        {
+            // The biggest match each time, as the pairs come sorted by what they clear.
+            while (!LevelController.Current.level.isComplete && LevelController.Current.level.moves > 0 && SwipeOne(game, pair => true))
+            {
+            }
+            Assert.True(LevelController.Current.level.isComplete);
+            game.Do("wait 60");
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+            game.Do("wait 8");
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.Equal("Stripes", TestGame.Text("PropClaimBox(Clone)/Content/Name"));
+            Assert.Equal("x1", TestGame.Text("PropClaimBox(Clone)/Content/Count"));
+            game.Do("tap PropClaimBox(Clone)/Content/ClaimButton");
+            game.Do("wait 1");
+            Assert.False(TestGame.Shows("PropClaimBox(Clone)"));
+        }
+    }
+}
