@@ -122,7 +122,16 @@ public class LevelController : MonoBehaviour
         RewardPanelCtrl = new RewardPanelController(this);
         _startTime = Time.realtimeSinceStartup;
         _playStep = LevelPlayStep.Start;
-        PopupPanelManager.Current.ShowLevelRequirePreviewBox();
+        // A level with a video tutorial shows it in place of the goals preview; either starts play.
+        LevelVideoTutorialConfig.Item video = LevelVideoTutorialConfig.Current.GetItem(level.id);
+        if (video != null)
+        {
+            PopupPanelManager.Current.ShowObstaclesIntroducePanel(Singleton<AssetBundleManager>.Instance.GetAssetInfo(true, video.videoName).localFile);
+        }
+        else
+        {
+            PopupPanelManager.Current.ShowLevelRequirePreviewBox();
+        }
     }
 
     private void BuildLevel()

@@ -69,4 +69,21 @@ public class LevelGateTests
             Assert.False(TestGame.Shows("PropClaimBox(Clone)"));
         }
     }
+
+    [Fact]
+    public void LevelThreeShowsItsVideoTutorialBeforePlay()
+    {
+        using (var game = InLevel(3))
+        {
+            Assert.Equal("Umbrellas open when you match next to them.", TestGame.Text("ObstaclesIntroducePanel(Clone)/Content/Des"));
+            Assert.False(LevelController.Current.IsOperableBasically());
+
+            game.Do("wait 4");
+            game.Do("tap ObstaclesIntroducePanel(Clone)/Content/ContinueButton");
+            game.Do("wait 2");
+
+            Assert.False(TestGame.Shows("ObstaclesIntroducePanel(Clone)"));
+            Assert.True(LevelController.Current.IsOperatable());
+        }
+    }
 }
