@@ -419,17 +419,18 @@ public class LevelController : MonoBehaviour
 
     private void OutOfMoves()
     {
-        levelLog.failedCount++;
         _addFiveConfirmed = false;
         PopupPanelManager.Current.ShowAdd5Box(true);
     }
 
     /// <summary>
-    /// Extra moves bought: they are added at once.
+    /// Extra moves bought: they are added at once, and the failure counts toward the next offer's
+    /// price.
     /// </summary>
     public void OnConfirmAddFive(AddMovesData addMovesData)
     {
         _addFiveConfirmed = true;
+        levelLog.failedCount++;
         if (addMovesData == null)
         {
             return;

@@ -47,6 +47,18 @@ public class LevelGateTests
         return true;
     }
 
+    /// <summary>
+    /// Runs until the object at the path shows, then until its box has slid in.
+    /// </summary>
+    private static void WaitFor(TestGame game, string path)
+    {
+        for (int i = 0; i < 40 && !TestGame.Shows(path); i++)
+        {
+            game.Do("wait 0.5");
+        }
+        game.Do("wait 2");
+    }
+
     [Fact]
     public void WinningLevelSixUnlocksTheStripesWithItsPrompt()
     {
@@ -84,6 +96,33 @@ public class LevelGateTests
 
             Assert.False(TestGame.Shows("ObstaclesIntroducePanel(Clone)"));
             Assert.True(LevelController.Current.IsOperatable());
+        }
+    }
+
+    [Fact]
+    public void TheFirstOutOfMovesOfferCostsNinetyCoinsAndTheNextOneHundredFifty()
+    {
+        using (var game = InLevel(1))
+        {
+            // Level 1's unicorn sits in the left column; plain swaps in the block on the right never
+            // move it, so the moves run out.
+            System.Predicate<SwapablePair> away = pair => pair.type < SwapType.Color && pair.activeCell.col >= 3 && pair.passiveCell.col >= 3;
+            while (LevelController.Current.level.moves > 0 && SwipeOne(game, away))
+            {
+            }
+            WaitFor(game, "Add5(Clone)/Content/Add5Button/Cost");
+            Assert.Equal("90", TestGame.Text("Add5(Clone)/Content/Add5Button/Cost"));
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+
+            game.Do("tap Add5(Clone)/Content/Add5Button");
+            game.Do("wait 3");
+            Assert.Equal(cash - 90, Singleton<GameManager>.Instance.User.Cash);
+            Assert.Equal(5, LevelController.Current.level.moves);
+            while (LevelController.Current.level.moves > 0 && SwipeOne(game, away))
+            {
+            }
+            WaitFor(game, "Add5(Clone)/Content/Add5Button/Cost");
+            Assert.Equal("150", TestGame.Text("Add5(Clone)/Content/Add5Button/Cost"));
         }
     }
 }
