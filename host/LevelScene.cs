@@ -86,26 +86,30 @@ namespace Host
         }
 
         /// <summary>
-        /// The props bar: the spoon, the one prop it shows (its icon, count, plus sign and locked
-        /// backs), the prop's note and the cover over the other props while one is chosen.
+        /// The props bar: a slot for each in-level prop (its icon, count, plus sign and locked backs),
+        /// the prop's note and the cover over the other props while one is chosen.
         /// </summary>
         private static GameObject BottomBar()
         {
-            GameObject item = UI("Spoon", GameType("LevelBottomBarItem"), typeof(Image), typeof(Button)).With(
-                UI("daojuImage", typeof(Image)),
-                UI("LockedBG", typeof(Image)),
-                UI("LockedHalfBG", typeof(Image)).With(UI("Num", typeof(Text))),
-                UI("numBg", typeof(Image)).With(UI("numText", typeof(Text))),
-                UI("plusIcon", typeof(Image)));
-            item.GetComponent<Button>().onClick.AddListener(() => Call(item, "OnCliked"));
-            Link(item, "type", System.Enum.Parse(GameType("PropsType"), "Spoon"));
-            Link(item, "daojuImage", item.transform.Find("daojuImage").gameObject);
-            Link(item, "LockedBG", item.transform.Find("LockedBG").gameObject);
-            Link(item, "LockedHalfBG", item.transform.Find("LockedHalfBG").gameObject);
-            Link(item, "numBg", item.transform.Find("numBg").gameObject);
-            Link(item, "numText", item.transform.Find("numBg/numText").gameObject);
-            Link(item, "plusIcon", item.transform.Find("plusIcon").gameObject);
-            GameObject bar = UI("LevelBottomBar", GameType("LevelBottomBar")).With(item);
+            GameObject bar = UI("LevelBottomBar", GameType("LevelBottomBar"));
+            foreach (string type in new[] { "Spoon", "Cross", "ColorBomb", "Add5Moves" })
+            {
+                GameObject item = UI(type, GameType("LevelBottomBarItem"), typeof(Image), typeof(Button)).With(
+                    UI("daojuImage", typeof(Image)),
+                    UI("LockedBG", typeof(Image)),
+                    UI("LockedHalfBG", typeof(Image)).With(UI("Num", typeof(Text))),
+                    UI("numBg", typeof(Image)).With(UI("numText", typeof(Text))),
+                    UI("plusIcon", typeof(Image)));
+                item.GetComponent<Button>().onClick.AddListener(() => Call(item, "OnCliked"));
+                Link(item, "type", System.Enum.Parse(GameType("PropsType"), type));
+                Link(item, "daojuImage", item.transform.Find("daojuImage").gameObject);
+                Link(item, "LockedBG", item.transform.Find("LockedBG").gameObject);
+                Link(item, "LockedHalfBG", item.transform.Find("LockedHalfBG").gameObject);
+                Link(item, "numBg", item.transform.Find("numBg").gameObject);
+                Link(item, "numText", item.transform.Find("numBg/numText").gameObject);
+                Link(item, "plusIcon", item.transform.Find("plusIcon").gameObject);
+                bar.With(item);
+            }
             bar.With(UI("PropIntroBox").With(UI("PropContent", typeof(Text))), UI("PropMask", typeof(Image)));
             Link(bar, "PropIntroBox", bar.transform.Find("PropIntroBox").gameObject);
             Link(bar, "PropContent", bar.transform.Find("PropIntroBox/PropContent").gameObject);

@@ -60,8 +60,9 @@ public class LevelBottomBar : MonoBehaviour
             PropIntroBox.SetActive(false);
         }
 
-        // Indexing throws KeyNotFoundException when no child item has type Spoon.
-        items[PropsType.Spoon].Show = true;
+        foreach (LevelBottomBarItem item in items.Values) {
+            item.Show = true;
+        }
 	}
 
 	// 全屏effect的指示效果

@@ -47,6 +47,7 @@ public class LevelBottomBarItem : MonoBehaviour {
 			if(  num > 0  ) {
 				plusIcon.SetActive (false);
 				numBg.SetActive(true);
+				numText.text = num.ToString();
 			} else {
 				numBg.SetActive(false);
 				plusIcon.SetActive (true);

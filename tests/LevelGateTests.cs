@@ -125,4 +125,33 @@ public class LevelGateTests
             Assert.Equal("150", TestGame.Text("Add5(Clone)/Content/Add5Button/Cost"));
         }
     }
+
+    [Fact]
+    public void EveryBoosterInTheBarIsUsedOnTheBoardFromItsSlot()
+    {
+        using (var game = InLevel(13))
+        {
+            UserModel user = Singleton<GameManager>.Instance.User;
+            string[] slots = { "Spoon", "Cross", "ColorBomb" };
+            for (int i = 0; i < slots.Length; i++)
+            {
+                Assert.Equal("1", TestGame.Text("LevelBottomBar/" + slots[i] + "/numBg/numText"));
+                int left = int.Parse(TestGame.Text("Targets/Require1/Content/Num"));
+
+                game.Do("tap LevelBottomBar/" + slots[i]);
+                game.Do("tap Element_4_" + (i + 3));
+                game.Do("wait 8");
+
+                Assert.Equal(0, user.GetProp((PropsType)(i + 1), true));
+                Assert.True(TestGame.Shows("LevelBottomBar/" + slots[i] + "/plusIcon"));
+                Assert.True(int.Parse(TestGame.Text("Targets/Require1/Content/Num")) < left);
+            }
+
+            game.Do("tap LevelBottomBar/Add5Moves");
+            game.Do("wait 1");
+
+            Assert.Equal(33, LevelController.Current.level.moves);
+            Assert.Equal(0, user.GetProp(PropsType.Add5Moves, true));
+        }
+    }
 }
