@@ -8,7 +8,8 @@ namespace Host
         /// <summary>
         /// The level: its camera, the level controller with the board (the grid and the cover shown
         /// while a prop is chosen), the level's UI canvas (the goals and moves bar, the props bar,
-        /// the settings bar and the layer of UI effects) and the effect canvases over the grid.
+        /// the settings bar and the layer of UI effects), the effect canvases over the grid and the
+        /// tester's level robot.
         /// </summary>
         private static GameObject[] BuildLevelScene()
         {
@@ -34,7 +35,40 @@ namespace Host
                 UI("canvasDefault_1", typeof(Canvas)));
             Link(effContainer, "canvasAboveGrid_50", effContainer.transform.Find("canvasAboveGrid_50"));
             Link(effContainer, "canvasDefault_1", effContainer.transform.Find("canvasDefault_1"));
-            return new[] { camera, Obj("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)), controller, uiRoot, effContainer };
+            var roots = new System.Collections.Generic.List<GameObject> { camera, Obj("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)), controller, uiRoot, effContainer };
+            // The robot keeps itself across scenes, so one kept from an earlier level stands for the scene's.
+            if ((Object)GameType("LevelRobot").GetProperty("Instance").GetValue(null) == null)
+            {
+                roots.Add(LevelRobot());
+            }
+            return roots.ToArray();
+        }
+
+        /// <summary>
+        /// The tester panel's level robot, hidden until the panel shows it: its play or stop button,
+        /// the level it plays, the auto next level and always win switches and the time scale slider.
+        /// </summary>
+        private static GameObject LevelRobot()
+        {
+            GameObject root = UI("Root").With(
+                UI("PlayOrStop", typeof(Image), typeof(Button)).With(UI("Text", typeof(Text))),
+                UI("LevelId", typeof(Text)),
+                UI("AutoNextLevel", typeof(Image), typeof(Toggle)),
+                UI("AlwaysWin", typeof(Image), typeof(Toggle)),
+                UI("TimeScale", typeof(Slider)));
+            GameObject robot = UI("LevelRobot", typeof(Canvas), GameType("LevelRobot")).With(root);
+            foreach (string toggle in new[] { "AutoNextLevel", "AlwaysWin" })
+            {
+                Empty(root.transform.Find(toggle).gameObject, "m_Group");
+            }
+            Link(robot, "_rootObj", root);
+            Link(robot, "_playOrStopButton", root.transform.Find("PlayOrStop").gameObject);
+            Link(robot, "_stopOrPlayText", root.transform.Find("PlayOrStop/Text").gameObject);
+            Link(robot, "_levelIdText", root.transform.Find("LevelId").gameObject);
+            Link(robot, "_autoNextLevel", root.transform.Find("AutoNextLevel").gameObject);
+            Link(robot, "_alwayWin", root.transform.Find("AlwaysWin").gameObject);
+            Link(robot, "_sliderTimeScale", root.transform.Find("TimeScale").gameObject);
+            return robot;
         }
 
         /// <summary>

@@ -154,4 +154,37 @@ public class LevelGateTests
             Assert.Equal(0, user.GetProp(PropsType.Add5Moves, true));
         }
     }
+
+    [Fact]
+    public void TheRobotShownFromTheTesterPanelPlaysALevelToItsEnd()
+    {
+        using (var game = InLevel(1))
+        {
+            // Behind the cheat authorisation: the panel opens as its entry opens it, and the robot
+            // button runs the handler its listener calls.
+            PopupPanelManager.Current.ShowCheatBox();
+            game.Do("wait 1");
+            CheatPanel panel = Object.FindObjectOfType<CheatPanel>();
+            foreach (UnityEngine.UI.Text label in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
+            {
+                if (label.text.Contains("LEVEL ROBOT"))
+                {
+                    panel.onButtonClick(label.transform.parent.gameObject);
+                }
+            }
+            game.Do("tap CheatPanel(Clone)/Content/CloseButton");
+            game.Do("wait 1");
+            Assert.Equal("PLAY", TestGame.Text("LevelRobot/Root/PlayOrStop/Text"));
+
+            game.Do("tap LevelRobot/Root/PlayOrStop");
+            LevelModel level = LevelController.Current.level;
+            for (int i = 0; i < 300 && !level.isComplete && level.moves > 0; i++)
+            {
+                game.Do("wait 0.5");
+            }
+
+            Assert.True(level.isComplete || level.moves == 0);
+            Assert.Equal("STOP", TestGame.Text("LevelRobot/Root/PlayOrStop/Text"));
+        }
+    }
 }
