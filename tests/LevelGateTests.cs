@@ -20,6 +20,13 @@ public class LevelGateTests
         game.Do("wait 1");
         game.Do("tap Startbox(Clone)/Content/PlayButton");
         game.Do("wait 8");
+        if (level == 1)
+        {
+            // The tutorial's guided swap and its goals hint come first.
+            game.Do("swipe Element_6_7 up");
+            game.Do("wait 3");
+            game.Do("tap TutorLayer(Clone)");
+        }
         return game;
     }
 
