@@ -151,17 +151,41 @@ public class GameServerHelper : MonoBehaviour
             }
             _userPulled = true;
             MTJSONObject serverUser = res.Get("user");
-            if (serverUser != null && serverUser.count > 0)
+            bool differs = serverUser != null && serverUser.count > 0 && !SameProgress(UserModel.Create(false, serverUser, UserDataDeserializeType.Full), User);
+            // A copy that differs waits for the player's choice; nothing is pushed before it.
+            UserSyncChooseBox.UpdateCacheServerJS(differs ? serverUser : null);
+            if (!differs)
             {
-                UserSyncChooseBox.UpdateCacheServerJS(serverUser);
+                QuabeRex.Singleton<GameManager>.Instance.MarkSyncUserData();
             }
-            QuabeRex.Singleton<GameManager>.Instance.MarkSyncUserData();
+            // The taps other players' visits gave the player's wishing trees.
+            MTJSONObject taps = res.Get("wishingTree");
+            if (taps != null && taps.isDict && User != null)
+            {
+                foreach (KeyValuePair<string, MTJSONObject> tree in taps.dict)
+                {
+                    WishingTreeModel.WishTreeType type;
+                    if (Enum.TryParse(tree.Key, out type))
+                    {
+                        User.GetDataModel<WishingTreeModel>().SetVisitsNum(type, tree.Value.i);
+                    }
+                }
+            }
         });
     }
 
     /// <summary>
-    /// Pushes the save to the server. False while it cannot be sent yet (not pulled yet, or a push
-    /// still running); the caller tries again later.
+    /// The same level, stars and gold: a server copy that leaves nothing to choose.
+    /// </summary>
+    private static bool SameProgress(UserModel serverUser, UserModel localUser)
+    {
+        return serverUser.CurrMaxLevel == localUser.CurrMaxLevel && serverUser.StarInfo.Star == localUser.StarInfo.Star && serverUser.Cash == localUser.Cash;
+    }
+
+    /// <summary>
+    /// Pushes the save to the server. False while it cannot be sent yet (not pulled yet, the
+    /// server's copy waiting for the player's choice, or a push still running); the caller tries
+    /// again later.
     /// </summary>
     public bool SyncCurrUserData()
     {
@@ -170,7 +194,7 @@ public class GameServerHelper : MonoBehaviour
             return true;
         }
         UserModel user = User;
-        if (user == null || !_userPulled || _userPushing)
+        if (user == null || !_userPulled || UserSyncChooseBox.HasCacheServerJS || _userPushing)
         {
             return false;
         }
@@ -189,7 +213,7 @@ public class GameServerHelper : MonoBehaviour
             {
                 // The server no longer takes saves from this client version.
                 _syncDisabled = true;
-                QuabeRex.Singleton<GameManager>.Instance.ShowVersionLow();
+                StartCoroutine(ShowVersionLow());
             }
             else
             {
@@ -199,6 +223,17 @@ public class GameServerHelper : MonoBehaviour
         return true;
     }
     #endregion
+
+    /// <summary>
+    /// The alert to update waits until a box may show (not while the launch is on screen).
+    /// </summary>
+    private IEnumerator ShowVersionLow()
+    {
+        while (!QuabeRex.Singleton<GameManager>.Instance.ShowVersionLow())
+        {
+            yield return null;
+        }
+    }
 
     #region Friends and visits
     /// <summary>
@@ -274,12 +309,14 @@ public class GameServerHelper : MonoBehaviour
 
     /// <summary>
     /// Fetches the house to visit (a random player's when visitId is empty); VisitFinishedEvent
-    /// carries its data, empty when the server had none, null when the request failed.
+    /// carries its data, empty when the server had none, null when the request failed. The visit
+    /// taps the visited player's wishing tree of the map the visitor is on.
     /// </summary>
     public void CurrUserVisit(string visitId)
     {
         MTJSONObject param = MTJSONObject.CreateDict();
         param.Add("vid", visitId ?? string.Empty);
+        param.Add("tree", WishingTreeModel.GetTreeType(User.CurrentMap).ToString());
         Request(GameServerRequestCmd.visit, param, (int ret, GameServerRequestItem request, MTJSONObject res) =>
         {
             MTJSONObject visit = null;

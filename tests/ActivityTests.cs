@@ -48,6 +48,18 @@ public class ActivityTests
     }
 
     /// <summary>
+    /// Watches the cutscene playing to its end, tapping on through each line of its dialogue.
+    /// </summary>
+    private static void WatchCutscene(TestGame game)
+    {
+        for (int i = 0; i < 10 && TestGame.Shows("Closeup/Content"); i++)
+        {
+            game.Do("tap Closeup/Content");
+            game.Do("wait 2");
+        }
+    }
+
+    /// <summary>
     /// Opens the gift boxes shown one after the other and takes their awards.
     /// </summary>
     private static void TakeGifts(TestGame game)
@@ -97,6 +109,9 @@ public class ActivityTests
         using (var game = SideColumnTests.OnTheMapWith("ToyCarEvent", SideColumnTests.Now() - ENDING))
         {
             Assert.Matches(new Regex(@"^03:\d\d$"), TestGame.Text("ToyCarRacingActivityEntry/Content/0/Icon/Text"));
+            WatchCutscene(game);
+            game.Do("tap ToyCarRacing_Start(Clone)/Content/CloseButton");
+            game.Do("wait 1");
             game.Do("tap MapToyCar_House");
             game.Do("wait 1");
             game.Do("tap ToyCarRacing_Start(Clone)/Content/JoinButton");
@@ -132,6 +147,7 @@ public class ActivityTests
 
             game.Do("tap ToyCarRacing_Main(Clone)/Content/CloseButton");
             game.Do("wait 130");
+            WatchCutscene(game);
             TakeGifts(game);
             Assert.NotEqual(1, race.awardsGotLog[3]);
             Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.ToyCarEvent));
@@ -144,6 +160,9 @@ public class ActivityTests
     public void QuittingWithTheToyCarsOnTheMapLogsNoException()
     {
         var game = SideColumnTests.OnTheMapWith("ToyCarEvent", SideColumnTests.Now() - 60);
+        WatchCutscene(game);
+        game.Do("tap ToyCarRacing_Start(Clone)/Content/CloseButton");
+        game.Do("wait 1");
         game.Do("tap MapUINormal/PlayButton");
         WinLevelOne(game);
         game.Do("wait 4");
@@ -275,11 +294,12 @@ public class ActivityTests
             game.Do("tap ValentineSale_BuyPopup(Clone)/Content/PurchaseButton");
             game.Do("wait 3");
             game.Do("tap PurchasePromptBox(Clone)/Content/OKButton");
-            game.Do("wait 3");
+            game.Do("wait 1");
             Assert.True(TestGame.Shows("MapValentineBird_House"));
+            WatchCutscene(game);
             Assert.Equal("Love gift", TestGame.Text("OpenGiftView(Clone)/Content/Title"));
             TakeGifts(game);
-            game.Do("wait 3");
+            WatchCutscene(game);
 
             BirdLoginUserModel bird = BirdLoginController.Instance.GetUserModel();
             Assert.True(bird.purchaseGift);

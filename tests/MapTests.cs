@@ -1,4 +1,6 @@
+using System.IO;
 using QuabeRex;
+using UnityEngine;
 using Xunit;
 
 public class MapTests
@@ -6,12 +8,15 @@ public class MapTests
     /// <summary>
     /// A new user on the home map, with the launch's letter claimed.
     /// </summary>
-    private static TestGame OnTheMap()
+    private static TestGame OnTheMap(string save = null)
     {
-        var game = new TestGame();
+        var game = new TestGame(save);
         game.Do("wait 6");
-        game.Do("tap ClaimButton");
-        game.Do("wait 2");
+        if (TestGame.Shows("ClaimButton"))
+        {
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+        }
         return game;
     }
 
@@ -36,6 +41,9 @@ public class MapTests
             game.Do("wait 8");
             Assert.Equal(MapType.Island, Singleton<GameManager>.Instance.User.CurrentMap);
             Assert.NotNull(MapManager.Current.GetMapCharactorObject("C1"));
+            Assert.True(TestGame.Shows("IMEntranceSandCastle/Skins/Castle1/Ribbons/Ribbon1"));
+            Assert.False(TestGame.Shows("IMEntranceSandCastle/Skins/Castle1/Ribbons/Ribbon2"));
+            Assert.False(TestGame.Shows("IMEntranceSandCastle/Skins/Castle2"));
             Assert.True(TestGame.Shows("MapUINormal/PlayButton"));
 
             game.Do("tap WorldMapButton");
@@ -91,6 +99,77 @@ public class MapTests
                 Assert.True(TestGame.Shows("MapUINormal/PlayButton"));
                 Assert.True(TestGame.Shows("MapUISocial/VisitButton"));
             }
+        }
+    }
+
+    [Fact]
+    public void AVisitTapsTheFriendsWishingTreeWhoseNewRibbonFliesInAtTheirNextStart()
+    {
+        string save, owner;
+        const string tree = "HopEnv/Bedroom/Content/Bedroom_WishingTree/Skins/Tree1/Ribbons/";
+        using (var game = OnTheMap())
+        {
+            Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree");
+            game.Do("wait 3");
+            save = game.SaveFolder;
+            owner = Singleton<GameManager>.Instance.User.devId;
+        }
+        File.Move(Path.Combine(save, "user.db"), Path.Combine(save, "owner.db"));
+        using (var game = OnTheMap(save))
+        {
+            HopEnvController.Current.StartVisit(owner);
+            game.Do("wait 6");
+            Assert.Equal(owner, MapManager.Current.User.devId);
+            Assert.True(TestGame.Shows(tree + "Ribbon1"));
+            Assert.False(TestGame.Shows(tree + "Ribbon2"));
+            game.Do("tap HomeButton");
+            game.Do("wait 6");
+        }
+        File.Copy(Path.Combine(save, "owner.db"), Path.Combine(save, "user.db"), true);
+        using (var game = OnTheMap(save))
+        {
+            WishingTreeModel taps = Singleton<GameManager>.Instance.User.GetDataModel<WishingTreeModel>();
+            Assert.Equal(1, taps.GetVisitsNum(WishingTreeModel.WishTreeType.House));
+            Assert.True(TestGame.Shows(tree + "Ribbon2"));
+            Assert.False(TestGame.Shows(tree + "Ribbon3"));
+            Assert.False(taps.HasNewVisitorWishingTree(WishingTreeModel.WishTreeType.House));
+        }
+    }
+
+    [Fact]
+    public void ADoorOpensWhileTheCharacterWalksThroughAndClosesBehindIt()
+    {
+        using (var game = OnTheMap())
+        {
+            Animator door = Host.Player.Find("Doorway_Door").GetComponent<Animator>();
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Close"));
+
+            game.Do("tap Doorway_Mailbox");
+            game.Do("wait 1.9");
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Opening"));
+            game.Do("wait 3");
+            Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Closeing"));
+            Assert.Equal(6f, MapManager.Current.GetMapCharactorObject("C1").transform.position.x, 2);
+        }
+    }
+
+    [Fact]
+    public void PedestriansWalkTheStreetsOfDowntown()
+    {
+        using (var game = OnTheMap())
+        {
+            Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree", "T_BedroomGiveRexOldPhoto", "T_IMEntranceEnterGate");
+            game.Do("tap WorldMapButton");
+            game.Do("wait 1");
+            game.Do("tap Maps/Downtown");
+            game.Do("wait 8");
+            Assert.Equal(MapType.Downtown, Singleton<GameManager>.Instance.User.CurrentMap);
+
+            Transform walker = Host.Player.Find("Pedestrians/Walker1").transform;
+            float x = walker.position.x;
+            game.Do("wait 1");
+            Assert.Equal(2f, System.Math.Abs(walker.position.x - x), 0);
+            Assert.NotEqual(Vector3.zero, walker.parent.Find("Walker2").localPosition);
         }
     }
 }

@@ -13,14 +13,7 @@ public class SideColumnTests
     /// </summary>
     internal static TestGame OnTheMapWith(string type, long startAt)
     {
-        string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
-        string source = Path.Combine(Host.Program.FindProjectRoot(), "stubs", "Servers", "Data");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string data = TestGame.CopyOfServerData();
         string schedule = Path.Combine(data, "activities.json");
         JsonNode json = JsonNode.Parse(File.ReadAllText(schedule));
         foreach (JsonNode row in json["activities"].AsArray())
