@@ -53,6 +53,7 @@ public class LevelTopBar : MonoBehaviour
     private bool _isShowingGoldArrived;
     public Transform _progressTrans;
     private SkeletonGraphic progressIcon;
+    private LevelOvenUI _oven;
     private int _curProgress;
     private readonly int progressMax = 2;
 
@@ -370,6 +371,7 @@ public class LevelTopBar : MonoBehaviour
             //替换活动UI成进度提示
             var prefab = AssetUtility.InstantiatePrefab("Assets/Art/AbResources/Activity/DailyEventBakingEvent/OvenInLevel.prefab");
             var rect = prefab.GetComponent<RectTransform>();
+            _oven = prefab.GetComponent<LevelOvenUI>();
             rect.SetParent(_progressTrans);
             rect.localScale = Vector3.one;
             rect.anchoredPosition3D = Vector3.zero;
@@ -390,7 +392,7 @@ public class LevelTopBar : MonoBehaviour
         progressIcon = go.GetComponent<SkeletonGraphic>();
     }
 
-    private int GetProgress()
+    private int GetProgress(int max)
     {
         var targerts = LevelController.Current.level.targets;
         var numReq = 0;
@@ -400,11 +402,26 @@ public class LevelTopBar : MonoBehaviour
             numEli += targerts[i].numElim;
             numReq += targerts[i].numReq;
         }
-        // Float division floors the share of collected items onto 0..progressMax; with progressMax
+        // Float division floors the share of collected items onto 0..max; with max
         // 2, 7 of 10 required gives floor(1.4) = 1, and the Min caps overshoot when more are
         // eliminated than required.
-        var progress = Mathf.FloorToInt(numEli * progressMax / (float)numReq);
-        return Mathf.Min(progress, progressMax);
+        var progress = Mathf.FloorToInt(numEli * max / (float)numReq);
+        return Mathf.Min(progress, max);
+    }
+
+    /// <summary>
+    /// The oven stands in for the progress icon while the baking event counts the level: the goals
+    /// met so far bake their share of the cake's pieces, so meeting every goal bakes the whole cake.
+    /// </summary>
+    private void BakeCakePieces()
+    {
+        LevelLog log = LevelController.Current.levelLog;
+        int pieces = GetProgress(log.targetCakeBakingEvent);
+        while (log.currentCakeBakingEvent < pieces)
+        {
+            log.CollectOneCake();
+            _oven.AddTarget();
+        }
     }
 
     void OnTargetsChangedInstantly(object value)
@@ -414,12 +431,17 @@ public class LevelTopBar : MonoBehaviour
             return;
         }
 
+        if (_oven != null)
+        {
+            BakeCakePieces();
+        }
+
         if (progressIcon == null)
         {
             return;
         }
 
-        int progress = GetProgress();
+        int progress = GetProgress(progressMax);
 
         // Only forward steps fly an icon, so each stage change plays once even though instant
         // target changes arrive many times per stage.

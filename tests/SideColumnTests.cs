@@ -11,7 +11,7 @@ public class SideColumnTests
     /// given time for a new user (level 0), and the game started with it, on the home map with the
     /// launch's letter claimed and the box the activity shows by itself closed.
     /// </summary>
-    private static TestGame OnTheMapWith(string type, long startAt)
+    internal static TestGame OnTheMapWith(string type, long startAt)
     {
         string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
         string source = Path.Combine(Host.Program.FindProjectRoot(), "stubs", "Servers", "Data");
@@ -48,7 +48,7 @@ public class SideColumnTests
         return game;
     }
 
-    private static long Now()
+    internal static long Now()
     {
         return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
