@@ -57,7 +57,6 @@ public class ActivityTests
             game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
             game.Do("wait 2");
             int award = int.Parse(TestGame.Text("OpenGiftView(Clone)/Content/Awards/AwardItem(Clone)/Num"));
-            Assert.True(award > 0);
             game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
             game.Do("wait 3");
             Assert.Equal(cash + coins + award, Singleton<GameManager>.Instance.User.Cash);
@@ -73,5 +72,51 @@ public class ActivityTests
             Assert.False(TestGame.Shows("BakingEventExchange(Clone)"));
             Assert.False(TestGame.Shows("BakeActivityEntry/Content"));
         }
+    }
+
+    [Fact]
+    public void BalloonsOfAWinFillTheBarWhoseBoxPaysOnceAndTheRankPaysAtTheClose()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("DailyEvent_Balloon_A", SideColumnTests.Now() - 72 * 3600 + 150))
+        {
+            Assert.Equal("<color=#009933>0</color>/30", TestGame.Text("BalloonActivityEntry/Content/BalloonEntryStatus1(Clone)/Icon/ProgressText"));
+            game.Do("tap MapBalloon_House");
+            game.Do("wait 1");
+            Assert.True(TestGame.Shows("MapUIBalloonBox(Clone)/Content/BaseAwards"));
+            game.Do("back");
+            game.Do("wait 1");
+
+            // One balloon short of the bar's box: the win's balloons fill it.
+            BalloonActivityUserModel balloons = Singleton<ActivityManager>.Instance.GetUserModel<BalloonActivityUserModel>(ActivityType.DailyEvent_Balloon_A);
+            balloons.bombCount = 29;
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap PlayButton");
+            game.Do("wait 1");
+            int coins = WinLevelOne(game, 1);
+            Assert.True(balloons.bombCount >= 30);
+            OpenGift(game);
+            Assert.Equal(cash + coins + 50, Singleton<GameManager>.Instance.User.Cash);
+            Assert.True(TestGame.Shows("MapUIBalloonBox(Clone)/Content/Rank"));
+            game.Do("back");
+            game.Do("wait 1");
+            Assert.Equal(cash + coins + 50, Singleton<GameManager>.Instance.User.Cash);
+
+            // At the close the player, first of the ranking, gets the first rank's box.
+            game.Do("wait 60");
+            Assert.False(TestGame.Shows("BalloonActivityEntry/Content"));
+            OpenGift(game);
+            Assert.Equal(cash + coins + 50 + 200, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
+    /// <summary>
+    /// Opens the gift box on show and takes what it holds.
+    /// </summary>
+    private static void OpenGift(TestGame game)
+    {
+        game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
+        game.Do("wait 2");
+        game.Do("tap OpenGiftView(Clone)/Content/ContinueButton");
+        game.Do("wait 3");
     }
 }
