@@ -36,6 +36,18 @@ public class BeachPartyActivityMapController : MonoBehaviour
         castle2Num = BeachActivityConfig.Current.GetLevels(1).Count;
         castle3Num = BeachActivityConfig.Current.GetLevels(2).Count;
         EventManager.RegisterEvent<bool>(HopEnvController.BeforeEnterMapAnimEvent, BeforeEnterLoadingAnim);
+        foreach (SkeletonAnimation sandcastle in _sandcastleSpine)
+        {
+            EventTriggerListener.Get(sandcastle.gameObject).onClick += OnSandcastleClicked;
+        }
+    }
+
+    /// <summary>
+    /// A tap on a sandcastle tells the event, which shows its status.
+    /// </summary>
+    private void OnSandcastleClicked(GameObject go)
+    {
+        EventManager.ExecuteEvent(BeachActivityController.ON_SANDCASTLE_CLICK_EVENT);
     }
 
     void OnEnable()

@@ -2,12 +2,12 @@ using System.Text.RegularExpressions;
 using QuabeRex;
 using Xunit;
 
-public class ActivityTests
+public class ActivityRunTests
 {
     /// <summary>
-    /// Plays level 1 from its start box (already open) to the win, through the tutorial's swaps,
-    /// and goes on from the win box, which waits for the given number of taps. Returns the coins
-    /// the win box shows.
+    /// Plays level 1, or an event's level of the same layout, from its start box (already open) to
+    /// the win, and goes on from the win box, which waits for the given number of taps. Returns the
+    /// coins the win box shows.
     /// </summary>
     internal static int WinLevelOne(TestGame game, int taps)
     {
@@ -16,7 +16,11 @@ public class ActivityTests
         Assert.True(Singleton<GameManager>.Instance.isLevelScene());
         game.Do("swipe Element_6_7 up");
         game.Do("wait 3");
-        game.Do("tap TutorLayer(Clone)");
+        // Level 1 of a new user has the tutorial's hint on the goals.
+        if (TestGame.Shows("TutorLayer(Clone)"))
+        {
+            game.Do("tap TutorLayer(Clone)");
+        }
         game.Do("swipe Element_2_0 right");
         game.Do("wait 60");
         int coins = int.Parse(TestGame.Text("StarAwards(Clone)/Content/Reward/Coin/Label"));
@@ -106,6 +110,75 @@ public class ActivityTests
             Assert.False(TestGame.Shows("BalloonActivityEntry/Content"));
             OpenGift(game);
             Assert.Equal(cash + coins + 50 + 200, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
+    [Fact]
+    public void TheBeachPartysMapCountsAWinPaysAStageOnceAndCloses()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("Summer_Event_A", SideColumnTests.Now() - 72 * 3600 + 200))
+        {
+            Assert.Matches(new Regex(@"^0[23]:\d\d$"), TestGame.Text("BeachActivityEntry/Content/BeachPartyEntryIcon(Clone)/Time"));
+            // Two wins into the first stage: the next win completes it.
+            BeachActivityUserModel beach = Singleton<ActivityManager>.Instance.GetUserModel<BeachActivityUserModel>(ActivityType.Summer_Event_A);
+            beach.winCount = 2;
+            game.Do("tap BeachActivityEntry/Content");
+            game.Do("wait 8");
+            Assert.Equal("1-3", TestGame.Text("MapUIBeachParty_Normal/PlayButton/Level"));
+            game.Do("tap SandcastleA");
+            game.Do("wait 1");
+            Assert.Equal("2/3", TestGame.Text("BeachParty_StatusBox(Clone)/Content/Progress/Label"));
+            game.Do("back");
+            game.Do("wait 1");
+
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap MapUIBeachParty_Normal/PlayButton");
+            game.Do("wait 1");
+            int coins = WinLevelOne(game, 2);
+
+            // The win completed the stage, whose box pays once; the next stage begins.
+            OpenGift(game);
+            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+            Assert.Equal("2-1", TestGame.Text("MapUIBeachParty_Normal/PlayButton/Level"));
+
+            // At its end the event says so and sends the player home, without its entry.
+            game.Do("wait 100");
+            Assert.Equal("Time is up! The beach party is over.", TestGame.Text("Alert_OK(Clone)/Content/Message"));
+            game.Do("tap Alert_OK(Clone)/Content/OKButton");
+            game.Do("wait 8");
+            Assert.True(TestGame.Shows("MapUINormal"));
+            Assert.False(TestGame.Shows("BeachActivityEntry/Content"));
+            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
+    [Fact]
+    public void BeachShovelsCostCoinsAndWithTooFewTheShopsPurchaseIsNotPaid()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("Summer_Event_A", SideColumnTests.Now() - 60))
+        {
+            game.Do("tap BeachActivityEntry/Content");
+            game.Do("wait 8");
+            BeachActivityUserModel beach = Singleton<ActivityManager>.Instance.GetUserModel<BeachActivityUserModel>(ActivityType.Summer_Event_A);
+            beach.energyLeft = 0;
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap MapUIBeachParty_Normal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap BeachParty_BuyShovel(Clone)/Content/OutOfEnergy/BuyButton");
+            game.Do("wait 2");
+            Assert.Equal(3, beach.energyLeft);
+            Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
+
+            beach.energyLeft = 0;
+            game.Do("tap MapUIBeachParty_Normal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap BeachParty_BuyShovel(Clone)/Content/OutOfEnergy/BuyButton");
+            game.Do("wait 2");
+            game.Do("tap Item1/BuyButton");
+            game.Do("wait 3");
+            Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
+            Assert.Equal(0, beach.energyLeft);
+            Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
         }
     }
 
