@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using QuabeRex;
 using Xunit;
@@ -9,9 +10,9 @@ public class ActivityRunTests
     /// the win, and goes on from the win box, which waits for the given number of taps. Returns the
     /// coins the win box shows.
     /// </summary>
-    internal static int WinLevelOne(TestGame game, int taps)
+    internal static int WinLevelOne(TestGame game, int taps, string playButton = "Startbox(Clone)/Content/PlayButton")
     {
-        game.Do("tap Startbox(Clone)/Content/PlayButton");
+        game.Do("tap " + playButton);
         game.Do("wait 8");
         Assert.True(Singleton<GameManager>.Instance.isLevelScene());
         game.Do("swipe Element_6_7 up");
@@ -153,32 +154,90 @@ public class ActivityRunTests
     }
 
     [Fact]
-    public void BeachShovelsCostCoinsAndWithTooFewTheShopsPurchaseIsNotPaid()
+    public void TheHalloweenMapCountsAWinPaysAStageOnceAndCloses()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("Halloween_Event_A", SideColumnTests.Now() - 72 * 3600 + 200))
+        {
+            Assert.Matches(new Regex(@"^0[23]:\d\d$"), TestGame.Text("HalloweenActivityEntry/Content/HalloweenEventEntry(Clone)/Text"));
+            // Two wins into the first stage: the next win completes it.
+            HalloweenActivityUserModel halloween = Singleton<ActivityManager>.Instance.GetUserModel<HalloweenActivityUserModel>(ActivityType.Halloween_Event_A);
+            halloween.winCount = 2;
+            halloween.totalWinCount = 2;
+            game.Do("tap HalloweenActivityEntry/Content");
+            game.Do("wait 8");
+            Assert.Equal("1-3", TestGame.Text("MapUIHalloween_Normal/PlayButton/Level"));
+            game.Do("tap MapUIHalloween_Normal/Progress");
+            game.Do("wait 1");
+            Assert.Equal("2/3", TestGame.Text("HalloweenAwardBox(Clone)/Content/Progress/Label"));
+            game.Do("back");
+            game.Do("wait 1");
+
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap MapUIHalloween_Normal/PlayButton");
+            game.Do("wait 1");
+            Assert.Equal("Level 1-3", TestGame.Text("HalloweenPreLevelPopup(Clone)/Content/LevelTitle"));
+            int coins = WinLevelOne(game, 2, "HalloweenPreLevelPopup(Clone)/Content/PlayButton");
+            Assert.Equal(3, halloween.totalWinCount);
+
+            // The win completed the stage, whose box pays once; the next stage begins.
+            OpenGift(game);
+            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+            Assert.Equal("2-1", TestGame.Text("MapUIHalloween_Normal/PlayButton/Level"));
+
+            // At its end the event says so and sends the player home, without its entry.
+            game.Do("wait 100");
+            Assert.Equal("Time is up! Halloween is over.", TestGame.Text("Alert_OK(Clone)/Content/Message"));
+            game.Do("tap Alert_OK(Clone)/Content/OKButton");
+            game.Do("wait 8");
+            Assert.True(TestGame.Shows("MapUINormal"));
+            Assert.False(TestGame.Shows("HalloweenActivityEntry/Content"));
+            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
+    /// <summary>
+    /// On the event's map with no tries left, its play button opens the buy box: three tries cost
+    /// 60 coins; with fewer coins the box sends to the shop, whose purchase is not paid.
+    /// </summary>
+    private static void BuyTries(TestGame game, string map, string buyButton, Func<int> tries, Action<int> setTries)
+    {
+        setTries(0);
+        int cash = Singleton<GameManager>.Instance.User.Cash;
+        game.Do("tap " + map + "/PlayButton");
+        game.Do("wait 1");
+        game.Do("tap " + buyButton);
+        game.Do("wait 2");
+        Assert.Equal(3, tries());
+        Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
+
+        setTries(0);
+        game.Do("tap " + map + "/PlayButton");
+        game.Do("wait 1");
+        game.Do("tap " + buyButton);
+        game.Do("wait 2");
+        game.Do("tap Item1/BuyButton");
+        game.Do("wait 3");
+        Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
+        Assert.Equal(0, tries());
+        Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
+    }
+
+    [Fact]
+    public void ShovelsAndCandiesCostCoinsAndWithTooFewTheShopsPurchaseIsNotPaid()
     {
         using (var game = SideColumnTests.OnTheMapWith("Summer_Event_A", SideColumnTests.Now() - 60))
         {
             game.Do("tap BeachActivityEntry/Content");
             game.Do("wait 8");
             BeachActivityUserModel beach = Singleton<ActivityManager>.Instance.GetUserModel<BeachActivityUserModel>(ActivityType.Summer_Event_A);
-            beach.energyLeft = 0;
-            int cash = Singleton<GameManager>.Instance.User.Cash;
-            game.Do("tap MapUIBeachParty_Normal/PlayButton");
-            game.Do("wait 1");
-            game.Do("tap BeachParty_BuyShovel(Clone)/Content/OutOfEnergy/BuyButton");
-            game.Do("wait 2");
-            Assert.Equal(3, beach.energyLeft);
-            Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
-
-            beach.energyLeft = 0;
-            game.Do("tap MapUIBeachParty_Normal/PlayButton");
-            game.Do("wait 1");
-            game.Do("tap BeachParty_BuyShovel(Clone)/Content/OutOfEnergy/BuyButton");
-            game.Do("wait 2");
-            game.Do("tap Item1/BuyButton");
-            game.Do("wait 3");
-            Assert.Equal("The purchase did not go through.", TestGame.Text("PurchasePromptBox(Clone)/Content/FailedView"));
-            Assert.Equal(0, beach.energyLeft);
-            Assert.Equal(cash - 60, Singleton<GameManager>.Instance.User.Cash);
+            BuyTries(game, "MapUIBeachParty_Normal", "BeachParty_BuyShovel(Clone)/Content/OutOfEnergy/BuyButton", () => beach.energyLeft, n => beach.energyLeft = n);
+        }
+        using (var game = SideColumnTests.OnTheMapWith("Halloween_Event_A", SideColumnTests.Now() - 60))
+        {
+            game.Do("tap HalloweenActivityEntry/Content");
+            game.Do("wait 8");
+            HalloweenActivityUserModel halloween = Singleton<ActivityManager>.Instance.GetUserModel<HalloweenActivityUserModel>(ActivityType.Halloween_Event_A);
+            BuyTries(game, "MapUIHalloween_Normal", "Halloween_BuyCandies(Clone)/Content/OutOfEnergy/BuyButton", () => halloween.energyLeft, n => halloween.energyLeft = n);
         }
     }
 

@@ -29,10 +29,12 @@ public sealed class TestGame : IDisposable
 
     /// <summary>
     /// Each game starts as in a new process: the game's lazily made singletons (a static field of
-    /// the class's own type) are dropped.
+    /// the class's own type) are dropped, and so are the listeners the last game's objects left
+    /// on the event manager.
     /// </summary>
     private static void DropSingletons()
     {
+        ((System.Collections.IDictionary)typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         foreach (Type type in typeof(GameManager).Assembly.GetTypes())
         {
             if (typeof(UnityEngine.Object).IsAssignableFrom(type) || type.ContainsGenericParameters)
