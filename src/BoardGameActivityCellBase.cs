@@ -1,11 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A cell of the board game's track. The cheer piece stands on its stand point; the cell knows
-/// which side of the board it lies on (the piece's walk animation depends on it) and reacts when
-/// the piece passes over it or stops on it.
+/// A cell of the board game's track, a plain one as it is. The cheer piece stands on its stand
+/// point; the cell knows which side of the board it lies on (the piece's walk animation depends on
+/// it) and reacts when the piece passes over it or stops on it.
 /// </summary>
-public abstract class BoardGameActivityCellBase : MonoBehaviour
+public class BoardGameActivityCellBase : MonoBehaviour
 {
     public BoardGameActivitySideType sideType;
 
@@ -18,7 +18,10 @@ public abstract class BoardGameActivityCellBase : MonoBehaviour
     /// <summary>
     /// The cell's kind, as the board's layout names it.
     /// </summary>
-    public abstract string CellType();
+    public virtual string CellType()
+    {
+        return "0_0";
+    }
 
     public Vector3 StandPosition
     {

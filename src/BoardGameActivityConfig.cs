@@ -3,8 +3,8 @@ using QuabeRex.Utils;
 
 /// <summary>
 /// The board game activity tables: the static settings (BoardGameActivityStaticConf: the daily
-/// level limit, the board policies and the default one) and the cutscenes (BoardGameActivityCutscene,
-/// one row per cutscene prefab).
+/// level limit, the board policies and the default one), the cutscenes (BoardGameActivityCutscene,
+/// one row per cutscene prefab) and the grids the board's cells hold (BoardGameActivityRandomGrid).
 /// </summary>
 public class BoardGameActivityConfig
 {
@@ -29,6 +29,7 @@ public class BoardGameActivityConfig
     private string _defaultPolicy = string.Empty;
     private List<string> _policies = new List<string>();
     private List<BoardGameActivityCutsceneConfig> _cutscenes = new List<BoardGameActivityCutsceneConfig>();
+    private Dictionary<string, BoardGameActivityRandomGridConfig> _grids = new Dictionary<string, BoardGameActivityRandomGridConfig>();
 
     private BoardGameActivityConfig()
     {
@@ -62,6 +63,24 @@ public class BoardGameActivityConfig
         {
             _cutscenes.Add(new BoardGameActivityCutsceneConfig(row.Key, row.Value));
         }
+        _grids = new Dictionary<string, BoardGameActivityRandomGridConfig>();
+        rows = GameConfig.Instance.GetConfigDic("BoardGameActivityRandomGrid");
+        if (rows != null)
+        {
+            foreach (KeyValuePair<string, MTJSONObject> row in rows)
+            {
+                _grids.Add(row.Key, new BoardGameActivityRandomGridConfig(row.Value));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The grid of the id, or null.
+    /// </summary>
+    public BoardGameActivityRandomGridConfig GetGrid(string id)
+    {
+        BoardGameActivityRandomGridConfig grid;
+        return id != null && _grids.TryGetValue(id, out grid) ? grid : null;
     }
 
     /// <summary>

@@ -62,6 +62,11 @@ public class BoardGameActivityController : ActivityController
 
     private int _autoPlayCutsceneType = -1;
 
+    /// <summary>
+    /// The main UI has shown by itself since the map last showed.
+    /// </summary>
+    private bool _isMainUIAutoShown = false;
+
     public string UnitId()
     {
         // Type.id(回ごとに)
@@ -188,7 +193,7 @@ public class BoardGameActivityController : ActivityController
 
     protected override void OnMapSceneShown(MapType mapType)
     {
-
+        _isMainUIAutoShown = false;
     }
 
     protected override void OnPreStarted()
@@ -355,10 +360,15 @@ public class BoardGameActivityController : ActivityController
             return true;
         }
 
-        // The main UI opens unless the board is done and no rolls are left; only then is the
-        // closing cutscene tried.
+        // The main UI opens by itself once a map show unless the board is done and no rolls are
+        // left; only then is the closing cutscene tried.
         if (!(_userModel.Step == BoardStep.Done && !_userModel.HasRoll))
         {
+            if (_isMainUIAutoShown)
+            {
+                return false;
+            }
+            _isMainUIAutoShown = true;
             PopupPanelManager.Current.ShowBoardGameActivityMainUI(true);
             return true;
         }

@@ -485,6 +485,7 @@ public class Engine
         if (created.isBomb)
         {
             _log.bombCreated++;
+            _log.AddOneBombForEventC();
         }
         if (LevelController.Current != null && LevelController.Current.currGridView != null)
         {

@@ -30,4 +30,5 @@ public enum TrackGotSource
     ToyCarActivity,
     ValentineDailyBird,
     LevelWin,
+    BoardGameActivity,
 }

@@ -195,6 +195,58 @@ public class ActivityRunTests
         }
     }
 
+    [Fact]
+    public void TheBoardGameRollsForAWinPaysTheCellItStopsOnOnceAndCloses()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("BoardGame", SideColumnTests.Now() - 72 * 3600 + 200))
+        {
+            try
+            {
+                Assert.Matches(new Regex(@"^0[23]:\d\d$"), TestGame.Text("BoardGameActivityEntry/Content/BoardGameEventEntry(Clone)/Time"));
+                game.Do("tap MapBoardGame_House");
+                game.Do("wait 1");
+                Assert.Equal("1", TestGame.Text("BoardGameMain(Clone)/Content/RollButton/Count"));
+                game.Do("back");
+                game.Do("wait 1");
+                Assert.False(TestGame.Shows("BoardGameMain(Clone)"));
+
+                // A win gives a roll; back on the map the board shows by itself.
+                game.Do("tap PlayButton");
+                game.Do("wait 1");
+                WinLevelOne(game, 1);
+                Assert.Equal("2", TestGame.Text("BoardGameMain(Clone)/Content/RollButton/Count"));
+
+                // Two steps stop the piece on the coins' cell, which pays once.
+                int cash = Singleton<GameManager>.Instance.User.Cash;
+                CheatPanel.gameBoardRoolNum = 2;
+                game.Do("tap BoardGameMain(Clone)/Content/RollButton");
+                game.Do("wait 8");
+                Assert.Equal("50", TestGame.Text("Cell3/BoardGameActivitySystemAwardItemView/Num"));
+                Assert.Equal(cash + 50, Singleton<GameManager>.Instance.User.Cash);
+                game.Do("back");
+                game.Do("wait 1");
+                game.Do("tap BoardGameActivityEntry/Content");
+                game.Do("wait 1");
+                Assert.Equal(cash + 50, Singleton<GameManager>.Instance.User.Cash);
+
+                // The last roll reaches the end of the board; at its time the event closes.
+                CheatPanel.gameBoardRoolNum = 5;
+                game.Do("tap BoardGameMain(Clone)/Content/RollButton");
+                game.Do("wait 8");
+                BoardGameActivityUserModel board = Singleton<ActivityManager>.Instance.GetUserModel<BoardGameActivityUserModel>(ActivityType.BoardGame);
+                Assert.Equal(BoardStep.Done, board.Step);
+                game.Do("back");
+                game.Do("wait 100");
+                Assert.False(TestGame.Shows("BoardGameActivityEntry/Content"));
+                Assert.False(TestGame.Shows("MapBoardGame_House"));
+            }
+            finally
+            {
+                CheatPanel.gameBoardRoolNum = 0;
+            }
+        }
+    }
+
     /// <summary>
     /// On the event's map with no tries left, its play button opens the buy box: three tries cost
     /// 60 coins; with fewer coins the box sends to the shop, whose purchase is not paid.
