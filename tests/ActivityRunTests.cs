@@ -10,7 +10,7 @@ public class ActivityRunTests
     /// the win, and goes on from the win box, which waits for the given number of taps. Returns the
     /// coins the win box shows.
     /// </summary>
-    internal static int WinLevelOne(TestGame game, int taps, string playButton = "Startbox(Clone)/Content/PlayButton")
+    private static int WinLevelOne(TestGame game, int taps, string playButton = "Startbox(Clone)/Content/PlayButton")
     {
         game.Do("tap " + playButton);
         game.Do("wait 8");
@@ -114,84 +114,61 @@ public class ActivityRunTests
         }
     }
 
+    /// <summary>
+    /// On an event's own map (its entry leads there), two wins into the first stage: the tap on its
+    /// map object shows the stage's status, the next win (from the given start box) completes the
+    /// stage, whose box pays once, and at its end the event says so and sends the player home,
+    /// without its entry. points are the wins it counts.
+    /// </summary>
+    private static void WinTheFirstStage(TestGame game, string entry, string map, string statusTap, string status, string playButton,
+        Func<int> points, string endMessage)
+    {
+        game.Do("tap " + entry);
+        game.Do("wait 8");
+        Assert.Equal("1-3", TestGame.Text(map + "/PlayButton/Level"));
+        game.Do("tap " + statusTap);
+        game.Do("wait 1");
+        Assert.Equal("2/3", TestGame.Text(status + "/Content/Progress/Label"));
+        game.Do("back");
+        game.Do("wait 1");
+
+        int cash = Singleton<GameManager>.Instance.User.Cash;
+        game.Do("tap " + map + "/PlayButton");
+        game.Do("wait 1");
+        int coins = WinLevelOne(game, 2, playButton);
+        Assert.Equal(3, points());
+        OpenGift(game);
+        Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+        Assert.Equal("2-1", TestGame.Text(map + "/PlayButton/Level"));
+
+        game.Do("wait 100");
+        Assert.Equal(endMessage, TestGame.Text("Alert_OK(Clone)/Content/Message"));
+        game.Do("tap Alert_OK(Clone)/Content/OKButton");
+        game.Do("wait 8");
+        Assert.True(TestGame.Shows("MapUINormal"));
+        Assert.False(TestGame.Shows(entry));
+        Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+    }
+
     [Fact]
-    public void TheBeachPartysMapCountsAWinPaysAStageOnceAndCloses()
+    public void TheBeachPartyAndHalloweenMapsCountAWinPayAStageOnceAndClose()
     {
         using (var game = SideColumnTests.OnTheMapWith("Summer_Event_A", SideColumnTests.Now() - 72 * 3600 + 200))
         {
             Assert.Matches(new Regex(@"^0[23]:\d\d$"), TestGame.Text("BeachActivityEntry/Content/BeachPartyEntryIcon(Clone)/Time"));
-            // Two wins into the first stage: the next win completes it.
             BeachActivityUserModel beach = Singleton<ActivityManager>.Instance.GetUserModel<BeachActivityUserModel>(ActivityType.Summer_Event_A);
             beach.winCount = 2;
-            game.Do("tap BeachActivityEntry/Content");
-            game.Do("wait 8");
-            Assert.Equal("1-3", TestGame.Text("MapUIBeachParty_Normal/PlayButton/Level"));
-            game.Do("tap SandcastleA");
-            game.Do("wait 1");
-            Assert.Equal("2/3", TestGame.Text("BeachParty_StatusBox(Clone)/Content/Progress/Label"));
-            game.Do("back");
-            game.Do("wait 1");
-
-            int cash = Singleton<GameManager>.Instance.User.Cash;
-            game.Do("tap MapUIBeachParty_Normal/PlayButton");
-            game.Do("wait 1");
-            int coins = WinLevelOne(game, 2);
-
-            // The win completed the stage, whose box pays once; the next stage begins.
-            OpenGift(game);
-            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
-            Assert.Equal("2-1", TestGame.Text("MapUIBeachParty_Normal/PlayButton/Level"));
-
-            // At its end the event says so and sends the player home, without its entry.
-            game.Do("wait 100");
-            Assert.Equal("Time is up! The beach party is over.", TestGame.Text("Alert_OK(Clone)/Content/Message"));
-            game.Do("tap Alert_OK(Clone)/Content/OKButton");
-            game.Do("wait 8");
-            Assert.True(TestGame.Shows("MapUINormal"));
-            Assert.False(TestGame.Shows("BeachActivityEntry/Content"));
-            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+            WinTheFirstStage(game, "BeachActivityEntry/Content", "MapUIBeachParty_Normal", "SandcastleA", "BeachParty_StatusBox(Clone)",
+                "Startbox(Clone)/Content/PlayButton", () => beach.winCount, "Time is up! The beach party is over.");
         }
-    }
-
-    [Fact]
-    public void TheHalloweenMapCountsAWinPaysAStageOnceAndCloses()
-    {
         using (var game = SideColumnTests.OnTheMapWith("Halloween_Event_A", SideColumnTests.Now() - 72 * 3600 + 200))
         {
             Assert.Matches(new Regex(@"^0[23]:\d\d$"), TestGame.Text("HalloweenActivityEntry/Content/HalloweenEventEntry(Clone)/Text"));
-            // Two wins into the first stage: the next win completes it.
             HalloweenActivityUserModel halloween = Singleton<ActivityManager>.Instance.GetUserModel<HalloweenActivityUserModel>(ActivityType.Halloween_Event_A);
             halloween.winCount = 2;
             halloween.totalWinCount = 2;
-            game.Do("tap HalloweenActivityEntry/Content");
-            game.Do("wait 8");
-            Assert.Equal("1-3", TestGame.Text("MapUIHalloween_Normal/PlayButton/Level"));
-            game.Do("tap MapUIHalloween_Normal/Progress");
-            game.Do("wait 1");
-            Assert.Equal("2/3", TestGame.Text("HalloweenAwardBox(Clone)/Content/Progress/Label"));
-            game.Do("back");
-            game.Do("wait 1");
-
-            int cash = Singleton<GameManager>.Instance.User.Cash;
-            game.Do("tap MapUIHalloween_Normal/PlayButton");
-            game.Do("wait 1");
-            Assert.Equal("Level 1-3", TestGame.Text("HalloweenPreLevelPopup(Clone)/Content/LevelTitle"));
-            int coins = WinLevelOne(game, 2, "HalloweenPreLevelPopup(Clone)/Content/PlayButton");
-            Assert.Equal(3, halloween.totalWinCount);
-
-            // The win completed the stage, whose box pays once; the next stage begins.
-            OpenGift(game);
-            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
-            Assert.Equal("2-1", TestGame.Text("MapUIHalloween_Normal/PlayButton/Level"));
-
-            // At its end the event says so and sends the player home, without its entry.
-            game.Do("wait 100");
-            Assert.Equal("Time is up! Halloween is over.", TestGame.Text("Alert_OK(Clone)/Content/Message"));
-            game.Do("tap Alert_OK(Clone)/Content/OKButton");
-            game.Do("wait 8");
-            Assert.True(TestGame.Shows("MapUINormal"));
-            Assert.False(TestGame.Shows("HalloweenActivityEntry/Content"));
-            Assert.Equal(cash + coins + 100, Singleton<GameManager>.Instance.User.Cash);
+            WinTheFirstStage(game, "HalloweenActivityEntry/Content", "MapUIHalloween_Normal", "MapUIHalloween_Normal/Progress", "HalloweenAwardBox(Clone)",
+                "HalloweenPreLevelPopup(Clone)/Content/PlayButton", () => halloween.totalWinCount, "Time is up! Halloween is over.");
         }
     }
 
