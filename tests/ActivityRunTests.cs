@@ -214,6 +214,7 @@ public class ActivityRunTests
                 Assert.Equal(BoardStep.Done, board.Step);
                 game.Do("back");
                 game.Do("wait 100");
+                ActivityTests.WatchCutscene(game);
                 Assert.False(TestGame.Shows("BoardGameActivityEntry/Content"));
                 Assert.False(TestGame.Shows("MapBoardGame_House"));
             }

@@ -50,7 +50,7 @@ public class ActivityTests
     /// <summary>
     /// Watches the cutscene playing to its end, tapping on through each line of its dialogue.
     /// </summary>
-    private static void WatchCutscene(TestGame game)
+    internal static void WatchCutscene(TestGame game)
     {
         for (int i = 0; i < 10 && TestGame.Shows("Closeup/Content"); i++)
         {

@@ -33,6 +33,8 @@ public class SideColumnTests
         game.Do("wait 6");
         game.Do("tap ClaimButton");
         game.Do("wait 4");
+        // An opening cutscene's dialogue waits for taps.
+        ActivityTests.WatchCutscene(game);
         if (UIBoxOverlay.HasBox())
         {
             game.Do("back");
