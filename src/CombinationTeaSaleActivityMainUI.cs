@@ -6,9 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offer panel for the tea bundle. It is filled from the DiamondPayItem passed as panel data and
-/// listens to its own purchase callbacks.
+/// listens to its own purchase callbacks; its Purchase is in CombinationTeaSaleActivityMainUI.2.cs.
 /// </summary>
-public class CombinationTeaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.MTPurchaseManagerPurchaseListener
+public partial class CombinationTeaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.MTPurchaseManagerPurchaseListener
 {
     public Button purchaseBtn;
     public Button closeBtn;
@@ -68,17 +68,6 @@ public class CombinationTeaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.MT
 		{
             // 隐藏自己
 			PopupPanelManager.Current.HideCombination_Tea_SaleMainUI(this, PopupPanelCloseType.Close);
-		}
-	}
-
-	public void Purchase()
-	{
-		if (!_purchasing)
-		{
-            Tracker.Instance.Track("giftBox", "GiftBuy", this._source, this._iapItem.iapKey, this._iapItem.iapID);
-            
-			// 调用支付系统
-			QuabeRex.Purchase.MTPurchaseManager.Instance.PurchaseItem(_iapItem.iapID, QuabeRex.Purchase.MTPurchaseResult.None);
 		}
 	}
 

@@ -3,8 +3,9 @@ using System;
 /// <summary>
 /// Single shared instance linking the Combination_Tea_Sale activity to the promotion system. The
 /// pay item is cached in _gift only while the activity has Started and the tea bundle is unbought.
+/// Its OpenLevel is in PromotionCombinationTeaSale.2.cs.
 /// </summary>
-public class PromotionCombinationTeaSale : IPromotion
+public partial class PromotionCombinationTeaSale : IPromotion
 {
     public const string EVENT_STATE_CHANGED = "PromotionCombinationTeaSale.StateChanged";
 
@@ -97,15 +98,6 @@ public class PromotionCombinationTeaSale : IPromotion
 
                 QuabeRex.EventManager.ExecuteEvent(EVENT_STATE_CHANGED);
             }
-        }
-    }
-
-    public int OpenLevel
-    {
-        get
-        {
-            int result = 0;
-            return result;    
         }
     }
 
