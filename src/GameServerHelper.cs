@@ -292,6 +292,9 @@ public class GameServerHelper : MonoBehaviour
     }
     #endregion
 
+    /// <summary>
+    /// The ad network of each place; the interstitial is then loaded when one is to be played.
+    /// </summary>
     public void GetAdsInfo()
     {
         Request(GameServerRequestCmd.getAdsInfo, null, (int ret, GameServerRequestItem request, MTJSONObject res) =>
@@ -299,6 +302,7 @@ public class GameServerHelper : MonoBehaviour
             if (ret == 0 && User != null && res.Get("ads") != null)
             {
                 User.UpdateAdsInfo(res.Get("ads"));
+                HopVideoAds.instance.TryCacheInterstitial(User);
             }
         });
     }

@@ -1024,8 +1024,16 @@ public class UserModel
         }
     }
 
+    /// <summary>
+    /// Whether a place has an interstitial network, once the level played has reached the first
+    /// level at which the video ads config opens ads.
+    /// </summary>
     public bool HasInterstitialNeadToPlay()
     {
+        if (CurrMaxLevel + 1 < VideoAdsConfig.Current.minUnlockLevel)
+        {
+            return false;
+        }
         foreach (AdsPlatform platform in _adsPlatforms.Values)
         {
             if (platform != AdsPlatform.None)

@@ -1,0 +1,95 @@
+using QuabeRex;
+using Xunit;
+
+public class VideoTests
+{
+    /// <summary>
+    /// In level 5, the first level the video ads config opens ads at, of a player who got there and
+    /// whose install-day wait for ads is over.
+    /// </summary>
+    private static TestGame InLevelFive()
+    {
+        string save;
+        using (var game = new TestGame())
+        {
+            game.Do("wait 6");
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+            Singleton<GameManager>.Instance.User.LevelStatus.Reset(5);
+            Singleton<GameManager>.Instance.User.videoAdsModel._nextUnlockTimeGlobal = 0;
+            Singleton<GameManager>.Instance.MarkUserDataSyncIsDirty();
+            game.Do("wait 3");
+            save = game.SaveFolder;
+        }
+        var next = new TestGame(save);
+        next.Do("wait 6");
+        next.Do("tap PlayButton");
+        next.Do("wait 1");
+        next.Do("tap Startbox(Clone)/Content/PlayButton");
+        next.Do("wait 8");
+        Assert.True(Singleton<GameManager>.Instance.isLevelScene());
+        return next;
+    }
+
+    [Fact]
+    public void AVideoOutOfMovesAddsFiveMoves()
+    {
+        using (var game = InLevelFive())
+        {
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            LevelController.Current.level.moves = 1;
+            game.Do("swipe Element_5_0 right");
+            game.Do("wait 5");
+            Assert.Equal("Watch a video", TestGame.Text("Add5(Clone)/Content/AdsButton/Text"));
+
+            game.Do("tap Add5(Clone)/Content/AdsButton");
+            game.Do("wait 8");
+
+            Assert.False(TestGame.Shows("Add5(Clone)"));
+            Assert.Equal(5, LevelController.Current.level.moves);
+            Assert.Equal(cash, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
+    [Fact]
+    public void TheInterstitialPlaysAfterALevelWinWhereTheConfigOpensAds()
+    {
+        using (var game = InLevelFive())
+        {
+            LevelController.Current.level.moves = 1;
+            foreach (TargetModel target in LevelController.Current.level.targets)
+            {
+                target.numElim = target.numReq;
+            }
+            game.Do("swipe Element_5_0 right");
+            game.Do("wait 20");
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+            game.Do("wait 8");
+
+            Assert.Contains("ShowInterstitial AppLovin_LevelWin", AppLovin.RecordedCalls);
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+        }
+    }
+
+    [Fact]
+    public void NoInterstitialPlaysBeforeTheLevelTheConfigOpensAdsAt()
+    {
+        using (var game = new TestGame())
+        {
+            game.Do("wait 6");
+            game.Do("tap ClaimButton");
+            game.Do("wait 2");
+            game.Do("tap PlayButton");
+            game.Do("wait 1");
+            game.Do("tap Startbox(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            game.Do("swipe Element_2_0 right");
+            game.Do("wait 60");
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+            game.Do("wait 8");
+
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+            Assert.DoesNotContain("PreloadInterstitial", AppLovin.RecordedCalls);
+        }
+    }
+}
