@@ -10,15 +10,8 @@ public class BoosterTests
     [Fact]
     public void TheBoosterBoxOpensOnTheWayBackFromTheShopAndBuys()
     {
-        using (var game = new TestGame())
+        using (var game = LevelTests.InLevelOne())
         {
-            game.Do("wait 6");
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-            game.Do("tap PlayButton");
-            game.Do("wait 1");
-            game.Do("tap Startbox(Clone)/Content/PlayButton");
-            game.Do("wait 8");
             UserModel user = Singleton<GameManager>.Instance.User;
             user.AddCash(1000, TrackGotSource.DeepLink);
             var info = new PropBuyInfo((int)PropsType.Spoon, 2, null);

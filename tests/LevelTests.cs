@@ -6,12 +6,20 @@ public class LevelTests
     /// <summary>
     /// From the home map of a new user into level 1 through the start box.
     /// </summary>
-    private static TestGame InLevelOne()
+    internal static TestGame InLevelOne()
     {
         var game = new TestGame();
         game.Do("wait 6");
         game.Do("tap ClaimButton");
         game.Do("wait 2");
+        return IntoTheNextLevel(game);
+    }
+
+    /// <summary>
+    /// From the home map into the next level to play through the start box.
+    /// </summary>
+    internal static TestGame IntoTheNextLevel(TestGame game)
+    {
         game.Do("tap PlayButton");
         game.Do("wait 1");
         game.Do("tap Startbox(Clone)/Content/PlayButton");

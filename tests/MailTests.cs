@@ -4,18 +4,28 @@ using Xunit;
 public class MailTests
 {
     /// <summary>
-    /// The save of a new user who has done the first task, which opens the mail box.
+    /// The save of a new player changed as given, and synced.
     /// </summary>
-    public static string SaveWithTheMailBoxOpen(string save = null)
+    public static string SaveOfANewPlayer(System.Action<UserModel> change)
     {
-        using (var game = new TestGame(save))
+        using (var game = new TestGame())
         {
             game.Do("wait 6");
             game.Do("tap ClaimButton");
             game.Do("wait 2");
-            Singleton<GameManager>.Instance.User.GetTaskInfo("T_EntranceGreetVisitor").SetStatus(TaskStatus.Finish, true);
+            change(Singleton<GameManager>.Instance.User);
+            Singleton<GameManager>.Instance.MarkUserDataSyncIsDirty();
+            game.Do("wait 3");
             return game.SaveFolder;
         }
+    }
+
+    /// <summary>
+    /// The save of a new player who has done the first task, which opens the mail box.
+    /// </summary>
+    public static string SaveWithTheMailBoxOpen()
+    {
+        return SaveOfANewPlayer(user => user.GetTaskInfo("T_EntranceGreetVisitor").SetStatus(TaskStatus.Finish, true));
     }
 
     [Fact]

@@ -9,25 +9,15 @@ public class SaleTests
     /// </summary>
     private static TestGame OnTheMapWithTheTeaSale()
     {
-        string save;
-        using (var game = new TestGame())
-        {
-            game.Do("wait 6");
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-            Singleton<GameManager>.Instance.User.LevelStatus.Reset(7);
-            Singleton<GameManager>.Instance.MarkUserDataSyncIsDirty();
-            game.Do("wait 3");
-            save = game.SaveFolder;
-        }
-        var next = new TestGame(save);
-        next.Do("wait 6");
+        string save = MailTests.SaveOfANewPlayer(user => user.LevelStatus.Reset(7));
+        var game = new TestGame(save);
+        game.Do("wait 6");
         for (int i = 0; i < 3 && !TestGame.Shows("ASetofNewSales_Tea(Clone)"); i++)
         {
-            next.Do("back");
-            next.Do("wait 2");
+            game.Do("back");
+            game.Do("wait 2");
         }
-        return next;
+        return game;
     }
 
     [Fact]

@@ -9,26 +9,14 @@ public class VideoTests
     /// </summary>
     private static TestGame InLevelFive()
     {
-        string save;
-        using (var game = new TestGame())
+        string save = MailTests.SaveOfANewPlayer(user =>
         {
-            game.Do("wait 6");
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-            Singleton<GameManager>.Instance.User.LevelStatus.Reset(5);
-            Singleton<GameManager>.Instance.User.videoAdsModel._nextUnlockTimeGlobal = 0;
-            Singleton<GameManager>.Instance.MarkUserDataSyncIsDirty();
-            game.Do("wait 3");
-            save = game.SaveFolder;
-        }
-        var next = new TestGame(save);
-        next.Do("wait 6");
-        next.Do("tap PlayButton");
-        next.Do("wait 1");
-        next.Do("tap Startbox(Clone)/Content/PlayButton");
-        next.Do("wait 8");
-        Assert.True(Singleton<GameManager>.Instance.isLevelScene());
-        return next;
+            user.LevelStatus.Reset(5);
+            user.videoAdsModel._nextUnlockTimeGlobal = 0;
+        });
+        var game = new TestGame(save);
+        game.Do("wait 6");
+        return LevelTests.IntoTheNextLevel(game);
     }
 
     [Fact]
@@ -74,15 +62,8 @@ public class VideoTests
     [Fact]
     public void NoInterstitialPlaysBeforeTheLevelTheConfigOpensAdsAt()
     {
-        using (var game = new TestGame())
+        using (var game = LevelTests.InLevelOne())
         {
-            game.Do("wait 6");
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-            game.Do("tap PlayButton");
-            game.Do("wait 1");
-            game.Do("tap Startbox(Clone)/Content/PlayButton");
-            game.Do("wait 8");
             game.Do("swipe Element_2_0 right");
             game.Do("wait 60");
             game.Do("tap StarAwards(Clone)/Content/ContinueButton");
