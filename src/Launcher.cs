@@ -35,6 +35,8 @@ public class Launcher : MonoBehaviour
         // Boxes shown during the launch are drawn by the launch scene's canvas.
         Singleton<UIManager>.Instance.SetCanvas(GetComponentInParent<Canvas>());
         SetStep(LauncherLoadingStep.LauncherLoader);
+        // A maintenance stop kept from the last start shows before the server answers.
+        Singleton<MaintenanceWatcher>.Instance.Init();
         GameManager gameManager = Singleton<GameManager>.Instance;
         gameManager.LaunchComplete += OnLaunchComplete;
 
@@ -66,6 +68,8 @@ public class Launcher : MonoBehaviour
         gameManager.HasDownloadNecessaryAssetBundle = true;
 
         SetStep(LauncherLoadingStep.LoadMapScene);
+        // The map tracks its entry as it loads: this one comes from the login.
+        gameManager.MapChangeActionType = TrackChangeMapActionType.Login;
         AsyncOperation loading = SceneManager.LoadSceneAsync(SceneType.MapScene.ToString(), LoadSceneMode.Additive);
         while (!loading.isDone)
         {

@@ -4,19 +4,15 @@ using Xunit;
 public class SaleTests
 {
     /// <summary>
-    /// The home map of a player past level 6, whom the schedule offers the daily tea bundle, with the
-    /// boxes shown over it before the tea bundle's closed.
+    /// The home map of a new player whom the schedule offers the tea bundle now, with the bundle's
+    /// box, which shows by itself.
     /// </summary>
     private static TestGame OnTheMapWithTheTeaSale()
     {
-        string save = MailTests.SaveOfANewPlayer(user => user.LevelStatus.Reset(7));
-        var game = new TestGame(save);
+        var game = new TestGame(null, SideColumnTests.ScheduleWith("Combination_Tea_Sale", SideColumnTests.Now() - 60));
         game.Do("wait 6");
-        for (int i = 0; i < 3 && !TestGame.Shows("ASetofNewSales_Tea(Clone)"); i++)
-        {
-            game.Do("back");
-            game.Do("wait 2");
-        }
+        game.Do("tap ClaimButton");
+        game.Do("wait 4");
         return game;
     }
 
@@ -27,7 +23,7 @@ public class SaleTests
         {
             int cash = Singleton<GameManager>.Instance.User.Cash;
             Assert.Equal("Tea time sale", TestGame.Text("ASetofNewSales_Tea(Clone)/Content/Title"));
-            Assert.Equal("$5.00", TestGame.Text("ASetofNewSales_Tea(Clone)/Content/PurchaseButton/Price"));
+            Assert.Equal("$10.00", TestGame.Text("ASetofNewSales_Tea(Clone)/Content/PurchaseButton/Price"));
 
             game.Do("tap ASetofNewSales_Tea(Clone)/Content/PurchaseButton");
             game.Do("wait 3");
@@ -48,7 +44,7 @@ public class SaleTests
             game.Do("wait 1");
 
             Assert.Equal("Tea time set", TestGame.Text("Gift/CombinationItem/Name"));
-            Assert.Equal("$5.00", TestGame.Text("Gift/CombinationItem/BuyButton/Price"));
+            Assert.Equal("$10.00", TestGame.Text("Gift/CombinationItem/BuyButton/Price"));
             Assert.True(TestGame.Shows("Gift/CombinationItem/IconContainer/ASetofNewSales_TeaIcon"));
         }
     }

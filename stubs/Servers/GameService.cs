@@ -1,7 +1,8 @@
 // Stand-in for the game's servers: the game server. Every command is a signed JSON post to
 // <prefix>/<cmd> ({cmd, uid, fbId, version, appVersion, time, data}); the answer is JSON with
-// "code" (0: done). It keeps each player's synced save, Facebook friend ids, the friend mails
-// (lives sent and asked for) waiting for them, replied mails, claimed messages and deep-link
+// "code" (0: done). It keeps each player's synced save, the taps other players' visits gave the
+// player's wishing trees, Facebook friend ids, the friend mails (lives sent and asked for) waiting
+// for them, replied mails, claimed messages and deep-link
 // awards, and serves mails, messages, the activity schedule, robots, ads and emergency stops from
 // its data files.
 using System;
@@ -73,7 +74,7 @@ namespace Servers
                 case "syncUser": return SyncUser(uid, user, body, data, settings);
                 case "getFriendList": return GetFriendList(uid, user, data);
                 case "getFavoriteFriend": return GetFavoriteFriend(uid);
-                case "visit": return Visit(uid, GameServerStandIn.Str(data, "vid"));
+                case "visit": return Visit(uid, GameServerStandIn.Str(data, "vid"), GameServerStandIn.Str(data, "tree"));
                 case "getAdsInfo": return Answer(CODE_OK, "ads", (settings["ads"] ?? new JsonObject()).DeepClone());
                 case "getMailList": return GetMailList(user, GameServerStandIn.Long(data, "lastTime", -1), now);
                 case "sendMail": return SendMail(uid, user, data, now);
@@ -130,7 +131,13 @@ namespace Servers
                     }
                 }
             }
-            return Answer(CODE_OK, "user", save != null ? save.DeepClone() : new JsonObject());
+            var json = new JsonObject
+            {
+                ["code"] = CODE_OK,
+                ["user"] = save != null ? save.DeepClone() : new JsonObject(),
+                ["wishingTree"] = (Users[uid]?["wishingTree"] ?? new JsonObject()).DeepClone()
+            };
+            return Reply.Json(json);
         }
 
         /// <summary>
@@ -215,7 +222,9 @@ namespace Servers
             {
                 foreach (JsonNode row in rows)
                 {
-                    friends.Add(row.DeepClone());
+                    JsonObject friend = (JsonObject)row.DeepClone();
+                    friend.Remove("save");
+                    friends.Add(friend);
                 }
             }
             var others = new List<KeyValuePair<long, string>>();
@@ -236,10 +245,26 @@ namespace Servers
         }
 
         /// <summary>
-        /// The save of the player to visit (any other player with a save when vid is empty), with
-        /// vid, dataVersion, vfbId and vfbName; an empty object when there is none.
+        /// The game's own friend of that uid in friends.json, whose house is its "save"; null if none.
         /// </summary>
-        private Reply Visit(string uid, string vid)
+        private JsonObject GameFriend(string uid)
+        {
+            foreach (JsonObject row in Rows("friends.json", "friends"))
+            {
+                if (GameServerStandIn.Str(row, "uid") == uid)
+                {
+                    return row;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The save of the player to visit (any other player with a save when vid is empty; a game's
+        /// own friend's from friends.json), with vid, dataVersion, vfbId and vfbName; an empty object
+        /// when there is none. The visit taps the visited player's wishing tree of that name.
+        /// </summary>
+        private Reply Visit(string uid, string vid, string tree)
         {
             if (string.IsNullOrEmpty(vid))
             {
@@ -253,11 +278,17 @@ namespace Servers
                 }
                 vid = candidates.Count > 0 ? candidates[_random.Next(candidates.Count)] : null;
             }
-            JsonObject target = vid != null ? Users[vid] as JsonObject : null;
+            JsonObject target = vid != null ? Users[vid] as JsonObject ?? GameFriend(vid) : null;
             JsonObject save = target?["save"] as JsonObject;
             if (save == null)
             {
                 return Answer(CODE_OK, "visit", new JsonObject());
+            }
+            if (Users[vid] == target && !string.IsNullOrEmpty(tree))
+            {
+                JsonObject taps = GameServerStandIn.Obj(target, "wishingTree");
+                taps[tree] = GameServerStandIn.Long(taps, tree) + 1;
+                _host.SaveState(_name, _state);
             }
             JsonObject visit = (JsonObject)save.DeepClone();
             visit["vid"] = vid;

@@ -1,6 +1,6 @@
-// Stand-in for Unity's engine: cameras, canvases, renderers, colliders and ray casts, particles,
-// animators and audio. Nothing is drawn, simulated or heard: these keep their state, the camera
-// and canvas do the placement maths, an Animator's state runs on the game clock.
+// Stand-in for Unity's engine: cameras, canvases, renderers, colliders, ray casts and trigger
+// contacts, particles, animators and audio. Nothing is drawn, simulated or heard: these keep their
+// state, the camera and canvas do the placement maths, an Animator's state runs on the game clock.
 using System;
 using System.Collections.Generic;
 
@@ -211,7 +211,11 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] internal bool m_Enabled = true;
+
+        [SerializeField] private bool m_IsTrigger;
+
+        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
 
@@ -243,8 +247,11 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
         internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
     }
 
@@ -276,6 +283,66 @@ namespace UnityEngine
 
     public static class Physics
     {
+        // The overlapping pairs (at least one a trigger) of the last physics step, keyed by the two
+        // instance ids, lower first.
+        private static Dictionary<long, Collider[]> s_Contacts = new Dictionary<long, Collider[]>();
+
+        // After each physics step, as Unity does for trigger colliders: OnTriggerEnter to both sides
+        // of a new overlap, OnTriggerStay while it lasts and OnTriggerExit when they part. A collider
+        // destroyed or made inactive leaves without an exit. (Unity also asks a rigidbody of one side;
+        // bodies are not modelled.)
+        internal static void RunTriggers()
+        {
+            var live = new List<Collider>();
+            foreach (Object o in PlayerLoop.LiveObjects(typeof(Collider), false))
+            {
+                if (((Collider)o).m_Enabled) live.Add((Collider)o);
+            }
+            var now = new Dictionary<long, Collider[]>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider a = live[i], b = live[j];
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(a.bounds, b.bounds))
+                    {
+                        if (a.GetInstanceID() > b.GetInstanceID()) { Collider t = a; a = b; b = t; }
+                        now[((long)a.GetInstanceID() << 32) ^ (uint)b.GetInstanceID()] = new[] { a, b };
+                    }
+                }
+            }
+            foreach (KeyValuePair<long, Collider[]> pair in now)
+            {
+                string message = s_Contacts.ContainsKey(pair.Key) ? "OnTriggerStay" : "OnTriggerEnter";
+                SendTrigger(pair.Value[0], message, pair.Value[1]);
+                SendTrigger(pair.Value[1], message, pair.Value[0]);
+            }
+            foreach (KeyValuePair<long, Collider[]> pair in s_Contacts)
+            {
+                if (!now.ContainsKey(pair.Key) && live.Contains(pair.Value[0]) && live.Contains(pair.Value[1]))
+                {
+                    SendTrigger(pair.Value[0], "OnTriggerExit", pair.Value[1]);
+                    SendTrigger(pair.Value[1], "OnTriggerExit", pair.Value[0]);
+                }
+            }
+            s_Contacts = now;
+        }
+
+        private static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+            return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
+        }
+
+        private static void SendTrigger(Collider to, string message, Collider other)
+        {
+            foreach (Component c in to.gameObject.m_Components.ToArray())
+            {
+                MonoBehaviour b = c as MonoBehaviour;
+                if (b != null && b.m_Awoken && !b.m_Destroyed) Messages.Send(b, message, other);
+            }
+        }
+
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
         {
             var hits = new List<RaycastHit>();
@@ -326,12 +393,64 @@ namespace UnityEngine
         }
     }
 
+    // An animator controller: its states (the first is the one entered), each playing a clip, and the
+    // transitions from any state, taken when all their conditions hold (the triggers among them are
+    // used up).
     public class RuntimeAnimatorController : Object
     {
+        public AnimatorControllerState[] states = new AnimatorControllerState[0];
+        public AnimatorControllerTransition[] transitions = new AnimatorControllerTransition[0];
     }
 
+    [Serializable]
+    public class AnimatorControllerState
+    {
+        public string name;
+        public AnimationClip motion;
+    }
+
+    [Serializable]
+    public class AnimatorControllerTransition
+    {
+        public string destination;
+        public AnimatorCondition[] conditions = new AnimatorCondition[0];
+    }
+
+    [Serializable]
+    public class AnimatorCondition
+    {
+        public string parameter;
+        public AnimatorConditionMode mode;
+        public float threshold;
+    }
+
+    public enum AnimatorConditionMode
+    {
+        If,
+        IfNot,
+        Greater,
+        Less,
+        Equals,
+        NotEqual,
+    }
+
+    // A clip's length and the events it calls on the animated object as its time passes them.
     public sealed class AnimationClip : Object
     {
+        public float length;
+        public bool isLooping;
+        public AnimationEvent[] events = new AnimationEvent[0];
+    }
+
+    // A call to the method functionName of the animated object's scripts, with the parameter of the
+    // method's type.
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+        public float floatParameter;
+        public string stringParameter;
     }
 
     public struct AnimatorStateInfo
@@ -344,16 +463,24 @@ namespace UnityEngine
         public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
     }
 
-    // Plays named states on the game clock (each state is taken to last one second, as clips are not here) and keeps its parameters.
+    // Plays named states on the game clock and keeps its parameters. Without a controller each state
+    // is taken to last one second; with one, the controller's transitions are taken and the clips'
+    // events called.
     public sealed class Animator : Behaviour
     {
         private const float StateLength = 1f;
         private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
+        // The state it is in before it plays one, as a controller's first state (a prefab names no
+        // controller).
+        [SerializeField] private string m_DefaultState;
         private int m_State;
         private float m_StateTime;
         private bool m_Ticking;
+        private AnimationClip m_Clip;
 
         public float speed { get; set; } = 1f;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         internal override void OnAddedToGameObject()
         {
@@ -384,19 +511,106 @@ namespace UnityEngine
             return (int)(crc ^ 0xFFFFFFFFu);
         }
 
-        public void Update(float deltaTime) { m_StateTime += deltaTime * speed; }
+        public void Update(float deltaTime)
+        {
+            if (runtimeAnimatorController != null)
+            {
+                if (m_Clip == null && runtimeAnimatorController.states.Length > 0) Play(runtimeAnimatorController.states[0].name);
+                TakeTransition();
+            }
+            float from = m_StateTime;
+            m_StateTime += deltaTime * speed;
+            if (m_Clip != null) FireEvents(m_Clip, from, m_StateTime);
+        }
+
+        private void TakeTransition()
+        {
+            foreach (AnimatorControllerTransition t in runtimeAnimatorController.transitions)
+            {
+                if (!Array.TrueForAll(t.conditions, Holds)) continue;
+                foreach (AnimatorCondition c in t.conditions)
+                {
+                    if (Get(StringToHash(c.parameter), (object)null) is bool) m_Parameters[StringToHash(c.parameter)] = false;
+                }
+                Play(t.destination);
+                return;
+            }
+        }
+
+        private bool Holds(AnimatorCondition c)
+        {
+            object v = Get(StringToHash(c.parameter), (object)null);
+            float n = v is int ? (int)v : v is float ? (float)v : 0f;
+            switch (c.mode)
+            {
+                case AnimatorConditionMode.If: return v is bool && (bool)v;
+                case AnimatorConditionMode.IfNot: return !(v is bool && (bool)v);
+                case AnimatorConditionMode.Greater: return n > c.threshold;
+                case AnimatorConditionMode.Less: return n < c.threshold;
+                case AnimatorConditionMode.Equals: return n == c.threshold;
+                default: return n != c.threshold;
+            }
+        }
+
+        // Calls the events of the clip whose time lies in [from, to), going round a looping clip.
+        private void FireEvents(AnimationClip clip, float from, float to)
+        {
+            float offset = 0f;
+            if (clip.isLooping && clip.length > 0f)
+            {
+                offset = (float)Math.Floor(from / clip.length) * clip.length;
+            }
+            while (true)
+            {
+                foreach (AnimationEvent e in clip.events)
+                {
+                    float t = e.time + offset;
+                    if (t >= from && t < to && clip == m_Clip) Fire(e);
+                }
+                offset += clip.length;
+                if (!clip.isLooping || clip.length <= 0f || offset >= to) return;
+            }
+        }
+
+        private void Fire(AnimationEvent e)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (Component c in m_GameObject.m_Components.ToArray())
+            {
+                if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                foreach (System.Reflection.MethodInfo m in c.GetType().GetMethods(flags))
+                {
+                    System.Reflection.ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != e.functionName || ps.Length > 1) continue;
+                    Type p = ps.Length == 0 ? null : ps[0].ParameterType;
+                    object arg = p == null ? null : p.IsEnum ? Enum.ToObject(p, e.intParameter) : p == typeof(int) ? e.intParameter
+                        : p == typeof(float) ? e.floatParameter : p == typeof(string) ? e.stringParameter : p == typeof(AnimationEvent) ? (object)e : null;
+                    Messages.Invoke(c, m, p == null ? null : new[] { arg });
+                    break;
+                }
+            }
+        }
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             m_State = stateNameHash;
-            m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
+            m_Clip = null;
+            if (runtimeAnimatorController != null)
+            {
+                AnimatorControllerState state = Array.Find(runtimeAnimatorController.states, st => StringToHash(st.name) == stateNameHash);
+                if (state != null) m_Clip = state.motion;
+            }
+            m_StateTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime * Length;
         }
+
+        private float Length { get { return m_Clip != null ? m_Clip.length : StateLength; } }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { m_Hash = m_State, m_Time = m_StateTime, m_Length = StateLength, m_Speed = speed };
+            int state = m_State == 0 && !string.IsNullOrEmpty(m_DefaultState) ? StringToHash(m_DefaultState) : m_State;
+            return new AnimatorStateInfo { m_Hash = state, m_Time = m_StateTime, m_Length = Length, m_Speed = speed };
         }
 
         // States change at once (no transitions without an animator controller).
