@@ -1024,8 +1024,16 @@ public class UserModel
         }
     }
 
+    /// <summary>
+    /// Whether a place has an interstitial network, once the level played has reached the first
+    /// level at which the video ads config opens ads.
+    /// </summary>
     public bool HasInterstitialNeadToPlay()
     {
+        if (CurrMaxLevel + 1 < VideoAdsConfig.Current.minUnlockLevel)
+        {
+            return false;
+        }
         foreach (AdsPlatform platform in _adsPlatforms.Values)
         {
             if (platform != AdsPlatform.None)
@@ -1473,6 +1481,8 @@ public class UserModel
             return;
         }
         bool serverOverride = type == UserDataDeserializeType.ServerOverride;
+        int oldCash = _cash;
+        int oldStar = _starInfo.Star;
 
         _dataVersion = json.GetInt("dataVersion", CURRENT_DATA_VERSION);
         if (!serverOverride || _currUser == false)
@@ -1677,6 +1687,11 @@ public class UserModel
 
         if (serverOverride && _currUser)
         {
+            // The counters and the level show the loaded copy at once.
+            OnPropChanged(ModelPropKey.UserCash, _cash - oldCash);
+            OnPropChanged(ModelPropKey.UserStar, _starInfo.Star - oldStar);
+            OnPropChanged(ModelPropKey.UserEnergy, null);
+            OnPropChanged(ModelPropKey.UserLevel, null);
             EventManager.ExecuteEvent(ServerOverriderEvent);
         }
     }

@@ -9,28 +9,14 @@ using Xunit;
 public class DailyEventTests
 {
     /// <summary>
-    /// Level 1 from the home map through the tutorial's swap to its win, the reward box closed and
-    /// back on the map. Returns the coins the level itself gave.
+    /// Level 1 from the home map through the tutorial's swap to its win, and on from the win box
+    /// with the given number of taps; the coins the level gave.
     /// </summary>
-    private static int WinLevelOne(TestGame game)
+    private static int WinLevelOne(TestGame game, int taps = 1)
     {
-        LevelTests.EnterLevelOne(game);
-        game.Do("swipe Element_6_7 up");
-        game.Do("wait 3");
-        game.Do("tap TutorLayer(Clone)");
-        game.Do("swipe Element_2_0 right");
-        game.Do("wait 60");
-        int coins = LevelController.Current.levelLog.coinObtained;
-        game.Do("tap StarAwards(Clone)/Content/ContinueButton");
-        game.Do("wait 5");
-        if (TestGame.Shows("StarAwards(Clone)"))
-        {
-            // An activity's part of the win box closes with a second tap.
-            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
-        }
-        game.Do("wait 8");
-        Assert.True(Singleton<GameManager>.Instance.isMapScene());
-        return coins;
+        game.Do("tap PlayButton");
+        game.Do("wait 1");
+        return ActivityRunTests.WinLevelOne(game, taps);
     }
 
     [Fact]
@@ -126,7 +112,7 @@ public class DailyEventTests
             game.Do("tap FindingDucksMapEnergyUI(Clone)/Content/CollectButton");
             game.Do("wait 2");
             Assert.InRange(lives.UnLimitEnergyRemainTime, 3500, 3600);
-            WinLevelOne(game);
+            WinLevelOne(game, 3);
             game.Do("back");
             game.Do("wait 4");
             Assert.Equal("3/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
@@ -183,7 +169,7 @@ public class DailyEventTests
             game.Do("wait 1");
             int squares = user.GetStartProp(StartPropType.Square, false);
 
-            WinLevelOne(game);
+            WinLevelOne(game, 2);
 
             Assert.True(TestGame.Shows("ChristmasLoginCalendar(Clone)/Content/Days/Day1/Arrived"));
             game.Do("tap ChristmasLoginCalendar(Clone)/Reward");

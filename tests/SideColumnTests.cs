@@ -13,14 +13,27 @@ public class SideColumnTests
     /// </summary>
     internal static TestGame OnTheMapWith(string type, long startAt)
     {
-        string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
-        string source = Path.Combine(Host.Program.FindProjectRoot(), "stubs", "Servers", "Data");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        var game = new TestGame(null, ScheduleWith(type, startAt));
+        game.Do("wait 6");
+        game.Do("tap ClaimButton");
+        game.Do("wait 4");
+        // An opening cutscene's dialogue waits for taps.
+        ActivityTests.WatchCutscene(game);
+        if (UIBoxOverlay.HasBox())
         {
-            string copy = Path.Combine(data, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
+            game.Do("back");
+            game.Do("wait 1");
         }
+        return game;
+    }
+
+    /// <summary>
+    /// A copy of the servers' data whose schedule has the activity of the given type start at the
+    /// given time for a new user (level 0).
+    /// </summary>
+    internal static string ScheduleWith(string type, long startAt)
+    {
+        string data = TestGame.CopyOfServerData();
         string schedule = Path.Combine(data, "activities.json");
         JsonNode json = JsonNode.Parse(File.ReadAllText(schedule));
         foreach (JsonNode row in json["activities"].AsArray())
@@ -36,16 +49,7 @@ public class SideColumnTests
             }
         }
         File.WriteAllText(schedule, json.ToJsonString());
-        var game = new TestGame(null, data);
-        game.Do("wait 6");
-        game.Do("tap ClaimButton");
-        game.Do("wait 4");
-        if (UIBoxOverlay.HasBox())
-        {
-            game.Do("back");
-            game.Do("wait 1");
-        }
-        return game;
+        return data;
     }
 
     internal static long Now()

@@ -17,6 +17,14 @@ public sealed class TestGame : IDisposable
     private readonly Servers.GameServerStandIn _servers;
 
     /// <summary>
+    /// The servers' stand-in the game talks to.
+    /// </summary>
+    public Servers.GameServerStandIn ServerStandIn
+    {
+        get { return _servers; }
+    }
+
+    /// <summary>
     /// dataFolder, when given, is the servers' data folder in place of stubs/Servers/Data.
     /// </summary>
     public TestGame(string saveFolder = null, string dataFolder = null)
@@ -28,11 +36,29 @@ public sealed class TestGame : IDisposable
     }
 
     /// <summary>
+    /// A copy of the servers' data folder (stubs/Servers/Data) in a folder of its own, for a test to
+    /// change and start a game with.
+    /// </summary>
+    public static string CopyOfServerData()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "game-test-data-" + Guid.NewGuid().ToString("N"));
+        string source = Path.Combine(Program.FindProjectRoot(), "stubs", "Servers", "Data");
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(data, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        return data;
+    }
+
+    /// <summary>
     /// Each game starts as in a new process: the game's lazily made singletons (a static field of
-    /// the class's own type) are dropped.
+    /// the class's own type) are dropped, and so are the listeners of the game's events.
     /// </summary>
     private static void DropSingletons()
     {
+        ((System.Collections.IDictionary)typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         foreach (Type type in typeof(GameManager).Assembly.GetTypes())
         {
             if (typeof(UnityEngine.Object).IsAssignableFrom(type) || type.ContainsGenericParameters)

@@ -9,7 +9,8 @@ namespace QuabeRex
     /// <summary>
     /// Cheat authorisation of this user. The authorisation server alone decides it: a token the server
     /// once granted is kept in a local file and handed back to the server, which answers whether the
-    /// user is (still) authorised. Listeners hear of every change.
+    /// user is (still) authorised; the kept grant holds from the start until that answer. Listeners
+    /// hear of every change.
     /// </summary>
     public class MTCheat : MonoBehaviour
     {
@@ -77,6 +78,9 @@ namespace QuabeRex
                 if (localData != null && localData.GetString("userId", string.Empty) == UserId)
                 {
                     token = localData.GetString("token", string.Empty);
+                    // The authorisation the server granted holds from the start until it answers
+                    // otherwise, so that only a change is heard.
+                    _authorized = true;
                 }
             }
             StartCoroutine(RequestAuth(token));
