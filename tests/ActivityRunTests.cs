@@ -15,24 +15,7 @@ public class ActivityRunTests
         game.Do("tap " + playButton);
         game.Do("wait 8");
         Assert.True(Singleton<GameManager>.Instance.isLevelScene());
-        game.Do("swipe Element_6_7 up");
-        game.Do("wait 3");
-        // The refills may go on matching a while; the goals hint and the next swap wait for them.
-        if (Engine.Instance.isRoundRunning)
-        {
-            for (int i = 0; i < 20 && Engine.Instance.isRoundRunning; i++)
-            {
-                game.Do("wait 1");
-            }
-            game.Do("wait 1");
-        }
-        // Level 1 of a new user has the tutorial's hint on the goals.
-        if (TestGame.Shows("TutorLayer(Clone)"))
-        {
-            game.Do("tap TutorLayer(Clone)");
-        }
-        game.Do("swipe Element_2_0 right");
-        game.Do("wait 60");
+        LevelTests.WinTheTutorialLevel(game);
         int coins = int.Parse(TestGame.Text("StarAwards(Clone)/Content/Reward/Coin/Label"));
         for (int i = 0; i < taps; i++)
         {

@@ -35,11 +35,7 @@ public class ActivityTests
         game.Do("wait 1");
         game.Do("tap Startbox(Clone)/Content/PlayButton");
         game.Do("wait 8");
-        game.Do("swipe Element_6_7 up");
-        game.Do("wait 3");
-        game.Do("tap TutorLayer(Clone)");
-        game.Do("swipe Element_2_0 right");
-        game.Do("wait 60");
+        LevelTests.WinTheTutorialLevel(game);
         _levelLog = LevelController.Current.levelLog;
         int cash = User.Cash;
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");

@@ -23,9 +23,7 @@ public class LevelGateTests
         if (level == 1)
         {
             // The tutorial's guided swap and its goals hint come first.
-            game.Do("swipe Element_6_7 up");
-            game.Do("wait 3");
-            game.Do("tap TutorLayer(Clone)");
+            LevelTests.PlayTheGuidedSwap(game);
         }
         return game;
     }

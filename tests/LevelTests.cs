@@ -29,6 +29,40 @@ public class LevelTests
         return game;
     }
 
+    /// <summary>
+    /// Level 1 of a new user, just started: the tutorial's guided swap, then, once the refills have
+    /// stopped matching, its hint on the goals tapped away.
+    /// </summary>
+    internal static void PlayTheGuidedSwap(TestGame game)
+    {
+        game.Do("swipe Element_6_7 up");
+        game.Do("wait 3");
+        for (int i = 0; i < 20 && Engine.Instance.isRoundRunning; i++)
+        {
+            game.Do("wait 1");
+        }
+        game.Do("wait 1");
+        if (TestGame.Shows("TutorLayer(Clone)"))
+        {
+            game.Do("tap TutorLayer(Clone)");
+        }
+    }
+
+    /// <summary>
+    /// Level 1 of a new user won from its start: the guided swap, then, once the board takes a swap,
+    /// the one that brings the item down; the win box is left open.
+    /// </summary>
+    internal static void WinTheTutorialLevel(TestGame game)
+    {
+        PlayTheGuidedSwap(game);
+        for (int i = 0; i < 100 && !LevelController.Current.IsOperatable(); i++)
+        {
+            game.Do("wait 0.3");
+        }
+        game.Do("swipe Element_2_0 right");
+        game.Do("wait 60");
+    }
+
     [Fact]
     public void WinningLevelOneRewardsAndOpensTheNextLevelOnTheMap()
     {
@@ -37,11 +71,7 @@ public class LevelTests
             int cash = Singleton<GameManager>.Instance.User.Cash;
             Assert.Equal("1", TestGame.Text("Targets/Require1/Content/Num"));
 
-            game.Do("swipe Element_6_7 up");
-            game.Do("wait 3");
-            game.Do("tap TutorLayer(Clone)");
-            game.Do("swipe Element_2_0 right");
-            game.Do("wait 60");
+            WinTheTutorialLevel(game);
             Assert.True(TestGame.Shows("StarAwards(Clone)"));
             game.Do("tap StarAwards(Clone)/Content/ContinueButton");
             game.Do("wait 8");

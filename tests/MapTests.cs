@@ -5,21 +5,6 @@ using Xunit;
 
 public class MapTests
 {
-    /// <summary>
-    /// A new user on the home map, with the launch's letter claimed.
-    /// </summary>
-    private static TestGame OnTheMap(string save = null)
-    {
-        var game = new TestGame(save);
-        game.Do("wait 6");
-        if (TestGame.Shows("ClaimButton"))
-        {
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-        }
-        return game;
-    }
-
     private static void Finish(params string[] tasks)
     {
         foreach (string task in tasks)
@@ -31,7 +16,7 @@ public class MapTests
     [Fact]
     public void AnOpenMapIsEnteredFromTheWorldMapAndHomeIsReachedAgain()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomGiveRexOldPhoto");
             game.Do("tap WorldMapButton");
@@ -59,7 +44,7 @@ public class MapTests
     [Fact]
     public void ALockedMapShowsItsLockAndIsRefused()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomGiveRexOldPhoto");
             game.Do("tap WorldMapButton");
@@ -78,7 +63,7 @@ public class MapTests
     [Fact]
     public void VisitingAFriendShowsTheirHouseAndHomeRestoresTheMapTwiceInARow()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             UserModel player = Singleton<GameManager>.Instance.User;
             Assert.Equal("2", TestGame.Text("MapUISocial/FriendsCount"));
@@ -107,7 +92,7 @@ public class MapTests
     {
         string save, owner;
         const string tree = "HopEnv/Bedroom/Content/Bedroom_WishingTree/Skins/Tree1/Ribbons/";
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree");
             game.Do("wait 3");
@@ -115,7 +100,7 @@ public class MapTests
             owner = Singleton<GameManager>.Instance.User.devId;
         }
         File.Move(Path.Combine(save, "user.db"), Path.Combine(save, "owner.db"));
-        using (var game = OnTheMap(save))
+        using (var game = LauncherTests.OnTheMap(save))
         {
             HopEnvController.Current.StartVisit(owner);
             game.Do("wait 6");
@@ -126,7 +111,7 @@ public class MapTests
             game.Do("wait 6");
         }
         File.Copy(Path.Combine(save, "owner.db"), Path.Combine(save, "user.db"), true);
-        using (var game = OnTheMap(save))
+        using (var game = LauncherTests.OnTheMap(save))
         {
             WishingTreeModel taps = Singleton<GameManager>.Instance.User.GetDataModel<WishingTreeModel>();
             Assert.Equal(1, taps.GetVisitsNum(WishingTreeModel.WishTreeType.House));
@@ -139,7 +124,7 @@ public class MapTests
     [Fact]
     public void ADoorOpensWhileTheCharacterWalksThroughAndClosesBehindIt()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Animator door = Host.Player.Find("Doorway_Door").GetComponent<Animator>();
             Assert.True(door.GetCurrentAnimatorStateInfo(0).IsName("Door_Close"));
@@ -156,7 +141,7 @@ public class MapTests
     [Fact]
     public void PedestriansWalkTheStreetsOfDowntown()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Finish("T_EntranceGreetVisitor", "T_EntranceMeettheNeighbors", "T_BedroomUnpackShoes", "T_BedroomCleanWishtree", "T_BedroomGiveRexOldPhoto", "T_IMEntranceEnterGate");
             game.Do("tap WorldMapButton");

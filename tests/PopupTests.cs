@@ -5,26 +5,11 @@ using Xunit;
 
 public class PopupTests
 {
-    /// <summary>
-    /// A new user on the home map, with the launch's letter claimed.
-    /// </summary>
-    internal static TestGame OnTheMap(string save = null)
-    {
-        var game = new TestGame(save);
-        game.Do("wait 6");
-        if (TestGame.Shows("ClaimButton"))
-        {
-            game.Do("tap ClaimButton");
-            game.Do("wait 2");
-        }
-        return game;
-    }
-
     [Fact]
     public void SoundAndMusicSwitchedOffInTheSettingsStayOffAfterARestart()
     {
         string save;
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("tap SettingButton");
             game.Do("wait 1");
@@ -35,7 +20,7 @@ public class PopupTests
             Assert.False(TestGame.Shows("SettingBox(Clone)"));
             save = game.SaveFolder;
         }
-        using (var game = OnTheMap(save))
+        using (var game = LauncherTests.OnTheMap(save))
         {
             game.Do("tap SettingButton");
             game.Do("wait 1");
@@ -50,7 +35,7 @@ public class PopupTests
     [Fact]
     public void BackClosesTheTopBoxAndChoosingAnotherLanguageChangesTheMapTexts()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("tap SettingButton");
             game.Do("wait 1");
@@ -80,7 +65,7 @@ public class PopupTests
     [Fact]
     public void TheLivesBoxClosesWithItsCloseButtonAndWithBack()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("tap _energyPropertyView");
             game.Do("wait 1");
@@ -102,7 +87,7 @@ public class PopupTests
     [Fact]
     public void BackOnTheMapAsksBeforeQuittingAndBackAgainKeepsPlaying()
     {
-        using (var game = OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("back");
             game.Do("wait 1");

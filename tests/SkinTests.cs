@@ -25,7 +25,7 @@ public class SkinTests
     public void ASkinChosenInThePanelIsKeptAfterARestartAndCancellingKeepsTheOldOne()
     {
         string save;
-        using (var game = PopupTests.OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             Assert.Equal("Sofa1", SofaShown());
             game.Do("hold Entrance_Sofa 1.2");
@@ -37,7 +37,7 @@ public class SkinTests
             Assert.Equal("Sofa2", SofaShown());
             save = game.SaveFolder;
         }
-        using (var game = PopupTests.OnTheMap(save))
+        using (var game = LauncherTests.OnTheMap(save))
         {
             Assert.Equal("Sofa2", SofaShown());
             game.Do("hold Entrance_Sofa 1.2");
@@ -55,7 +55,7 @@ public class SkinTests
     [Fact]
     public void TheSkinPreviewShowsThePreviewedSkinAndBackShowsTheSavedOneAgain()
     {
-        using (var game = PopupTests.OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             HopEnvController.Current.StartPreviewSkins(true, new List<string> { "EntranceSofa_2" }, null, "test");
             game.Do("wait 1");
@@ -69,7 +69,7 @@ public class SkinTests
     [Fact]
     public void TappingACharacterOnceMetShowsItsInfoAndFunFactsFromItsTables()
     {
-        using (var game = PopupTests.OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("tap C3");
             game.Do("wait 1");
@@ -91,7 +91,7 @@ public class SkinTests
     [Fact]
     public void InEditModeATapEditsAnObjectsSkinAndTheCameraWaitsForThePanel()
     {
-        using (var game = PopupTests.OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             game.Do("tap Entrance_Sofa");
             Assert.False(SkinCustomizePanel.Current.IsShow);
@@ -112,7 +112,7 @@ public class SkinTests
     [Fact]
     public void ANewStyleIsOfferedInThePanelAndWithTooFewCoinsConfirmOpensTheShop()
     {
-        using (var game = PopupTests.OnTheMap())
+        using (var game = LauncherTests.OnTheMap())
         {
             // As a visit to a friend using it does.
             Singleton<GameManager>.Instance.User.GetSkinStatus("EntranceSofa", true).UnlockSkin(3, true);

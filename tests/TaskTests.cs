@@ -19,11 +19,7 @@ public class TaskTests : System.IDisposable
     private static TestGame WithAStar()
     {
         TestGame game = LevelTests.InLevelOne();
-        game.Do("swipe Element_6_7 up");
-        game.Do("wait 3");
-        game.Do("tap TutorLayer(Clone)");
-        game.Do("swipe Element_2_0 right");
-        game.Do("wait 60");
+        LevelTests.WinTheTutorialLevel(game);
         game.Do("tap StarAwards(Clone)/Content/ContinueButton");
         game.Do("wait 8");
         Assert.Equal(1, Singleton<GameManager>.Instance.User.StarInfo.Star);
@@ -35,7 +31,7 @@ public class TaskTests : System.IDisposable
     /// </summary>
     private static TestGame WithStars(int stars, string save = null)
     {
-        TestGame game = PopupTests.OnTheMap(save);
+        TestGame game = LauncherTests.OnTheMap(save);
         Singleton<GameManager>.Instance.User.StarInfo.AddStar(stars, TrackGotSource.LevelWin);
         return game;
     }

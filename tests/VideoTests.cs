@@ -64,11 +64,7 @@ public class VideoTests
     {
         using (var game = LevelTests.InLevelOne())
         {
-            game.Do("swipe Element_6_7 up");
-            game.Do("wait 3");
-            game.Do("tap TutorLayer(Clone)");
-            game.Do("swipe Element_2_0 right");
-            game.Do("wait 60");
+            LevelTests.WinTheTutorialLevel(game);
             game.Do("tap StarAwards(Clone)/Content/ContinueButton");
             game.Do("wait 8");
 
