@@ -39,7 +39,8 @@ public class EnergyPropertyBaseView : CommonPropertyView<EnergyStruct>
     }
 
     /// <summary>
-    /// Lives and unlimited seconds still in flight are left out of the numbers shown.
+    /// Lives and unlimited seconds still in flight are left out of the numbers shown; lives only
+    /// while the count is not full, as lives given past full are not kept.
     /// </summary>
     public override void UpdateView()
     {
@@ -55,7 +56,7 @@ public class EnergyPropertyBaseView : CommonPropertyView<EnergyStruct>
         {
             if (!DelayInfo[i].Check())
             {
-                energy -= DelayInfo[i].Value.num;
+                energy -= status.IsFull ? 0 : DelayInfo[i].Value.num;
                 unlimitedTime -= DelayInfo[i].Value.unlimitedTime;
             }
         }
