@@ -176,6 +176,33 @@ public class TaskTests : System.IDisposable
     }
 
     [Fact]
+    public void TheIslandsEntranceTaskLeavesTheRowThroughItsCutscene()
+    {
+        using (var game = BeforeTheFirstBuild(12))
+        {
+            SkipThroughFirstCard(game);
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 1");
+            game.Do("tap SpeedUpButton");
+            game.Do("wait 3");
+            game.Do("tap SkipButton");
+            game.Do("wait 3");
+            SkipThroughFirstCard(game);
+            SkipThroughFirstCard(game);
+            game.Do("tap WorldMapButton");
+            game.Do("wait 1");
+            game.Do("tap Maps/Island");
+            game.Do("wait 8");
+            Assert.Equal("Enter the gate", TestGame.Text("MapUITask/Items/TaskItem/Content/Name"));
+
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 5");
+            Assert.Equal(TaskStatus.Finish, StatusOf("T_IMEntranceEnterGate"));
+            Assert.False(TestGame.Shows("MapUITask/Items/TaskItem/Content"));
+        }
+    }
+
+    [Fact]
     public void AfterARestartTheBuildMarkerOpensTheSpeedUpBoxWithItsCharacter()
     {
         string save;
