@@ -61,6 +61,13 @@ public class Cheat : MonoBehaviour
         {
             _info.gameObject.SetActive(_infoActive);
         }
+        // Hidden from the start until the cheat server's authorisation is known.
+        if (_current == null)
+        {
+            _current = this;
+            DontDestroyOnLoad(gameObject);
+        }
+        UpdateActive();
     }
 
     private void OnDestroy()

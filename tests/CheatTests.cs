@@ -37,6 +37,17 @@ public class CheatTests
     }
 
     [Fact]
+    public void TheTesterEntryIsHiddenFromTheStartOfTheLaunch()
+    {
+        using (var game = new TestGame())
+        {
+            Assert.False(TestGame.Shows("Cheat/View/CheatButton"));
+            game.Do("wait 1");
+            Assert.False(TestGame.Shows("Cheat/View/CheatButton"));
+        }
+    }
+
+    [Fact]
     public void TheTesterEntryOpensThePanelWhoseButtonsRunTheirHandlers()
     {
         using (var game = LauncherTests.OnTheMap())
