@@ -172,6 +172,8 @@ public class TaskTests : System.IDisposable
             SkipThroughFirstCard(game);
             Assert.Equal(TaskStatus.Finish, StatusOf("T_BedroomCleanWishtree"));
             Assert.Equal(cash + 20, Singleton<GameManager>.Instance.User.Cash);
+            // The second of the two notices the build brought has left as well.
+            Assert.False(TestGame.Shows("NewTaskPopup/item3/Root"));
         }
     }
 

@@ -480,7 +480,10 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // Serialized, so that a copy made by Instantiate keeps its controller.
+        [SerializeField] private RuntimeAnimatorController m_Controller;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
 
         internal override void OnAddedToGameObject()
         {
