@@ -83,6 +83,7 @@ public class SkinTests
 
             Assert.Equal("Sam Parker", TestGame.Text("CharacterInfoBox(Clone)/Content/FullName"));
             Assert.Equal("The neighbor", TestGame.Text("CharacterInfoBox(Clone)/Content/Relation"));
+            Assert.Equal("LargeHeadIcon", Host.Player.Find("CharacterInfoBox(Clone)/Content/HeadIcon").GetComponent<UnityEngine.UI.Image>().sprite?.name);
             Assert.Equal("Sam grows tomatoes on the roof.", TestGame.Text("CharacterInfoBox(Clone)/Content/FunFacts/FunFact/Text"));
             Assert.False(user.GetDataModel<CharacterInfoUserModel>().GetCharacterById("C3").NewInfoToCheck);
         }
