@@ -67,6 +67,22 @@ public class TaskTests : System.IDisposable
         return game;
     }
 
+    /// <summary>
+    /// The first build started, sped up with coins and its closing cutscene skipped.
+    /// </summary>
+    private static TestGame AfterTheFirstBuild(int stars)
+    {
+        var game = BeforeTheFirstBuild(stars);
+            SkipThroughFirstCard(game);
+            game.Do("tap TaskItem/Content");
+            game.Do("wait 1");
+            game.Do("tap SpeedUpButton");
+            game.Do("wait 3");
+            game.Do("tap SkipButton");
+            game.Do("wait 3");
+        return game;
+    }
+
     [Fact]
     public void TheFirstTaskPlaysItsCutsceneAndDialogueAndOpensTheNextTask()
     {
@@ -157,15 +173,8 @@ public class TaskTests : System.IDisposable
     [Fact]
     public void CleaningTheWishingTreeGivesItsCoinsAlsoWhenItsCutsceneIsSkipped()
     {
-        using (var game = BeforeTheFirstBuild(6))
+        using (var game = AfterTheFirstBuild(6))
         {
-            SkipThroughFirstCard(game);
-            game.Do("tap TaskItem/Content");
-            game.Do("wait 1");
-            game.Do("tap SpeedUpButton");
-            game.Do("wait 3");
-            game.Do("tap SkipButton");
-            game.Do("wait 3");
             Assert.Equal("Clean the wishing tree", TestGame.Text("MapUITask/Items/TaskItem/Content/Name"));
 
             int cash = Singleton<GameManager>.Instance.User.Cash;
@@ -180,15 +189,8 @@ public class TaskTests : System.IDisposable
     [Fact]
     public void TheIslandsEntranceTaskLeavesTheRowThroughItsCutscene()
     {
-        using (var game = BeforeTheFirstBuild(12))
+        using (var game = AfterTheFirstBuild(12))
         {
-            SkipThroughFirstCard(game);
-            game.Do("tap TaskItem/Content");
-            game.Do("wait 1");
-            game.Do("tap SpeedUpButton");
-            game.Do("wait 3");
-            game.Do("tap SkipButton");
-            game.Do("wait 3");
             SkipThroughFirstCard(game);
             SkipThroughFirstCard(game);
             game.Do("tap WorldMapButton");
