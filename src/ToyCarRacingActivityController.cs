@@ -155,11 +155,13 @@ public class ToyCarRacingActivityController : ActivityController
     }
 
     /// <summary>
-    /// Each NPC without a portrait is given a random one that no NPC has received in this pass. The
-    /// loop does not end if there are more NPCs without portraits than there are portraits.
+    /// The rivals are made, then each NPC without a portrait is given a random one that no NPC has
+    /// received in this pass. The loop does not end if there are more NPCs without portraits than
+    /// there are portraits.
     /// </summary>
     protected override void OnStarted()
     {
+        _userModel.RefreshNPCs();
         List<int> temp = new List<int>();
         if (FB_HEAD_PIC_PATHES != null)
         {

@@ -123,6 +123,7 @@ public class ActivityTests
             ToyCarRacingActivityUserModel race = Model<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent);
             Assert.True(race.score > 0);
             Assert.Equal(race.score.ToString(), TestGame.Text("ToyCarRacing_Main(Clone)/Content/Score"));
+            Assert.All(race.npcs, npc => Assert.StartsWith("Assets/Art/AbResources/Activity/FacebookHeadPortrait/", npc.headPicPath));
             TakeGifts(game);
             int awarded = 0;
             for (int i = 0; i < 3; i++)
