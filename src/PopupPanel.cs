@@ -250,6 +250,9 @@ public class PopupPanel : MonoBehaviour
     {
         _isHiding = false;
         gameObject.SetActive(false);
+        // This panel goes at the end of the frame: a box of its type asked for from now on (e.g.
+        // by a listener of its closing) is a new one.
+        Singleton<UIManager>.Instance.RemoveCacheGameObject(GetType(), this);
         if (OnHideDone != null)
         {
             OnHideDone();

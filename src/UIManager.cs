@@ -114,6 +114,19 @@ public class UIManager : Singleton<UIManager>
         return GetCacheGameObject(typeof(T)) as T;
     }
 
+    /// <summary>
+    /// Forgets obj as the cached object of its type, so that the next request for the type makes a
+    /// new one.
+    /// </summary>
+    public void RemoveCacheGameObject(Type type, Component obj)
+    {
+        Component cached;
+        if (_cacheObjects.TryGetValue(type, out cached) && cached == obj)
+        {
+            _cacheObjects.Remove(type);
+        }
+    }
+
     public Component GetCacheGameObject(Type type)
     {
         Component cached;

@@ -116,6 +116,8 @@ public class ActivityTests
             game.Do("tap ToyCarRacing_Choose(Clone)/Content/JoinButton");
             game.Do("wait 2");
             Assert.Equal("Red Rocket", TestGame.Text("ToyCarRacing_Joined(Clone)/Content/Names/Name1/Text"));
+            // 20 pieces before: the win reaches the second award too, whose box follows the first's.
+            Model<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent).score = 20;
             game.Do("tap StartButton");
             int cash = WinLevelOne(game);
             game.Do("wait 4");
@@ -133,6 +135,7 @@ public class ActivityTests
                 awarded += race.score >= award.score ? award.awards.Find(a => a.type == SysteItemType.Diamond).num : 0;
             }
             Assert.Equal(cash + awarded, User.Cash);
+            Assert.Equal(User.Cash.ToString(), TestGame.Text("goldPropertyView/text"));
 
             game.Do("tap ToyCarRacing_Main(Clone)/Content/CloseButton");
             game.Do("wait 1");
