@@ -116,6 +116,8 @@ public class ActivityTests
             game.Do("tap ToyCarRacing_Choose(Clone)/Content/JoinButton");
             game.Do("wait 2");
             Assert.Equal("Red Rocket", TestGame.Text("ToyCarRacing_Joined(Clone)/Content/Names/Name1/Text"));
+            // 20 pieces before: the win reaches the second award too, whose box follows the first's.
+            Model<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent).score = 20;
             game.Do("tap StartButton");
             int cash = WinLevelOne(game);
             game.Do("wait 4");
@@ -123,6 +125,7 @@ public class ActivityTests
             ToyCarRacingActivityUserModel race = Model<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent);
             Assert.True(race.score > 0);
             Assert.Equal(race.score.ToString(), TestGame.Text("ToyCarRacing_Main(Clone)/Content/Score"));
+            Assert.All(race.npcs, npc => Assert.StartsWith("Assets/Art/AbResources/Activity/FacebookHeadPortrait/", npc.headPicPath));
             TakeGifts(game);
             int awarded = 0;
             for (int i = 0; i < 3; i++)
@@ -132,6 +135,7 @@ public class ActivityTests
                 awarded += race.score >= award.score ? award.awards.Find(a => a.type == SysteItemType.Diamond).num : 0;
             }
             Assert.Equal(cash + awarded, User.Cash);
+            Assert.Equal(User.Cash.ToString(), TestGame.Text("goldPropertyView/text"));
 
             game.Do("tap ToyCarRacing_Main(Clone)/Content/CloseButton");
             game.Do("wait 1");
