@@ -218,6 +218,54 @@ public class ActivityRunTests
     }
 
     /// <summary>
+    /// In level 1's layout, swaps that leave its unicorn alone use up the moves; the Christmas
+    /// login's and Halloween's own out-of-moves boxes then show their offer and, declined, end the
+    /// level.
+    /// </summary>
+    private static void RunOutOfMovesAndDecline(TestGame game, string box)
+    {
+        LevelTests.PlayTheGuidedSwap(game);
+        while (LevelController.Current.level.moves > 0 && LevelGateTests.SwipeOne(game, pair => pair.type < SwapType.Color && pair.activeCell.col >= 3 && pair.passiveCell.col >= 3))
+        {
+        }
+        LevelGateTests.WaitFor(game, box + "/Content/CloseButton");
+        Assert.Equal("+5", TestGame.Text(box + "/Content/Add5Info/Icon/Num"));
+        game.Do("tap " + box + "/Content/CloseButton");
+        game.Do("wait 3");
+    }
+
+    [Fact]
+    public void OutOfMovesTheChristmasAndHalloweenBoxesEndTheLevelWhenDeclined()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("ChristmasLogin", SideColumnTests.Now() - 600))
+        {
+            game.Do("tap MapUINormal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap Startbox(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            RunOutOfMovesAndDecline(game, "ChristmasLoginAdd5(Clone)");
+            game.Do("wait 5");
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+        }
+        using (var game = SideColumnTests.OnTheMapWith("Halloween_Event_A", SideColumnTests.Now() - 600))
+        {
+            HalloweenActivityUserModel halloween = Singleton<ActivityManager>.Instance.GetUserModel<HalloweenActivityUserModel>(ActivityType.Halloween_Event_A);
+            halloween.winCount = 2;
+            game.Do("tap HalloweenActivityEntry/Content");
+            game.Do("wait 8");
+            game.Do("tap MapUIHalloween_Normal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap HalloweenPreLevelPopup(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            RunOutOfMovesAndDecline(game, "Halloween_Add5(Clone)");
+            Assert.True(TestGame.Shows("Halloween_AttemptsLostPopup(Clone)"));
+            game.Do("back");
+            game.Do("wait 8");
+            Assert.True(TestGame.Shows("MapUIHalloween_Normal"));
+        }
+    }
+
+    /// <summary>
     /// On the event's map with no tries left, its play button opens the buy box: three tries cost
     /// 60 coins; with fewer coins the box sends to the shop, whose purchase is not paid.
     /// </summary>

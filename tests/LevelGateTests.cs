@@ -32,7 +32,7 @@ public class LevelGateTests
     /// Swipes the first of the board's possible swaps that the filter takes, once the board takes a
     /// swap; false when none is taken.
     /// </summary>
-    private static bool SwipeOne(TestGame game, System.Predicate<SwapablePair> take)
+    internal static bool SwipeOne(TestGame game, System.Predicate<SwapablePair> take)
     {
         for (int i = 0; i < 100 && !LevelController.Current.IsOperatable(); i++)
         {
@@ -55,7 +55,7 @@ public class LevelGateTests
     /// <summary>
     /// Runs until the object at the path shows, then until its box has slid in.
     /// </summary>
-    private static void WaitFor(TestGame game, string path)
+    internal static void WaitFor(TestGame game, string path)
     {
         for (int i = 0; i < 40 && !TestGame.Shows(path); i++)
         {
