@@ -19,11 +19,8 @@ public class SummerPromptQuitLevel : PopupPanel
         {
             return;
         }
+        // After a failed level the add-moves box is still open under this prompt.
         HidePanel();
-        if (quitLevelFail)
-        {
-            PopupPanelManager.Current.ShowAdd5Box(false);
-        }
     }
 
     public void OnClose()

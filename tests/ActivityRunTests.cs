@@ -218,9 +218,8 @@ public class ActivityRunTests
     }
 
     /// <summary>
-    /// In level 1's layout, swaps that leave its unicorn alone use up the moves; the Christmas
-    /// login's and Halloween's own out-of-moves boxes then show their offer and, declined, end the
-    /// level.
+    /// In level 1's layout, swaps that leave its unicorn alone use up the moves; the event's own
+    /// out-of-moves box then shows its offer, which is declined.
     /// </summary>
     private static void RunOutOfMovesAndDecline(TestGame game, string box)
     {
@@ -235,7 +234,7 @@ public class ActivityRunTests
     }
 
     [Fact]
-    public void OutOfMovesTheChristmasAndHalloweenBoxesEndTheLevelWhenDeclined()
+    public void OutOfMovesTheChristmasBoxEndsTheLevelWhenDeclinedAndHalloweensSellsFiveMovesAfterItsPrompt()
     {
         using (var game = SideColumnTests.OnTheMapWith("ChristmasLogin", SideColumnTests.Now() - 600))
         {
@@ -258,10 +257,15 @@ public class ActivityRunTests
             game.Do("tap HalloweenPreLevelPopup(Clone)/Content/PlayButton");
             game.Do("wait 8");
             RunOutOfMovesAndDecline(game, "Halloween_Add5(Clone)");
-            Assert.True(TestGame.Shows("Halloween_AttemptsLostPopup(Clone)"));
-            game.Do("back");
-            game.Do("wait 8");
-            Assert.True(TestGame.Shows("MapUIHalloween_Normal"));
+
+            // Its attempt prompt's keep playing goes back to the box, whose five moves cost 90 coins.
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap Halloween_AttemptsLostPopup(Clone)/Content/KeepPlayingButton");
+            game.Do("wait 2");
+            game.Do("tap Halloween_Add5(Clone)/Content/Add5Button");
+            game.Do("wait 3");
+            Assert.Equal(5, LevelController.Current.level.moves);
+            Assert.Equal(cash - 90, Singleton<GameManager>.Instance.User.Cash);
         }
     }
 
