@@ -8,16 +8,28 @@ public class BoardGameActivityUserModel : ActivityUserModel
 {
     public int Version;
     public string Policy = string.Empty;
-    public BoardStep Step = BoardStep.Ready;
+    private BoardStep _step = BoardStep.Ready;
     public int Position;            // cell the piece stands on, 0 at the start
     public int RollCount;
     public int DailyPassLevelCount;
     public long LastDailyLoginAwardTime;
     public bool PassLevelMaxNotice;
 
+    /// <summary>
+    /// The board is done at its end, and for good once the event's time is up.
+    /// </summary>
+    public BoardStep Step
+    {
+        get { return startTime > 0L && timeLeft <= 0d ? BoardStep.Done : _step; }
+        set { _step = value; }
+    }
+
+    /// <summary>
+    /// Rolls left in hand are of no use once the board is done.
+    /// </summary>
     public bool HasRoll
     {
-        get { return RollCount > 0; }
+        get { return RollCount > 0 && Step != BoardStep.Done; }
     }
 
     public void AddRoll(BoardGameActivityRollSource source)

@@ -217,6 +217,19 @@ public class ActivityRunTests
         }
     }
 
+    [Fact]
+    public void TheBoardGameClosesAtItsTimeWithThePieceShortOfTheEndAndRollsInHand()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("BoardGame", SideColumnTests.Now() - 72 * 3600 + 40))
+        {
+            Singleton<ActivityManager>.Instance.GetUserModel<BoardGameActivityUserModel>(ActivityType.BoardGame).RollCount = 3;
+            game.Do("wait 60");
+            ActivityTests.WatchCutscene(game);
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.BoardGame));
+            Assert.False(TestGame.Shows("BoardGameActivityEntry/Content"));
+        }
+    }
+
     /// <summary>
     /// In level 1's layout, swaps that leave its unicorn alone use up the moves; the event's own
     /// out-of-moves box then shows its offer, which is declined.
