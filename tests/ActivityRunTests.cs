@@ -217,6 +217,71 @@ public class ActivityRunTests
         }
     }
 
+    [Fact]
+    public void TheBoardGameClosesAtItsTimeWithThePieceShortOfTheEndAndRollsInHand()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("BoardGame", SideColumnTests.Now() - 72 * 3600 + 40))
+        {
+            Singleton<ActivityManager>.Instance.GetUserModel<BoardGameActivityUserModel>(ActivityType.BoardGame).RollCount = 3;
+            game.Do("wait 60");
+            ActivityTests.WatchCutscene(game);
+            Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.BoardGame));
+            Assert.False(TestGame.Shows("BoardGameActivityEntry/Content"));
+        }
+    }
+
+    /// <summary>
+    /// In level 1's layout, swaps that leave its unicorn alone use up the moves; the event's own
+    /// out-of-moves box then shows its offer, which is declined.
+    /// </summary>
+    private static void RunOutOfMovesAndDecline(TestGame game, string box)
+    {
+        LevelTests.PlayTheGuidedSwap(game);
+        while (LevelController.Current.level.moves > 0 && LevelGateTests.SwipeOne(game, pair => pair.type < SwapType.Color && pair.activeCell.col >= 3 && pair.passiveCell.col >= 3))
+        {
+        }
+        LevelGateTests.WaitFor(game, box + "/Content/CloseButton");
+        Assert.Equal("+5", TestGame.Text(box + "/Content/Add5Info/Icon/Num"));
+        game.Do("tap " + box + "/Content/CloseButton");
+        game.Do("wait 3");
+    }
+
+    [Fact]
+    public void OutOfMovesTheChristmasBoxEndsTheLevelWhenDeclinedAndHalloweensSellsFiveMovesAfterItsPrompt()
+    {
+        using (var game = SideColumnTests.OnTheMapWith("ChristmasLogin", SideColumnTests.Now() - 600))
+        {
+            game.Do("tap MapUINormal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap Startbox(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            RunOutOfMovesAndDecline(game, "ChristmasLoginAdd5(Clone)");
+            game.Do("wait 5");
+            Assert.True(Singleton<GameManager>.Instance.isMapScene());
+        }
+        using (var game = SideColumnTests.OnTheMapWith("Halloween_Event_A", SideColumnTests.Now() - 600))
+        {
+            HalloweenActivityUserModel halloween = Singleton<ActivityManager>.Instance.GetUserModel<HalloweenActivityUserModel>(ActivityType.Halloween_Event_A);
+            halloween.winCount = 2;
+            game.Do("tap HalloweenActivityEntry/Content");
+            game.Do("wait 8");
+            game.Do("tap MapUIHalloween_Normal/PlayButton");
+            game.Do("wait 1");
+            game.Do("tap HalloweenPreLevelPopup(Clone)/Content/PlayButton");
+            game.Do("wait 8");
+            RunOutOfMovesAndDecline(game, "Halloween_Add5(Clone)");
+
+            // Its attempt prompt's keep playing goes back to the box, whose five moves cost 90 coins.
+            int cash = Singleton<GameManager>.Instance.User.Cash;
+            game.Do("tap Halloween_AttemptsLostPopup(Clone)/Content/KeepPlayingButton");
+            game.Do("wait 2");
+            game.Do("tap Halloween_Add5(Clone)/Content/Add5Button");
+            game.Do("wait 3");
+            Assert.Equal(5, LevelController.Current.level.moves);
+            Assert.Equal(cash - 90, Singleton<GameManager>.Instance.User.Cash);
+        }
+    }
+
     /// <summary>
     /// On the event's map with no tries left, its play button opens the buy box: three tries cost
     /// 60 coins; with fewer coins the box sends to the shop, whose purchase is not paid.
