@@ -96,6 +96,7 @@ public class LevelBottomBarItem : MonoBehaviour {
 			// bar.
 			if (type == PropsType.Add5Moves) {
 				LevelController.Current.level.moves += 5;
+				EventManager.ExecuteEvent<int>(LevelTopBar.MOVES_START_UPDATE, LevelController.Current.level.moves);
 				Singleton<GameManager>.Instance.User.ReduceProp (PropsType.Add5Moves, 1, TrackGotSource.none);
 			} else if (LevelController.Current.CanUsePropWhenShowTutor && TutorManager.isTutorAct ()) {
 				Singleton<TutorManager>.Instance.TutoDone ();

@@ -153,9 +153,11 @@ public class LevelGateTests
             }
 
             game.Do("tap LevelBottomBar/Add5Moves");
-            game.Do("wait 1");
+            game.Do("wait 3");
 
             Assert.Equal(33, LevelController.Current.level.moves);
+            // The moves counter turns to the new count at once, not at the next swap.
+            Assert.Equal("2_3", Host.Player.Find("MovesPanel/Tens").GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name);
             Assert.Equal(0, user.GetProp(PropsType.Add5Moves, true));
         }
     }
