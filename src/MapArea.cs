@@ -70,7 +70,6 @@ public class MapArea : MonoBehaviour
         {
             return;
         }
-        content.SetActive(false);
         content.transform.SetParent(null, false);
         DontDestroyOnLoad(content);
         GameObject old;

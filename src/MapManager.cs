@@ -90,14 +90,6 @@ public class MapManager : MonoBehaviour
         Current = this;
     }
 
-    private void OnDestroy()
-    {
-        if (Current == this)
-        {
-            Current = null;
-        }
-    }
-
     /// <summary>
     /// Collects everything the map holds and shows it for User; progress goes from 0 to 1.
     /// </summary>

@@ -39,7 +39,7 @@ public class TaskTests : System.IDisposable
     /// <summary>
     /// Starts the task of the row's first card and skips its cutscene; the row has settled after.
     /// </summary>
-    private static void SkipThroughFirstCard(TestGame game)
+    internal static void SkipThroughFirstCard(TestGame game)
     {
         game.Do("tap TaskItem/Content");
         game.Do("wait 3");
@@ -56,7 +56,7 @@ public class TaskTests : System.IDisposable
     /// The first two tasks finished (and the rating box they bring closed), the third, a timed
     /// build, to start.
     /// </summary>
-    private static TestGame BeforeTheFirstBuild(int stars = 4)
+    internal static TestGame BeforeTheFirstBuild(int stars = 4)
     {
         var game = WithStars(stars);
         SkipThroughFirstCard(game);
@@ -73,13 +73,13 @@ public class TaskTests : System.IDisposable
     private static TestGame AfterTheFirstBuild(int stars)
     {
         var game = BeforeTheFirstBuild(stars);
-            SkipThroughFirstCard(game);
-            game.Do("tap TaskItem/Content");
-            game.Do("wait 1");
-            game.Do("tap SpeedUpButton");
-            game.Do("wait 3");
-            game.Do("tap SkipButton");
-            game.Do("wait 3");
+        SkipThroughFirstCard(game);
+        game.Do("tap TaskItem/Content");
+        game.Do("wait 1");
+        game.Do("tap SpeedUpButton");
+        game.Do("wait 3");
+        game.Do("tap SkipButton");
+        game.Do("wait 3");
         return game;
     }
 
@@ -167,6 +167,25 @@ public class TaskTests : System.IDisposable
             Assert.Equal(cash - cost, Singleton<GameManager>.Instance.User.Cash);
             Assert.False(TestGame.Shows("T_BedroomUnpackShoes"));
             Assert.Contains("place", TestGame.Text("Closeup/Content/Dialog0/Text"));
+        }
+    }
+
+    [Fact]
+    public void ATimedBuildsMarkerWaitsThroughALevelWithoutAnErrorAndStandsAgainAfter()
+    {
+        using (var game = BeforeTheFirstBuild())
+        {
+            SkipThroughFirstCard(game);
+            LevelTests.IntoTheNextLevel(game);
+            game.Do("tap BtSetting");
+            game.Do("wait 1");
+            game.Do("tap BtExit");
+            game.Do("wait 1");
+            game.Do("tap QuitButton");
+            game.Do("wait 20");
+
+            Assert.Empty(LauncherTests.TrackedEvents(game, "crash"));
+            Assert.True(TestGame.Shows("T_BedroomUnpackShoes/Building/Time"));
         }
     }
 
