@@ -68,9 +68,7 @@ public class DailyEventTests
             Assert.Single(bombs);
             Assert.Equal(BombType.Cross, (BombType)bombs[0].element.subType);
 
-            SwapablePair pair = Engine.Instance.GetAllSwapablePairs(Engine.Instance.grid.activeRange)[0];
-            int up = pair.passiveCell.row - pair.activeCell.row, right = pair.passiveCell.col - pair.activeCell.col;
-            game.Do(string.Format("swipe Element_{0}_{1} {2}", pair.activeCell.row, pair.activeCell.col, up > 0 ? "up" : up < 0 ? "down" : right > 0 ? "right" : "left"));
+            Assert.True(LevelGateTests.SwipeOne(game, pair => true));
             game.Do("wait 3");
             game.Do("tap BtSetting");
             game.Do("wait 1");
