@@ -1271,7 +1271,7 @@ public class UserModel
         _taskOrder.Clear();
         _newTaskAvailable = false;
         taskLastAndNewState.Reset();
-        ActivateFirstTasks();
+        ActivateReadyTasks();
 
         _skinStatuses.Clear();
         _objectNames.Clear();
@@ -1304,13 +1304,15 @@ public class UserModel
     }
 
     /// <summary>
-    /// The first tasks of the story, those that require no other task, start in the task row.
+    /// Opens every locked task whose required tasks are all finished, as finishing the last of them
+    /// does: for a new user the first tasks of the story, for a save also the tasks an updated task
+    /// table adds after tasks it has finished.
     /// </summary>
-    private void ActivateFirstTasks()
+    private void ActivateReadyTasks()
     {
         foreach (KeyValuePair<string, TaskItem> pair in TaskConfig.Current.items)
         {
-            if (pair.Value.activeTaskArr == null || pair.Value.activeTaskArr.Count == 0)
+            if (IsAllFinished(pair.Value) && GetTaskInfo(pair.Key).Status == TaskStatus.Lock)
             {
                 GetTaskInfo(pair.Key).SetStatus(TaskStatus.Active, false);
             }
@@ -1543,6 +1545,7 @@ public class UserModel
                     GetTaskInfo(taskId).DeserializeFromJson(part[i]);
                 }
             }
+            ActivateReadyTasks();
         }
         if (json.TryGet("skins", out part))
         {

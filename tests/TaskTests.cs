@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using QuabeRex;
 using Xunit;
 
@@ -279,6 +280,35 @@ public class TaskTests : System.IDisposable
             Assert.False(TestGame.Shows("SkipButton/Content"));
             Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
             Assert.Equal(TaskStatus.Finish, StatusOf("T_EntranceGreetVisitor"));
+        }
+    }
+
+    [Fact]
+    public void ATaskAConfigUpdateAddsAfterAFinishedTaskOpensWhenTheSaveIsRead()
+    {
+        string save;
+        using (var game = WithStars(1))
+        {
+            SkipThroughFirstCard(game);
+            game.Do("tap MapUIRatingGame(Clone)/Content/CloseButton");
+            game.Do("wait 3");
+            save = game.SaveFolder;
+        }
+        Dispose();
+        // The update's pack holds the task table with one more row, after the finished task.
+        string tables = Path.Combine(save, "update");
+        Directory.CreateDirectory(tables);
+        JsonNode config = JsonNode.Parse(File.ReadAllText(Path.Combine(Host.Program.FindProjectRoot(), "Assets", "ConfCreator", "Config", "TaskConfig.conf")));
+        JsonObject row = config["TaskConfig"]["T_EntranceMeettheNeighbors"].DeepClone().AsObject();
+        row["active"] = new JsonArray("T_EntranceGreetVisitor");
+        config["TaskConfig"]["T_EntranceNewOne"] = row;
+        File.WriteAllText(Path.Combine(tables, "TaskConfig.conf"), config.ToJsonString());
+        Host.ConfigPacker.Pack(tables, Path.Combine(save, "Config", (GameConfig.CONF_VERSIONS[0] + 1) + ".dat"));
+
+        using (var game = WithStars(0, save))
+        {
+            Assert.Equal(TaskStatus.Active, StatusOf("T_EntranceNewOne"));
+            Assert.Equal(2, Host.Player.Find("MapUITask/Items").transform.childCount);
         }
     }
 }
