@@ -298,7 +298,7 @@ public class TaskTests : System.IDisposable
         // The update's pack holds the task table with one more row, after the finished task.
         string tables = Path.Combine(save, "update");
         Directory.CreateDirectory(tables);
-        JsonNode config = JsonNode.Parse(File.ReadAllText(Path.Combine(Host.Program.FindProjectRoot(), "Assets", "ConfCreator", "Config", "TaskConfig.conf")));
+        JsonNode config = JsonNode.Parse(File.ReadAllText(GameConfig.GetEditorConfigPath("TaskConfig")));
         JsonObject row = config["TaskConfig"]["T_EntranceMeettheNeighbors"].DeepClone().AsObject();
         row["active"] = new JsonArray("T_EntranceGreetVisitor");
         config["TaskConfig"]["T_EntranceNewOne"] = row;
