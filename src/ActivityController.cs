@@ -992,7 +992,7 @@ public abstract class ActivityController
             // The pre-start countdown has ended. If the period is still PreStarted with no time
             // left, CloseTime has passed without a start, so the event closes. Otherwise
             // UpdatePeriod may have just started it.
-            if (GetUserModel().preStartTimeLeft <= 0.0d)
+            if (GetUserModel().preStartTimeLeft <= 0.0d && GameManager.Instance.IsMainMapScene())
             {
                 UpdatePeriod();
                 if (GetPeriod() == ActivityPeriod.PreStarted && GetUserModel().preStartTimeLeft <= 0.0d)

@@ -113,4 +113,24 @@ public class SideColumnTests
                 TestGame.Text("PreOpenEventPop(Clone)/Content/OneCondition/Row1/Text"));
         }
     }
+
+    [Fact]
+    public void AnEventWhosePreviewRunsOutDuringALevelIsNotClosedByIt()
+    {
+        // The preview's countdown runs out a few seconds into the level.
+        using (var game = OnTheMapWith("SnowballEvent", Now() + 20))
+        {
+            ActivityController snowball = QuabeRex.Singleton<ActivityManager>.Instance.GetController(ActivityType.SnowballEvent);
+            LevelTests.IntoTheNextLevel(game);
+            Assert.True(snowball.GetUserModel().preStartTimeLeft > 0);
+            game.Do("wait 10");
+            Assert.Equal(ActivityPeriod.PreStarted, snowball.GetPeriod());
+
+            LevelTests.WinTheTutorialLevel(game);
+            game.Do("tap StarAwards(Clone)/Content/ContinueButton");
+            game.Do("wait 8");
+            Assert.True(TestGame.Shows("SnowBallActivityEntry/Content"));
+            Assert.NotEqual(ActivityPeriod.Closed, snowball.GetPeriod());
+        }
+    }
 }
