@@ -781,10 +781,9 @@ public class AssetBundleManager : QuabeRex.Singleton<AssetBundleManager>
 					async = null;
 				}
 				yield return null;
-				// On success this coroutine goes on past the if block, so the fallback below also
-				// runs and calls done again with false. Callbacks were removed on the first call,
-				// so the second call only drops the entry for the path.
+				// On success this coroutine ends here, so the fallback below does not run.
 				OnLoadSceneAsyncDone(scenePath, true, async);
+				yield break;
 			}
 		}
 		yield return null;
@@ -834,7 +833,7 @@ public class AssetBundleManager : QuabeRex.Singleton<AssetBundleManager>
 					var assetReq = loadedBundle.bundle.LoadAssetAsync<GameObject>(assetFullPath);
 					yield return assetReq;
 					OnLoadAssetAsyncDone(assetFullPath,
-						(assetReq.asset as GameObject).GetComponent<T>(),
+						assetReq.asset != null ? (assetReq.asset as GameObject).GetComponent<T>() : null,
 						bundleName, true);
 				}
 				else if (typeof(Texture2D).IsAssignableFrom(typeof(T)))
@@ -842,7 +841,7 @@ public class AssetBundleManager : QuabeRex.Singleton<AssetBundleManager>
 					var assetReq = loadedBundle.bundle.LoadAssetAsync<Sprite>(assetFullPath);
 					yield return assetReq;
 					OnLoadAssetAsyncDone(assetFullPath,
-						(assetReq.asset as Sprite).texture,
+						assetReq.asset != null ? (assetReq.asset as Sprite).texture : null,
 						bundleName, true);
 				}
 				else
