@@ -92,6 +92,9 @@ public class BakeActivityEntry : ActivityEntry
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }
