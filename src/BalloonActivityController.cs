@@ -631,10 +631,13 @@ public class BalloonActivityController : ActivityController
 				_userModel.RefreshRankList();
 				_userModel.periodTwoAwardsCache = BalloonActivityConfig.Current.GetRankAwards(_userModel.selfRankListItemData.rank);
 				
-                // Rank rewards are granted here, before the close cutscene plays, and
+                // Rank rewards are granted here once, before the close cutscene plays, and
                 // hasGotRankAwards is set at that point. OnCutsceneCompleted only shows the box
                 // afterwards, so the cache must stay filled until the gift view closes.
-                AddAwardsToUser(_userModel.periodTwoAwardsCache);
+				if(!_userModel.hasGotRankAwards)
+				{
+					AddAwardsToUser(_userModel.periodTwoAwardsCache);
+				}
 
 				if(FireBalloon.instance != null)
 				{
