@@ -162,9 +162,9 @@ public class BalloonActivityUserModel : ActivityUserModel
         this.lastBombCount = this.bombCount;
         this.bombCount = Mathf.Max(this.bombCount + this.bombCache, 0);
 
-        // This runs before bombCount - lastBombCount is read inside RefreshNPCs. That difference
-        // is the player's gain and drives the rivals' combo bonus.
-        this.RefreshNPCs(this.bombCache);
+        // bombCount - lastBombCount is passed to RefreshNPCs. That difference is the player's
+        // gain and drives the rivals' combo bonus.
+        this.RefreshNPCs(this.bombCount - this.lastBombCount);
         this.bombCache = 0;
         this.lastGotBombTime = this.lastRefreshTime;
     }
@@ -264,7 +264,7 @@ public class BalloonActivityUserModel : ActivityUserModel
                     npc.name = LangConfig.Current.GetRandomUserName();
                 }
                 npc.SetConf(groupName, npcGroupConf);
-                npc.RefreshBombCount(this.bombCount - this.lastBombCount, now, localDateNow, aConfig.OpenTime, localDateOpenTime);
+                npc.RefreshBombCount(playerBombGotInLevel, now, localDateNow, aConfig.OpenTime, localDateOpenTime);
                 index++;
             }
         }
