@@ -87,7 +87,7 @@ public class BeachPartyActivityMapController : MonoBehaviour
             
             if(index == period)
             {
-                _variableHeightColliders[index].ExectFixCollider(winCount);
+                _variableHeightColliders[index].ExectFixCollider(winCount - 1);
             }
             else if(index < period)
             {
