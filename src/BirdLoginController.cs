@@ -309,14 +309,14 @@ public class BirdLoginUserModel : IDataModel
     }
 
     /// <summary>
-    /// Fields load only when _data already exists, otherwise this falls back to Reset. A missing
+    /// Fields load whenever jsonData is given, otherwise this falls back to Reset. A missing
     /// key takes the default shown.
     /// </summary>
     public void DeserializeFromJson(Utils.MTJSONObject jsonData, UserDataDeserializeType type)
     {
         if (jsonData != null)
         {
-            if(_data != null)
+            if(jsonData != null)
             {
                 _data = jsonData;
                 purchaseGift = jsonData.GetBool("purchaseGift", false);
