@@ -61,7 +61,7 @@ public class ButtonHome : MonoBehaviour
                     caution.AnimationState.SetAnimation(0, CAUSION_ANIM_IN, false);
                     // This value is used as a countdown before switching to the looping "still"
                     // animation.
-                    _inAnimationTime = caution.AnimationState.GetCurrent(0).AnimationTime;
+                    _inAnimationTime = caution.AnimationState.GetCurrent(0).Animation.Duration;
                 }
 
                 break;
