@@ -146,12 +146,15 @@ public class CharacterInfoUserModel : IDataModel
                 List<string> tasks = _userModel.GetTasks(TaskStatus.Finish);
                 foreach (string taskId in tasks)
                 {
-                    // GetItem is not null-checked here, unlike the correction pass below, so an
-                    // unknown finished task id would throw.
+                    // GetItem is null-checked here, as in the correction pass below, so an
+                    // unknown finished task id is skipped.
                     TaskItem task = TaskConfig.Current.GetItem(taskId);
 
-                    UnlockCharactorsWithCheck(false, task.UnLockCharactors);
-                    UnlockFunFactsWithCheck(false, task.UnlockFunFacts);
+                    if (task != null)
+                    {
+                        UnlockCharactorsWithCheck(false, task.UnLockCharactors);
+                        UnlockFunFactsWithCheck(false, task.UnlockFunFacts);
+                    }
                 }
             }
             // Events whose conditions are all active unlock characters and facts through the
