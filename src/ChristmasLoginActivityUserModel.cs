@@ -46,8 +46,17 @@ public class ChristmasLoginActivityUserModel : ActivityUserModel
             isCanUpdateProgress = data.GetBool("isCanUpdateProgress", false);
 
             MTJSONObject cutsceneList = data.Get("cutSceneStateList");
-            // Entries are appended to the existing list without clearing it. This also assumes the
-            // "cutSceneStateList" key is present.
+            // The list is rebuilt from the save. A save without the "cutSceneStateList" key gets
+            // one false entry for each possible day.
+            cutsceneFinishStateList.Clear();
+            if (cutsceneList == null)
+            {
+                for (int i = 0; i < ChristmasLoginActivityController.MAX_GET_COUNT; i++)
+                {
+                    cutsceneFinishStateList.Add(false);
+                }
+                return;
+            }
             for (int i = 0; i < cutsceneList.list.Count; i++)
             {
                 cutsceneFinishStateList.Add(cutsceneList.list[i].b);
