@@ -71,8 +71,11 @@ public class CoinSaleGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseListener
 		ButtonContent.SetActive(value: true);
 		Purchasing = false;
 		UpdateView();
-		// Assumes UpdateView found an IAP item; if the lookup returned null, this call fails.
-		Tracker.Instance.Track("giftBox", "BoxShow", sourse, iapItem.iapKey, iapItem.iapID);
+		// Tracks the show only when UpdateView found an IAP item.
+		if (iapItem != null)
+		{
+			Tracker.Instance.Track("giftBox", "BoxShow", sourse, iapItem.iapKey, iapItem.iapID);
+		}
 	}
 
 	private void Update()
@@ -154,9 +157,9 @@ public class CoinSaleGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseListener
 		// Blocks purchases during the show or hide animation as well as during a purchase.
 		if (!Purchasing && !IsShowingOrHiding())
 		{
-			Tracker.Instance.Track("giftBox", "GiftBuy", sourse, iapItem.iapKey, iapItem.iapID);
 			if (iapItem != null)
 			{
+				Tracker.Instance.Track("giftBox", "GiftBuy", sourse, iapItem.iapKey, iapItem.iapID);
 				MTPurchaseManager.Instance.PurchaseItem(iapItem.iapID, PaySourceVia.GiftBox.ToString(), this, MTPurchaseResult.None);
 			}
 		}
