@@ -411,6 +411,9 @@ public class CurveTemplate : MonoBehaviour
         if (info.loop == true && progress >= 1f)
         {
             progress -= Mathf.FloorToInt(progress);
+        }
+        if (info.loop == true && progress < lastProgress)
+        {
             foreach(var mFloatCallBack in progressCallBacks)
             {
                 // After a wrap, this fires callbacks still pending from the previous cycle (above
@@ -450,6 +453,11 @@ public class CurveTemplate : MonoBehaviour
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(animScaleX));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(animScaleY));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(animRotationZ));
+        if (info.path >= CurveTemplateInfo.MoveMode.path_dir_x)
+        {
+            _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(path));
+            _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(dir));
+        }
     }
 
     public Vector3 GetOriginalScale()
