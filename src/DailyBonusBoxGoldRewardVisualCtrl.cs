@@ -50,7 +50,7 @@ public class DailyBonusBoxGoldRewardVisualCtrl : IDisposable
 
     public void Dispose()
     {
-        // The path is static, so disposing any instance clears it for all callers.
-        _goldSpriteRecsPath = null;
+        // The path is static and shared by all callers, so disposing an instance keeps it at its default.
+        _goldSpriteRecsPath = "Icons/GoldIcon";
     }
 }
