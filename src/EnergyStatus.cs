@@ -317,14 +317,7 @@ public class EnergyStatus
             _hasShowUnLimitEnergyTips = true;
             NeedShowUnLimitEnergyTips = true;
 
-            if (UnLimitEnergyRemainTime == 0)
-            {
-                _cachedUnlimitedEnergyTime = seconds;
-            }
-            else
-            {
-                _cachedUnlimitedEnergyTime += seconds;
-            }
+            _cachedUnlimitedEnergyTime += seconds;
         }
     }
 
