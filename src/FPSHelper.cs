@@ -125,7 +125,7 @@ public class FPSHelper : MonoBehaviour
     void Update()
     {
         // Instant frame rate from the last frame's duration, e.g. 0.02 s gives 50.
-        _currFPS = 1.0f / Time.deltaTime;
+        _currFPS = 1.0f / Time.unscaledDeltaTime;
         UpdateCacheFPSInfo();
         UpdateEventFPSInfo();
     }
@@ -171,7 +171,7 @@ public class FPSHelper : MonoBehaviour
         }
 
         _eventFrameCount++;
-        _eventTimeCount += Time.deltaTime;
+        _eventTimeCount += Time.unscaledDeltaTime;
         // With the default 60 / 1.8 the warning line is about 33.3 FPS.
         if (_currFPS < _warnFPSLine)
         {
