@@ -78,6 +78,11 @@ public class FindDucksActivityMapDuckFly : MonoBehaviour
 	private void OnScaleComplete(Spine.TrackEntry trackEntry)
 	{
 		skeleton.AnimationState.Complete -= OnScaleComplete;
+		if (FindDucksActivityEntry.Instance == null)
+		{
+			OnFlyComplete();
+			return;
+		}
 		skeleton.AnimationState.SetAnimation(0, "flying", false);
 
 		Canvas canvasRoot = HopEnvController.Current.uiRoot;
