@@ -68,10 +68,9 @@ public class FindDucksActivityMapDucksManager : ActivityMapBaseController
         // 反序列化
         CurrentEggPoints = new Dictionary<FindDucksMapItem, bool>();
 
-        int count = this.transform.childCount;
+        int count = EggPoints.Length;
 
-        // Uses the child count, so EggPoints must have at least as many entries as this object has
-        // children.
+        // Hides every spot listed in EggPoints.
         for (int i = 0; i < count; i++)
         {
             EggPoints[i].SetVisiable(false);
