@@ -196,9 +196,9 @@ public class FireBalloon : ActivityMapBaseController
 
     void RandomSpeak()
     {
-        // Picks a line other than the last one. With only one entry, this loop never ends.
+        // Picks a line other than the last one. With only one entry, that entry is repeated.
         int index = _lastBundleIndex;
-        while (index == _lastBundleIndex)
+        while (index < 0 || (index == _lastBundleIndex && sBubbleContex.Length > 1))
         {
             index = MTRandom.GetRandomInt(0, sBubbleContex.Length - 1);
         }
