@@ -536,9 +536,10 @@ public class FoodTruckActivityController : ActivityController
 				}
 			}
 			var controller = Singleton<ActivityManager>.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
-			// The live user model is updated only when the running config is the same activity
-			// instance as the closed data.
+			// The live user model is updated only when the mail was sent and the running config is
+			// the same activity instance as the closed data.
 			if (controller != null
+			    && userDataJson.GetBool("hasSentMail", false)
 			    && controller.GetConfig().Id == cfgJson.GetInt("activityID"))
 			{
 				controller.GetUserModel().hasSentMail = true;
