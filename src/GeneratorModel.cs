@@ -12,6 +12,7 @@ public class GeneratorModel
     public int loopRound;
     public int loopStart;
     private bool loopRoundCreatedOnRound;
+    private int loopRoundCreatedStep = -1;
     public List<GenerateElementModel> elementModels;
     public GeneratorConfig conf;
     public GeneratorModel()
@@ -116,13 +117,14 @@ public class GeneratorModel
             int currRound = Engine.Instance.round.step;
             if (currRound >= this.loopStart && ((currRound - this.loopStart) % loopRound) == 0)
             {
-                // The flag stays set for the rest of the matching round and is cleared on any
-                // other round, so each matching round gets exactly one element.
-                if (!this.loopRoundCreatedOnRound)
+                // The flag and the recorded round mark the matching round that already produced
+                // an element, so each matching round gets exactly one element.
+                if (!this.loopRoundCreatedOnRound || this.loopRoundCreatedStep != currRound)
                 {
                     needGenRoundType = false;
                 }
                 this.loopRoundCreatedOnRound = true;
+                this.loopRoundCreatedStep = currRound;
             }
             else
             {
