@@ -333,6 +333,15 @@ public class GuitarNPCController : MapSortingOrderItem
 
     void RandomNextAction()
     {
+        // A walk or a stand-up cut short by a tap or a level win leaves the NPC short of the
+        // point it was heading for, so it walks on there first.
+        if (NPCObj.transform.position != idlePoints[_currentPosIndex].position) {
+            _moveDir = (idlePoints[_currentPosIndex].position - NPCObj.transform.position).normalized;
+            UpdateAnimDir();
+            SetState(ActionState.Walk);
+            return;
+        }
+
         // Picks 0 (walk) or 1 (sit or think), then overrides: after sitting or thinking it always
         // walks, after walking it always sits or thinks.
         var door = MTRandom.GetRandomInt(0, 1);
