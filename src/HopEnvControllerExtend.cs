@@ -351,7 +351,7 @@ public partial class HopEnvController : MonoBehaviour
             Dictionary<int, SkinInfoItem>.Enumerator skinInfoEnumerator = skinInfos.GetEnumerator();
             skinInfoEnumerator.MoveNext();
             AreaItem area = AreaConfig.Current.GetItem(skinInfoEnumerator.Current.Value.location);
-            if(area == null || area.MapType != GameManager.Instance.User.CurrentMap.ToString())
+            if(area != null && area.MapType != GameManager.Instance.User.CurrentMap.ToString())
             {
                 AlertInfo info = new AlertInfo();
                 info.content = string.Format(LangConfig.Current.GetLangByKey("Snowball_Preview_Confirmation"), LangConfig.Current.GetLangByKey("Name." + area.MapType));
