@@ -147,15 +147,14 @@ public class HopVideoAds : MonoBehaviour
     }
 
     /// <summary>
-    /// On low-memory devices, fails the previous callback, not the one passed in, and plays
-    /// nothing.
+    /// On low-memory devices, fails the callback passed in and plays nothing.
     /// </summary>
     public  void Show(System.Action<bool> callback, string placement)
     {
         if (isLowMemoryDevice)
         {
-            if (_callback != null)
-                _callback(false);
+            if (callback != null)
+                callback(false);
             return;
         }
         Singleton<GameManager>.Instance.User.Ad_viewCount += 1;
