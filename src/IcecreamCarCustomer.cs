@@ -146,7 +146,9 @@ public class IcecreamCarCustomer : MonoBehaviour {
                 else
                 {
                     PlayAnimation(idleAnim, false, true);
+                    state = newState;
                     CheckNextWaitPoint();
+                    return;
                 }
                 break;
             case ECustomerState.ChangeWaitPoint:
