@@ -298,7 +298,11 @@ public class MailBoxUI : PopupPanel
             DestroyImmediate(enumerator.Current.Value.gameObject);
         }
 
-        // Pooled rows left over from earlier stay parented to the grid and are not destroyed here.
+        // Pooled rows left over from earlier are destroyed as well.
+        foreach (MailItemInfo pooled in mailItemPool)
+        {
+            DestroyImmediate(pooled.gameObject);
+        }
         mailItemPool.Clear();
         mailItemDic.Clear();
 
