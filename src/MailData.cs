@@ -229,9 +229,9 @@ public class MailData
         mailDataSerialize.Set("isNew", _isNew);
         mailDataSerialize.Set("maxNum", _maxNum);
         var temp = MTJSONObject.CreateList();
-        // urlList is null when the server or config gave no list, and the foreach then throws;
-        // every factory here except the one for local saves must fill it.
-        foreach (var item in urlList)
+        // urlList is null when the server or config gave no list; it is then written as an
+        // empty list.
+        foreach (var item in urlList ?? new string[0])
         {
             temp.Add(item);
         }
