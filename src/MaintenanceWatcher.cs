@@ -15,6 +15,7 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher>
     
     private bool _inited;
     private bool _updatingState;
+    private GameObject _maskObj;
     
     private MaintenanceWatcher() { }
     
@@ -124,6 +125,11 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher>
             {
                 MaintenanceBox.Current.Hide();
             }
+            if (_maskObj != null)
+            {
+                Destroy(_maskObj);
+                _maskObj = null;
+            }
         }
     }
     
@@ -136,14 +142,18 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher>
             Instantiate(boxPrefab);
         }
         MaintenanceBox.Current.Show(init, msg, hasNewVersion);
-        // Every ShowBox call adds another full-screen collider, placed at z -100 and scaled 100,
-        // without checking for an existing one.
+        // A single full-screen collider is kept while the box is shown, placed at z -100 and scaled 100.
         CreateMaskObj();
     }
     
     private void CreateMaskObj()
     {
+        if (_maskObj != null)
+        {
+            return;
+        }
         GameObject maskObj = new GameObject();
+        _maskObj = maskObj;
         maskObj.AddComponent<BoxCollider2D>();
         maskObj.transform.position = new Vector3(0, 0, -100);
         maskObj.transform.localScale = Vector3.one * 100;

@@ -67,6 +67,30 @@ public class LauncherTests
         }
     }
 
+    /// <summary>
+    /// When the stop has ended, the next resume asks the server again and the box goes, and with it
+    /// the full-screen collider that held back every touch while it showed.
+    /// </summary>
+    [Fact]
+    public void TheMaintenanceBoxAndItsTouchGuardGoOnTheResumeAfterTheStopHasEnded()
+    {
+        string data = SyncTests.ServerDataWith(settings => settings["emergencyStops"][0]["to"] = long.MaxValue);
+        using (var game = OnTheMap(null, data))
+        {
+            Assert.True(TestGame.Shows("MaintenanceBox(Clone)"));
+            string file = Path.Combine(data, "game.json");
+            JsonObject settings = JsonNode.Parse(File.ReadAllText(file)) as JsonObject;
+            settings["emergencyStops"][0]["to"] = 0;
+            File.WriteAllText(file, settings.ToJsonString());
+            game.Do("pause");
+            game.Do("resume");
+            game.Do("wait 2");
+
+            Assert.False(TestGame.Shows("MaintenanceBox(Clone)"));
+            Assert.DoesNotContain(UnityEngine.EngineHost.RootObjects, go => go.GetComponent<UnityEngine.BoxCollider2D>() != null);
+        }
+    }
+
     [Fact]
     public void TheLoadingScreenShowsATip()
     {
