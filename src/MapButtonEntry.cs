@@ -166,6 +166,9 @@ public class MapButtonEntry : MonoBehaviour, IComparable<MapButtonEntry> {
         if (comparePart == null) {
             return -1;
         }
+        if (state == comparePart.state) {
+            return 0;
+        }
         if (state == State.Hide) {
             return 1;
         }
