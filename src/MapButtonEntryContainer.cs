@@ -60,7 +60,7 @@ public class MapButtonEntryContainer : MonoBehaviour
         // stays big.
         _alwaysBigStay = Screen.width * 1.0 / Screen.height <= 1.5;
 
-        // The child index becomes each group's index, which sets its vertical order in GetY.
+        // Groups are added in child order, which sets their initial vertical order in GetY.
         for (var i = 0; i < transform.childCount; i++)
         {
             var group = transform.GetChild(i).GetComponent<MapButtonEntryGroup>();
@@ -292,7 +292,7 @@ public class MapButtonEntryContainer : MonoBehaviour
     }
 
     /// <summary>
-    /// Rank among active items with an index up to this one's. The first item sits at 0, and the
+    /// Rank among active items up to this one in list order. The first item sits at 0, and the
     /// third at -200 with the default height of 100.
     /// </summary>
     public float GetY(MapButtonEntryGroup item)
@@ -300,9 +300,13 @@ public class MapButtonEntryContainer : MonoBehaviour
         var idx = 0;
         foreach (var i in items)
         {
-            if (i.isActive && i.index <= item.index)
+            if (i.isActive)
             {
                 idx++;
+            }
+            if (i == item)
+            {
+                break;
             }
         }
         return -(idx - 1) * itemHeight;
