@@ -116,9 +116,9 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
     }
 
     /// <summary>
-    /// Drops every queued request and the in-flight marker. A load already started still calls
-    /// LoadFinished later; with _currLoadInfo null it skips the show and the RemoveAt and goes
-    /// straight on to CheckLoadBox.
+    /// Drops every queued request and the in-flight marker. A bundle load already started is
+    /// ignored when it completes; a coroutine load still calls LoadFinished later, and with
+    /// _currLoadInfo null it skips the show and the RemoveAt and goes straight on to CheckLoadBox.
     /// </summary>
     public void Reset()
     {
@@ -193,9 +193,13 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
                 // Bundle assets load asynchronously and the callback hands the result to
                 // LoadFinished; a result that is not a GameObject arrives as null and goes down
                 // the error path.
+                PopupPanelAnimInfo loadInfo = _currLoadInfo;
                 AssetBundleManager.Instance.LoadAssetAsync<GameObject>(_currLoadInfo.url, (obj) =>
                 {
-                    LoadFinished(obj as GameObject);
+                    if (loadInfo == _currLoadInfo)
+                    {
+                        LoadFinished(obj as GameObject);
+                    }
                 });
                 // Stops the loop; the queue advances only when LoadFinished runs.
                 break;
