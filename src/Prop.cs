@@ -217,7 +217,7 @@ public class Prop : MonoBehaviour
         this.model = model;
         this.model.hideUnlimited = _isInTutorial;
         // The count label is only written here, not in UpdateView.
-        numView.GetComponentInChildren<Text>().text = model.num.ToString();
+        numView.GetComponentInChildren<Text>(true).text = model.num.ToString();
         UpdateView();
     }
 
