@@ -188,7 +188,9 @@ public class RoomCompeleteBox : PopupPanel
 
     public IEnumerator TakeScreenShot()
     {
-        Camera.main.targetTexture = new RenderTexture(Screen.width, Screen.height, 0);
+        RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 0);
+        Camera cam = Camera.main;
+        cam.targetTexture = rt;
         yield return new WaitForEndOfFrame();
         int width = Screen.width;
         int height = Screen.height;
@@ -197,6 +199,8 @@ public class RoomCompeleteBox : PopupPanel
 
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         tex.Apply();
+        if (cam != null && cam.targetTexture == rt) cam.targetTexture = null;
+        Destroy(rt);
         // Destroying the texture is deferred to the end of the frame, so encoding right after
         // still works.
         Destroy(tex);
