@@ -236,9 +236,10 @@ public class SettingsBar : MonoBehaviour, IEscape
     public void OnLevelWin () {
         // Disabling the toggle stops further clicks after a win.
         btSetting.enabled = false;
+        bool wasOpen = !btSetting.isOn;
 		SetToggle (btSetting, true, false);
-        // SetToggle has just set isOn to true, so this branch never runs.
-        if (!btSetting.isOn) {
+        // If the panel was open before the toggle was set, run the close branch now.
+        if (wasOpen) {
             SwitchActiveState (true);
         }
 	}
