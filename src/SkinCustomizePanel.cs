@@ -241,7 +241,7 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
             // in preference to the selection.
             if (_skinStatus.IsNewUnlockSkin(_skinItems[i].index) && minNewIndex == -1)
             {
-                minNewIndex = _skinItems[i].index;
+                minNewIndex = i;
             }
             if (_skinStatus.CurrSkin == _skinItems[i].index)
             {
