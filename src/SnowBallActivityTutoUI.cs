@@ -25,7 +25,8 @@ public class SnowBallActivityTutoUI : PopupPanel
         {
             // Tracks "1" for closing; the play button tracks "2" first and then closes, so a play
             // sends both.
-            Tracker.Instance.TrackSnowBallPanel("1", _source, _controller.GetConfig().Id.ToString());
+            if (_controller != null)
+                Tracker.Instance.TrackSnowBallPanel("1", _source, _controller.GetConfig().Id.ToString());
 
             PopupPanelManager.Current.HideSnowBallActivityTutoUI(this);
         }
