@@ -145,8 +145,8 @@ public class TimeLimitedDecorActivityHouseItemUI : LoopListItemBase{
         Tracker.Instance.TrackMedonMultiHouseUI(1, houseInfo.config.houseId, Mathf.Clamp((int)(100f * houseInfo.UnlockedObjCount() / houseInfo.TotalObjCount()), 0, 100), (int)QuabeRex.Singleton<ActivityManager>.Instance.GetTimeLeft(ActivityType.TimeLimitedDecor));
         if (houseInfo.isOpen || _houseInfo.UnlockedAllObjs())
         {
-            // The house id must match a MapType name, or Enum.Parse throws.
-            var mapType = (MapType)System.Enum.Parse(typeof(MapType), houseInfo.config.houseId);
+            // The house config parsed its id into a map type, ignoring case.
+            var mapType = houseInfo.config.mapType;
             var names = AreaConfig.GetAllNeedRoomAbs(mapType);
             // Missing room bundles are first moved to highest priority and downloaded; the house
             // is entered only when nothing is missing.
