@@ -136,7 +136,11 @@ public sealed class TimeLimitedDecorActivityOpenMailUI : PopupPanel
         if (controller != null && controller.GetPeriod() == ActivityPeriod.Started)
         {
             // 跟踪界面打开
-            Tracker.Instance.TrackMedonOpenMailUI(controller.GetConfig().Id, controller.GetDefaultHouseInfo().config.houseId);
+            var houseInfo = controller.GetDefaultHouseInfo();
+            if (houseInfo != null)
+            {
+                Tracker.Instance.TrackMedonOpenMailUI(controller.GetConfig().Id, houseInfo.config.houseId);
+            }
             RefreshView();
             RegisterEvents();
         }
