@@ -343,9 +343,9 @@ public class TimeLimitedDecorHouseUserDataModel : IDataModel
         {
             var controller =
                 Singleton<ActivityManager>.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor, false);
-            // Calls GetDefaultHouseInfo().config without a null check, so this needs the default
-            // house to exist whenever the controller does.
-            var houseId = controller != null ? controller.GetDefaultHouseInfo().config.houseId : string.Empty;
+            // The house id is empty when there is no controller or no default house.
+            var defaultHouseInfo = controller != null ? controller.GetDefaultHouseInfo() : null;
+            var houseId = defaultHouseInfo != null ? defaultHouseInfo.config.houseId : string.Empty;
             var activityConfigId = controller != null ? controller.GetConfig().Id : -1;
 
             // Cheat grants still change the balance but are kept out of analytics.
