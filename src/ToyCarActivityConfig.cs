@@ -423,9 +423,9 @@ public class ToyCarActivityConfig
 
         if (ret == null)
         {
-            // When no group matches, the fallback is the second-to-last group, not the lowest one.
-            // This needs at least two groups or it throws.
-            ret = _playerGroups[_playerGroups.Count - 2];
+            // When no group matches, the fallback is the last group, which is the lowest one.
+            // This needs at least one group or it throws.
+            ret = _playerGroups[_playerGroups.Count - 1];
         }
 
         return ret;
