@@ -271,6 +271,8 @@ public class ToyCarRacingActivityController : ActivityController
     {
         if (awards != null)
         {
+            int energyNum = 0;
+            int unlimitEnergyNum = 0;
             foreach (SystemAwardItem award in awards)
             {
                 GameManager.Instance.User.GetAward(award, TrackGotSource.ToyCarActivity);
@@ -279,22 +281,26 @@ public class ToyCarRacingActivityController : ActivityController
                     if (award.type == SysteItemType.Diamond)
                     {
 
-                        // Only the last delay info of each kind is kept; it is passed to the gift
-                        // view and removed in ClearDelayInfos.
+                        // Only the last gold delay info is kept, and lives and unlimited lives
+                        // share one energy delay info; both go to the gift view and are removed
+                        // in ClearDelayInfos.
                         PropertyViewDelayInfo<int> delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, award.num, true);
                         currGoldDelayInfo = delayInfo;
                     }
                     else if (award.type == SysteItemType.Energy)
                     {
-                        PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(award.num, 0), true);
-                        currEnergyDelayInfo = delayInfo;
+                        energyNum += award.num;
                     }
                     else if (award.type == SysteItemType.UnlimitEnergy)
                     {
-                        PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, award.num), true);
-                        currEnergyDelayInfo = delayInfo;
+                        unlimitEnergyNum += award.num;
                     }
                 }
+            }
+            if (energyNum > 0 || unlimitEnergyNum > 0)
+            {
+                PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
+                currEnergyDelayInfo = delayInfo;
             }
         }
     }
