@@ -29,6 +29,7 @@ public class UILevelReward : PopupPanel
     float goldFlyTime = 0f;
     bool starIsFlying = false;
     bool starIsArrived = true;
+    bool _generalCompleted = false;
     int coinReward = 0;
     public Transform starFlyCtlPoint1;
     public Transform starFlyCtlPoint2;
@@ -214,6 +215,7 @@ public class UILevelReward : PopupPanel
         // Resets per-show flags. starIsArrived starts true so the star step in Update runs once
         // before completion.
         starIsArrived = true;
+        _generalCompleted = false;
         _coinCountIsGrowing = false;
         starIsFlying = false;
 
@@ -767,6 +769,11 @@ public class UILevelReward : PopupPanel
     /// </summary>
     void CompleteGeneral()
     {
+        if (_generalCompleted)
+        {
+            return;
+        }
+        _generalCompleted = true;
         if (_isShowingFoodTruckInfo)
         {
             return;
