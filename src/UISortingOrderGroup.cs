@@ -100,6 +100,10 @@ public class UISortingOrderGroup : MonoBehaviour
 
     private void UpdateUISortingOrders()
     {
+        if (_selfUISortingOrders == null || _childrenUISortingOrders == null)
+        {
+            return;
+        }
         for (int i = 0; i < _selfUISortingOrders.Length; i++)
         {
             _selfUISortingOrders[i].UpdateOrder();
