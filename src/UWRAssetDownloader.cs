@@ -89,13 +89,17 @@ public class UWRAssetDownloader : AssetDownloader
                 }
                 else
                 {
-                    SaveCurDataDownloaded(false);
-
                     if (_loader.isError || (_loader.responseCode != 200 && _loader.responseCode != 206))
                     {
                         _error = ErrorType.Network;
                         _errorMessage = "[UAD] " + _loader.responseCode + " : " + _loader.error;
                         _state = State.Error;
+                        _asset.EnsureBytesDownloaded();
+                    }
+                    else
+                    {
+                        if (_loader.responseCode == 200) _bytesStart = 0;
+                        SaveCurDataDownloaded(false);
                     }
 
                     _loader.Dispose();
