@@ -112,9 +112,16 @@ public class tutoBtn : MonoBehaviour
             _continueText.RunActions(new MTDelayTime(0.8f), new MTFontFadeTo(SHOW_HAND_TIME, 1f));
         }
     }
+    private bool _continueBaseXSet;
+    private float _continueBaseX;
     public void SetContinuePos(int posX, int posY)
     {
         var rt = this._continueText.rectTransform;
+        if (!_continueBaseXSet)
+        {
+            _continueBaseX = rt.localPosition.x;
+            _continueBaseXSet = true;
+        }
         float height = Camera.main.GetComponent<CameraAdapter>().designHeight;
         // Positions are given in hundredths of the design size, e.g. posY 10 on a 1280-high design
         // gives an offset of 128.
@@ -123,7 +130,7 @@ public class tutoBtn : MonoBehaviour
         float width = Camera.main.GetComponent<CameraAdapter>().designWidth;
         float posXOffset = width * (posX / BIGGER_SCALE);
 
-        rt.localPosition = new Vector3(rt.localPosition.x + posXOffset, BottomPanel.gameObject.transform.localPosition.y + posYOffset, rt.localPosition.z);
+        rt.localPosition = new Vector3(_continueBaseX + posXOffset, BottomPanel.gameObject.transform.localPosition.y + posYOffset, rt.localPosition.z);
     }
 
     /// <summary>
@@ -313,9 +320,12 @@ public class tutoBtn : MonoBehaviour
             MTSequence seq = new MTSequence(m1, m2);
             MTRepeatForever r1 = new MTRepeatForever(seq);
             arrow.gameObject.RunAction(r1);
-            // Direction 1 keeps whatever rotation the arrow already has, so it is right only if
-            // nothing has rotated it since it was set up.
-            if (dirID == 2)
+            // Direction 1 resets the arrow to no rotation.
+            if (dirID == 1)
+            {
+                Arrow.transform.eulerAngles = new Vector3(0f, 0f, 0f);
+            }
+            else if (dirID == 2)
             {
                 Arrow.transform.eulerAngles = new Vector3(0f, 0f, -90);
             }
