@@ -106,8 +106,9 @@ public class TimeLimitedDecorActivityController : ActivityController
         if (GetConfig().UnlockHouseIds != null && GetConfig().UnlockHouseIds.Length > 0)
         {
             var houseId = GetConfig().UnlockHouseIds[0];
-            // The house id must match a MapType member name exactly, otherwise Enum.Parse throws.
-            var houseConfig = System.Enum.Parse(typeof(MapType), houseId);
+            // The house id must match a MapType member name, ignoring case, as the house config
+            // reads it; otherwise Enum.Parse throws.
+            var houseConfig = System.Enum.Parse(typeof(MapType), houseId, true);
             resNames.AddRange(AreaConfig.GetAllNeedRoomAbs((MapType) houseConfig));
         }
 
