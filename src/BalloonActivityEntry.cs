@@ -258,7 +258,10 @@ public class BalloonActivityEntry : ActivityEntry
     private void OnDestroy()
     {
         this.isPlayingAnim = false;
-        BalloonActivityEntry.Instance = null;
+        if (BalloonActivityEntry.Instance == this)
+        {
+            BalloonActivityEntry.Instance = null;
+        }
     }
 
     public override ActivityType GetActivityType()

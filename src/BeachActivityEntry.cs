@@ -90,6 +90,9 @@ public class BeachActivityEntry : ActivityEntry
     
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

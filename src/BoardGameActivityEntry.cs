@@ -89,6 +89,9 @@ public class BoardGameActivityEntry : ActivityEntry
     {
         // The static instance is cleared so callers such as the map controller see null once the
         // entry is gone.
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

@@ -241,7 +241,10 @@ public class FindDucksActivityEntry : ActivityEntry
 			CancelInvoke("OnAnimComplete");
 		isPlayingAnim = false;
 
-		Instance = null;
+		if (Instance == this)
+		{
+			Instance = null;
+		}
 	}
 
 	protected override ActivityUserModel GetUserModel()

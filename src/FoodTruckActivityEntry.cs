@@ -68,6 +68,9 @@ public class FoodTruckActivityEntry : ActivityEntry
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

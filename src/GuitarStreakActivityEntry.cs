@@ -37,7 +37,10 @@ public class GuitarStreakActivityEntry : ActivityEntry
 
     void OnDestroy ()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
 

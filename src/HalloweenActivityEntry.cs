@@ -108,6 +108,9 @@ public class HalloweenActivityEntry : ActivityEntry
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

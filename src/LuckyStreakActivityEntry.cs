@@ -313,6 +313,9 @@ public class LuckyStreakActivityEntry : ActivityEntry
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

@@ -174,6 +174,9 @@ public class SaveMoneyActivityEntry : ActivityEntry
 	
 	private void OnDestroy()
 	{
-		Instance = null;
+		if (Instance == this)
+		{
+			Instance = null;
+		}
 	}
 }

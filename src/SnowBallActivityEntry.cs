@@ -61,7 +61,10 @@ public class SnowBallActivityEntry : ActivityEntry
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public void ShowAnimation( int flyScoreValue, Action actionValue)

@@ -117,7 +117,10 @@ public class TimeLimitedDecorActivityEntry : ActivityEntry
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public void PlayAddInspirationAnim(int delta)

@@ -200,7 +200,10 @@ public class ToyCarRacingActivityEntry : ActivityEntry
         {
             OnFlyPillowComplete();
         }
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
     
     private int _pillowFlyCount = 0;
