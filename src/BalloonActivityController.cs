@@ -783,9 +783,9 @@ public class BalloonActivityController : ActivityController
 
 			//兼容当前活动已关闭的情况
 			BalloonActivityController controller = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BalloonActivityController>(ActivityType.DailyEvent_Balloon_A, false);
-			// This marks the running controller only when it belongs to the same activity instance
-			// as the closed data.
-			if (controller != null && controller.GetConfig().Id == configData.GetInt("activityID"))
+			// This marks the running controller only when the mail was sent and it belongs to the
+			// same activity instance as the closed data.
+			if (controller != null && userData.GetBool("hasSentMail") && controller.GetConfig().Id == configData.GetInt("activityID"))
 				controller.GetUserModel().hasSentMail = true;
 		}
 	}
