@@ -239,6 +239,8 @@ public class BalloonActivityController : ActivityController
 	{
 		if (awards != null)
 		{
+			int energyNum = 0;
+			int unlimitEnergyNum = 0;
 			foreach (var award in awards)
 			{
 				QuabeRex.Singleton<GameManager>.Instance.User.GetAward(award, TrackGotSource.BalloonActivity);
@@ -248,19 +250,24 @@ public class BalloonActivityController : ActivityController
 					{
 						// The delay info holds back the visible gold and energy counters until the
 						// gift view plays its fly-in. Using float.MaxValue means it never expires
-						// on its own; ClearDelayInfos or the view must remove it. Each new award
-						// of the same kind overwrites the stored reference.
+						// on its own; ClearDelayInfos or the view must remove it. Each new gold
+						// award overwrites the stored reference; lives and unlimited lives share
+						// one energy delay info.
 						currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, award.num, true);
 					}
 					else if (award.type == SysteItemType.Energy)
 					{
-						currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(award.num, 0), true);
+						energyNum += award.num;
 					}
 					else if (award.type == SysteItemType.UnlimitEnergy)
 					{
-						currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, award.num), true);
+						unlimitEnergyNum += award.num;
 					}
 				}
+			}
+			if (UserInfo.Current != null && (energyNum > 0 || unlimitEnergyNum > 0))
+			{
+				currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
 			}
 		}
 

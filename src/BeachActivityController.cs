@@ -368,6 +368,8 @@ public class BeachActivityController : ActivityController
         // twice.
         if (_awardsCache != null && !_hasGotAwardsCache)
         {
+            int energyNum = 0;
+            int unlimitEnergyNum = 0;
             foreach (SystemAwardItem awardInfo in _awardsCache)
             {
                 GameManager.Instance.User.GetAward(awardInfo, TrackGotSource.BeachPartyActivity);
@@ -375,21 +377,24 @@ public class BeachActivityController : ActivityController
                 if (awardInfo.type == SysteItemType.Diamond)
                 {
                     // A delay of float.MaxValue holds the currency display at its old value until
-                    // the gift view releases it. Only the last diamond and the last energy delay
-                    // info are kept in the fields.
+                    // the gift view releases it. Only the last diamond delay info is kept in its
+                    // field; lives and unlimited lives share one energy delay info.
                     var delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, awardInfo.num);
                     _currGoldDelayInfo = delayInfo;
                 }
                 else if (awardInfo.type == SysteItemType.Energy)
                 {
-                    var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(awardInfo.num, 0));
-                    _currEnergyDelayInfo = delayInfo;
+                    energyNum += awardInfo.num;
                 }
                 else if (awardInfo.type == SysteItemType.UnlimitEnergy)
                 {
-                    var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, awardInfo.num));
-                    _currEnergyDelayInfo = delayInfo;
+                    unlimitEnergyNum += awardInfo.num;
                 }
+            }
+            if (energyNum > 0 || unlimitEnergyNum > 0)
+            {
+                var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum));
+                _currEnergyDelayInfo = delayInfo;
             }
 
             _hasGotAwardsCache = true;

@@ -309,27 +309,32 @@ public class HalloweenActivityController : ActivityController
         // nothing.
         if (_awardsCache != null && !_hasGotAwardsCache)
         {
+            int energyNum = 0;
+            int unlimitEnergyNum = 0;
             foreach (var item in _awardsCache)
             {
                 GameManager.Instance.User.GetAward(item, TrackGotSource.HalloweenActivity);
                 if (item.type == SysteItemType.Diamond)
                 {
                     // A float.MaxValue delay holds the shown counter at its old value until the
-                    // gift view releases it. Only the last diamond and the last energy hold are
-                    // kept.
+                    // gift view releases it. Only the last diamond hold is kept; lives and
+                    // unlimited lives share one energy hold.
                     var delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, item.num, true);
                     _currGoldDelayInfo = delayInfo;
                 }
                 else if (item.type == SysteItemType.Energy)
                 {
-                    var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(item.num, 0), true);
-                    _currEnergyDelayInfo = delayInfo;
+                    energyNum += item.num;
                 }
                 else if (item.type == SysteItemType.UnlimitEnergy)
                 {
-                    var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, item.num), true);
-                    _currEnergyDelayInfo = delayInfo;
+                    unlimitEnergyNum += item.num;
                 }
+            }
+            if (energyNum > 0 || unlimitEnergyNum > 0)
+            {
+                var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
+                _currEnergyDelayInfo = delayInfo;
             }
             _hasGotAwardsCache = true;
             // Recording the grant per period is what stops CheckForReissueAwards from granting the

@@ -447,6 +447,8 @@ public class SnowBallActivityController : ActivityController
     }
 
     private void SendAwards(List<SystemAwardItem> items) {
+        int energyNum = 0;
+        int unlimitEnergyNum = 0;
         for (int i = 0; i < items.Count; i ++){
             SystemAwardItem item = items[i];
             GameManager.Instance.User.GetAward(item, TrackGotSource.SnowBallActivity);
@@ -456,13 +458,16 @@ public class SnowBallActivityController : ActivityController
                 _currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, item.num, true);
             }
             else if (item.type == SysteItemType.Energy) {
-                _currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, 
-                    new EnergyStruct(item.num, 0), true);
+                energyNum += item.num;
             }
             else if (item.type == SysteItemType.UnlimitEnergy) {
-                _currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue,
-                    new EnergyStruct(0, item.num), true);
+                unlimitEnergyNum += item.num;
             }
+        }
+        // Lives and unlimited lives share one energy hold, which the gift view removes.
+        if (energyNum > 0 || unlimitEnergyNum > 0) {
+            _currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue,
+                new EnergyStruct(energyNum, unlimitEnergyNum), true);
         }
     }
 
