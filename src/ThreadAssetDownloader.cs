@@ -150,7 +150,15 @@ public class ThreadAssetDownloader : AssetDownloader
                             request.ReadWriteTimeout = request.Timeout;
                         }
 
-                        stream = request.GetResponse().GetResponseStream();
+                        HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                        // A server that ignores the range sends the whole file, which is then
+                        // written from the start.
+                        if (response.StatusCode == HttpStatusCode.OK)
+                        {
+                            fileStream.Seek(0, SeekOrigin.Begin);
+                            _asset.bytesDownloaded = 0;
+                        }
+                        stream = response.GetResponseStream();
 
                         if (_loadingBuffer == null)
                         {
