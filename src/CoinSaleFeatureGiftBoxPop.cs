@@ -58,9 +58,12 @@ public class CoinSaleFeatureGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseLi
         ButtonContent.SetActive(true);
         Purchasing = false;
         UpdateView();
-        // Uses iapItem set in UpdateView, which returns early with iapItem null if the key is not
-        // in the IAP config.
-        Tracker.Instance.Track("giftBox", new string[] { "BoxShow", sourse, iapItem.iapKey, iapItem.iapID });
+        // Tracks the show only when UpdateView found an IAP item; it returns early with iapItem
+        // null if the key is not in the IAP config.
+        if (iapItem != null)
+        {
+            Tracker.Instance.Track("giftBox", new string[] { "BoxShow", sourse, iapItem.iapKey, iapItem.iapID });
+        }
     }
 
     void Update()
@@ -148,9 +151,9 @@ public class CoinSaleFeatureGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseLi
         {
             return;
         }
-        Tracker.Instance.Track("giftBox", new string[] { "GiftBuy", sourse, iapItem.iapKey, iapItem.iapID });
         if (this.iapItem != null)
         {
+            Tracker.Instance.Track("giftBox", new string[] { "GiftBuy", sourse, iapItem.iapKey, iapItem.iapID });
             MTPurchaseManager.Instance.PurchaseItem(this.iapItem.iapID, PaySourceVia.GiftBox.ToString(), this);
         }
 
