@@ -239,6 +239,8 @@ public class BalloonActivityController : ActivityController
 	{
 		if (awards != null)
 		{
+			int energyNum = 0;
+			int unlimitEnergyNum = 0;
 			foreach (var award in awards)
 			{
 				QuabeRex.Singleton<GameManager>.Instance.User.GetAward(award, TrackGotSource.BalloonActivity);
@@ -248,19 +250,24 @@ public class BalloonActivityController : ActivityController
 					{
 						// The delay info holds back the visible gold and energy counters until the
 						// gift view plays its fly-in. Using float.MaxValue means it never expires
-						// on its own; ClearDelayInfos or the view must remove it. Each new award
-						// of the same kind overwrites the stored reference.
+						// on its own; ClearDelayInfos or the view must remove it. Each new gold
+						// award overwrites the stored reference; lives and unlimited lives share
+						// one energy delay info.
 						currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, award.num, true);
 					}
 					else if (award.type == SysteItemType.Energy)
 					{
-						currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(award.num, 0), true);
+						energyNum += award.num;
 					}
 					else if (award.type == SysteItemType.UnlimitEnergy)
 					{
-						currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, award.num), true);
+						unlimitEnergyNum += award.num;
 					}
 				}
+			}
+			if (UserInfo.Current != null && (energyNum > 0 || unlimitEnergyNum > 0))
+			{
+				currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
 			}
 		}
 
@@ -631,10 +638,13 @@ public class BalloonActivityController : ActivityController
 				_userModel.RefreshRankList();
 				_userModel.periodTwoAwardsCache = BalloonActivityConfig.Current.GetRankAwards(_userModel.selfRankListItemData.rank);
 				
-                // Rank rewards are granted here, before the close cutscene plays, and
+                // Rank rewards are granted here once, before the close cutscene plays, and
                 // hasGotRankAwards is set at that point. OnCutsceneCompleted only shows the box
                 // afterwards, so the cache must stay filled until the gift view closes.
-                AddAwardsToUser(_userModel.periodTwoAwardsCache);
+				if(!_userModel.hasGotRankAwards)
+				{
+					AddAwardsToUser(_userModel.periodTwoAwardsCache);
+				}
 
 				if(FireBalloon.instance != null)
 				{
@@ -780,9 +790,9 @@ public class BalloonActivityController : ActivityController
 
 			//兼容当前活动已关闭的情况
 			BalloonActivityController controller = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BalloonActivityController>(ActivityType.DailyEvent_Balloon_A, false);
-			// This marks the running controller only when it belongs to the same activity instance
-			// as the closed data.
-			if (controller != null && controller.GetConfig().Id == configData.GetInt("activityID"))
+			// This marks the running controller only when the mail was sent and it belongs to the
+			// same activity instance as the closed data.
+			if (controller != null && userData.GetBool("hasSentMail") && controller.GetConfig().Id == configData.GetInt("activityID"))
 				controller.GetUserModel().hasSentMail = true;
 		}
 	}
