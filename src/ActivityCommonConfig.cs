@@ -85,11 +85,11 @@ public class ActivityCommonConfig : MonoBehaviour
 				ie = obj.GetEnumerator ();
 				while (ie.MoveNext ()) {
                    
-					var obj2 = ie.Current.Value.dict;
+					var row = ie.Current.Value.dict;
 					// Throws if a row lacks name, mapItemPath or mapItemName.
-					string nameValue = obj2 ["name"].s;
-					string mapItemPathValue = obj2 ["mapItemPath"].s;
-					string mapItemNameValue = obj2 ["mapItemName"].s;
+					string nameValue = row ["name"].s;
+					string mapItemPathValue = row ["mapItemPath"].s;
+					string mapItemNameValue = row ["mapItemName"].s;
 					
 					ActivityMapItem a = new ActivityMapItem(nameValue,mapItemPathValue,mapItemNameValue);
 					mapItems.Add (a);

@@ -695,8 +695,8 @@ public abstract class ActivityController
 
         // When arriving straight from the launcher with time already up, an opening cutscene that
         // was triggered but never finished is marked finished so it is not replayed after expiry.
-        bool lastSceneTypeNull = GameManager.Instance.LastSceneType == SceneType.LauncherScene;
-        if (changeScene && lastSceneTypeNull && GetUserModel().timeLeft <= 0.0d && GetUserModel().startTime > 0L && GetUserModel().isOpenCutsceneTriggered && !GetUserModel().isOpenCutsceneFinished)
+        bool isFromLauncher = GameManager.Instance.LastSceneType == SceneType.LauncherScene;
+        if (changeScene && isFromLauncher && GetUserModel().timeLeft <= 0.0d && GetUserModel().startTime > 0L && GetUserModel().isOpenCutsceneTriggered && !GetUserModel().isOpenCutsceneFinished)
         {
             GetUserModel().isOpenCutsceneFinished = true;
         }
@@ -928,7 +928,7 @@ public abstract class ActivityController
     /// <summary>
     /// Advances the timers in whole seconds. Fractions build up in _deltaBuff, for example 0.4+0.7
     /// steps 1 second and keeps 0.1. Any wall-clock gap beyond the ticks (for example after a
-    /// pause) is added as delta2. Returns true only for a started event on the active map that
+    /// pause) is added as clockGap. Returns true only for a started event on the active map that
     /// cannot close yet.
     /// </summary>
     public virtual bool Refresh(float delta)
@@ -962,10 +962,10 @@ public abstract class ActivityController
         GetUserModel().lastRefreshTime += deltaTime;
 
         long timestamp = TimeUtil.GetUTCTimestamp();
-        long delta2 = timestamp - GetUserModel().lastRefreshTime;
-        if (delta2 >= 1L)
+        long clockGap = timestamp - GetUserModel().lastRefreshTime;
+        if (clockGap >= 1L)
         {
-            GetUserModel().lastRefreshTime += delta2;
+            GetUserModel().lastRefreshTime += clockGap;
         }
 
         long preStartTime = GetUserModel().preStartTime;
@@ -976,9 +976,9 @@ public abstract class ActivityController
             if (GetUserModel().timeLeft > 0.0d)
             {
                 GetUserModel().timeLeft -= deltaTime;
-                if (delta2 >= 1L)
+                if (clockGap >= 1L)
                 {
-                    GetUserModel().timeLeft -= delta2;
+                    GetUserModel().timeLeft -= clockGap;
                 }
                 if (GetUserModel().timeLeft <= 0.0d)
                 {
@@ -1008,9 +1008,9 @@ public abstract class ActivityController
             else
             {
                 GetUserModel().preStartTimeLeft -= deltaTime;
-                if (delta2 >= 1L)
+                if (clockGap >= 1L)
                 {
-                    GetUserModel().preStartTimeLeft -= delta2;
+                    GetUserModel().preStartTimeLeft -= clockGap;
                 }
                 if (GetUserModel().preStartTimeLeft <= 0.0d)
                 {

@@ -228,7 +228,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
     /// </summary>
     private List<QuabeRex.Utils.MTJSONObject> DeDuplicateActivities2(List<QuabeRex.Utils.MTJSONObject> infoList) {
         Dictionary<ActivityType, int> dict = new Dictionary<ActivityType, int>();
-        var dict2 = new Dictionary<ActivityType, QuabeRex.Utils.MTJSONObject>();
+        var latestInfos = new Dictionary<ActivityType, QuabeRex.Utils.MTJSONObject>();
         Type type = typeof(ActivityType);
         if (infoList != null) {
             foreach (QuabeRex.Utils.MTJSONObject info in infoList) {
@@ -239,11 +239,11 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
                         var preActivity = dict[activityType];
                         if (activityID > preActivity) {
                             dict[activityType] = activityID;
-                            dict2[activityType] = info;
+                            latestInfos[activityType] = info;
                         }
                     } else {
                         dict.Add(activityType, activityID);
-                        dict2.Add(activityType, info);
+                        latestInfos.Add(activityType, info);
                     }
                 }
                 else {
@@ -254,7 +254,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
             }
         }
         var result = new List<QuabeRex.Utils.MTJSONObject>();
-        foreach (KeyValuePair<ActivityType, QuabeRex.Utils.MTJSONObject> pair in dict2) {
+        foreach (KeyValuePair<ActivityType, QuabeRex.Utils.MTJSONObject> pair in latestInfos) {
             result.Add(pair.Value);
         }
         return result;
@@ -270,15 +270,15 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
 	}
 
 	public void OnResponseActivityIDs (List<QuabeRex.Utils.MTJSONObject> serverActivityIDs, long serverTime) {
-		Dictionary<ActivityType, int> d1 = DeDuplicateActivities(serverActivityIDs);
-		Dictionary<ActivityType, int> d2 = new Dictionary<ActivityType, int>();
+		Dictionary<ActivityType, int> serverIds = DeDuplicateActivities(serverActivityIDs);
+		Dictionary<ActivityType, int> localMaxIds = new Dictionary<ActivityType, int>();
 		// check local activity configs is valid or not in server
 		if (_confDataModel != null && _confDataModel.Data != null) {
-			Dictionary<ActivityType, int> d3 = DeDuplicateActivities(_confDataModel.Data.list);
-			foreach (var pair in d3) {
+			Dictionary<ActivityType, int> localIds = DeDuplicateActivities(_confDataModel.Data.list);
+			foreach (var pair in localIds) {
 				int id = pair.Value;
 				ActivityType activityType = pair.Key;
-				if (!d1.ContainsKey(activityType) || d1[activityType] != id) {
+				if (!serverIds.ContainsKey(activityType) || serverIds[activityType] != id) {
 					// need to disable current activity
 					ActivityController controller = GetController(activityType, false);
 					if (controller != null && controller.GetConfig().Id == id 
@@ -287,12 +287,12 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
 					}
 				}
 
-				if (d2.ContainsKey(activityType)) {
-					if (d2[activityType] < id) {
-						d2[activityType] = id;
+				if (localMaxIds.ContainsKey(activityType)) {
+					if (localMaxIds[activityType] < id) {
+						localMaxIds[activityType] = id;
 					}
 				} else {
-					d2.Add(activityType, id);
+					localMaxIds.Add(activityType, id);
 				}
 			}
 		}
@@ -300,8 +300,8 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
 
 		// find waited activities from server
 		QuabeRex.Utils.MTJSONObject waitedList = QuabeRex.Utils.MTJSONObject.CreateList();
-		foreach (var pair in d1) {
-			if (d2.ContainsKey(pair.Key) && d2[pair.Key] >= pair.Value) {
+		foreach (var pair in serverIds) {
+			if (localMaxIds.ContainsKey(pair.Key) && localMaxIds[pair.Key] >= pair.Value) {
 				continue;
 			}
 			waitedList.Add(pair.Value);
@@ -815,9 +815,9 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
 			if (pair.Value != null && pair.Value.GetIsCanShowLvBtnDeco()) {
 				long aStartAt = pair.Value.GetUserModel().startTime;// GetUserModel can not be null in this case
 				long aCreatedAt = pair.Value.GetConfig().OpenTime;// GetConfig never return null in this case
-				if (aStartAt > activityCreatedAt || (aStartAt == activityCreatedAt && aCreatedAt > activityStartAt)) {
-					activityStartAt = aCreatedAt;
-					activityCreatedAt = aStartAt;
+				if (aStartAt > activityStartAt || (aStartAt == activityStartAt && aCreatedAt > activityCreatedAt)) {
+					activityCreatedAt = aCreatedAt;
+					activityStartAt = aStartAt;
 					latestType = pair.Value.GetActivityType();
 				}
 			}

@@ -34,16 +34,16 @@ public class ActivityUserDataModel : IDataModel
             Dictionary<int, MTJSONObject> ret = new Dictionary<int, MTJSONObject>();
 
             var allConfDict = Singleton<ActivityManager>.Instance.GetConfigDataModel().GetAllActivityConfOfType(type);
-            // Despite its name this is the saved data dictionary keyed by activity id as a string;
-            // only ids that have a config of this type are returned.
-            var sortedKeys = Data.dict;
+            // The saved data dictionary is keyed by activity id as a string; only ids that have a
+            // config of this type are returned.
+            var savedData = Data.dict;
 
             foreach (var conf in allConfDict)
             {
                 var confId = conf.Key;
                 var keyStr = confId.ToString();
                 MTJSONObject obj = null;
-                if (sortedKeys.TryGetValue(keyStr, out obj))
+                if (savedData.TryGetValue(keyStr, out obj))
                 {
                     ret[confId] = obj;
                 }

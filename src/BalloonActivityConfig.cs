@@ -78,18 +78,18 @@ public class BalloonActivityConfig
                 // Every row overwrites staticItem, so when there are several rows the last one
                 // enumerated wins.
                 while (ie.MoveNext()) {
-                    var obj2 = ie.Current.Value.dict;
+                    var row = ie.Current.Value.dict;
                     // The indexer throws if a row lacks any of these keys. The misspelt "perion"
                     // keys must match the table exactly.
-                    string beginHouseValue = obj2["beginCutscenePath_House"].s;
-                    string beginIslandValue = obj2["beginCutscenePath_Island"].s;
-                    string beginDowntwoValue = obj2["beginCutscenePath_Downtown"].s;
-                    string period2EndHouseValue = obj2["perion2EndCutscenePath_House"].s;
-                    string period2EndIslandValue = obj2["perion2EndCutscenePath_Island"].s;
-                    string period2EndDowntwoValue = obj2["perion2EndCutscenePath_Downtown"].s;
-                    string period0EndHouseValue = obj2["perion0EndCutscenePath_House"].s;
-                    string period0EndIslandValue = obj2["perion0EndCutscenePath_Island"].s;
-                    string period0EndDowntwoValue = obj2["perion0EndCutscenePath_Downtown"].s;
+                    string beginHouseValue = row["beginCutscenePath_House"].s;
+                    string beginIslandValue = row["beginCutscenePath_Island"].s;
+                    string beginDowntwoValue = row["beginCutscenePath_Downtown"].s;
+                    string period2EndHouseValue = row["perion2EndCutscenePath_House"].s;
+                    string period2EndIslandValue = row["perion2EndCutscenePath_Island"].s;
+                    string period2EndDowntwoValue = row["perion2EndCutscenePath_Downtown"].s;
+                    string period0EndHouseValue = row["perion0EndCutscenePath_House"].s;
+                    string period0EndIslandValue = row["perion0EndCutscenePath_Island"].s;
+                    string period0EndDowntwoValue = row["perion0EndCutscenePath_Downtown"].s;
                     staticItem = new BalloonStaticItem(beginHouseValue, beginIslandValue, beginDowntwoValue, period2EndHouseValue,
                         period2EndIslandValue, period2EndDowntwoValue, period0EndHouseValue,period0EndIslandValue, period0EndDowntwoValue);
                 }
@@ -119,11 +119,11 @@ public class BalloonActivityConfig
 				while (ie.MoveNext())
 				{
 					string id = ie.Current.Key;
-					var obj2 = ie.Current.Value;
+					var row = ie.Current.Value;
 					// Only the baseAwardBombCount row is used, and its "v0" field defaults to 0.
 					// Any other row is skipped.
 					if(id=="baseAwardBombCount"){
-						baseAwawrdBombCount=obj2.GetInt("v0",0);
+						baseAwawrdBombCount=row.GetInt("v0",0);
 					}
 				}
 			}
@@ -151,8 +151,8 @@ public class BalloonActivityConfig
 				while (ie.MoveNext())
 				{
 					string id = ie.Current.Key;
-					var obj2 = ie.Current.Value;
-					PlayerGroupConf conf = new PlayerGroupConf (id,obj2);
+					var row = ie.Current.Value;
+					PlayerGroupConf conf = new PlayerGroupConf (id,row);
 					_playerGroups.Add (conf);
 				}
 				//排序
@@ -191,8 +191,8 @@ public class BalloonActivityConfig
 				while (ie.MoveNext())
 				{
 					string id = ie.Current.Key;
-					var obj2 = ie.Current.Value;
-					NPCGroupConf conf = new NPCGroupConf(id,obj2);
+					var row = ie.Current.Value;
+					NPCGroupConf conf = new NPCGroupConf(id,row);
 					// Dictionary.Add throws on a duplicate key. Keys come from a dictionary, so
 					// they are already unique.
 					_npcGroups.Add (id,conf);
@@ -229,8 +229,8 @@ public class BalloonActivityConfig
 				while (ie.MoveNext())
 				{
 					string id = ie.Current.Key;
-					var obj2 = ie.Current.Value;
-					var awards = obj2.Get("awards").list;
+					var row = ie.Current.Value;
+					var awards = row.Get("awards").list;
 					var awardItems = new List<SystemAwardItem>();
 					foreach (var v in awards)
 					{
@@ -273,8 +273,8 @@ public class BalloonActivityConfig
 				while (ie.MoveNext())
 				{
 					string id = ie.Current.Key;
-					var obj2 = ie.Current.Value;
-					RankAwardsConf conf = new RankAwardsConf (obj2);
+					var row = ie.Current.Value;
+					RankAwardsConf conf = new RankAwardsConf (row);
 					_rankAwards.Add (conf);
 				}
 				//排序

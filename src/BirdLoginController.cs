@@ -195,10 +195,10 @@ public class BirdLoginController : MonoBehaviour, IOrderAction
             // If the wall clock is 1 s or more ahead, for example after time in the background,
             // lastRefreshTime jumps to it. If the clock is behind, lastRefreshTime is never moved
             // back.
-            long tempSec = currTimestamp - GetUserModel().lastRefreshTime;
-            if (tempSec >= 1)
+            long clockGap = currTimestamp - GetUserModel().lastRefreshTime;
+            if (clockGap >= 1)
             {
-                GetUserModel().lastRefreshTime += tempSec;
+                GetUserModel().lastRefreshTime += clockGap;
             }
             // Counts down only while timeLeft is positive and clamps it at 0.
             if (GetUserModel().timeLeft > 0)
@@ -206,9 +206,9 @@ public class BirdLoginController : MonoBehaviour, IOrderAction
                 GetUserModel().timeLeft -= sec;
                 // The catch-up gap is charged to timeLeft too. For example, timeLeft 100 with sec
                 // 1 and a 30 s gap becomes 69.
-                if (tempSec >= 1)
+                if (clockGap >= 1)
                 {
-                    GetUserModel().timeLeft -= tempSec;
+                    GetUserModel().timeLeft -= clockGap;
                 }
                 if (GetUserModel().timeLeft <= 0)
                 {
