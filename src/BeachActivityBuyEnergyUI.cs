@@ -115,7 +115,7 @@ public class BeachActivityBuyEnergyUI : PopupPanel
             } else {
                 userModel.ReduceCash (price, UseCashSourceType.BeachActivityEnergyBuy, "-1");
                 // Energy is refilled to 3 whatever the value was, matching the three slots.
-                _userModel.energyLeft = 3;
+                _userModel.energyLeft = BeachActivityController.MAX_ENERGY_COUNT;
 
                 // The coroutine runs on this panel while the panel is being hidden, and flies one
                 // icon per energy point, 0.1s apart.
@@ -123,7 +123,7 @@ public class BeachActivityBuyEnergyUI : PopupPanel
                 PopupPanelManager.Current.HideBeachActivityBuyEnergyUI (this);
 
                 // period is sent 1-based.
-                Tracker.Instance.TrackBeachPartyGotEnergy (3.ToString (), "1", (_userModel.period + 1).ToString ());
+                Tracker.Instance.TrackBeachPartyGotEnergy (BeachActivityController.MAX_ENERGY_COUNT.ToString (), "1", (_userModel.period + 1).ToString ());
             }
 
             Tracker.Instance.TrackBeachAttemptsPanel (QuabeRex.Singleton<ActivityManager>.Instance.GetNextLevelId (LevelGroupType.BeachActivity), "1");

@@ -67,7 +67,7 @@ public class BeachActivityUserModel : ActivityUserModel
     {
         if (this._isGotPeriodAwards == null) {
             // Created lazily with 3 entries, one per period, so it is valid before any load.
-            this._isGotPeriodAwards = new bool[3];
+            this._isGotPeriodAwards = new bool[BeachActivityController.PERIOD_AMOUNT];
         }
 
         this._isGotPeriodAwards [period] = value;
@@ -109,7 +109,7 @@ public class BeachActivityUserModel : ActivityUserModel
         this.lastWinCount = 0;
         // A fresh event starts with a full 3 energy, while loading a save with no energy value
         // gives 0.
-        this.energyLeft = 3;
+        this.energyLeft = BeachActivityController.MAX_ENERGY_COUNT;
         this.energyRecoverStartTime = 0;
         this.lastLevelShowVideoTutorial = -1;
         this.isBeachSceneOpenCutsceneTriggered = false;
@@ -123,7 +123,7 @@ public class BeachActivityUserModel : ActivityUserModel
         this.isP2CompleteCutscene2Finished = false;
         this.lastAutoShowMainUITime = 0;
         this.lastLevelWinCutsceneIndex = -1;
-        this._isGotPeriodAwards = new bool[3];
+        this._isGotPeriodAwards = new bool[BeachActivityController.PERIOD_AMOUNT];
 
         this._levelPlayCount = MTJSONObject.CreateDict ();
     }
@@ -154,7 +154,7 @@ public class BeachActivityUserModel : ActivityUserModel
             data.Add ("lastAutoShowMainUITime", this.lastAutoShowMainUITime);
             data.Add ("lastLevelWinCutsceneIndex", this.lastLevelWinCutsceneIndex);
             if (this._isGotPeriodAwards != null) {
-                for (int i = 0; i < 3; i++) {
+                for (int i = 0; i < BeachActivityController.PERIOD_AMOUNT; i++) {
                     data.Add ("isGotPeriodAwards" + i, this._isGotPeriodAwards [i]);
                 }
             }
@@ -188,7 +188,7 @@ public class BeachActivityUserModel : ActivityUserModel
             this.isP2CompleteCutscene2Finished = data.GetBool ("isP2CompleteCutscene2Finished", false);
             this.lastAutoShowMainUITime = data.GetLong ("lastAutoShowMainUITime", 0);
             this.lastLevelWinCutsceneIndex = data.GetInt ("lastLevelWinCutsceneIndex", 0);
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < BeachActivityController.PERIOD_AMOUNT; i++) {
                 this.SetIsGotPeriodAwards (i, data.GetBool ("isGotPeriodAwards" + i, false));
             }
 

@@ -15,7 +15,7 @@ public class ChristmasLoginActivityMainUI : PopupPanel
     /// Number of day slots; reaching this many collected rewards switches to the all-collected
     /// notice.
     /// </summary>
-    private const int TotalDays = 14;
+    private const int TotalDays = ChristmasLoginActivityController.MAX_GET_COUNT;
 
     public HighLightButton closeBtn;
     public HighLightButton normalPlayBtn;

@@ -65,7 +65,7 @@ public class FindDucksActivityEntry : ActivityEntry
 					_icon.transform.localEulerAngles = Vector3.zero;
 
 					_progressBar = _icon.GetComponent<MaskedProgressBar>();
-					_progressBar.MaxValue = 5;
+					_progressBar.MaxValue = FindDucksActivityController.REWARD_DUCK_COUNT;
 					_countLabel = _icon.transform.Find("ProgressText").GetComponent<UnityEngine.UI.Text>();
 					_timeLabel = _icon.transform.Find("timeText").GetComponent<UnityEngine.UI.Text>();
 					_plusSkeleton = _icon.transform.Find("+1").GetComponent<SkeletonGraphic>();
@@ -80,7 +80,7 @@ public class FindDucksActivityEntry : ActivityEntry
 
 			// Ducks already turned into rewards are subtracted, e.g. 13 ducks with 2 awards
 			// received shows 3/5.
-			FindDucksActivityEntry.Instance.SetDisplayCount(_userModel.ducksCount - _userModel.awardReceivedCount * 5);
+			FindDucksActivityEntry.Instance.SetDisplayCount(_userModel.ducksCount - _userModel.awardReceivedCount * FindDucksActivityController.REWARD_DUCK_COUNT);
 		}
 		else
 		{
@@ -135,13 +135,13 @@ public class FindDucksActivityEntry : ActivityEntry
 			_curDisplayCount += 1;
 			// The heart plays once the bar reaches 5; the flag stays set until the heart animation
 			// starts, so several quick adds don't lose it.
-			_heartStrike = _heartStrike || _curDisplayCount == 5;
+			_heartStrike = _heartStrike || _curDisplayCount == FindDucksActivityController.REWARD_DUCK_COUNT;
 
 			// Wraps past a full bar, e.g. 5 then one more gives 1, so the label never shows more
 			// than 5/5.
-			if (_curDisplayCount > 5)
+			if (_curDisplayCount > FindDucksActivityController.REWARD_DUCK_COUNT)
 			{
-				_curDisplayCount -= 5;
+				_curDisplayCount -= FindDucksActivityController.REWARD_DUCK_COUNT;
 			}
 
 			// progress
@@ -170,9 +170,9 @@ public class FindDucksActivityEntry : ActivityEntry
 		if (FindDucksActivityMapDuckFly.instanceCount == 0)
 		{
 			// A full bar of 5 is shown as 0 after the heart or delay, ready for the next batch.
-			if (_curDisplayCount >= 5)
+			if (_curDisplayCount >= FindDucksActivityController.REWARD_DUCK_COUNT)
 			{
-				_curDisplayCount -= 5;
+				_curDisplayCount -= FindDucksActivityController.REWARD_DUCK_COUNT;
 			}
 
 			if (_heartStrike)

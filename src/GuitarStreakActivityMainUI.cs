@@ -126,7 +126,7 @@ public class GuitarStreakActivityMainUI : PopupPanel
         
         EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", OnActivityClosed);
         // Streak display is capped at 3 awards, so a streak of 5 shows as 3.
-        int count = Mathf.Min(_userModel.streakCount, 3);
+        int count = Mathf.Min(_userModel.streakCount, GuitarStreakActivityController.MAX_STREAK_COUTN);
         if (count > 0)
         {
             streakLabel.langKeyTail = count.ToString();
@@ -189,7 +189,7 @@ public class GuitarStreakActivityMainUI : PopupPanel
             return;
         }
         
-        int count = Mathf.Min(_userModel.streakCount, 3);
+        int count = Mathf.Min(_userModel.streakCount, GuitarStreakActivityController.MAX_STREAK_COUTN);
         // The current slot plays strike_1 and then loops still_1, while the previously lit slot
         // plays strike_2. DefaultMix = 0 makes the other slots snap to still_0 without a
         // crossfade.

@@ -48,7 +48,7 @@ public class GuitarStreakPomptAddFive : PopupPanel
             && activity != null)
         {
             // The icon skin is limited to dj1..dj3 however long the streak.
-            _awardIconAnim.Skeleton.SetSkin("dj" + Mathf.Clamp(activity.GetStreakCount(true), 1, 3));
+            _awardIconAnim.Skeleton.SetSkin("dj" + Mathf.Clamp(activity.GetStreakCount(true), 1, GuitarStreakActivityController.MAX_STREAK_COUTN));
         }
     }
     public void OnClose()

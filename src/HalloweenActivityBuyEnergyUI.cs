@@ -104,12 +104,12 @@ public class HalloweenActivityBuyEnergyUI : PopupPanel
                 user.ReduceCash(price, UseCashSourceType.HalloweenActivityEnergyBuy);
                 // A purchase always sets energy to exactly 3, and the setter broadcasts the change
                 // to bound views.
-                _userModel.energyLeft = 3;
+                _userModel.energyLeft = HalloweenActivityController.MAX_ENERGY_COUNT;
                 // The coroutine runs before the hide call, so the fly effect counts energyLeft,
                 // which is 3 here.
                 StartCoroutine(FlyEnergy());
                 PopupPanelManager.Current.HideHalloweenActivityBuyEnergyUI(this);
-                Tracker.Instance.TrackHalloweenGotEnergy(3.ToString(), "1", (_userModel.period + 1).ToString());
+                Tracker.Instance.TrackHalloweenGotEnergy(HalloweenActivityController.MAX_ENERGY_COUNT.ToString(), "1", (_userModel.period + 1).ToString());
             }
             // Sent with "1" whether the purchase succeeded or the shop was opened instead.
             Tracker.Instance.TrackHalloweenAttemptsPanel(QuabeRex.Singleton<ActivityManager>.Instance.GetNextLevelId(LevelGroupType.HalloweenActivity), "1");

@@ -52,7 +52,7 @@ public class HalloweenActivityUserModel : ActivityUserModel
 
     public bool isHalloweenSceneOpenCutsceneTriggered;
     public bool isHalloweenSceneOpenCutsceneFinished;
-    bool[] _periodCompleteCutsceneFinishedLog = new bool[4];
+    bool[] _periodCompleteCutsceneFinishedLog = new bool[HalloweenActivityController.PERIOD_AMOUNT];
 
     /// <summary>
     /// 最后一次自动显示主界面的时间
@@ -79,7 +79,7 @@ public class HalloweenActivityUserModel : ActivityUserModel
     {
         if (_isGotPeriodAwards == null)
         {
-            _isGotPeriodAwards = new bool[4];
+            _isGotPeriodAwards = new bool[HalloweenActivityController.PERIOD_AMOUNT];
         }
         _isGotPeriodAwards[period] = value;
     }
@@ -133,13 +133,13 @@ public class HalloweenActivityUserModel : ActivityUserModel
         winCount = 0;
         lastWinCount = 0;
         totalWinCount = 0;
-        energyLeft = 3;
+        energyLeft = HalloweenActivityController.MAX_ENERGY_COUNT;
         energyRecoverStartTime = 0;
         lastLevelShowVideoTutorial = -1;
         isHalloweenSceneOpenCutsceneTriggered = isHalloweenSceneOpenCutsceneFinished = false;
-        _periodCompleteCutsceneFinishedLog = new bool[4];
+        _periodCompleteCutsceneFinishedLog = new bool[HalloweenActivityController.PERIOD_AMOUNT];
         lastAutoShowMainUITime = 0;
-        _isGotPeriodAwards = new bool[4];
+        _isGotPeriodAwards = new bool[HalloweenActivityController.PERIOD_AMOUNT];
         _levelPlayCount = MTJSONObject.CreateDict();
         hasGotHalloweenMapDeco = false;
         isAutoLeaveAfterCompleteTriggered = false;
@@ -162,7 +162,7 @@ public class HalloweenActivityUserModel : ActivityUserModel
             data.Add("isHalloweenSceneOpenCutsceneTriggered", isHalloweenSceneOpenCutsceneTriggered);
             data.Add("isHalloweenSceneOpenCutsceneFinished", isHalloweenSceneOpenCutsceneFinished);
             // Always four periods, so keys run from isP0 to isP3.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < HalloweenActivityController.PERIOD_AMOUNT; i++)
             {
                 data.Add("isP" + i + "CompleteCutsceneFinished", _periodCompleteCutsceneFinishedLog[i]);
             }
@@ -171,7 +171,7 @@ public class HalloweenActivityUserModel : ActivityUserModel
             // false.
             if (_isGotPeriodAwards != null)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < HalloweenActivityController.PERIOD_AMOUNT; i++)
                 {
                     data.Add("isGotPeriodAwards" + i, _isGotPeriodAwards[i]);
                 }
@@ -197,12 +197,12 @@ public class HalloweenActivityUserModel : ActivityUserModel
             lastLevelShowVideoTutorial = data.GetInt("lastLevelShowVideoTutorial");
             isHalloweenSceneOpenCutsceneTriggered = data.GetBool("isHalloweenSceneOpenCutsceneTriggered");
             isHalloweenSceneOpenCutsceneFinished = data.GetBool("isHalloweenSceneOpenCutsceneFinished");
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < HalloweenActivityController.PERIOD_AMOUNT; i++)
             {
                 _periodCompleteCutsceneFinishedLog[i] = data.GetBool("isP" + i + "CompleteCutsceneFinished");
             }
             lastAutoShowMainUITime = data.GetLong("lastAutoShowMainUITime");
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < HalloweenActivityController.PERIOD_AMOUNT; i++)
             {
                 SetIsGotPeriodAwards(i, data.GetBool("isGotPeriodAwards" + i));
             }

@@ -103,7 +103,7 @@ public class LevelStart : LevelStartBase, UICacheInfo
                 {
                     luckyStreakUI.gameObject.SetActive(true);
                     Image icon_grade = luckyStreakUI.Find("GradeIcon").GetComponent<Image>();
-                    icon_grade.sprite = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<Sprite>(string.Format("Assets/Art/AbResources/Activity/DailyEventLuckyStreak/LuckyStreak_GradeIcon{0}.png", Mathf.Min(userModel.streakCount, 6)));
+                    icon_grade.sprite = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<Sprite>(string.Format("Assets/Art/AbResources/Activity/DailyEventLuckyStreak/LuckyStreak_GradeIcon{0}.png", Mathf.Min(userModel.streakCount, LuckyStreakActivityController.MAX_STREAK_COUNT)));
                     Text info_text = luckyStreakUI.Find("info/Text").GetComponent<Text>();
                     info_text.text = LangConfig.Current.GetLangByKey("DailyEvent_Streak_Icon_Common") + userModel.streakCount;
                 }
@@ -315,8 +315,7 @@ public class LevelStart : LevelStartBase, UICacheInfo
         {
             if (showActivity && activityObj == null && !string.IsNullOrEmpty(activityObjPath))
             {
-                GameObject obj = AssetUtility.InstantiatePrefab(activityObjPath, true, true);
-                this.activityObj = obj;
+                this.activityObj = AssetUtility.InstantiatePrefab(activityObjPath, true, true);
                 if(this.activityObj != null && activityObjParent != null)
                 {
                     this.activityObj.transform.SetParent(activityObjParent);

@@ -69,7 +69,7 @@ public class LuckyStreakActivityMainUI : PopupPanel
             {
                 // Streaks above six highlight the last gift, e.g. a count of 9 uses
                 // streakGifts[5]; a count of zero never gets here, so the index is never -1.
-                highlight.SetParent(streakGifts[Mathf.Min(_userModel.streakCount, 6) - 1]);
+                highlight.SetParent(streakGifts[Mathf.Min(_userModel.streakCount, LuckyStreakActivityController.MAX_STREAK_COUNT) - 1]);
                 highlight.anchoredPosition = new Vector2(14, 0);
             }
         }

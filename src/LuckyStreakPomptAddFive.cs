@@ -46,7 +46,7 @@ public class LuckyStreakPomptAddFive : PopupPanel
         {
             // The grade icon is capped at 6 and has no lower bound, so an icon must exist for
             // every count up to 6.
-            icon.sprite = AssetBundleManager.Instance.LoadAsset<Sprite>(string.Format("Assets/Art/AbResources/Activity/DailyEventLuckyStreak/LuckyStreak_GradeIcon{0}.png", Mathf.Min(activity.GetStreakCount(true), 6)));
+            icon.sprite = AssetBundleManager.Instance.LoadAsset<Sprite>(string.Format("Assets/Art/AbResources/Activity/DailyEventLuckyStreak/LuckyStreak_GradeIcon{0}.png", Mathf.Min(activity.GetStreakCount(true), LuckyStreakActivityController.MAX_STREAK_COUNT)));
             text._arg = string.Format("<color=#FC3F05>{0}</color>", activity.GetStreakCount(true).ToString());
 
             // Arabic drops the colour tag and shows the plain number.

@@ -175,7 +175,7 @@ public class SnowBallActivityEntry : ActivityEntry
                 }
                 if (PopupPanelManager.Current != null)
                 {
-                    PopupPanelManager.Current.ShowSnowBallActivityMainUI(3);
+                    PopupPanelManager.Current.ShowSnowBallActivityMainUI(SnowBallActivityMainUI.SHOW_FROM_ENTRY);
                 }
             }
         }

@@ -65,7 +65,7 @@ public class ToyCarRacingActivityMainUI : PopupPanel
 			}
 		}
 		
-		for (int i=0; i<3; i++)
+		for (int i=0; i<ToyCarRacingActivityUserModel.PERSONAL_AWARD_COUNT; i++)
 		{		
 			giftNums[i].text = _userModel.personalAwardConfs[i].score.ToString();
 			// awardsGotLog: 2 means claimed (tick shown), 1 means earned but not claimed (the box
@@ -178,7 +178,7 @@ public class ToyCarRacingActivityMainUI : PopupPanel
 	/// </summary>
 	private void CheckSendAwards()
 	{
-		for (int index = 0; index < 3; index ++)
+		for (int index = 0; index < ToyCarRacingActivityUserModel.PERSONAL_AWARD_COUNT; index ++)
 		{
 			if (CheckSendAwards(index, giftBoxes[index].transform))
 			{
