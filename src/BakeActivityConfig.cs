@@ -125,8 +125,7 @@ public class BakeActivityConfig
 	{
 		// Unity's integer Random.Range excludes its upper bound, hence the + 1; with 15 and 25 the
 		// result is anywhere from 15 to 25.
-		int rand = Random.Range(cakePieceCountMin, cakePieceCountMax + 1);
-		return rand;
+		return Random.Range(cakePieceCountMin, cakePieceCountMax + 1);
 	}
 
 	public int GetMinCakePieceCount()
@@ -248,8 +247,7 @@ public class BakeActivityConfig
 					List<SystemAwardItem> awards = new List<SystemAwardItem>();
 					foreach(var item in awardsJson)
 					{
-                        var award = new SystemAwardItem(item);
-						awards.Add(award);
+						awards.Add(new SystemAwardItem(item));
 					}
 					// Add throws if two rows share a group number.
 					awardsConf.Add(group, awards);

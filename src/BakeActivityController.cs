@@ -165,11 +165,11 @@ public class BakeActivityController : ActivityController
         if (_userModel.lastLevelCakeGot && _userModel.lastLevelCakeGroup > 0 && _userModel.lastLevelCake > 0)
         {
             int cakeCount = _userModel.GetCakeCount(_userModel.lastLevelCakeGroup);
-            int cakeCount2 = BakeActivityConfig.Current.GetCakeCount(_userModel.lastLevelCakeGroup);
+            int cakesPerSet = BakeActivityConfig.Current.GetCakeCount(_userModel.lastLevelCakeGroup);
             int rewardCount = _userModel.GetRewardCount(_userModel.lastLevelCakeGroup);
             // Divides by the configured set size, so a group configured with zero cakes throws
             // here.
-            if (cakeCount / cakeCount2 > rewardCount)
+            if (cakeCount / cakesPerSet > rewardCount)
             {
                 _userModel.awardsCache = BakeActivityConfig.Current.GetAwards(_userModel.lastLevelCakeGroup);
             }
@@ -258,8 +258,8 @@ public class BakeActivityController : ActivityController
             }
 
             // Cakes still missing from the level target, sent with the analytics event.
-            int num = LevelController.Current.levelLog.targetCakeBakingEvent - LevelController.Current.levelLog.currentCakeBakingEvent;
-            Tracker.Instance.TrackGotCooking(_userModel.lastLevelCakeGot ? 1 : 0, GetLevelCakeSkin(), _userModel.lastLevelCakeGroup, _userModel.GetTotalCakeCount(), num, GetConfig().Id);
+            int missingCakes = LevelController.Current.levelLog.targetCakeBakingEvent - LevelController.Current.levelLog.currentCakeBakingEvent;
+            Tracker.Instance.TrackGotCooking(_userModel.lastLevelCakeGot ? 1 : 0, GetLevelCakeSkin(), _userModel.lastLevelCakeGroup, _userModel.GetTotalCakeCount(), missingCakes, GetConfig().Id);
         }
     }
 

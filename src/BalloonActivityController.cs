@@ -525,11 +525,11 @@ public class BalloonActivityController : ActivityController
 			case MapType.House:
 				// Period 0 means the base goal was never reached, so it gets its own ending. Every
 				// other period uses the period-two ending.
-				return _userModel.period == 0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_House : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_House;
+				return _userModel.period == (int)Period.Period0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_House : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_House;
 			case MapType.Island:
-				return _userModel.period == 0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_Island : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_Island;
+				return _userModel.period == (int)Period.Period0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_Island : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_Island;
 			case MapType.Downtown:
-				return _userModel.period == 0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_Downtown : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_Downtown;
+				return _userModel.period == (int)Period.Period0 ? BalloonActivityConfig.Current.staticItem.perion0EndCutscenePath_Downtown : BalloonActivityConfig.Current.staticItem.perion2EndCutscenePath_Downtown;
 			default:
 				return null;
 		}

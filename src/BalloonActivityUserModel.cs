@@ -173,7 +173,7 @@ public class BalloonActivityUserModel : ActivityUserModel
     /// Sorts by more bombs first. On equal bombs, the one with the earlier lastGotBombTime ranks
     /// higher.
     /// </summary>
-    private static Comparison<RankListItemData> bkp = delegate (RankListItemData item1, RankListItemData item2)
+    private static Comparison<RankListItemData> _rankComparison = delegate (RankListItemData item1, RankListItemData item2)
     {
         return item1.bombCount == item2.bombCount ? item1.lastGotBombTime.CompareTo(item2.lastGotBombTime) : item2.bombCount.CompareTo(item1.bombCount);
     };
@@ -182,7 +182,7 @@ public class BalloonActivityUserModel : ActivityUserModel
     {
         this.selfRankListItemData.SetSelfData(this.bombCount, this.lastGotBombTime);
         this.RefreshNPCs();
-        this.rankList.Sort(bkp);
+        this.rankList.Sort(_rankComparison);
 
         // Ties share a rank and the next different score skips the tied places. For bombs 10, 8,
         // 8, 5 the ranks are 1, 2, 2, 4. index is just the position after sorting. rankList is
@@ -348,8 +348,8 @@ public class BalloonActivityUserModel : ActivityUserModel
         /// </summary>
         public void RefreshBombCount(int playerBombCount, long now, DateTime localDateNow, long openTime, DateTime localDateOpenTime)
         {
-            int hour1 = localDateOpenTime.Hour;
-            int minute1 = localDateOpenTime.Minute;
+            int openHour = localDateOpenTime.Hour;
+            int openMinute = localDateOpenTime.Minute;
 
             // First refresh: the timeline starts at the event open time and a starting bomb count
             // is rolled.
@@ -386,12 +386,12 @@ public class BalloonActivityUserModel : ActivityUserModel
                 // daily refresh if it falls on an earlier day, or if the local time now is still
                 // before the open hour and minute. Such slots always play. Later slots only play
                 // once _startRefreshSec has passed since the open time.
-                bool isRefreshTimeBeforeMapRefreshTime = (checkIndex < dateIndex) || (checkIndex == dateIndex && localDateNow.Hour < hour1) || (checkIndex == dateIndex && localDateNow.Hour == hour1 && localDateNow.Minute < minute1);
+                bool isRefreshTimeBeforeMapRefreshTime = (checkIndex < dateIndex) || (checkIndex == dateIndex && localDateNow.Hour < openHour) || (checkIndex == dateIndex && localDateNow.Hour == openHour && localDateNow.Minute < openMinute);
                 bool isPassedDailyEventOpenTimeSecGap = false;
                 if (!isRefreshTimeBeforeMapRefreshTime)
                 {
-                    long count = checkTime - openTime;
-                    isPassedDailyEventOpenTimeSecGap = count >= this._startRefreshSec;
+                    long secondsSinceOpen = checkTime - openTime;
+                    isPassedDailyEventOpenTimeSecGap = secondsSinceOpen >= this._startRefreshSec;
                 }
 
                 if (isRefreshTimeBeforeMapRefreshTime || isPassedDailyEventOpenTimeSecGap)

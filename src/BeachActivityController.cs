@@ -379,8 +379,7 @@ public class BeachActivityController : ActivityController
                     // A delay of float.MaxValue holds the currency display at its old value until
                     // the gift view releases it. Only the last diamond delay info is kept in its
                     // field; lives and unlimited lives share one energy delay info.
-                    var delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, awardInfo.num);
-                    _currGoldDelayInfo = delayInfo;
+                    _currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, awardInfo.num);
                 }
                 else if (awardInfo.type == SysteItemType.Energy)
                 {
@@ -393,8 +392,7 @@ public class BeachActivityController : ActivityController
             }
             if (energyNum > 0 || unlimitEnergyNum > 0)
             {
-                var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum));
-                _currEnergyDelayInfo = delayInfo;
+                _currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum));
             }
 
             _hasGotAwardsCache = true;

@@ -42,7 +42,7 @@ public class BeachActivityEntry : ActivityEntry
                 GameObject icon = Singleton<AssetBundleManager>.Instance.LoadAsset<GameObject>("Assets/Art/AbResources/Activity/BeachPartyEvent/BeachPartyEntryIcon.prefab");
                 if (icon != null)
                 {
-                    _icon = GameObject.Instantiate(icon) as GameObject;
+                    _icon = GameObject.Instantiate(icon);
                     _icon.transform.SetParent(GetContent());
                     _icon.transform.localPosition = Vector3.zero;
                     _icon.transform.localScale = Vector3.one;

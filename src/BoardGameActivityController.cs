@@ -204,7 +204,7 @@ public class BoardGameActivityController : ActivityController
     {
         string policyVer = string.Empty;
         List<MTJSONObject> historyConfigJsonList = GetHistoryConfig(ActivityType.BoardGame);
-        MTJSONObject rawData = Singleton<ActivityManager>.Instance.GetUserDataModel().Data as MTJSONObject;
+        MTJSONObject rawData = Singleton<ActivityManager>.Instance.GetUserDataModel().Data;
 
         if (rawData != null)
         {
@@ -324,8 +324,8 @@ public class BoardGameActivityController : ActivityController
             return false;
         }
 
-        CinemaDirector.Cutscene targetPaper = CheckPlayStartCutscene();
-        if (targetPaper)
+        CinemaDirector.Cutscene startCutscene = CheckPlayStartCutscene();
+        if (startCutscene)
         {
             Tracker.Instance.TrackBoardGameOpenBoard(BoardGameActivityConfig.Current.GetCutscene(0, mapType, Singleton<GameManager>.Instance.User), _userModel.Policy, UnitId());
 

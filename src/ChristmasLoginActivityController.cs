@@ -186,10 +186,10 @@ public class ChristmasLoginActivityController : ActivityController
         resList.Add("christmasloginactivity.ab");
         resList.Add("imentranceprefab.ab");
         // Throws when "IMEntrance" is not a key in roomAbs.
-        var ce = RoomAbInfo.roomAbs["IMEntrance"];
-        for (int i = 0; i < ce.Length; ++i)
+        var entranceAbs = RoomAbInfo.roomAbs["IMEntrance"];
+        for (int i = 0; i < entranceAbs.Length; ++i)
         {
-            resList.Add(ce[i]);
+            resList.Add(entranceAbs[i]);
         }
 
         return resList.ToArray();

@@ -129,7 +129,7 @@ public class ChristmasLoginActivityEntry : MapButtonEntry
         {
             _leftTime = -1f;
             Show();
-            UpdateSth();
+            UpdateIcon();
         }
         else
         {
@@ -137,7 +137,7 @@ public class ChristmasLoginActivityEntry : MapButtonEntry
         }
     }
 
-    private void UpdateSth()
+    private void UpdateIcon()
     {
         // The prefab is instantiated only once; an existing label means the content is already
         // built.

@@ -16,13 +16,13 @@ public class CombinationClockSaleActivityUserModel : ActivityUserModel
     {
         // Once the sale is closed and its close cutscene triggered, the base saves with clear set,
         // and the two sale fields below are left out.
-        MTJSONObject o = base.SerializeToJson(clear || isClosed && isCloseCutsceneTriggered);
+        MTJSONObject json = base.SerializeToJson(clear || isClosed && isCloseCutsceneTriggered);
         // ReSharper disable once InvertIf
         if (!isClosed || !isCloseCutsceneTriggered) {
-            o.Add("lastAutoShowMainUITime", lastAutoShowMainUITime);
-            o.Add("giftPurchaseState", giftPurchaseState);
+            json.Add("lastAutoShowMainUITime", lastAutoShowMainUITime);
+            json.Add("giftPurchaseState", giftPurchaseState);
         }
-        return o;
+        return json;
     }
 
     public override void DeserializeFromJson(MTJSONObject data)

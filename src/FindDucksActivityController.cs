@@ -176,7 +176,7 @@ public class FindDucksActivityController : ActivityController
                     GameObject assetObj = AssetBundleManager.Instance.LoadAsset<GameObject>(prefabPath);
                     if (assetObj != null)
                     {
-                        GameObject go = GameObject.Instantiate(assetObj) as GameObject;
+                        GameObject go = GameObject.Instantiate(assetObj);
                         go.name = prefabName;
                     }
                 }

@@ -75,14 +75,14 @@ public class FindDucksConfig : MonoBehaviour {
 					foreach (var item in dict) {
 						var atts = item.Value.dict;
 						// Each of these six keys must exist in the entry.
-						string bgCtm1   = atts["beginCutscenePath_House"].s;
-						string edCtm2   = atts["endCutscenePath_House"].s;
-						string bgCtm3   = atts["beginCutscenePath_Island"].s;
-						string edCtm4   = atts["endCutscenePath_Island"].s;
-						string bgCtm5   = atts["beginCutscenePath_Downtown"].s;
-						string edCtm6   = atts["endCutscenePath_Downtown"].s;
+						string beginCtHouse = atts["beginCutscenePath_House"].s;
+						string endCtHouse = atts["endCutscenePath_House"].s;
+						string beginCtIsland = atts["beginCutscenePath_Island"].s;
+						string endCtIsland = atts["endCutscenePath_Island"].s;
+						string beginCtDowntown = atts["beginCutscenePath_Downtown"].s;
+						string endCtDowntown = atts["endCutscenePath_Downtown"].s;
 
-						this.staticItem = new FindDucksStaticItem(bgCtm1, edCtm2, bgCtm3, edCtm4, bgCtm5, edCtm6);
+						this.staticItem = new FindDucksStaticItem(beginCtHouse, endCtHouse, beginCtIsland, endCtIsland, beginCtDowntown, endCtDowntown);
 					}
 				}
 				else {

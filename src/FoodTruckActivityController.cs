@@ -443,7 +443,7 @@ public class FoodTruckActivityController : ActivityController
 	
 	private void GotoHouseMap()
 	{
-		HopEnvController.Current.ChangeMap(((MapType)((int)MapType.House)).ToString());
+		HopEnvController.Current.ChangeMap(MapType.House.ToString());
 	}
 
 	public override bool IsLevelTypeAvailable(LevelStatus levelStatus)

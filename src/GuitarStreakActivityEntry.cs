@@ -83,7 +83,7 @@ public class GuitarStreakActivityEntry : ActivityEntry
                 {
                     // The icon is loaded once and then reused; later updates only find the label
                     // again and show it.
-                    icon = ((GameObject) UnityEngine.Object.Instantiate(prefab)).GetComponent<RectTransform>();
+                    icon = UnityEngine.Object.Instantiate(prefab).GetComponent<RectTransform>();
                     icon.SetParent(GetContent());
                     icon.anchoredPosition3D = Vector3.zero;
                     icon.localEulerAngles   = Vector3.zero;

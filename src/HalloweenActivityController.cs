@@ -319,8 +319,7 @@ public class HalloweenActivityController : ActivityController
                     // A float.MaxValue delay holds the shown counter at its old value until the
                     // gift view releases it. Only the last diamond hold is kept; lives and
                     // unlimited lives share one energy hold.
-                    var delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, item.num, true);
-                    _currGoldDelayInfo = delayInfo;
+                    _currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, item.num, true);
                 }
                 else if (item.type == SysteItemType.Energy)
                 {
@@ -333,8 +332,7 @@ public class HalloweenActivityController : ActivityController
             }
             if (energyNum > 0 || unlimitEnergyNum > 0)
             {
-                var delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
-                _currEnergyDelayInfo = delayInfo;
+                _currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
             }
             _hasGotAwardsCache = true;
             // Recording the grant per period is what stops CheckForReissueAwards from granting the
@@ -646,7 +644,7 @@ public class HalloweenActivityController : ActivityController
                 {
                     _userModel.energyRecoverStartTime = 0L;
                     // Recovery always refills to the maximum at once, never one attempt at a time.
-                    _userModel.energyLeft = 3;
+                    _userModel.energyLeft = MAX_ENERGY_COUNT;
 
                     Tracker.Instance.TrackHalloweenGotEnergy(MAX_ENERGY_COUNT.ToString(), "0", (_userModel.period + 1).ToString());
                 }

@@ -90,9 +90,9 @@ public class HalloweenActivityMapUI : MapUIBase
 
     private void PlayShowAnimation()
     {
-        UIElementEffect[] uSs = GetComponentsInChildren<UIElementEffect>();
-        for (int i = 0; i < uSs.Length; i++)
-            uSs[i].ShowAnim();
+        UIElementEffect[] effects = GetComponentsInChildren<UIElementEffect>();
+        for (int i = 0; i < effects.Length; i++)
+            effects[i].ShowAnim();
     }
 
     /// <summary>
@@ -110,19 +110,19 @@ public class HalloweenActivityMapUI : MapUIBase
     public float PlayHideAnimation()
     {
         float time = 0;
-        UIElementEffect[] uSs = GetComponentsInChildren<UIElementEffect>();
-        for (int i = 0; i < uSs.Length; i++)
-            time = Mathf.Max(uSs[i].HideAnim(), time);
+        UIElementEffect[] effects = GetComponentsInChildren<UIElementEffect>();
+        for (int i = 0; i < effects.Length; i++)
+            time = Mathf.Max(effects[i].HideAnim(), time);
 
         return time;
     }
 
     public bool IsHideAnimation()
     {
-        UIElementEffect[] uSs = GetComponentsInChildren<UIElementEffect>();
-        for (int i = 0; i < uSs.Length; i++)
+        UIElementEffect[] effects = GetComponentsInChildren<UIElementEffect>();
+        for (int i = 0; i < effects.Length; i++)
         {
-            if (uSs[i].IsHideAction)
+            if (effects[i].IsHideAction)
                 return true;
         }
         return false;
@@ -130,10 +130,10 @@ public class HalloweenActivityMapUI : MapUIBase
 
     public bool IsShowAnimation()
     {
-        UIElementEffect[] uSs = GetComponentsInChildren<UIElementEffect>();
-        for (int i = 0; i < uSs.Length; i++)
+        UIElementEffect[] effects = GetComponentsInChildren<UIElementEffect>();
+        for (int i = 0; i < effects.Length; i++)
         {
-            if (uSs[i].IsShowAction)
+            if (effects[i].IsShowAction)
                 return true;
         }
         return false;

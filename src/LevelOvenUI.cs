@@ -68,8 +68,8 @@ public class LevelOvenUI : MonoBehaviour {
 			var controller = QuabeRex.Singleton<ActivityManager>.Instance.GetController(ActivityType.HappyCooking);
 			if (controller != null && controller is BakeActivityController)
 			{
-				BakeActivityController baseActivityController = controller as BakeActivityController;
-				string skin = baseActivityController.GetLevelCakeSkin();
+				BakeActivityController bakeController = controller as BakeActivityController;
+				string skin = bakeController.GetLevelCakeSkin();
 				if (!string.IsNullOrEmpty(skin))
 				{
 				    try

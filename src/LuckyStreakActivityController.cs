@@ -126,7 +126,7 @@ public class LuckyStreakActivityController : ActivityController
 				
 				if(prefab != null)
 				{
-					GameObject go = GameObject.Instantiate(prefab) as GameObject;
+					GameObject go = GameObject.Instantiate(prefab);
 					go.name = mapItemName;
 					
 					EventTriggerListener.Get(go).onClick += OnMapCarClicked;
@@ -260,7 +260,7 @@ public class LuckyStreakActivityController : ActivityController
 			}
 
 			GameManager.Instance.User.GetAward(GetAwards(false));
-            Tracker.Instance.TrackGotLSRewards(Math.Min(_userModel.streakCount, 6).ToString(), GetConfig().Id.ToString(), _userModel.roundCount.ToString(), _userModel.streakCount.ToString());
+            Tracker.Instance.TrackGotLSRewards(Math.Min(_userModel.streakCount, MAX_STREAK_COUNT).ToString(), GetConfig().Id.ToString(), _userModel.roundCount.ToString(), _userModel.streakCount.ToString());
         }
 	}
 

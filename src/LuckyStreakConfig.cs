@@ -137,8 +137,7 @@ public class LuckyStreakConfig : MonoBehaviour
                     {
                         rewardsValue.Add(new SystemAwardItem(rewardValue));
                     }
-                    LuckyStreakRewardItem rewardItem = new LuckyStreakRewardItem(streakValue, rewardsValue);
-                    luckyStreakRewardItems.Add(rewardItem);
+                    luckyStreakRewardItems.Add(new LuckyStreakRewardItem(streakValue, rewardsValue));
                 }
             }
             else

@@ -93,7 +93,7 @@ public class SaveMoneyActivityLvRewardUI : MonoBehaviour
         {
             _beginPos = transform.InverseTransformPoint(begin.position);
         }
-        Transform gold = Instantiate(_goldTemplete, transform) as Transform;
+        Transform gold = Instantiate(_goldTemplete, transform);
         gold.transform.localPosition = _beginPos;
         // Each coin launches 0.03 seconds after the previous one, and this delay never resets for
         // the life of the screen.

@@ -72,8 +72,7 @@ public class SnowBallActivityController : ActivityController
             return 0;
         }
         else{
-            int count = SnowBallActivityConfig.Instance.GetSnowCount(level);
-            return count;
+            return SnowBallActivityConfig.Instance.GetSnowCount(level);
         }
     }
 
@@ -94,8 +93,7 @@ public class SnowBallActivityController : ActivityController
             return 0;
         }
         else{
-            int score = SnowBallActivityConfig.Instance.GetSnowTotalScore(level);
-            return score;
+            return SnowBallActivityConfig.Instance.GetSnowTotalScore(level);
         }
     }
     #region action
@@ -357,7 +355,7 @@ public class SnowBallActivityController : ActivityController
             // which leads to the rewards.
             if (_userModel.timeLeft <= 0 && !_userModel.hasGotOverAwards) {
                 if (PopupPanelManager.Current != null) {
-                    PopupPanelManager.Current.ShowSnowBallActivityMainUI(4);
+                    PopupPanelManager.Current.ShowSnowBallActivityMainUI(SnowBallActivityMainUI.SHOW_OVER_AWARDS);
                     return true;
                 }
             }
@@ -381,15 +379,15 @@ public class SnowBallActivityController : ActivityController
                     if (_flyScore == 0) {
                         // UI mode: 2 for both a grade change and a rank rise, 0 for a rank rise
                         // only, 1 for a grade change only.
-                        int type = 0;
+                        int type = SnowBallActivityMainUI.SHOW_RANK_UP;
                         if (_userModel.scoreCurGrade != 0 && _userModel.isScoreRankUp) {
-                            type = 2;
+                            type = SnowBallActivityMainUI.SHOW_GRADE_AND_RANK_UP;
                         }
                         else if (_userModel.isScoreRankUp) {
-                            type = 0;
+                            type = SnowBallActivityMainUI.SHOW_RANK_UP;
                         }
                         else {
-                            type = 1;
+                            type = SnowBallActivityMainUI.SHOW_GRADE;
                         }
                         if (PopupPanelManager.Current != null) {
                             PopupPanelManager.Current.ShowSnowBallActivityMainUI(type);

@@ -67,7 +67,7 @@ public class SnowBallActivityLvRewardUI : MonoBehaviour
         var con = QuabeRex.Singleton<ActivityManager>.Instance.GetController <SnowBallActivityController > (ActivityType.SnowballEvent, false);
         if (con != null && con is SnowBallActivityController )
         {
-            _snowLevel = (con as SnowBallActivityController).GetSnowLevel(true);
+            _snowLevel = con.GetSnowLevel(true);
             // Clamps to the range 0 through snowMaxLv, because the value is used to build Spine
             // animation names.
             if (_snowLevel < 0)

@@ -97,8 +97,7 @@ public class TimeLimitedDecorActivityHouseItemUI : LoopListItemBase{
     private void RefreshHouseProgress()
     {
         // Fraction of unlocked objects, from 0 to 1; with 4 of 10 unlocked the bar fills to 0.4.
-        float progress = (float)_houseInfo.UnlockedObjCount() / (float)_houseInfo.TotalObjCount();
-        _imageProgress.fillAmount = progress;
+        _imageProgress.fillAmount = (float)_houseInfo.UnlockedObjCount() / (float)_houseInfo.TotalObjCount();
     }
 
     private void RefreshHouseImage()

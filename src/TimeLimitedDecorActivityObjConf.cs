@@ -33,15 +33,13 @@ public class TimeLimitedDecorActivityObjConfItem
         preObjIds = new string[preObjIdsList.Count];
         for (int j = 0; j < preObjIdsList.Count; j++)
         {
-            var preObjId = preObjIdsList[j].s;
-            preObjIds[j] = preObjId;
+            preObjIds[j] = preObjIdsList[j].s;
         }
         var furnitureIdsList = jsonObj["FurnitureIds"].list;
         furnitureIds = new string[furnitureIdsList.Count];
         for (int j = 0; j < furnitureIdsList.Count; j++)
         {
-            var furnitureId = furnitureIdsList[j].s;
-            furnitureIds[j] = furnitureId;
+            furnitureIds[j] = furnitureIdsList[j].s;
         }
     }
 }

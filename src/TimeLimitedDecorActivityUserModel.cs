@@ -9,9 +9,7 @@ public class TimeLimitedDecorActivityUserModel : ActivityUserModel
     {
         // && binds tighter than ||, so the data is cleared when clear is set, or when the activity
         // is closed and its closing cutscene has already played.
-        var result = base.SerializeToJson(clear || isClosed && isCloseCutsceneTriggered);
-
-        return result;
+        return base.SerializeToJson(clear || isClosed && isCloseCutsceneTriggered);
     }
 
     public override void DeserializeFromJson(MTJSONObject data)

@@ -215,10 +215,10 @@ public class ToyCarRacingActivityController : ActivityController
             {
                 string ressPath = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemPath(ActivityType.ToyCarEvent), GameManager.Instance.User.CurrentMap.ToString());
                 string instanceName = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemName(ActivityType.ToyCarEvent), GameManager.Instance.User.CurrentMap.ToString());
-                GameObject currMaskA = AssetBundleManager.Instance.LoadAsset<GameObject>(ressPath, null);
-                if (currMaskA != null)
+                GameObject prefab = AssetBundleManager.Instance.LoadAsset<GameObject>(ressPath, null);
+                if (prefab != null)
                 {
-                    GameObject instance = GameObject.Instantiate(currMaskA);
+                    GameObject instance = GameObject.Instantiate(prefab);
                     instance.name = instanceName;
                     if (ToyCarRacingActivityMapController.Instance != null)
                     {
@@ -284,8 +284,7 @@ public class ToyCarRacingActivityController : ActivityController
                         // Only the last gold delay info is kept, and lives and unlimited lives
                         // share one energy delay info; both go to the gift view and are removed
                         // in ClearDelayInfos.
-                        PropertyViewDelayInfo<int> delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, award.num, true);
-                        currGoldDelayInfo = delayInfo;
+                        currGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, award.num, true);
                     }
                     else if (award.type == SysteItemType.Energy)
                     {
@@ -299,8 +298,7 @@ public class ToyCarRacingActivityController : ActivityController
             }
             if (energyNum > 0 || unlimitEnergyNum > 0)
             {
-                PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
-                currEnergyDelayInfo = delayInfo;
+                currEnergyDelayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(energyNum, unlimitEnergyNum), true);
             }
         }
     }
@@ -435,7 +433,7 @@ public class ToyCarRacingActivityController : ActivityController
             List<int> temp = new List<int>();
             int teamId = 0;
             List<SystemAwardItem> awards = new List<SystemAwardItem>();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < ToyCarRacingActivityUserModel.PERSONAL_AWARD_COUNT; i++)
             {
                 if (_userModel.awardsGotLog[i] == 1)
                 {
@@ -540,7 +538,7 @@ public class ToyCarRacingActivityController : ActivityController
             if (_flyPillowComplete && ActivityManager.IsStarted2TimeUp(GetPeriod()) && GetStatus() == ActivityStatus.Normal)
             {
                 bool hasAwards = false;
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < ToyCarRacingActivityUserModel.PERSONAL_AWARD_COUNT; i++)
                 {
                     if (_userModel.awardsGotLog[i] == 1)
                     {
