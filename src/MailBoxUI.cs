@@ -82,7 +82,7 @@ public class MailBoxUI : PopupPanel
         get { return _currentTab; }
     }
 
-    private string AimTarge;
+    private string _aimTarget;
 
     private List<MailData> mailDataList;
     private Dictionary<int, MailItemInfo> mailItemDic;
@@ -279,9 +279,9 @@ public class MailBoxUI : PopupPanel
 
             // Removing the mail that was scrolled to and locked on unlocks vertical scrolling
             // again.
-            if (mailID == AimTarge)
+            if (mailID == _aimTarget)
             {
-                AimTarge = null;
+                _aimTarget = null;
                 scrollRect.vertical = true;
             }
         }
@@ -307,7 +307,7 @@ public class MailBoxUI : PopupPanel
         mailItemDic.Clear();
 
         T_Grid.anchoredPosition = new Vector2(0, 0);
-        AimTarge = null;
+        _aimTarget = null;
         scrollRect.vertical = true;
         mailDataList.Clear();
         T_Grid.sizeDelta = new Vector2(T_Grid.sizeDelta.x, mailDataList.Count * itemHeight);
@@ -335,8 +335,8 @@ public class MailBoxUI : PopupPanel
                 isEnable = acceptGiftIDs.Count > 0;
                 break;
             case TabType.GiftRequest:
-                List<string> gitftIDs = MailManager.current.GetAcceptAllGiftRequest();
-                isEnable = gitftIDs.Count > 0;
+                List<string> giftRequestIDs = MailManager.current.GetAcceptAllGiftRequest();
+                isEnable = giftRequestIDs.Count > 0;
                 break;
             case TabType.FriendRequest:
                 isEnable = false;
@@ -351,8 +351,7 @@ public class MailBoxUI : PopupPanel
 
     public void CheckAcceptAllState()
     {
-        bool isEnable = IsEnableAcceptAlBtn();
-        AcceptAllButton.interactable = isEnable;
+        AcceptAllButton.interactable = IsEnableAcceptAlBtn();
     }
 
     public void AcceptAll()
@@ -415,11 +414,11 @@ public class MailBoxUI : PopupPanel
         // Keeps one row above and five below the top visible row, seven rows in all, e.g. rows 1
         // to 7 for top row 2.
         int startIndex = centerIndex - 1;
-        int enIndex = centerIndex + 5;
+        int endIndex = centerIndex + 5;
         for (int i = 0; i < mailDataList.Count; i++)
         {
             // Show item
-            if (i >= startIndex && i <= enIndex)
+            if (i >= startIndex && i <= endIndex)
             {
                 if (!mailItemDic.ContainsKey(i))
                     CreateItem(i);
@@ -449,7 +448,7 @@ public class MailBoxUI : PopupPanel
         }
         else
         {
-            GameObject obj = GameObject.Instantiate(MailItemBase) as GameObject;
+            GameObject obj = GameObject.Instantiate(MailItemBase);
             obj.SetActive(true);
             obj.transform.SetParent(T_Grid, false);
             
@@ -495,7 +494,7 @@ public class MailBoxUI : PopupPanel
         if (index != -1)
         {
             // Locks scrolling on the target row until it is removed or the list is rebuilt.
-            AimTarge = mailid;
+            _aimTarget = mailid;
             // Scrolls so the target row is the top visible row.
             T_Grid.anchoredPosition = new Vector2(0, index * itemHeight);
             scrollRect.vertical = false;
@@ -518,5 +517,5 @@ public class MailBoxUI : PopupPanel
         return new Vector3(-3, -index * itemHeight);
     }
     
-    #endregion i
+    #endregion
 }

@@ -61,30 +61,25 @@ public class MailData
             {
             case EMailType.FriendRequest: {
                     string msgTemplate = LangConfig.Current.GetLangByKey("Letter.FriendRequest");
-                    string msg = string.Format(msgTemplate, fromName);
-                    return msg;
+                    return string.Format(msgTemplate, fromName);
                 }
             case EMailType.ReceiveLive: {
                     string msgTemplate = LangConfig.Current.GetLangByKey("Letter.GiveLife");
-                    string msg = string.Format(msgTemplate, fromName);
-                    return msg;
+                    return string.Format(msgTemplate, fromName);
                 }
             case EMailType.AskForLive: {
                     string msgTemplate = LangConfig.Current.GetLangByKey("Letter.AskforLife");
-                    string msg = string.Format(msgTemplate, fromName);
-                    return msg;
+                    return string.Format(msgTemplate, fromName);
                 }
             case EMailType.BestFriendNotify: {
                     string msgTemplate = LangConfig.Current.GetLangByKey("Letter.addBestFriend");
-                    string msg = string.Format(msgTemplate, fromName);
-                    return msg;
+                    return string.Format(msgTemplate, fromName);
                 }
             // For local mail _title holds a language key, not text; the looked-up string is then
             // formatted with the sender name.
             case EMailType.LocalMail: {
                     string title = LangConfig.Current.GetLangByKey(_title);
-                    string msg = string.Format(title, fromName);
-                    return msg;
+                    return string.Format(title, fromName);
                 } 
             }
             // MtMail, ImportantMesage and any unknown type code fall through here and show the
@@ -188,25 +183,25 @@ public class MailData
         FromUid = curJson.GetString("fromUid", string.Empty);
         FromFbId = curJson.GetString("fromfbId", string.Empty);
         FromName = curJson.GetString("name", string.Empty);
-        SendTime = (int)curJson.GetInt("sendTime", 0);
+        SendTime = curJson.GetInt("sendTime", 0);
         mailType = (EMailType)curJson.GetInt("type", 0);
         // 以上是所有邮件公共的数据
         _title = curJson.GetString("title", string.Empty);
         _content = curJson.GetString("content", string.Empty);
         Attachment = curJson.GetString("attachment", string.Empty);
-        AvatarId = (int)curJson.GetInt("avatarId", AvatarId);
-        _isNew = (bool)curJson.GetBool("isNew", _isNew);
-        _maxNum = (int)curJson.GetInt("maxNum", _maxNum);
+        AvatarId = curJson.GetInt("avatarId", AvatarId);
+        _isNew = curJson.GetBool("isNew", _isNew);
+        _maxNum = curJson.GetInt("maxNum", _maxNum);
         // Unlike the server and config paths this does not check for null, so saved mail is
         // expected to always hold a urlList key.
-        var temp2 = curJson.Get("urlList").list;
-        urlList = new string[temp2.Count];
+        var urls = curJson.Get("urlList").list;
+        urlList = new string[urls.Count];
         // SerializeToJson always writes urlList, which is what lets saved mail be read back here.
-        for (int i = temp2.Count - 1; i >= 0; i--)
+        for (int i = urls.Count - 1; i >= 0; i--)
         {
-            urlList[i] = temp2[i].s;
+            urlList[i] = urls[i].s;
         }
-        receiveTime = (int)curJson.GetInt("receiveTime", 0);
+        receiveTime = curJson.GetInt("receiveTime", 0);
     }
     public MTJSONObject SerializeToJson()
     {
@@ -228,14 +223,14 @@ public class MailData
         mailDataSerialize.Set("avatarId", AvatarId);
         mailDataSerialize.Set("isNew", _isNew);
         mailDataSerialize.Set("maxNum", _maxNum);
-        var temp = MTJSONObject.CreateList();
+        var urls = MTJSONObject.CreateList();
         // urlList is null when the server or config gave no list; it is then written as an
         // empty list.
         foreach (var item in urlList ?? new string[0])
         {
-            temp.Add(item);
+            urls.Add(item);
         }
-        mailDataSerialize.Set("urlList", temp);
+        mailDataSerialize.Set("urlList", urls);
         mailDataSerialize.Set("receiveTime", receiveTime);
         return mailDataSerialize;
     }
@@ -249,11 +244,11 @@ public class MailData
         mail.FromUid = JsonFromServer.GetString("fromUid", string.Empty);
         mail.FromFbId = JsonFromServer.GetString("fromfbId", string.Empty);
         mail.FromName = JsonFromServer.GetString("name", string.Empty);
-        mail.SendTime = (int)JsonFromServer.GetInt("sendTime", 0);
+        mail.SendTime = JsonFromServer.GetInt("sendTime", 0);
         mail.mailType = (EMailType)JsonFromServer.GetInt("type", 0);
         // 以上是所有邮件公共的数据
         mail.Attachment = JsonFromServer.GetString("attachment", string.Empty);
-        mail.AvatarId = (int)JsonFromServer.GetInt("avatarId", mail.AvatarId);
+        mail.AvatarId = JsonFromServer.GetInt("avatarId", mail.AvatarId);
         string contentStr = JsonFromServer.GetString("newContent", string.Empty);
         // "|||" becomes "#||", so the first part ends in '#' and gets split on '#' rather than
         // '|'. Example: "Hi|||body" gives title "Hi", content "" then "|body".
@@ -296,11 +291,11 @@ public class MailData
         }
         mail._title = GameConfig.FormateString(mail._title, null);
         mail.content = GameConfig.FormateString(mail.content, null);
-        var temp = JsonFromServer.Get("urlList").list;
-        if (temp!=null) {
-            mail.urlList = new string[temp.Count];
-            for (int i = temp.Count - 1; i >= 0; i--) {
-                mail.urlList[i] = temp[i].s;
+        var urls = JsonFromServer.Get("urlList").list;
+        if (urls!=null) {
+            mail.urlList = new string[urls.Count];
+            for (int i = urls.Count - 1; i >= 0; i--) {
+                mail.urlList[i] = urls[i].s;
             }
         }
         // receiveTime is the client's UTC time when the mail was parsed, not the server's send
@@ -343,12 +338,12 @@ public class MailData
             mail._title = contentStr[0];
         }
         mail.Attachment = mailConfig.GetString("Attachment", string.Empty);
-        mail.maxNum = (int)mailConfig.GetInt("maxNum", 0);
-        var temp = mailConfig.Get("Photo").list;
-        if (temp!=null) {
-            mail.urlList = new string[temp.Count];
-            for (int i = temp.Count - 1; i >= 0; i--) {
-                mail.urlList[i] = temp[i].s;
+        mail.maxNum = mailConfig.GetInt("maxNum", 0);
+        var urls = mailConfig.Get("Photo").list;
+        if (urls!=null) {
+            mail.urlList = new string[urls.Count];
+            for (int i = urls.Count - 1; i >= 0; i--) {
+                mail.urlList[i] = urls[i].s;
             }
         }
         mail.receiveTime = (int)TimeUtil.GetUTCTimestamp(true);

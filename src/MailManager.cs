@@ -247,7 +247,7 @@ public class MailManager
 
     public int GetAllGiftMailNum()
     {
-        int num = 0;;
+        int num = 0;
         foreach (var mail in MailDatas)
         {
             if (mail.mailType == MailData.EMailType.ReceiveLive)
@@ -358,17 +358,16 @@ public class MailManager
         // index 2.
         for (int i = 0; i <= MailDatas.Count; i++)
         {
-            int ind = i;
-            if (ind == MailDatas.Count)
+            if (i == MailDatas.Count)
             {
                 MailDatas.Add(data);
-                index = ind;
+                index = i;
                 break;
             }
-            if (MailDatas[ind].SendTime < data.SendTime)
+            if (MailDatas[i].SendTime < data.SendTime)
             {
-                MailDatas.Insert(ind, data);
-                index = ind;
+                MailDatas.Insert(i, data);
+                index = i;
                 break;
             }
         }
@@ -801,20 +800,20 @@ public class MailManager
         //刷新需要被移除的
         if (_importantMsgShowNum != null)
         {
-            List<string> removeValus =  new List<string>();
+            List<string> removeIds =  new List<string>();
             using (var enumerator = _importantMsgShowNum.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                    if(!msgIds.Contains(enumerator.Current.Key))
                    {
-                       removeValus.Add(enumerator.Current.Key);
+                       removeIds.Add(enumerator.Current.Key);
                    }
                 }
             }
-            for (int i = 0; i < removeValus.Count; i++)
+            for (int i = 0; i < removeIds.Count; i++)
             {
-                _importantMsgShowNum.Remove(removeValus[i]);
+                _importantMsgShowNum.Remove(removeIds[i]);
             }
         }
         
@@ -1019,16 +1018,16 @@ public class MailManager
             }
             if (MailDatas[i].mailType == MailData.EMailType.ImportantMesage)
             {
-                ImportantMessageData tmp = MailDatas[i] as ImportantMessageData;
-                if (tmp != null)
+                ImportantMessageData msg = MailDatas[i] as ImportantMessageData;
+                if (msg != null)
                 {
                     if (md == null)
                     {
-                        md = tmp;
+                        md = msg;
                     }
-                    else if (tmp.Priority < md.Priority)
+                    else if (msg.Priority < md.Priority)
                     {
-                        md = tmp;
+                        md = msg;
                     }
                 }
             }
@@ -1128,14 +1127,11 @@ public class MailManager
         MailDatas.Clear();
         GameVersion = data.GetString("mailGameUpdate");
 
-        MTJSONObject j_list = data.Get("mailList");
-        List<MTJSONObject> list = j_list.list;
+        List<MTJSONObject> list = data.Get("mailList").list;
         MailData[] mailDatas = new MailData[list.Count]; 
         for (int i = 0; i < list.Count; i++)
         {
-            MTJSONObject mail = list[i];
-            var md = MailData.CreateMailFromJson(mail);
-            mailDatas[i] = md;
+            mailDatas[i] = MailData.CreateMailFromJson(list[i]);
         }
         AddMails(mailDatas, true);
 
@@ -1239,8 +1235,7 @@ public class MailManager
 
     public static void CheatMail(string cheatTitle, string cheatContent)
     {
-        MailData md = MailData.CreateMailForCheat(MailData.EMailType.LocalMail, cheatTitle, cheatContent);
-        MailManager.current.AddMail(md);
+        MailManager.current.AddMail(MailData.CreateMailForCheat(MailData.EMailType.LocalMail, cheatTitle, cheatContent));
     }
 
     public static void CheatMail(string cheatStr)
