@@ -94,32 +94,32 @@ public class MapUITask : MapUIBase
 		{
 			// Starts the panel 3000 units to the right; the in curve's distanceX of -3000 brings
 			// it back to its resting spot.
-			float num = 3000f;
-			_commingSoonCurveIn.target.localPosition = Vector3.right * num;
+			float offScreenDistance = 3000f;
+			_commingSoonCurveIn.target.localPosition = Vector3.right * offScreenDistance;
 			_commingSoonCurveIn.isExecute = true;
 		}
 		else if (lastActiveItem != null)
 		{
 			// Slides in only the active cards, from First through lastActiveItem, with the ads
 			// button coming in last at the next index.
-			int num2 = 0;
-			LinkedListNode<MapUITaskItem> linkedListNode = allItems.First;
+			int slideIndex = 0;
+			LinkedListNode<MapUITaskItem> node = allItems.First;
 			do
 			{
-				linkedListNode.Value.SlideIn(num2, _itemWidth);
-				num2++;
-				linkedListNode = linkedListNode.Next;
+				node.Value.SlideIn(slideIndex, _itemWidth);
+				slideIndex++;
+				node = node.Next;
 			}
-			while (linkedListNode != null && linkedListNode != lastActiveItem.Next);
+			while (node != null && node != lastActiveItem.Next);
 			if (_adsButton.gameObject.activeSelf)
 			{
-				_adsButton.SlideIn(num2, _itemWidth);
+				_adsButton.SlideIn(slideIndex, _itemWidth);
 			}
 		}
 		mapUIGift.Show();
-		foreach (MapUITaskItem allItem in allItems)
+		foreach (MapUITaskItem card in allItems)
 		{
-			allItem.flyAnimationTargetWorld = Vector3.zero;
+			card.flyAnimationTargetWorld = Vector3.zero;
 		}
 		// Fly targets are only needed when more than one card is active.
 		if (lastActiveItem == null || lastActiveItem.Value == allItems.First.Value)
@@ -128,23 +128,22 @@ public class MapUITask : MapUIBase
 		}
 		UserModel user = QuabeRex.Singleton<GameManager>.Instance.User;
 		List<string> tasks = user.GetTasks(TaskStatus.Active, TaskStatus.Build);
-		bool activeSelf = _adsButton.gameObject.activeSelf;
-		int num3 = activeSelf ? 1 : 0;
-		num3 += tasks.Count;
-		int num4 = 0;
-		foreach (MapUITaskItem allItem2 in allItems)
+		int slotCount = _adsButton.gameObject.activeSelf ? 1 : 0;
+		slotCount += tasks.Count;
+		int slotIndex = 0;
+		foreach (MapUITaskItem card in allItems)
 		{
-			if (!(allItem2.taskKey == taskLastAndNewState.LastCompleteTask))
+			if (!(card.taskKey == taskLastAndNewState.LastCompleteTask))
 			{
-				Vector3 localPosition = allItem2.transform.localPosition;
+				Vector3 localPosition = card.transform.localPosition;
 				// Same layout as UpdateItemX, but measured against the final row, which leaves out
 				// the completed card. Example: width 200 and 3 slots put index 0 at -300 + 100 =
 				// -200 and index 1 at 4.
-				localPosition.x = (0f - _itemWidth) * (float)num3 * 0.5f + _itemWidth * 0.5f + (float)num4 * (_itemWidth + 4f);
-				allItem2.flyAnimationTargetWorld = _itemsHolder.TransformPoint(localPosition);
-				num4++;
+				localPosition.x = (0f - _itemWidth) * (float)slotCount * 0.5f + _itemWidth * 0.5f + (float)slotIndex * (_itemWidth + ITEM_GAP);
+				card.flyAnimationTargetWorld = _itemsHolder.TransformPoint(localPosition);
+				slotIndex++;
 			}
-			if (allItem2 == lastActiveItem.Value)
+			if (card == lastActiveItem.Value)
 			{
 				break;
 			}
@@ -170,18 +169,18 @@ public class MapUITask : MapUIBase
 		}
 		else if (lastActiveItem != null)
 		{
-			int num = 0;
-			LinkedListNode<MapUITaskItem> linkedListNode = allItems.First;
+			int slideIndex = 0;
+			LinkedListNode<MapUITaskItem> node = allItems.First;
 			do
 			{
-				linkedListNode.Value.SlideOut(num, _itemWidth);
-				num++;
-				linkedListNode = linkedListNode.Next;
+				node.Value.SlideOut(slideIndex, _itemWidth);
+				slideIndex++;
+				node = node.Next;
 			}
-			while (linkedListNode != null && linkedListNode != lastActiveItem.Next);
+			while (node != null && node != lastActiveItem.Next);
 			if (_adsButton.gameObject.activeSelf)
 			{
-				_adsButton.SlideOut(num, _itemWidth);
+				_adsButton.SlideOut(slideIndex, _itemWidth);
 			}
 		}
 		lastActiveItem = null;
@@ -220,17 +219,17 @@ public class MapUITask : MapUIBase
 
 	private void CreateCommingSoonCurve()
 	{
-		float num = 3000f;
+		float offScreenDistance = 3000f;
 		CurveTemplate curve = AssetUtility.CreateCurveTemplate("window2_in");
 		curve.target = commingsoon.GetChild(0);
 		curve.info.duration = 0.7666667f;
-		curve.info.distanceX = 0f - num;
+		curve.info.distanceX = 0f - offScreenDistance;
 		curve.info.autoDestroy = false;
 		_commingSoonCurveIn = curve;
 		curve = AssetUtility.CreateCurveTemplate("window2_out");
 		curve.target = commingsoon.GetChild(0);
 		curve.info.duration = 1f / 3f;
-		curve.info.distanceX = 0f - num;
+		curve.info.distanceX = 0f - offScreenDistance;
 		curve.info.autoDestroy = false;
 		_commingSoonCurveOut = curve;
 	}
@@ -249,18 +248,18 @@ public class MapUITask : MapUIBase
 	/// </summary>
 	private void ShowNextActiveItem(string taskKey, int animIndex)
 	{
-		LinkedListNode<MapUITaskItem> linkedListNode = (lastActiveItem == null) ? allItems.First : (lastActiveItem = lastActiveItem.Next);
-		if (linkedListNode == null)
+		LinkedListNode<MapUITaskItem> node = (lastActiveItem == null) ? allItems.First : (lastActiveItem = lastActiveItem.Next);
+		if (node == null)
 		{
-			MapUITaskItem value = CreateItem();
-			allItems.AddLast(value);
-			linkedListNode = allItems.Last;
+			MapUITaskItem newItem = CreateItem();
+			allItems.AddLast(newItem);
+			node = allItems.Last;
 		}
-		MapUITaskItem value2 = linkedListNode.Value;
-		value2.gameObject.SetActive(true);
-		value2.ResetView(taskKey);
-		value2.SetContentOutScreenPos(animIndex, _itemWidth);
-		lastActiveItem = linkedListNode;
+		MapUITaskItem item = node.Value;
+		item.gameObject.SetActive(true);
+		item.ResetView(taskKey);
+		item.SetContentOutScreenPos(animIndex, _itemWidth);
+		lastActiveItem = node;
 	}
 
 	private void Update()
@@ -300,16 +299,16 @@ public class MapUITask : MapUIBase
 	public int GetItemIndex(MapUITaskItem item)
 	{
 		List<string> tasks = QuabeRex.Singleton<GameManager>.Instance.User.GetTasks(TaskStatus.Active, TaskStatus.Build);
-		int num = 0;
-		foreach (MapUITaskItem allItem in allItems)
+		int index = 0;
+		foreach (MapUITaskItem card in allItems)
 		{
-			if (item == allItem)
+			if (item == card)
 			{
-				return num;
+				return index;
 			}
-			if (allItem.taskKey != taskLastAndNewState.LastCompleteTask)
+			if (card.taskKey != taskLastAndNewState.LastCompleteTask)
 			{
-				num++;
+				index++;
 			}
 		}
 		return -1;
@@ -338,75 +337,75 @@ public class MapUITask : MapUIBase
 		}
 		// The removed card's left and right neighbours. Each side shifts outward from the gap,
 		// indexed by distance from it.
-		LinkedListNode<MapUITaskItem> linkedListNode = null;
-		LinkedListNode<MapUITaskItem> linkedListNode2 = null;
+		LinkedListNode<MapUITaskItem> leftNode = null;
+		LinkedListNode<MapUITaskItem> rightNode = null;
 		if (taskNeadRemove != null)
 		{
 			if (taskNeadRemove == lastActiveItem.Value)
 			{
 				lastActiveItem = lastActiveItem.Previous;
 			}
-			LinkedListNode<MapUITaskItem> linkedListNode3 = allItems.Find(taskNeadRemove);
+			LinkedListNode<MapUITaskItem> removedNode = allItems.Find(taskNeadRemove);
 			// Moves the removed card's component to the list end so it joins the hidden pool. The
 			// captured node is dropped afterwards, which keeps the new tail entry.
 			allItems.AddLast(taskNeadRemove);
-			linkedListNode = linkedListNode3.Previous;
-			linkedListNode2 = linkedListNode3.Next;
-			allItems.Remove(linkedListNode3);
+			leftNode = removedNode.Previous;
+			rightNode = removedNode.Next;
+			allItems.Remove(removedNode);
 		}
 		else
 		{
-			linkedListNode2 = allItems.First;
+			rightNode = allItems.First;
 		}
 		// World positions are cached before the holder resizes and restored after each card is
 		// placed, so cards keep their spots on screen and MoveContent can animate them into their
 		// new slots.
-		foreach (MapUITaskItem allItem in allItems)
+		foreach (MapUITaskItem card in allItems)
 		{
-			allItem.CacheWorldPosition();
+			card.CacheWorldPosition();
 		}
 		if (_adsButton.gameObject.activeSelf)
 		{
 			_adsButton.CacheWorldPosition();
 		}
 		UpdateHolderSize();
-		int num = 0;
-		foreach (MapUITaskItem allItem2 in allItems)
+		int index = 0;
+		foreach (MapUITaskItem card in allItems)
 		{
-			UpdateItemX(allItem2.GetComponent<RectTransform>(), num);
-			allItem2.RestoreCachedWorldPosition();
-			num++;
+			UpdateItemX(card.GetComponent<RectTransform>(), index);
+			card.RestoreCachedWorldPosition();
+			index++;
 		}
 		if (_adsButton.gameObject.activeSelf)
 		{
 			UpdateItemX(_itemVideoAds.GetComponent<RectTransform>(), (lastActiveItem == null) ? 0 : (GetItemIndex(lastActiveItem.Value) + 1));
 			_adsButton.RestoreCachedWorldPosition();
 		}
-		int num2 = 0;
-		while (linkedListNode != null)
+		int moveIndex = 0;
+		while (leftNode != null)
 		{
-			linkedListNode.Value.MoveContent(num2);
-			linkedListNode = linkedListNode.Previous;
-			num2++;
+			leftNode.Value.MoveContent(moveIndex);
+			leftNode = leftNode.Previous;
+			moveIndex++;
 		}
-		num2 = 0;
-		while (linkedListNode2 != null)
+		moveIndex = 0;
+		while (rightNode != null)
 		{
-			linkedListNode2.Value.MoveContent(num2);
-			linkedListNode2 = linkedListNode2.Next;
-			num2++;
+			rightNode.Value.MoveContent(moveIndex);
+			rightNode = rightNode.Next;
+			moveIndex++;
 		}
 		if (_adsButton.gameObject.activeSelf)
 		{
-			_adsButton.MoveContent(num2);
+			_adsButton.MoveContent(moveIndex);
 		}
 		List<string> tasks = QuabeRex.Singleton<GameManager>.Instance.User.GetTasks(TaskStatus.Active, TaskStatus.Build);
 		// When clicking a card led here, the "coming soon" panel does not appear.
 		if (tasks.Count == 0 && !itemClicked)
 		{
 			commingsoon.gameObject.SetActive(true);
-			float num3 = 3000f;
-			_commingSoonCurveIn.target.localPosition = Vector3.right * num3;
+			float offScreenDistance = 3000f;
+			_commingSoonCurveIn.target.localPosition = Vector3.right * offScreenDistance;
 			_commingSoonCurveIn.isExecute = true;
 		}
 	}
@@ -418,13 +417,13 @@ public class MapUITask : MapUIBase
 			TaskComplete(null);
 			return;
 		}
-		foreach (MapUITaskItem allItem in allItems)
+		foreach (MapUITaskItem card in allItems)
 		{
 			// Cards without a taskItem are skipped. If no card matches, the row still refreshes so
 			// the unlocks can play.
-			if (!(allItem.taskItem == null) && !(taskKey != allItem.taskKey))
+			if (!(card.taskItem == null) && !(taskKey != card.taskKey))
 			{
-				TaskComplete(allItem);
+				TaskComplete(card);
 				return;
 			}
 		}
@@ -459,9 +458,9 @@ public class MapUITask : MapUIBase
 
 	private void ClearCurveTemplates()
 	{
-		foreach (MapUITaskItem allItem in allItems)
+		foreach (MapUITaskItem card in allItems)
 		{
-			allItem.StopCurves();
+			card.StopCurves();
 		}
 		_commingSoonCurveIn.isExecute = false;
 		_commingSoonCurveOut.isExecute = false;
@@ -469,15 +468,15 @@ public class MapUITask : MapUIBase
 
 	private MapUITaskItem CreateItem()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(_itemPrefab.gameObject);
-		gameObject.transform.SetParent(_itemPrefab.transform.parent);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
-		MapUITaskItem component = gameObject.GetComponent<MapUITaskItem>();
-		component.mapUiTask = this;
-		component.flyAnimationTargetWorld = Vector3.zero;
-		return component;
+		GameObject itemObject = UnityEngine.Object.Instantiate(_itemPrefab.gameObject);
+		itemObject.transform.SetParent(_itemPrefab.transform.parent);
+		itemObject.transform.localScale = Vector3.one;
+		itemObject.transform.localPosition = Vector3.zero;
+		itemObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
+		MapUITaskItem item = itemObject.GetComponent<MapUITaskItem>();
+		item.mapUiTask = this;
+		item.flyAnimationTargetWorld = Vector3.zero;
+		return item;
 	}
 
 	public void UpdateView()
@@ -541,9 +540,9 @@ public class MapUITask : MapUIBase
 		}
 		// The ads slot always comes right after the last task, at i = tasks.Count.
 		UpdateItemX(_itemVideoAds.GetComponent<RectTransform>(), i);
-		for (LinkedListNode<MapUITaskItem> linkedListNode = ((lastActiveItem == null) ? allItems.First : lastActiveItem.Next); linkedListNode != null; linkedListNode = linkedListNode.Next)
+		for (LinkedListNode<MapUITaskItem> node = ((lastActiveItem == null) ? allItems.First : lastActiveItem.Next); node != null; node = node.Next)
 		{
-			linkedListNode.Value.gameObject.SetActive(false);
+			node.Value.gameObject.SetActive(false);
 		}
 		// "Coming soon" appears only when nothing is active and nothing is waiting to slide in.
 		commingsoon.gameObject.SetActive(tasks.Count == 0 && newUnlockedTask.Count == 0);
@@ -556,32 +555,32 @@ public class MapUITask : MapUIBase
 		{
 			itemsCount++;
 		}
-		float num = _itemWidth * (float)itemsCount;
-		_itemsHolder.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num);
+		float width = _itemWidth * (float)itemsCount;
+		_itemsHolder.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 		// Holders wider than 1920 get shifted by half the overflow, to the left while the ads
 		// tutorial runs so the ads button is on screen. Example: 2400 wide gives ±240.
-		if (num > 1920f)
+		if (width > 1920f)
 		{
-			_itemsHolder.anchoredPosition = ((!_isPlayingAdsTuto) ? new Vector2((num - 1920f) * 0.5f, _itemsHolder.anchoredPosition.y) : new Vector2((0f - (num - 1920f)) * 0.5f, _itemsHolder.anchoredPosition.y));
+			_itemsHolder.anchoredPosition = ((!_isPlayingAdsTuto) ? new Vector2((width - 1920f) * 0.5f, _itemsHolder.anchoredPosition.y) : new Vector2((0f - (width - 1920f)) * 0.5f, _itemsHolder.anchoredPosition.y));
 		}
 	}
 
 	public void UpdateHolderSize()
 	{
-		int num = 0;
+		int count = 0;
 		// Counts cards from First through lastActiveItem inclusive; this is 0 when none is active.
 		if (lastActiveItem != null)
 		{
-			foreach (MapUITaskItem allItem in allItems)
+			foreach (MapUITaskItem card in allItems)
 			{
-				num++;
-				if (allItem == lastActiveItem.Value)
+				count++;
+				if (card == lastActiveItem.Value)
 				{
 					break;
 				}
 			}
 		}
-		UpdateHolderSize(num);
+		UpdateHolderSize(count);
 	}
 
 	private void UpdateItemX(RectTransform itemTrans, int index)
@@ -589,7 +588,7 @@ public class MapUITask : MapUIBase
 		Vector2 anchoredPosition = itemTrans.anchoredPosition;
 		// Slot x is measured from the holder's left edge at the card's centre plus a 4-unit gap
 		// per step. This uses the holder's current width, so UpdateHolderSize has to run first.
-		anchoredPosition.x = (0f - _itemsHolder.rect.width) * 0.5f + _itemWidth * 0.5f + (float)index * (_itemWidth + 4f);
+		anchoredPosition.x = (0f - _itemsHolder.rect.width) * 0.5f + _itemWidth * 0.5f + (float)index * (_itemWidth + ITEM_GAP);
 		itemTrans.anchoredPosition = anchoredPosition;
 	}
 
