@@ -61,8 +61,7 @@ public class AmazonGiftBox : PopupPanel, MTPurchaseManagerPurchaseListener
 
 	private void UpdateView()
 	{
-		string text = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
-		_textPrice.text = text;
+		_textPrice.text = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
 		_loadingImage.gameObject.SetActive(false);
 		_purchaseButton.SetActive(true);
 	}

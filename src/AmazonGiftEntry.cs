@@ -42,32 +42,32 @@ public class AmazonGiftEntry : MapButtonEntry
         if (state == State.Hide)
             return;
         
-        int lestTime = -1;
+        int leftTime = -1;
 
         // Remaining time comes from the manager only when the local countdown has run out; between
         // reads it counts down by unscaled time, so pausing the game's timescale doesn't stop it.
         if (_leftTime <= 0)
         {
-            lestTime = PromotionAmazonGift.Instance.GetCurrentGiftLeftTime();
-            if (lestTime <= 0)
+            leftTime = PromotionAmazonGift.Instance.GetCurrentGiftLeftTime();
+            if (leftTime <= 0)
             {
                 Hide(false);
                 return;
             }
-            _leftTime = lestTime;
+            _leftTime = leftTime;
         }
         else
         {
             _leftTime -= Time.unscaledDeltaTime;
             // Rounded up so 0.2 s left still reads as 1.
-            lestTime = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
+            leftTime = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
         }
 
         // Text is rebuilt only when the whole second changes.
-        if (lestTime != _lastLeftTime)
+        if (leftTime != _lastLeftTime)
         {
-            _lastLeftTime = lestTime;
-            _textTime.text = UserInfo.FormatUnlimitedTime(lestTime);
+            _lastLeftTime = leftTime;
+            _textTime.text = UserInfo.FormatUnlimitedTime(leftTime);
         }
     }
 

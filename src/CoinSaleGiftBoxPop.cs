@@ -100,13 +100,13 @@ public class CoinSaleGiftBoxPop : PopupPanel, MTPurchaseManagerPurchaseListener
 			return;
 		}
 		string iapID = iapItem.iapID;
-		string text = MTPurchaseManager.Instance.PriceStringOfItem(iapID);
-		Price1.text = text;
-		Price2.text = text;
-		string text2 = payItem.GetOriginalPriceString();
+		string priceString = MTPurchaseManager.Instance.PriceStringOfItem(iapID);
+		Price1.text = priceString;
+		Price2.text = priceString;
+		string originalPriceString = payItem.GetOriginalPriceString();
 		// Without a configured original price, the current price is shown instead.
-		text2 = (string.IsNullOrEmpty(text2) ? text : text2);
-		OriginalPrice.text = text2;
+		originalPriceString = (string.IsNullOrEmpty(originalPriceString) ? priceString : originalPriceString);
+		OriginalPrice.text = originalPriceString;
 		PriceOff.arg = payItem.GetOffStr();
 		for (int i = 0; i < GoldBoxes.Length; i++)
 		{

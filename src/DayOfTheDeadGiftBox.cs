@@ -66,8 +66,7 @@ public class DayOfTheDeadGiftBox : PopupPanel, MTPurchaseManagerPurchaseListener
         string priceString = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
         _textPrice.text = priceString;
 
-        string originalPriceString = _payItem.GetOriginalPriceString();
-        _textOriginalPrice.text = originalPriceString;
+        _textOriginalPrice.text = _payItem.GetOriginalPriceString();
 
         // Coin
         Text coinText = _awardsView.Find("CoinText").GetComponent<Text>();

@@ -109,10 +109,10 @@ public class DiamondPayItem
                 IAPItem itemConfig = IAPConfig.Current.GetIAPItemByID(originalPriceIapId);
                 if (itemConfig != null)
                 {
-                    float originalPriceVal2 = itemConfig.defaultPrice;
+                    float originalDefaultPrice = itemConfig.defaultPrice;
                     // The same formula is applied to the config's default prices when store prices
                     // are not available.
-                    offStr = Mathf.CeilToInt((originalPriceVal2 - sysItem.defaultPrice) / originalPriceVal2 * 100).ToString();
+                    offStr = Mathf.CeilToInt((originalDefaultPrice - sysItem.defaultPrice) / originalDefaultPrice * 100).ToString();
                 }
             }
         }
@@ -261,8 +261,7 @@ public class DiamondPayItem
 
     public override string ToString()
     {
-        string res = string.Format("order:{0}, iapKey:{1}, iapId:{2}, icon:{3}, special:{4}, originalPriceIapId:{5}, originalPriceStr:{6}, DurationTime:{7}, IntervalTimeStart:{8}, IntervalTimeEnd:{9}, Grade:{10}, GradeLevel:{11}", order, iapKey, iapId, icon, special, originalPriceIapId, originalPriceStr, DurationTime, IntervalTimeStart, IntervalTimeEnd, Grade, GradeLevel);
-        return res;
+        return string.Format("order:{0}, iapKey:{1}, iapId:{2}, icon:{3}, special:{4}, originalPriceIapId:{5}, originalPriceStr:{6}, DurationTime:{7}, IntervalTimeStart:{8}, IntervalTimeEnd:{9}, Grade:{10}, GradeLevel:{11}", order, iapKey, iapId, icon, special, originalPriceIapId, originalPriceStr, DurationTime, IntervalTimeStart, IntervalTimeEnd, Grade, GradeLevel);
     }
 
 }

@@ -119,8 +119,7 @@ public class EnergyBox : PopupPanel
             int e_before = user.EnergyStatus.Energy;
             user.EnergyStatus.FullEnergy();
 
-            int fly_energy = user.EnergyStatus.Energy - e_before;
-            flyProp.item.num = fly_energy;
+            flyProp.item.num = user.EnergyStatus.Energy - e_before;
             flyProp.Fly();
 
             CheckClose(PopupPanelCloseType.OK);

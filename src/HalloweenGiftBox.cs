@@ -59,8 +59,7 @@ public class HalloweenGiftBox : PopupPanel, MTPurchaseManagerPurchaseListener
 		string priceString = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
 		_textPrice.text = priceString;
 
-		string oriPriceString = _payItem.GetOriginalPriceString();
-		_textOriginalPrice.text = oriPriceString;
+		_textOriginalPrice.text = _payItem.GetOriginalPriceString();
 
 		Text goldText = _awardsView.Find("CoinText").GetComponent<Text>();
 		List<SystemAwardItem> awardItems = _iapItem.awardItems;

@@ -39,30 +39,30 @@ public class HopUIDiamondGiftEntry : MapButtonEntry
 		{
 			return;
 		}
-		int num = -1;
+		int leftTime = -1;
 		// The countdown is resynced from the real clock whenever the local timer runs out, then
 		// decremented locally between syncs.
 		if (_leftTime <= 0f)
 		{
-			num = PromotionDaily.Instance.GetCurrentGiftLeftTime();
-			if (num <= 0)
+			leftTime = PromotionDaily.Instance.GetCurrentGiftLeftTime();
+			if (leftTime <= 0)
 			{
 				Hide();
 				return;
 			}
-			_leftTime = num;
+			_leftTime = leftTime;
 		}
 		else
 		{
 			// Unscaled time keeps the countdown correct while the game's time scale is changed.
 			_leftTime -= Time.unscaledDeltaTime;
-			num = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
+			leftTime = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
 		}
 		// The label is rebuilt only when the shown whole second changes.
-		if (num != _lastLeftTime)
+		if (leftTime != _lastLeftTime)
 		{
-			_lastLeftTime = num;
-			text_time.text = UserInfo.FormatUnlimitedTime(num);
+			_lastLeftTime = leftTime;
+			text_time.text = UserInfo.FormatUnlimitedTime(leftTime);
 		}
 	}
 

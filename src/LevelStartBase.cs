@@ -288,13 +288,13 @@ public abstract class LevelStartBase : PopupPanel {
 		}
 
 		//pre select
-		if ((bool)_itemsSelected [prop.uiIndex] == true) {
+		if (_itemsSelected [prop.uiIndex] == true) {
 			prop.model.isUsed = false;
 			_itemsSelected [prop.uiIndex] = false;
 			prop.UpdateView ();
 			SoundManager.Instance.PropButtonSelect ();
 		} else if (prop.model.num <= 0) {
-			PopupPanelManager.Current.ShowPropBuyBox(new PropBuyInfo((int)prop.model.type, 1, typeof(LevelStartBase)), PopupPanelWayType.Normal);
+			PopupPanelManager.Current.ShowPropBuyBox(new PropBuyInfo((int)prop.model.type, PropItem.TYPE_START_PROP, typeof(LevelStartBase)), PopupPanelWayType.Normal);
 			PopupPanelManager.Current.HideStartBox(this, PopupPanelWayType.Recover,  PopupPanelCloseType.Goto, LevelStartGotoType.PropBuy.ToString());
 		} else {
 			prop.model.isUsed = true;

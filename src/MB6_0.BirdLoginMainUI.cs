@@ -44,9 +44,7 @@ public class BirdLoginMainUI : PopupPanel
 			// the player to the sale panel.
 			if (_closeOpenSaleUI)
 			{
-				DiamondPayItem definedPayItem = null;
-				definedPayItem = PromotionValentine.Instance.Gift;
-				PopupPanelManager.Current.ShowValentineSaleMainUI(definedPayItem, "AutoPop", false);
+				PopupPanelManager.Current.ShowValentineSaleMainUI(PromotionValentine.Instance.Gift, "AutoPop", false);
 			}
 		}
 	}

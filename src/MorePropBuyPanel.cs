@@ -30,7 +30,7 @@ public class MorePropBuyPanel : PopupPanel
 
             string id = UserModel.GetSystemId((SysteItemType)_propPayItem.type, _propPayItem.id);
             user.ReduceCash(_propPayItem.price, UseCashSourceType.PropBuy, id.ToString());
-            if (_propPayItem.type == 1)
+            if (_propPayItem.type == PropItem.TYPE_START_PROP)
             {
                 user.AddStartProp((StartPropType)_propPayItem.id, _propPayItem.num, TrackGotSource.PropBuyBox);
             }
@@ -73,7 +73,7 @@ public class MorePropBuyPanel : PopupPanel
         buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price, 6);
         // tipText is filled from prop name keys but is not shown by this panel.
         string tipText = string.Empty;
-        if (_info.type == 1)
+        if (_info.type == PropItem.TYPE_START_PROP)
         {
             StartPropType itemId = (StartPropType)_info.id;
             icon.sprite = AssetUtility.CreateStartPropImage(itemId);
@@ -82,7 +82,7 @@ public class MorePropBuyPanel : PopupPanel
             buyName.SetProp(itemId);
             titleText.SetProp(itemId);
         }
-        else if (_info.type == 2)
+        else if (_info.type == PropItem.TYPE_GAME_PROP)
         {
             PropsType itemId = (PropsType)_info.id;
             icon.sprite = AssetUtility.CreateGamePropImage(itemId);

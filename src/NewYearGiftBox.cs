@@ -65,11 +65,9 @@ public class NewYearGiftBox : PopupPanel, MTPurchaseManagerPurchaseListener
     private void UpdateView()
     {
         // Price
-        string currentPriceStr = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
-        _textPrice.text = currentPriceStr;
+        _textPrice.text = MTPurchaseManager.Instance.PriceStringOfItem(_iapItem.iapID);
         // Original
-        string originalPriceStr = _payItem.GetOriginalPriceString();
-        _textOriginalPrice.text = originalPriceStr;
+        _textOriginalPrice.text = _payItem.GetOriginalPriceString();
         // Off
         double originalPrice = _payItem.GetOriginalPriceDouble();
         double realPrice = MTPurchaseManager.Instance.PriceDoubleOfItem(_iapItem.iapID);

@@ -48,7 +48,7 @@ public class NewYearGiftEntry : MapButtonEntry
 			return;
 		}
 		
-		int i32_leftTime = -1;
+		int leftSeconds = -1;
 		// A countdown at zero or below forces a new read from the promotion. Between reads it
 		// counts down by unscaled time, so time scale does not freeze it; e.g. 2.3 s left shows as
 		// 3.
@@ -58,32 +58,32 @@ public class NewYearGiftEntry : MapButtonEntry
 			// It is better to do the updation of promotion status at PROMOTION_CLASS.CheckToAutoPopup/CheckToOpen
 			if (PromotionNewYear.Instance.IsPreOpen)
 			{
-				i32_leftTime = PromotionNewYear.Instance.GetPreOpenLeftTime();
+				leftSeconds = PromotionNewYear.Instance.GetPreOpenLeftTime();
 			}
 			else
 			{
-				i32_leftTime = PromotionNewYear.Instance.GetCurrentGiftLeftTime();
+				leftSeconds = PromotionNewYear.Instance.GetCurrentGiftLeftTime();
 			}
 			
 			// -1 from either getter, or zero, hides the button.
-			if (i32_leftTime <= 0)
+			if (leftSeconds <= 0)
 			{
 				Hide();
 				return;
 			}
-			_leftTime = i32_leftTime;
+			_leftTime = leftSeconds;
 		}
 		else
 		{
 			_leftTime -= Time.unscaledDeltaTime;
-			i32_leftTime = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
+			leftSeconds = Mathf.Max(Mathf.CeilToInt(_leftTime), 0);
 		}
 		
 		// The text is rebuilt only when the whole-second value changes.
-		if (i32_leftTime != _lastLeftTime)
+		if (leftSeconds != _lastLeftTime)
 		{
-			_lastLeftTime = i32_leftTime;
-			_textTime.text = UserInfo.FormatUnlimitedTime(i32_leftTime);
+			_lastLeftTime = leftSeconds;
+			_textTime.text = UserInfo.FormatUnlimitedTime(leftSeconds);
 		}
 	}
 

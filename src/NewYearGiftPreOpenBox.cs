@@ -58,13 +58,13 @@ public class NewYearGiftPreOpenBox : PopupPanel
 
 	private void Update()
 	{
-		int i32_leftTime = PromotionNewYear.Instance.GetPreOpenLeftTime();
-		if (i32_leftTime > 0)
+		int leftSeconds = PromotionNewYear.Instance.GetPreOpenLeftTime();
+		if (leftSeconds > 0)
 		{
-			if (_lastTimeLeft != i32_leftTime)
+			if (_lastTimeLeft != leftSeconds)
 			{
-				_textTimeLeft.text = UserInfo.FormatUnlimitedTime (Mathf.Max (0, i32_leftTime));
-				_lastTimeLeft = i32_leftTime;
+				_textTimeLeft.text = UserInfo.FormatUnlimitedTime (Mathf.Max (0, leftSeconds));
+				_lastTimeLeft = leftSeconds;
 			}
 		}
 		else

@@ -145,8 +145,7 @@ public class PromotionChristmas : IPromotion, MTPurchaseManagerPurchaseListener
         IsOpen = GetGiftLeftTime() > 0;
         bool hasForceOpen = CheckToAutoPopup(checkPoint);
 
-        PromotionCheckResult result = new PromotionCheckResult(IsOpen, hasForceOpen);
-        return result;
+        return new PromotionCheckResult(IsOpen, hasForceOpen);
     }
 
     /// <summary>

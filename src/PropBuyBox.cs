@@ -30,7 +30,7 @@ public class PropBuyBox : PopupPanel
             string id = UserModel.GetSystemId((SysteItemType)_propPayItem.type, _propPayItem.id);
             user.ReduceCash(_propPayItem.price, UseCashSourceType.PropBuy, id.ToString());
             // Type 1 is a start prop; any other type is given as an in-game prop.
-            if (_propPayItem.type == 1)
+            if (_propPayItem.type == PropItem.TYPE_START_PROP)
             {
                 user.AddStartProp((StartPropType)_propPayItem.id, _propPayItem.num, TrackGotSource.PropBuyBox);
             }
@@ -82,7 +82,7 @@ public class PropBuyBox : PopupPanel
         LangConfig lang = LangConfig.Current;
 
         buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price, 6);
-        if (_info.type == 1)
+        if (_info.type == PropItem.TYPE_START_PROP)
         {
             StartPropType itemId = (StartPropType)_info.id;
             icon.sprite = AssetUtility.CreateStartPropImage(itemId);
@@ -90,7 +90,7 @@ public class PropBuyBox : PopupPanel
             titleText.SetProp(itemId);
             buyName.SetProp(itemId);
         }
-        else if (_info.type == 2)
+        else if (_info.type == PropItem.TYPE_GAME_PROP)
         {
             PropsType itemId = (PropsType)_info.id;
             icon.sprite = AssetUtility.CreateGamePropImage(itemId);
