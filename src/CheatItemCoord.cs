@@ -68,11 +68,11 @@ public class CheatItemCoord : MonoBehaviour
         }
 
         ///--- 绘制
-        List<List<CellModel>> array = LevelController.Current.currGridView.model.cells;
+        List<List<CellModel>> cells = LevelController.Current.currGridView.model.cells;
 
-        foreach (var process in array)
+        foreach (var row in cells)
         {
-            foreach (CellModel model in process)
+            foreach (CellModel model in row)
             {
                 if (model == null)
                 {

@@ -396,8 +396,7 @@ public class CheatPanel : PopupPanel
         // Example: seconds = 28800 gives 1970/01/01 00:00:00, because the offset is −28800
         // seconds.
         DateTime timeNow = startTime.AddSeconds(seconds + TIME_ZONE_OFFSET_AMARICAN_UTC_IN_SECONDS);
-        var parsed = timeNow.ToString("yyyy/MM/dd HH:mm:ss");
-        return parsed;
+        return timeNow.ToString("yyyy/MM/dd HH:mm:ss");
     }
     private void RefreshTime(long time)
     {
@@ -450,11 +449,10 @@ public class CheatPanel : PopupPanel
         int currConfVersion = GameConfig.Instance.confVersion;
         // Green means no local group override is stored (−1). Red means a manual group set through
         // SET_GROUP is in effect.
-        string color1 = (readGroup == -1) ? "green" : "red";
+        string groupColor = (readGroup == -1) ? "green" : "red";
         // Red flags a loaded config version that differs from the one expected for this group.
-        string color2 = (groupConfVersion == currConfVersion) ? "green" : "red";
-        string str2 = "Group: <color=" + color1 + ">" + groupId + "</color>/<color=" + color2 + ">" + currConfVersion + "</color>";
-        _groupId.text = str2;
+        string versionColor = (groupConfVersion == currConfVersion) ? "green" : "red";
+        _groupId.text = "Group: <color=" + groupColor + ">" + groupId + "</color>/<color=" + versionColor + ">" + currConfVersion + "</color>";
 
         UpdateSeedInfo();
 
@@ -508,7 +506,7 @@ public class CheatPanel : PopupPanel
     {
         // The template button is cloned and switched on, so the template itself can stay inactive
         // in the hierarchy.
-        GameObject tf = (GameObject)Instantiate(_cheatButton);
+        GameObject tf = Instantiate(_cheatButton);
         tf.SetActive(true);
         Button bt = tf.GetComponent<Button>();
         Text t = bt.transform.GetChild(0).gameObject.GetComponent<Text>();
@@ -650,9 +648,9 @@ public class CheatPanel : PopupPanel
                     string goName = _inputField.text;
                     if (goName != string.Empty)
                     {
-                        GameObject go2 = GameObject.Find(goName);
-                        if (go2 != null)
-                        { go2.SetActive(true); }
+                        GameObject foundObject = GameObject.Find(goName);
+                        if (foundObject != null)
+                        { foundObject.SetActive(true); }
                     }
                 }
                 break;
@@ -661,9 +659,9 @@ public class CheatPanel : PopupPanel
                     string goName = _inputField.text;
                     if (goName != string.Empty)
                     {
-                        GameObject go2 = GameObject.Find(goName);
-                        if (go2 != null)
-                        { go2.SetActive(false); }
+                        GameObject foundObject = GameObject.Find(goName);
+                        if (foundObject != null)
+                        { foundObject.SetActive(false); }
                     }
                 }
                 break;
@@ -907,7 +905,7 @@ public class CheatPanel : PopupPanel
                 break;
             case SET_NOTIFICATION:
                 {
-                    int delay2 = 10;
+                    int delaySeconds = 10;
                     string message = MiscUtils.DecodeUTF16(_inputField.text);
                     // The last space splits the message from a trailing delay in seconds. Example:
                     // "Hello there 30" becomes "Hello there" after 30 s. Without a numeric tail,
@@ -921,12 +919,12 @@ public class CheatPanel : PopupPanel
                         int seconds;
                         if (int.TryParse(delayText, out seconds))
                         {
-                            delay2 = seconds;
+                            delaySeconds = seconds;
                             message = message.Substring(0, split);
                         }
                     }
 
-                    NotificationManager.Instance.ScheduleLocalNotification(-1, message, delay2);
+                    NotificationManager.Instance.ScheduleLocalNotification(-1, message, delaySeconds);
                     OnClose();
                 }
                 break;
@@ -1053,12 +1051,12 @@ public class CheatPanel : PopupPanel
                 }
             case SET_PLAY_TIMES:
                 {
-                    int time2 = 0;
-                    int.TryParse(_inputField.text, out time2);
+                    int runNumber = 0;
+                    int.TryParse(_inputField.text, out runNumber);
                     // The input is the run number to play. PlayCount is stored one lower and
                     // clamped at 0. Example: input 3 gives PlayCount 2, and input 0 or junk gives
                     // 0.
-                    GameManager.Instance.CurrLevelStatus.PlayCount = Mathf.Max(0, time2 - 1);
+                    GameManager.Instance.CurrLevelStatus.PlayCount = Mathf.Max(0, runNumber - 1);
                     UpdateSeedInfo();
                     OnClose();
                     LevelController.Current.CheatRestart();
@@ -1069,21 +1067,21 @@ public class CheatPanel : PopupPanel
                 break;
             case SHOW_COORD:
                 {
-                    CheatItemCoord controller2 = UnityEngine.Object.FindObjectOfType<CheatItemCoord>();
+                    CheatItemCoord coordOverlay = UnityEngine.Object.FindObjectOfType<CheatItemCoord>();
                     // The first press creates the coordinate overlay over the grid root. Later
                     // presses only toggle it.
-                    if (controller2 == null)
+                    if (coordOverlay == null)
                     {
-                        controller2 = AssetUtility.InstantiatePrefab("Popup/CheatShowCoord").GetComponent<CheatItemCoord>();
+                        coordOverlay = AssetUtility.InstantiatePrefab("Popup/CheatShowCoord").GetComponent<CheatItemCoord>();
                         Transform levelTransform = UnityEngine.Object.FindObjectOfType<Grid>().transform.root;
                         // z = −20 places the overlay in front of the level.
-                        controller2.transform.position = new Vector3(levelTransform.position.x, levelTransform.position.y, -20);
+                        coordOverlay.transform.position = new Vector3(levelTransform.position.x, levelTransform.position.y, -20);
                         GridModel model = LevelController.Current.currGridView.model;
-                        controller2.Init(levelTransform.localScale.x, levelTransform.localScale.y, model.rowSpan, model.colSpan);
+                        coordOverlay.Init(levelTransform.localScale.x, levelTransform.localScale.y, model.rowSpan, model.colSpan);
                     }
                     else
                     {
-                        controller2.gameObject.SetActive(!controller2.gameObject.activeSelf);
+                        coordOverlay.gameObject.SetActive(!coordOverlay.gameObject.activeSelf);
                     }
                 }
                 break;
@@ -1446,14 +1444,14 @@ public class CheatPanel : PopupPanel
             {
                 string inputStr = _inputField.text; 
                 string[] inputPropStr = inputStr.Split(':');
-                int a = 1;
-                int b = 0;
+                int typeNumber = 1;
+                int durationSeconds = 0;
 
 
                 // Expected input is "type:seconds". Type 1 is Stripe, 2 is Square and 3 is
                 // ColorBomb. A negative number of seconds reduces the time. Any other wrong format
                 // shows the help text.
-                if (inputPropStr.Length != 2 || !int.TryParse(inputPropStr[0], out a) || !int.TryParse(inputPropStr[1], out b))
+                if (inputPropStr.Length != 2 || !int.TryParse(inputPropStr[0], out typeNumber) || !int.TryParse(inputPropStr[1], out durationSeconds))
                 {
                     AlertInfo info = new AlertInfo();
                     info.content = string.Format("\n举例：\n1:60为增加条纹炸弹1分钟\n2:1800为增加方炸弹三十分钟\n3:-60为减少彩虹炸弹一分钟\n");
@@ -1464,20 +1462,20 @@ public class CheatPanel : PopupPanel
                    
                     // A numeric type other than 1 to 3 falls back to Stripe.
                     StartPropType type = StartPropType.Stripe;
-                    if (a == 1)
+                    if (typeNumber == 1)
                     {
                         type = StartPropType.Stripe;
                     }
-                    else if (a == 2) {
+                    else if (typeNumber == 2) {
 
                         type = StartPropType.Square;
                     }
-                    else if (a == 3)
+                    else if (typeNumber == 3)
                     {
                         type = StartPropType.ColorBomb;
                     }
 
-                    SystemAwardItem startPropSmashAward = new SystemAwardItem(SysteItemType.UnlimitedStartProp, type, b);
+                    SystemAwardItem startPropSmashAward = new SystemAwardItem(SysteItemType.UnlimitedStartProp, type, durationSeconds);
                     GameManager.Instance.User.GetAward(startPropSmashAward, TrackGotSource.Cheat);
                     break;
                 }
@@ -1499,9 +1497,9 @@ public class CheatPanel : PopupPanel
                 var arg = _inputField.text;
                 if (string.IsNullOrEmpty(arg))
                 {
-                    AlertInfo info2 = new AlertInfo();
-                    info2.content = string.Format("请输入正确的点，格式是 两个被下划线连接的数字，例如：1_2");
-                    PopupPanelManager.Current.ShowAlert(PopupPanelType.Default, info2);
+                    AlertInfo alertInfo = new AlertInfo();
+                    alertInfo.content = string.Format("请输入正确的点，格式是 两个被下划线连接的数字，例如：1_2");
+                    PopupPanelManager.Current.ShowAlert(PopupPanelType.Default, alertInfo);
                 }
                 else
                 {
@@ -1516,9 +1514,9 @@ public class CheatPanel : PopupPanel
                     }
                     else
                     {
-                        AlertInfo info2 = new AlertInfo();
-                        info2.content = string.Format("请输入正确的点，格式是 两个被下划线连接的数字，例如：1_2");
-                        PopupPanelManager.Current.ShowAlert(PopupPanelType.Default, info2);
+                        AlertInfo alertInfo = new AlertInfo();
+                        alertInfo.content = string.Format("请输入正确的点，格式是 两个被下划线连接的数字，例如：1_2");
+                        PopupPanelManager.Current.ShowAlert(PopupPanelType.Default, alertInfo);
 
                     }
                     
@@ -1538,11 +1536,11 @@ public class CheatPanel : PopupPanel
     private void SetWishingTreeTapsCount()
     {
         string s = _inputField.text;
-        int wishingTapsCounte = Convert.ToInt32(s);
+        int tapsCount = Convert.ToInt32(s);
         // Only positive counts are applied. Non-numeric input throws from Convert.ToInt32.
-        if (wishingTapsCounte > 0)
+        if (tapsCount > 0)
         {
-            wishingTapsCount = wishingTapsCounte;
+            wishingTapsCount = tapsCount;
             // The extra visit flag is set only for the tree of the map currently shown.
             if (GameManager.Instance.User.CurrentMap == MapType.House)
             {

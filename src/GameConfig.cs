@@ -180,7 +180,7 @@ public class GameConfig : QuabeRex.Singleton<GameConfig>
         switch (type)
         {
             case ElementType.HoneyJar:
-                return 9;
+                return HONEYJAR_HONEY_COUNT;
             case ElementType.PopcornBucket:
             case ElementType.BubbleNozzle:
                 return 3;

@@ -118,7 +118,7 @@ public class GameManager : QuabeRex.Singleton<GameManager>, QuabeRex.MTCheatList
         // 初始化气泡对应资源路径
         BubbleExtension.RegisterBubbleResoucePath<ImaginationBubble>("Bubbles/" + "ImaginationBubble");
         BubbleExtension.RegisterBubbleResoucePath<SpeechBubble>("Bubbles/" + "SpeechBubble");
-        BubbleExtension.RegisterBubbleResoucePath<NoticeBubble>("Bubbles/" + "NoticeBubble"); ;
+        BubbleExtension.RegisterBubbleResoucePath<NoticeBubble>("Bubbles/" + "NoticeBubble");
 
         GameServerHelper gameServerHelper = gameObject.AddComponent<GameServerHelper>();
         gameServerHelper.signKey = "YOUR_SIGN_KEY";

@@ -192,7 +192,7 @@ public class GeneratorModel
         ec.subType = this.elementModels[idx].subType;
 
         // Bomb subtype 3 and fireworks are created with 2 hp.
-        if (ec.type == ElementType.Bomb && ec.subType == 3)
+        if (ec.type == ElementType.Bomb && ec.subType == (int)BombType.Square)
         {
             ec.hp = 2;
         }

@@ -51,7 +51,7 @@ public class HeadIcon : MonoBehaviour
         this.facebookId = facebookId;
 
         // Ids outside 1..15 fall back to avatar 0, so 16 or -3 both load "Avata0".
-        if (avataId <= 0 || avataId > 15)
+        if (avataId <= 0 || avataId > GameConfig.AVATAR_COUNT)
         {
             avataId = 0;
         }

@@ -27,7 +27,7 @@ public class HopDailyBonusModel
         {
             // Maps the ever-rising day counter onto days 1 to 5, e.g. dayIndex 7 gives (6 % 5) + 1
             // = 2.
-            return (dayIndex - 1) % 5 + 1;
+            return (dayIndex - 1) % CYCLE_COUNT + 1;
         }
     }
 
@@ -107,7 +107,7 @@ public class HopDailyBonusModel
         // Incremented after saving, so the achievement receives the next day's count.
         ++dayIndex;
 
-        Singleton<UnitySocial>.Instance.TryDailyBoundsIndexAchievement((dayIndex));
+        Singleton<UnitySocial>.Instance.TryDailyBoundsIndexAchievement(dayIndex);
     }
 
 	public void DeserializeFromJson(QuabeRex.Utils.MTJSONObject curJson)

@@ -359,8 +359,7 @@ public partial class HopEnvController : MonoBehaviour {
     public void ChangeMap(string mapName, System.Action callBack = null)
     {
 		QuabeRex.Singleton<GameManager>.Instance.MapChangeActionType = TrackChangeMapActionType.MapChange;
-    	Type tmpType = typeof(MapType);
-    	MapType tmpMapType = (MapType) Enum.Parse(tmpType, mapName);
+    	MapType tmpMapType = (MapType) Enum.Parse(typeof(MapType), mapName);
     	GotoMap(callBack, tmpMapType);
     }
 

@@ -254,14 +254,14 @@ public partial class HopEnvController : MonoBehaviour
         MapEnviromentObject focusObj = null;
         if (isFurniture)
         {
-			if((!PreviewFurniture(isFurniture, skins, callBack, trackSource, out focusObj)))
+			if(!PreviewFurniture(isFurniture, skins, callBack, trackSource, out focusObj))
             {
                 return false;
             }
         }
         else
         {
-			if((!PreviewNonFurniture(isFurniture, skins, callBack, trackSource, out focusObj)))
+			if(!PreviewNonFurniture(isFurniture, skins, callBack, trackSource, out focusObj))
             {
                 return false;
             }	
@@ -372,7 +372,7 @@ public partial class HopEnvController : MonoBehaviour
                         callBack();
                 };
                 PopupPanelManager.Current.ShowAlert(PopupPanelType.Default, info, AlertType.YesAndNo);
-                return false;;
+                return false;
             }
             // Every target object must exist and already show a skin. Otherwise the preview is
             // aborted with a lock alert. Dictionary.Add throws if two skins map to the same

@@ -19,7 +19,7 @@ public class HopUIDailyBonus : PopupPanel {
 	SkeletonGraphic _boxAnimation;
 
 	[SerializeField]
-	HopUIDailyBonusCell[] _cells = new HopUIDailyBonusCell[5];
+	HopUIDailyBonusCell[] _cells = new HopUIDailyBonusCell[HopDailyBonusModel.CYCLE_COUNT];
 
 	int dayIndex;
 	int dayIndexInCycle;
@@ -64,7 +64,7 @@ public class HopUIDailyBonus : PopupPanel {
 
 		_boxAnimation = go.GetComponentInChildren<SkeletonGraphic>();
 		// dayIndexInCycle counts from 1; the value 5 marks the last day of the cycle.
-		_boxAnimation.Skeleton.SetSkin(Singleton<GameManager>.Instance.User.dailybonus.dayIndexInCycle == 5 ? SKIN_2 : SKIN_1);
+		_boxAnimation.Skeleton.SetSkin(Singleton<GameManager>.Instance.User.dailybonus.dayIndexInCycle == HopDailyBonusModel.CYCLE_COUNT ? SKIN_2 : SKIN_1);
 	}
 
 	public void ClosePanel()
@@ -140,7 +140,7 @@ public class HopUIDailyBonus : PopupPanel {
 	/// dayIndexInCycle 3 gives days 1–2 opened, day 3 selected and days 4–5 closed.
 	/// </summary>
 	public void RefreshCells(){
-		for (int i = 0; i < 5; ++i) {
+		for (int i = 0; i < HopDailyBonusModel.CYCLE_COUNT; ++i) {
 			if (i < Singleton<GameManager>.Instance.User.dailybonus.dayIndexInCycle - 1) {
 				_cells [i].SetState (HopUIDailyBonusCell.State.Opened);
 			} else if (i == Singleton<GameManager>.Instance.User.dailybonus.dayIndexInCycle - 1) {

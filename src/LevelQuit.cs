@@ -56,17 +56,17 @@ public class LevelQuit : PopupPanel
     /// </summary>
     private bool TryShowToastBeforeQuit()
     {
-        GuitarStreakActivityController controller = Singleton<ActivityManager>.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak, false);
+        GuitarStreakActivityController guitarStreakController = Singleton<ActivityManager>.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak, false);
         // Only warns when the event can still award in this level and there is a streak to lose; a
         // zero streak quits straight away.
-        if (Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.DailyEvent_GuitarStreak, Singleton<GameManager>.Instance.CurrLevelStatus) && (controller != null) && (controller.GetStreakCount(true) > 0))
+        if (Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.DailyEvent_GuitarStreak, Singleton<GameManager>.Instance.CurrLevelStatus) && (guitarStreakController != null) && (guitarStreakController.GetStreakCount(true) > 0))
         {
             GuitarStreakPomptAddFive.quitSource = GuitarStreakPomptAddFive.QuitSource.QuitWithMove;
             PopupPanelManager.Current.ShowGuitarStreakPomptAddFive();
             return true;
         }
-        LuckyStreakActivityController controller2 = Singleton<ActivityManager>.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak, false);
-        if (Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.DailyEvent_LuckyStreak, Singleton<GameManager>.Instance.CurrLevelStatus) && (controller2 != null) && (controller2.GetStreakCount(true) > 0))
+        LuckyStreakActivityController luckyStreakController = Singleton<ActivityManager>.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak, false);
+        if (Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.DailyEvent_LuckyStreak, Singleton<GameManager>.Instance.CurrLevelStatus) && (luckyStreakController != null) && (luckyStreakController.GetStreakCount(true) > 0))
         {
             LuckyStreakPomptAddFive.quitSource = LuckyStreakPomptAddFive.QuitSource.QuitWithMove;
             PopupPanelManager.Current.ShowLuckyStreakPomptAddFive();
@@ -85,16 +85,16 @@ public class LevelQuit : PopupPanel
             PopupPanelManager.Current.ShowBakeEventLevelQuitConfirm();
             return true;
         }
-        SnowBallActivityController controller3 = Singleton<ActivityManager>.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent, false);
-        if ((((controller3 != null) && Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.SnowballEvent, Singleton<GameManager>.Instance.CurrLevelStatus)) && (controller3 != null)) && (controller3.GetSnowLevel(true) > 0))
+        SnowBallActivityController snowBallController = Singleton<ActivityManager>.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent, false);
+        if ((((snowBallController != null) && Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.SnowballEvent, Singleton<GameManager>.Instance.CurrLevelStatus)) && (snowBallController != null)) && (snowBallController.GetSnowLevel(true) > 0))
         {
             SnowBallPomptAddFive.quitSource = SnowBallPomptAddFive.QuitSource.QuitWithMove;
             PopupPanelManager.Current.ShowSnowBallPomptAddFive();
             return true;
         }
-        TimeLimitedDecorActivityController controller4 = Singleton<ActivityManager>.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor, false);
+        TimeLimitedDecorActivityController decorController = Singleton<ActivityManager>.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor, false);
         // The decor event warns only if this level has earned inspiration so far.
-        if ((((controller4 != null) && Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.TimeLimitedDecor, Singleton<GameManager>.Instance.CurrLevelStatus)) && (controller4 != null)) && (LevelController.Current.levelLog.inspiration > 0))
+        if ((((decorController != null) && Singleton<ActivityManager>.Instance.IsCanGetAwardsInLevel(ActivityType.TimeLimitedDecor, Singleton<GameManager>.Instance.CurrLevelStatus)) && (decorController != null)) && (LevelController.Current.levelLog.inspiration > 0))
         {
             TimeLimitedDecoAddFive.quitSource = TimeLimitedDecoAddFive.QuitSource.QuitWithMove;
             PopupPanelManager.Current.ShowTimeLimitedDecoAddFive();

@@ -387,14 +387,14 @@ public class LevelRobot : MonoBehaviour
 
     private List<CellModel> GetTriggerBombs()
     {
-        var level = LevelController.Current.currGridView.model;
-        List<CellModel> aunts = new List<CellModel>();
+        var grid = LevelController.Current.currGridView.model;
+        List<CellModel> bombs = new List<CellModel>();
         // Range bounds are inclusive.
-        for (int i = level.range.minRow; i <= level.range.maxRow; ++i)
+        for (int i = grid.range.minRow; i <= grid.range.maxRow; ++i)
         {
-            for (int j = level.range.minCol; j <= level.range.maxCol; ++j)
+            for (int j = grid.range.minCol; j <= grid.range.maxCol; ++j)
             {
-                CellModel cell = level.cells[i][j];
+                CellModel cell = grid.cells[i][j];
                 bool isBomb = cell != null && cell.HasElement() && cell.element.type == ElementType.Bomb && !cell.element.isColorBomb;
                 if (!isBomb || cell.HasObstacle())
                 {
@@ -402,17 +402,17 @@ public class LevelRobot : MonoBehaviour
                 }
                 if (!cell.HasCurtain || cell.Curtain.isOpen)
                 {
-                    aunts.Add(cell);
+                    bombs.Add(cell);
                 }
             }
         }
         //若是没有则走权重。
-        aunts.Sort((p1, p2) =>
+        bombs.Sort((p1, p2) =>
         {
             // Highest weight first, so the caller triggers bombCells[0].
             return p2.weight - p1.weight;
         });
-        return aunts;
+        return bombs;
     }
     #endregion
 

@@ -43,8 +43,7 @@ public class LevelSetConfig
 
     public void Init()
     {
-        string confName = LevelSetConfEnumsFileEnum.LevelSetConf.ToString();
-        Dictionary<string, MTJSONObject> rows = GameConfig.Instance.GetConfigDic(confName);
+        Dictionary<string, MTJSONObject> rows = GameConfig.Instance.GetConfigDic(LevelSetConfEnumsFileEnum.LevelSetConf.ToString());
         if (rows == null)
         {
             MTDebug.LogError("LevelSetConfig::Init: Config is null.");

@@ -104,8 +104,7 @@ public class LevelTopBar : MonoBehaviour
 
     public GameObject GetMovesPanel()
     {
-        GameObject res = movesPanel.gameObject;
-        return res;
+        return movesPanel.gameObject;
     }
 
     /// <summary>
@@ -386,21 +385,21 @@ public class LevelTopBar : MonoBehaviour
         var prefabPath = string.Format("LevelProgress/{0}", type);
         // The loaded asset is used as a template and a second instance is parented under
         // _progressTrans.
-        GameObject prfb = AssetUtility.InstantiatePrefab(prefabPath, true, true, false);
-        var go = GameObject.Instantiate(prfb, _progressTrans);
+        GameObject template = AssetUtility.InstantiatePrefab(prefabPath, true, true, false);
+        var go = GameObject.Instantiate(template, _progressTrans);
         go.transform.localPosition = Vector3.zero;
         progressIcon = go.GetComponent<SkeletonGraphic>();
     }
 
     private int GetProgress(int max)
     {
-        var targerts = LevelController.Current.level.targets;
+        var targets = LevelController.Current.level.targets;
         var numReq = 0;
         var numEli = 0;
-        for (var i = 0; i < targerts.Count; ++i)
+        for (var i = 0; i < targets.Count; ++i)
         {
-            numEli += targerts[i].numElim;
-            numReq += targerts[i].numReq;
+            numEli += targets[i].numElim;
+            numReq += targets[i].numReq;
         }
         // Float division floors the share of collected items onto 0..max; with max
         // 2, 7 of 10 required gives floor(1.4) = 1, and the Min caps overshoot when more are
@@ -495,10 +494,10 @@ public class LevelTopBar : MonoBehaviour
         // updates come in.
         if (_isShowingArrivedMove) return;
         Vector2 movePanelPos = GetMovesPanelPos();
-        Vector2 postion = EffectController.Current.uiEffectsHolder.transform.InverseTransformPoint(movePanelPos);
+        Vector2 position = EffectController.Current.uiEffectsHolder.transform.InverseTransformPoint(movePanelPos);
         var effectName = "Effects/Particle/number/arrived_number";
         float lifeTime = 1.2f;
-        EffectController.Current.ShowEffectAndDestroy(effectName, postion, 0, lifeTime, 1, EffectController.Current.uiEffectsHolder);
+        EffectController.Current.ShowEffectAndDestroy(effectName, position, 0, lifeTime, 1, EffectController.Current.uiEffectsHolder);
         _isShowingArrivedMove = true;
         gameObject.RunActions(new MTDelayTime(lifeTime), new MTCallFunc(() => { _isShowingArrivedMove = false; }));
     }

@@ -147,7 +147,7 @@ public class LoadingTips : MonoBehaviour
                 int skinChangedTimes = user.loadingTipsStatus.SkinChangedTimes;
                 // 72000 per package; the skin changes again once PlayTime goes past
                 // SkinChangedTimes times this amount.
-                int packageMinutes = 60 * 60 * 20;
+                int packageSeconds = 60 * 60 * 20;
 
                 if (sceneType == SceneType.LevelScene && levelStatus.PlayCount == 0)
                 {
@@ -155,7 +155,7 @@ public class LoadingTips : MonoBehaviour
                     user.loadingTipsStatus.SkinIndex = skinIndex;
                     user.loadingTipsStatus.SkinChangedTimes = 1;
                 }
-                else if (sceneType == SceneType.LevelScene && levelStatus.PlayTime > skinChangedTimes * packageMinutes)
+                else if (sceneType == SceneType.LevelScene && levelStatus.PlayTime > skinChangedTimes * packageSeconds)
                 {
                     skinIndex = GetRandomSkinIndex(skinIndex);
                     user.loadingTipsStatus.SkinIndex = skinIndex;
@@ -163,7 +163,7 @@ public class LoadingTips : MonoBehaviour
                     // Raises SkinChangedTimes until it covers PlayTime, for at most 100 steps. If
                     // the cap is reached, PlayTime and the counter both reset.
                     int count = 100;
-                    while (count-- > 0 && skinChangedTimes * packageMinutes < levelStatus.PlayTime)
+                    while (count-- > 0 && skinChangedTimes * packageSeconds < levelStatus.PlayTime)
                     {
                         skinChangedTimes++;
                     }

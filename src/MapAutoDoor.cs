@@ -54,9 +54,9 @@ public class MapAutoDoor : MonoBehaviour
                 _temp.Add(collider);
             }
         }
-        foreach (Collider collider2 in _temp)
+        foreach (Collider collider in _temp)
         {
-            _charactors.Remove(collider2);
+            _charactors.Remove(collider);
         }
         // Door animations are triggered only when the count changes, not on every physics step.
         if (_lastCharactorsCount != count)

@@ -39,9 +39,9 @@ public class MapAutoDoorForSpine : MonoBehaviour
                 _temp.Add(collider);
             }
         }
-        foreach (Collider collider2 in _temp)
+        foreach (Collider collider in _temp)
         {
-            _charactors.Remove(collider2);
+            _charactors.Remove(collider);
         }
         if (_lastCharactorsCount != count)
         {

@@ -20,8 +20,7 @@ public class MapBuildingInfoObject : MonoBehaviour
     void Awake()
     {
         id = gameObject.name;
-        EventTriggerListener listener = EventTriggerListener.Get(gameObject);
-        listener.onClick += this.OnClick;
+        EventTriggerListener.Get(gameObject).onClick += this.OnClick;
         EventManager.RegisterEvent(UIBoxOverlay.UIBoxOverlayInfoChangedEvent, OnUIBoxOverlayInfoChangedEvent);
         EventManager.RegisterEvent<HopEnvStatus>(HopEnvController.StatusUpdateEvent, OnHopEnvStatusChanged);
         ModelBinder.BindProp(ModelPropKey.UserTask.ToString(), OnUserTaskChanged);

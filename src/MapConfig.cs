@@ -84,10 +84,8 @@ public class MapConfig
     /// </summary>
     public static MapType Str2MapType(string mapName)
     {
-        Type type = typeof(MapType);
         // Enum.Parse throws on an unknown name, and it is case-sensitive.
-        MapType mapType = (MapType)System.Enum.Parse(type, mapName);
-        return mapType;
+        return (MapType)System.Enum.Parse(typeof(MapType), mapName);
     }
     #endregion
 }

@@ -172,35 +172,35 @@ public class MapWishingTree : MapEnviromentObject
         CurTree.SetFlyRibbonAnimation(_targetRibbon.Find("Ribbon").GetComponent<SpriteRenderer>().sprite.name);
         CurTree.SetFlyNodeVisiable(true);
 
-        CurveTemplate _flyCurve = AssetUtility.CreateCurveTemplate("Sidai_flying");
+        CurveTemplate flyCurve = AssetUtility.CreateCurveTemplate("Sidai_flying");
         if (CurTree.flyNode == null)
         {
             MTDebug.LogError("flyNode为空！！curTree.name : " + CurTree.name);
             return;
         }
-        _flyCurve.target = CurTree.flyNode;
+        flyCurve.target = CurTree.flyNode;
         // The target is taken into the fly node's parent space so the curve distances are local
         // offsets from its current position.
-        Vector3 to = _flyCurve.target.parent.InverseTransformPoint(_targetRibbon.position);
-        _flyCurve.info.distanceX = to.x - _flyCurve.target.localPosition.x;
-        _flyCurve.info.distanceY = to.y - _flyCurve.target.localPosition.y;
-        _flyCurve.info.distanceZ = to.z - _flyCurve.target.localPosition.z;
-        _flyCurve.info.scaleX = 1f;
-        _flyCurve.info.scaleY = 1f;
-        _flyCurve.info.path = -1;
+        Vector3 to = flyCurve.target.parent.InverseTransformPoint(_targetRibbon.position);
+        flyCurve.info.distanceX = to.x - flyCurve.target.localPosition.x;
+        flyCurve.info.distanceY = to.y - flyCurve.target.localPosition.y;
+        flyCurve.info.distanceZ = to.z - flyCurve.target.localPosition.z;
+        flyCurve.info.scaleX = 1f;
+        flyCurve.info.scaleY = 1f;
+        flyCurve.info.path = -1;
         // Subtracts the 60 degrees already set by ResetFlyRibbonTrans, then wraps into (-180,
         // 180], e.g. 30 becomes -30 and 250 becomes -170.
-        float f = _targetRibbon.Find("Ribbon").localRotation.eulerAngles.z - 60f;
+        float f = _targetRibbon.Find("Ribbon").localRotation.eulerAngles.z - MapWishingTreeItem.ROTATION_FORM_ANIM;
         f %= 360f; f += 360f; f %= 360f;
         if(f > 180f)
         {
             f -= 360f;
         }
-        _flyCurve.info.rotationZ = (int)f;
-        _flyCurve.isExecute = true;
+        flyCurve.info.rotationZ = (int)f;
+        flyCurve.isExecute = true;
         // By the time the curve ends, the tree or target may have been cleared by a refresh, so
         // each reference is checked before use.
-        _flyCurve.endCallBack += delegate ()
+        flyCurve.endCallBack += delegate ()
         {
             if (_targetRibbon == null) {
                 MTDebug.LogError("_targetRibbon is null");
@@ -214,12 +214,12 @@ public class MapWishingTree : MapEnviromentObject
                 MTDebug.LogError("CurTree.ribbonNeadToShow is null");
                 return;
             }
-            if (_flyCurve == null)
+            if (flyCurve == null)
             {
                 MTDebug.LogError("_flyCurve is null!");
                 return;
             }
-            _flyCurve.target.position = _targetRibbon.position;
+            flyCurve.target.position = _targetRibbon.position;
             CurTree.ShowRibbon();
             // Clearing the target stops LateUpdate from starting the flight again.
             _targetRibbon = null;

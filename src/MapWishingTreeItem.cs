@@ -27,17 +27,17 @@ public class MapWishingTreeItem : MonoBehaviour
         GameObject obj = GameObject.Find("HopEnv/IsDoorwayPrefab/IsDoorwayObjects/IMEntranceSandCastle/Skins/" + bonesPath);
         int objCount = obj.transform.childCount;
         int count = ribbons.Length;
-        Transform[] chiArr = new Transform[count];
+        Transform[] oldRibbons = new Transform[count];
         for (int i = 0; i < count; i++)
         {
-            chiArr[i] = ribbons[i];
+            oldRibbons[i] = ribbons[i];
         }
         ribbons = new Transform[count + objCount];
         for (int i = 0; i < ribbons.Length; i++)
         {
             if(i < count)
             {
-                ribbons[i] = chiArr[i];
+                ribbons[i] = oldRibbons[i];
             }
             else
             {

@@ -20,9 +20,7 @@ public class OrderActionDailyBonus : IOrderAction {
     {
         if(Singleton<GameManager>.Instance.CurrSceneType == SceneType.MapScene)
         {
-            HopEnvController hopEnvController = HopEnvController.Current;
-            HopEnvStatus status = hopEnvController.Status;
-            if (status != HopEnvStatus.Normal)
+            if (HopEnvController.Current.Status != HopEnvStatus.Normal)
                 return false;
         }
 

@@ -9,7 +9,7 @@ public struct RoundData
     public RoundType roundType;
     public long roundTime;
     public int subId;
-};
+}
 
 /// <summary>
 /// State is pinned to 0.

@@ -128,15 +128,15 @@ public class ShuffleCmd : BaseCommand
                 // Checks the captured obj, not obj1; both refer to the same element.
                 if (obj == null)
                     return;
-                var c1 = (Element)obj1;
-                c1.transform.localRotation = Quaternion.Euler(Vector3.zero);
-                c1.ResetPosition();
-                c1.SetSortingLayer("Default");
-                c1.SetSortingOrder(0);
-                c1.SetChildLayerAndOrder("Default", 0);
-                if (c1.isGridMasked)
+                var element = (Element)obj1;
+                element.transform.localRotation = Quaternion.Euler(Vector3.zero);
+                element.ResetPosition();
+                element.SetSortingLayer("Default");
+                element.SetSortingOrder(0);
+                element.SetChildLayerAndOrder("Default", 0);
+                if (element.isGridMasked)
                 {
-                    LevelController.Current.gridMask.MaskGameObject(c1.gameObject);
+                    LevelController.Current.gridMask.MaskGameObject(element.gameObject);
                 } 
             }, obj);
 

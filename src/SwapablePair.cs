@@ -203,8 +203,7 @@ public class SwapablePair
         {
             // Encodes the pair as max*2+min. Example: combos 8 and 4 give 20. The result is used
             // as a SwapType value as is.
-            int type = ((maxCombo << 1) + minCombo);
-            return (SwapType)type;
+            return (SwapType)((maxCombo << 1) + minCombo);
         }
     }
 

@@ -393,7 +393,7 @@ public class UILevelReward : PopupPanel
         else if (GameManager.Instance.CurrLevelStatus.IsBeachActivityLevel())
         {
             // Beach levels reuse a serialized spine rather than loading one.
-            starAwardSpine = starAwardSpine3; ;
+            starAwardSpine = starAwardSpine3;
 
             curState = UIRewardState.ScreenInBonus;
 

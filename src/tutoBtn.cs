@@ -256,14 +256,14 @@ public class tutoBtn : MonoBehaviour
         {
             // This absolute world position overrides the anchored offset set above, but posOffset
             // is still added afterwards.
-            Vector3 originPos2 = rt.position;
-            rt.position = new Vector3(originPos2.x, _newPosY, originPos2.z);
+            Vector3 worldPos = rt.position;
+            rt.position = new Vector3(worldPos.x, _newPosY, worldPos.z);
         }
 
         if (posOffset != 0f)
         {
-            Vector2 temp2 = rt.anchoredPosition;
-            rt.anchoredPosition = new Vector2(temp2.x, temp2.y + height * (posOffset / BIGGER_SCALE));
+            Vector2 anchoredPos = rt.anchoredPosition;
+            rt.anchoredPosition = new Vector2(anchoredPos.x, anchoredPos.y + height * (posOffset / BIGGER_SCALE));
         }
 
         if (BottomPanel.activeSelf && panel != null)
@@ -427,7 +427,7 @@ public class tutoBtn : MonoBehaviour
     {
         Sprite sprite = AssetUtility.CreateTutorImage(tutorName);
         if (sprite != null)
-            if (this.SourceImge != (UnityEngine.Object)null)
+            if (this.SourceImge != null)
                 this.SourceImge.GetComponent<Image>().sprite = sprite;
     }
 
