@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offer panel for the tea bundle. It is filled from the DiamondPayItem passed as panel data and
-/// listens to its own purchase callbacks; its Purchase is in CombinationTeaSaleActivityMainUI.2.cs.
+/// listens to its own purchase callbacks; its Purchase is in CombinationTeaSaleActivityMainUI.Purchase.cs.
 /// </summary>
 public partial class CombinationTeaSaleActivityMainUI : PopupPanel, QuabeRex.Purchase.MTPurchaseManagerPurchaseListener
 {

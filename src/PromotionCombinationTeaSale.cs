@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Single shared instance linking the Combination_Tea_Sale activity to the promotion system. The
 /// pay item is cached in _gift only while the activity has Started and the tea bundle is unbought.
-/// Its OpenLevel is in PromotionCombinationTeaSale.2.cs.
+/// Its OpenLevel is in PromotionCombinationTeaSale.OpenLevel.cs.
 /// </summary>
 public partial class PromotionCombinationTeaSale : IPromotion
 {
