@@ -72,7 +72,7 @@ public abstract class ActivityMapPlayBtnDeco : MonoBehaviour
 				{
 					if (_gameObjectNormal == null && _prefab != null)
 					{
-						_gameObjectNormal = Object.Instantiate(_prefab) as GameObject;
+						_gameObjectNormal = Object.Instantiate(_prefab);
 					}
 					if (_gameObjectNormal != null)
 					{
@@ -92,7 +92,7 @@ public abstract class ActivityMapPlayBtnDeco : MonoBehaviour
 				{
 					if (_gameObjectBonus == null && _prefab != null)
 					{
-						_gameObjectBonus = Object.Instantiate(_prefab) as GameObject;
+						_gameObjectBonus = Object.Instantiate(_prefab);
 					}
 					if (_gameObjectBonus != null)
 					{

@@ -99,8 +99,7 @@ public abstract class AdsButton : MonoBehaviour
 
     public virtual bool CheckVisible()
     {
-        bool bRes = CheckVisibleInner();
-        return bRes;
+        return CheckVisibleInner();
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ public class AdsButtonTaskReward : AdsButton
 			QuabeRex.Singleton<GameManager>.Instance.User.videoAdsModel.remainCountTask--;
 			// Holds back the balance display with the largest float delay, so the counter does not
 			// jump; the coin fly calls ClearDelayValues to release it.
-			UserInfo.Current.goldPropertyView.AddDelayInfo(3.40282347E+38f, VideoAdsConfig.Current.taskCoinsReward, false);
+			UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, VideoAdsConfig.Current.taskCoinsReward, false);
 			QuabeRex.Singleton<GameManager>.Instance.User.AddCash(VideoAdsConfig.Current.taskCoinsReward, TrackGotSource.VideoAds);
 			TrackReward();
 			_boxContainer.DelayPlayCoinAnim();

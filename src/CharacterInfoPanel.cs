@@ -70,14 +70,14 @@ public class CharacterInfoPanel : PopupPanel
                         continue;
                     }
                     string funFactTextKey = funFactItem.text;
-                    string probablyChangeFunFact = langConfig.GetLangByKey(funFactTextKey);
+                    string funFactText = langConfig.GetLangByKey(funFactTextKey);
 
                     var tempFunFact = funFact;
                     // The first fact reuses the template and later ones are clones of it under the
                     // same parent, with rotation, scale and z reset.
                     if (i > 0)
                     {
-                        var clone = (GameObject) Instantiate(funFact);
+                        var clone = Instantiate(funFact);
                         clone.transform.SetParent(funFact.transform.parent);
                         clone.transform.localPosition = new Vector3(clone.transform.localPosition.x,
                                                                     clone.transform.localPosition.y, 0);
@@ -86,7 +86,7 @@ public class CharacterInfoPanel : PopupPanel
                         tempFunFact = clone;
                     }
 
-                    tempFunFact.GetComponentInChildren<Text>().text = probablyChangeFunFact;
+                    tempFunFact.GetComponentInChildren<Text>().text = funFactText;
                 }
             }
             else

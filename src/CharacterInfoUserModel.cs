@@ -129,12 +129,12 @@ public class CharacterInfoUserModel : IDataModel
             
             // Each remaining key is a character id and its value holds that character's fun fact
             // list and notice flag.
-            var energer = jsonData.dict.GetEnumerator();
-            while (energer.MoveNext())
+            var enumerator = jsonData.dict.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                string cId = energer.Current.Key;
+                string cId = enumerator.Current.Key;
                 CharacterItemModel item = new CharacterItemModel(_userModel, cId, false);
-                item.DeserializeFromJson(energer.Current.Value, type);
+                item.DeserializeFromJson(enumerator.Current.Value, type);
                 _unlockedCharacters.Add(cId, item);
             }
 

@@ -28,7 +28,6 @@ public class FoamCornerItemChecker : CornerItemChecker
         // The id is appended directly to the prefab name, so a Foam{id} prefab must exist for each
         // id used.
         string path = "Level/Foam/Foam" + id;
-        GameObject foam = AssetUtility.InstantiatePrefab(path, true, true);
-        return foam;
+        return AssetUtility.InstantiatePrefab(path, true, true);
     }
 }

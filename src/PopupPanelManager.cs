@@ -282,8 +282,7 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
 
     PopupPanelAnimInfo CreateDefaultPopupPanelAnimInfo<T>()
     {
-        Type type = typeof(T);
-        return CreateDefaultPopupPanelAnimInfo(type);
+        return CreateDefaultPopupPanelAnimInfo(typeof(T));
     }
 
     /// <summary>
@@ -1274,16 +1273,16 @@ public class PopupPanelManager : MonoBehaviour ,UICacheInfo, IEscape
             {
                 type = tmpLevelStatus.GetStartBoxType();
             }
-            PopupPanelAnimInfo info2 = CreateDefaultPopupPanelAnimInfo(type);
+            PopupPanelAnimInfo startBoxInfo = CreateDefaultPopupPanelAnimInfo(type);
             // Overrides the default trackV1 from the type table, so every start box type is
             // tracked as StartBox or RetryStartBox.
-            info2.trackV1 = isRetry ? PopupPanelType.RetryStartBox : PopupPanelType.StartBox;
-            info2.data = data;
-            info2.wayType = wayType;
-            info2.onLoadDone = onLoadDone;
+            startBoxInfo.trackV1 = isRetry ? PopupPanelType.RetryStartBox : PopupPanelType.StartBox;
+            startBoxInfo.data = data;
+            startBoxInfo.wayType = wayType;
+            startBoxInfo.onLoadDone = onLoadDone;
             // Static flag set before ShowBox so the start box can read it when shown.
             LevelStartBase.IsRetry = isRetry;
-            ShowBox(info2);
+            ShowBox(startBoxInfo);
         }
     }
 

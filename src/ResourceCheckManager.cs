@@ -80,9 +80,9 @@ public class ResourceCheckManager : Singleton<ResourceCheckManager>
         // The spec is split on '|'. A first field of "0" means the texture belongs only to the
         // map, and the last field is the name fragment to search for. Example: "0|ui_map" finds
         // "ui_map_bg" and flags it if it is loaded in a level.
-        string[] temiMaps = _textureName.Split('|');
-        _shouldInMap = (temiMaps[0] == "0") ? true : false;
-        string searchingPath = temiMaps[temiMaps.Length - 1];
+        string[] fields = _textureName.Split('|');
+        _shouldInMap = (fields[0] == "0") ? true : false;
+        string searchingPath = fields[fields.Length - 1];
 
         string curScene = GameManager.Instance.isMapScene() ? "Map" : "Level";
         var objs = Resources.FindObjectsOfTypeAll(typeof(UnityEngine.Texture));

@@ -215,7 +215,7 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
             }
             else
             {
-                var instantiateItem = Instantiate(items[0].gameObject) as GameObject;
+                var instantiateItem = Instantiate(items[0].gameObject);
                 instantiateItem.transform.SetParent(itemsHolder);
                 instantiateItem.transform.localScale = Vector3.one;
                 instantiateItem.transform.localPosition = Vector3.zero;

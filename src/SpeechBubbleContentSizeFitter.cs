@@ -128,8 +128,6 @@ public class SpeechBubbleContentSizeFitter : UIBehaviour, UnityEngine.UI.ILayout
         TextGenerator tg = new TextGenerator();
         TextGenerationSettings prefs = m_Text.GetGenerationSettings(m_Text.rectTransform.rect.size);
         // Example: 20 + 20 padding and a 150 px text line give 190.
-        float preferedHeight = m_LayoutGroup.padding.left + m_LayoutGroup.padding.right + tg.GetPreferredWidth(m_Text.text, prefs);
-
-        return preferedHeight;
+        return m_LayoutGroup.padding.left + m_LayoutGroup.padding.right + tg.GetPreferredWidth(m_Text.text, prefs);
     }
 }

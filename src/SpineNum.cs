@@ -44,7 +44,7 @@ public class SpineNum : MonoBehaviour {
         _anims[0] = _anim;
         for (int i = 1; i < _lengthMax; i++)
         {
-            GameObject obj = Object.Instantiate(_anim.gameObject) as GameObject;
+            GameObject obj = Object.Instantiate(_anim.gameObject);
             Transform objTran = obj.transform;
             objTran.SetParent(this.transform);
             objTran.localPosition = _offset * i;

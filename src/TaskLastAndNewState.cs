@@ -166,11 +166,11 @@ public class TaskLastAndNewState
 
 	public MTJSONObject SerializeToJson()
 	{
-		MTJSONObject mTJSONObject = MTJSONObject.CreateDict();
-		mTJSONObject.Set("lastCompleteTask", _lastCompleteTask, true);
-		mTJSONObject.Set("lastCompleteTaskUiIndex", _lastCompleteTaskUiIndex, true);
-		mTJSONObject.Set("lastCompleteTaskNotNull", lastCompleteTaskNotNull, true);
-		return mTJSONObject;
+		MTJSONObject json = MTJSONObject.CreateDict();
+		json.Set("lastCompleteTask", _lastCompleteTask, true);
+		json.Set("lastCompleteTaskUiIndex", _lastCompleteTaskUiIndex, true);
+		json.Set("lastCompleteTaskNotNull", lastCompleteTaskNotNull, true);
+		return json;
 	}
 
 	public void Reset()

@@ -257,7 +257,7 @@ public class UIElementEffect : MonoBehaviour
 		}
 		if(hideAction == null)
 		{
-			hideAction = gameObject.AddComponent<UIElementEffectStableAction>() as UIElementEffectBaseAction;
+			hideAction = gameObject.AddComponent<UIElementEffectStableAction>();
 			((UIElementEffectStableAction)hideAction).delayTime = 1;
 		}
 		if(_listener == null)

@@ -48,10 +48,10 @@ public class VideoAdsConfig
       // leaves Current invalid, so Current would throw.
       if (rawData.Count != 1)
         MTDebug.LogError("VideoAdsConfig::Init: Config should has only one object.");
-      var rawData2 = rawData.GetEnumerator();
-      rawData2.MoveNext();
+      var enumerator = rawData.GetEnumerator();
+      enumerator.MoveNext();
 
-      var iter = rawData2.Current.Value.dict;
+      var iter = enumerator.Current.Value.dict;
 
       // Keys read without ContainsKey must exist in the config, or the dictionary indexer throws.
       unlockDays = iter["unlockDays"].GetInt("Value", 0);

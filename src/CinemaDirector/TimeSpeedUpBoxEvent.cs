@@ -107,7 +107,7 @@ namespace CinemaDirector
                 if (timeSpeedUpBox != null && timeSpeedUpBox.IsShowing())
                 {
                     // Closing from here also fires OnHideDone, which resumes the cutscene.
-                    PopupPanelManager.Current.HideTimeSpeedUpBox(_panel as TimeSpeedUpBox, PopupPanelCloseType.Close);
+                    PopupPanelManager.Current.HideTimeSpeedUpBox(timeSpeedUpBox, PopupPanelCloseType.Close);
                 }
             }
         }

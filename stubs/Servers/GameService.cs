@@ -157,8 +157,7 @@ namespace Servers
                 || (user["save"] != null && GameServerStandIn.Long(user, "dataVersion") > dataVersion);
             if (tooOld)
             {
-                var refused = new JsonObject { ["code"] = CODE_REFUSED, ["syncable"] = false };
-                return Reply.Json(refused);
+                return Reply.Json(new JsonObject { ["code"] = CODE_REFUSED, ["syncable"] = false });
             }
             user["save"] = save.DeepClone();
             user["dataVersion"] = dataVersion;
