@@ -225,6 +225,8 @@ public class Closeup : MonoBehaviour
             return;
         }
         _block = true;
+        // The line's own cutscene, taken before a chained line can start its own.
+        Cutscene lineCutscene = closeUpCutscene;
 
         // Chains straight to the next line without closing the screen.
         if (_item.nextId != string.Empty && playNext)
@@ -252,9 +254,9 @@ public class Closeup : MonoBehaviour
                 Hided(this, EventArgs.Empty);
             }
         }
-        if (closeUpCutscene != null)
+        if (lineCutscene != null)
         {
-            closeUpCutscene.Skip();
+            lineCutscene.Skip();
         }
     }
     #endregion

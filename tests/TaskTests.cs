@@ -89,6 +89,8 @@ public class TaskTests : System.IDisposable
     {
         using (var game = WithAStar())
         {
+            // The visitor's line brings a cutscene of its own.
+            CloseupConfig.Current.GetItem("CU_GreetVisitor_2").cutsceneName = "CS_IMEntranceEnterGate";
             game.Do("tap TaskItem/Content");
             game.Do("wait 1");
             Assert.Equal(0, Singleton<GameManager>.Instance.User.StarInfo.Star);
@@ -99,6 +101,7 @@ public class TaskTests : System.IDisposable
             Assert.Equal("You", TestGame.Text("Closeup/Content/Dialog0/Name"));
             Assert.Contains("Welcome", TestGame.Text("Closeup/Content/Dialog0/Text"));
             game.Do("tap Closeup/Content");
+            Assert.True(CutsceneManager.Current.Has("CS_IMEntranceEnterGate", true));
             game.Do("wait 5");
             Assert.Equal("The visitor", TestGame.Text("Closeup/Content/Dialog1/Name"));
             game.Do("tap Closeup/Content");
