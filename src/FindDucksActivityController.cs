@@ -241,7 +241,7 @@ public class FindDucksActivityController : ActivityController
                 // The energy view delay lasts float.MaxValue, so it stays until ClearDelayInfos
                 // removes it.
                 _delayInfoEnergys.Add(UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, ENEGY_TIME), true));  
-                GameManager.Instance.User.GetAward(ENEGY_AWARD_ITEM, TrackGotSource.FindDucksActivity);
+                GameManager.Instance.User.GetAward(new SystemAwardItem(SysteItemType.UnlimitEnergy, 0, ENEGY_TIME), TrackGotSource.FindDucksActivity);
                 Tracker.Instance.TrackGetDuckRewards(GetConfig().Id.ToString());
                 _userModel.awardReceivedCount++;
             }

@@ -92,6 +92,11 @@ public class DailyEventTests
     {
         using (var game = SideColumnTests.OnTheMapWith("DailyEvent_Ducks", SideColumnTests.Now() - 72 * 3600 + 150))
         {
+            FindDucksActivityUserModel ducks = Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks);
+            // Three found before, shown as the map shows them: this round's seven reach two awards,
+            // at 5 and 10.
+            ducks.ducksCount = 3;
+            FindDucksActivityEntry.Instance.UpdateView(true);
             int found = 0;
             foreach (string point in new[] { "Duck_e_1", "Duck_e_2", "Duck_e_3", "Duck_e_4", "Duck_e_5", "Duck_h_1", "Duck_h_2", "Duck_h_3", "Duck_h_4" })
             {
@@ -106,20 +111,23 @@ public class DailyEventTests
             EnergyStatus lives = Singleton<GameManager>.Instance.User.EnergyStatus;
 
             Assert.Equal(7, found);
-            Assert.Equal("2/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
+            Assert.Equal("0/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
             game.Do("tap FindingDucksMapEnergyUI(Clone)/Content/CollectButton");
             game.Do("wait 2");
-            Assert.InRange(lives.UnLimitEnergyRemainTime, 3500, 3600);
+            Assert.InRange(lives.UnLimitEnergyRemainTime, 7100, 7200);
+            // Four more before the win: it reaches the award at 15, which pays its one hour alone.
+            ducks.ducksCount = 14;
             WinLevelOne(game, 3);
             game.Do("back");
             game.Do("wait 4");
-            Assert.Equal("3/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
+            Assert.Equal("0/5", TestGame.Text("FindDucksActivityEntry/Content/MapEntryIcon(Clone)/ProgressText"));
+            game.Do("tap FindingDucksMapEnergyUI(Clone)/Content/CollectButton");
             game.Do("wait 120");
 
             Assert.Equal(ActivityPeriod.Closed, Singleton<ActivityManager>.Instance.GetActivityPeriod(ActivityType.DailyEvent_Ducks));
             Assert.False(TestGame.Shows("FindDucksActivityEntry/Content"));
             Assert.False(TestGame.Shows("Duck_e_1/Duck"));
-            Assert.InRange(lives.UnLimitEnergyRemainTime, 3300, 3600);
+            Assert.InRange(lives.UnLimitEnergyRemainTime, 10500, 10800);
         }
     }
 
