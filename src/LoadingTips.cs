@@ -393,12 +393,13 @@ public class LoadingTips : MonoBehaviour
     {
         gameObject.SetActive(false);
         Singleton<UIManager>.Instance.HideUILoadingOverlay();
-        InvokeAnimFinish();
 
         // 释放这个tips的物体
         Destroy(_anims[_currLoadingAnimType].gameObject);
         _anims[_currLoadingAnimType] = null;
         Resources.UnloadUnusedAssets();
+        // Last, so that a loading screen the callback shows makes and keeps an animation of its own.
+        InvokeAnimFinish();
     }
 
     public void SetProgress(float value)
