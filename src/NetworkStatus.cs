@@ -1,12 +1,5 @@
 using QuabeRex;
 
-public enum NetworkStatusConnectType
-{
-	Unknow,
-	Wifi,
-	CarrierData,
-}
-
 public class NetworkStatus : QuabeRex.Singleton<NetworkStatus>
 {
 	public static string ConnectivityChange = "NetworkStatusConnectivityChange";
